@@ -1,0 +1,18 @@
+using UnityEngine;
+using UI;
+
+/// <summary>
+/// Placeholder for the screen reached from the menu's debug button; it does nothing yet.
+/// </summary>
+public class BrinenexDebugManager : MonoBehaviour
+{
+	void Start()
+	{
+		
+	}
+
+	void Update()
+	{
+		
+	}
+}

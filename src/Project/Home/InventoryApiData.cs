@@ -1,0 +1,547 @@
+using Project.Common;
+using System.Collections;
+using System.Collections.Generic;
+using System.Numerics;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static Project.Common.WebApiManager;
+
+namespace Project.Home
+{
+    public class InventoryApiData : MonoBehaviour
+    {
+        public List<Item> isHaveFurnitures = new List<Item>();
+        public List<Item> isNewHaveFurnitures = new List<Item>();
+        public List<Item> isHaveItems = new List<Item>();
+        public List<Item> isBatteryItems = new List<Item>();
+        public List<Item> isHaveIcons = new List<Item>();
+        public List<MySet> isMySets = new List<MySet>();
+        public InventoryMySetReadResponse isReadMySets = new InventoryMySetReadResponse();
+        public List<CollectionData> isCollectionDatas = new List<CollectionData>();
+
+        public int needMaterial;
+        public int haveMaterial;
+
+        public ResponseUserInfo responseUserInfo = new ResponseUserInfo();
+
+        public bool isSuccess;
+        public IEnumerator InventroryList()
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryListResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventoryList(
+                    (InventoryListResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    isHaveFurnitures = WMlogin.isHaveFurnitures;
+                    isNewHaveFurnitures = WMlogin.isNewHaveFurnitures;
+                    isHaveItems = WMlogin.isHaveItems;
+                    isHaveIcons = WMlogin.isHaveIcons;
+                    
+                }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+
+
+        public IEnumerator InventroryFurnList()
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryFurnListResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventoryFurnList(
+                    (InventoryFurnListResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    isHaveFurnitures = WMlogin.isHaveFurnitures;
+                    isNewHaveFurnitures = WMlogin.isNewItems;
+                    isMySets = WMlogin.isMySets;
+
+                }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+
+
+        public IEnumerator InventoryAmount()
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryAmountResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventoryAmount(
+                    (InventoryAmountResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    isBatteryItems = WMlogin.isBatteryItems;
+                    needMaterial = WMlogin.needMaterial;
+                    haveMaterial = WMlogin.haveMaterial;
+                }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+
+        public IEnumerator InventorySell(int uniqueId, int num)
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventorySaleResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+                responseUserInfo = new ResponseUserInfo();
+
+                yield return WebApiManager.Instance.InventorySale(
+                    uniqueId,
+                    num,
+                    (InventorySaleResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    //レスポンス
+                    responseUserInfo.level = WMlogin.userLevel;
+                    responseUserInfo.battery = WMlogin.nowStamina;
+                    responseUserInfo.maxBattery = WMlogin.maxStamina;
+                    responseUserInfo.batteryDate = WMlogin.lastStaminaTimestamp;
+                    responseUserInfo.nowExp = WMlogin.nowExp;
+                    responseUserInfo.maxExp = WMlogin.maxExp;
+                    responseUserInfo.currency.material = WMlogin.materiaPoint;
+                    responseUserInfo.currency.gold = WMlogin.goldPoint;
+                    responseUserInfo.currency.iinePoint = WMlogin.howNicePoint;
+
+                    PlayData.Instance.ResponseDataToPlayData(responseUserInfo);
+                }
+                
+                if (webApiManagerError != null)
+                {
+                    responseUserInfo.errorCode = webApiManagerError.errorCode;
+                    responseUserInfo.errorMessage = webApiManagerError.errorMessage;
+                }
+            }
+        }
+
+        public IEnumerator InventoryRecovery(int uniqueId)
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryRecoveryResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+                responseUserInfo = new ResponseUserInfo();
+
+                yield return WebApiManager.Instance.InventoryRecovery(
+                    uniqueId,
+                    (InventoryRecoveryResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    responseUserInfo = WMlogin.responseUserInfo;
+
+                    PlayData.Instance.ResponseDataToPlayData(responseUserInfo);
+                }
+
+                if (webApiManagerError != null)
+                {
+                    responseUserInfo.errorCode = webApiManagerError.errorCode;
+                    responseUserInfo.errorMessage = webApiManagerError.errorMessage;
+                }
+            }
+        }
+        public IEnumerator InventrorySave(int shopId, string interiorData, int totalGridNum, int totalInteriorScore, int[][] furnList, int[][] returnList)
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventorySaveResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventorySave(
+                    shopId,
+                    interiorData,
+                    totalGridNum,
+                    totalInteriorScore,
+                    furnList,
+                    returnList,
+                    (InventorySaveResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+        public IEnumerator InventroryMySetSave(int mySetNo, string mySetName, string interiorData)
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryMySetSaveResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventoryMySetSave(
+                    mySetNo,
+                    mySetName,
+                    interiorData,
+                    (InventoryMySetSaveResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+
+                    var nowMySetDatas = new List<MySet>();
+                    foreach (var data in WMlogin.isMySets)
+                    {
+                        var d = new MySet
+                        {
+                            mySetNo = data.mySetNo,
+                            mySetName = data.mySetName,
+                            interiorData = data.interiorData,
+                        };
+                        nowMySetDatas.Add(d);
+                    }
+                    isMySets = nowMySetDatas;
+                }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+        public IEnumerator InventroryMySetRead(int mySetNo)
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryMySetReadResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventoryMySetRead(
+                    mySetNo,
+                    (InventoryMySetReadResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    isReadMySets = WMlogin;
+                    }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+
+        public IEnumerator InventroryMySetDelete(int mySetNo)
+        {
+            if (PlayData.Instance.isConnectDebug)
+            {
+                yield return null;
+            }
+            else
+            {
+
+                InventoryMySetDeleteResponse WMlogin = null;
+                ApiConnection WMnotUsedApiRet = null;
+                Error webApiManagerError = null;
+                isSuccess = false;
+
+                yield return WebApiManager.Instance.InventoryMySetDelete(
+                    mySetNo,
+                    (InventoryMySetDeleteResponse res, ApiConnection apiRet) =>
+                    {
+                        WMlogin = res;
+                        WMnotUsedApiRet = apiRet;
+                    },
+                    (Error error) =>
+                    {
+                        webApiManagerError = error;
+                    }
+                );
+                _ = WMnotUsedApiRet;
+                if (WMlogin != null)
+                {
+                    isSuccess = (WMlogin.responseCode == 0);
+                    
+
+                }
+                else
+                {
+                    _ = webApiManagerError;
+
+                }
+            }
+        }
+
+        public IEnumerator InventroryExpand(int ItemUniqueID, int StoreNo)
+        {
+
+            InventoryExpandResponse WMlogin = null;
+            ApiConnection WMnotUsedApiRet = null;
+            Error webApiManagerError = null;
+            isSuccess = false;
+
+            yield return WebApiManager.Instance.InventoryExpand(
+                ItemUniqueID,
+                StoreNo,
+                (InventoryExpandResponse res, ApiConnection apiRet) =>
+                {
+                    WMlogin = res;
+                    WMnotUsedApiRet = apiRet;
+                },
+                (Error error) =>
+                {
+                    webApiManagerError = error;
+                }
+            );
+            _ = WMnotUsedApiRet;
+            if (WMlogin != null)
+            {
+                isSuccess = (WMlogin.responseCode == 0);
+
+            }
+            else
+            {
+                _ = webApiManagerError;
+
+            }
+        }
+
+        public IEnumerator InventroryNewShop(int ItemUniqueID)
+        {
+
+            InventoryNewShopResponse WMlogin = null;
+            ApiConnection WMnotUsedApiRet = null;
+            Error webApiManagerError = null;
+            isSuccess = false;
+
+            yield return WebApiManager.Instance.InventoryNewShop(
+                ItemUniqueID,
+                (InventoryNewShopResponse res, ApiConnection apiRet) =>
+                {
+                    WMlogin = res;
+                    WMnotUsedApiRet = apiRet;
+                },
+                (Error error) =>
+                {
+                    webApiManagerError = error;
+                }
+            );
+            _ = WMnotUsedApiRet;
+            if (WMlogin != null)
+            {
+                isSuccess = (WMlogin.responseCode == 0);
+
+            }
+            else
+            {
+                _ = webApiManagerError;
+
+            }
+        }
+
+
+        public IEnumerator InventoryCollection()
+        {
+
+            InventoryCollectionResponse WMlogin = null;
+            ApiConnection WMnotUsedApiRet = null;
+            Error webApiManagerError = null;
+            isSuccess = false;
+
+            yield return WebApiManager.Instance.InventoryCollection(
+                (InventoryCollectionResponse res, ApiConnection apiRet) =>
+                {
+                    WMlogin = res;
+                    WMnotUsedApiRet = apiRet;
+                },
+                (Error error) =>
+                {
+                    webApiManagerError = error;
+                }
+            );
+            _ = WMnotUsedApiRet;
+            if (WMlogin != null)
+            {
+                isSuccess = (WMlogin.responseCode == 0);
+                if (isSuccess)
+                {
+                    foreach (var value in WMlogin.m_collectionList)
+                    {
+                        var formatItem = InteriorManager.Instance.FindForItemID(value.id.ToString());
+                        if (formatItem !=null)
+                        {
+                            value.category = formatItem.category;
+                        }
+                        else
+                        {
+                            Debug.Log(value.id.ToString() + "のデータが無い");
+                        }
+                    }
+
+                    isCollectionDatas = WMlogin.m_collectionList;
+                }
+
+            }
+            else
+            {
+                _ = webApiManagerError;
+
+            }
+        }
+    }
+}
