@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Project.Common;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using Project.Home;
 using Project.StudyHome;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI;
 
 /// <summary>
 /// Placeholder for the screen reached from the menu's debug button; it does nothing yet.

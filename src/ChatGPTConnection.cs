@@ -3,7 +3,6 @@ using System.Text;
 using Cysharp.Threading.Tasks;
 using System;
 using Project.Common;
-using Project.Tools;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Serialization;

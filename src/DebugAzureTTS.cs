@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Project.Common;
-using UI;
 
 public class DebugAzureTTS : MonoBehaviour
 {

@@ -6,8 +6,6 @@ using UnityEngine.UI;
 
 using Project.Common;
 using Project.Home;
-using Common.Debug;
-using Project.Task;
 using Project.Title;
 using ToolSystem.Component;
 

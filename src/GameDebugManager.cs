@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI;
 using ToolSystem;
 
 public class GameDebugManager : MonoBehaviour

@@ -5,13 +5,11 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Project;
-using Project.UI;
 using Project.StudyHome;
 using Project.Home;
-using Project.SolvitraCommon.Layell;
 using Project.Common;
 using static Project.Common.PlayData;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using static Project.Common.WebApiManager.OrganizationLessonListResponse;
 
 public class GeneralModalController : MonoBehaviour

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Project.Common;
-using Project.Common.ScenarioData;
+using static Project.Common.ScenarioData;
 
 /// <summary>
 /// Juliusデバッグウィンドウ

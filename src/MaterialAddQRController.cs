@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 using Project.Common;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using Project.OrganizationRegist;
 using System;
 using System.Collections;
@@ -87,7 +87,7 @@ public class MaterialAddQRController : MonoBehaviour
         if (isDebug == false) {
             bool isError = false;
             yield return
-                Project.Common.WebApiManager.WebApiManager.Instance.MaterialQRInfo(materialHash,
+                Project.Common.WebApiManager.Instance.MaterialQRInfo(materialHash,
                 (MaterialQRInfoResponse res, ApiConnection apiRet) => {
                     // If the call neither errors nor returns data, the freshly created empty
                     // response stays in place.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Project.Common;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using static Project.Common.WebApiManager.OrganizationLessonListResponse;
 
 public class PortalModalStart : MonoBehaviour

@@ -1,4 +1,3 @@
-using Common.Debug;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;

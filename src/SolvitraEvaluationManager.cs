@@ -2,14 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Project.Common;
-using Project.UI;
 
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 
 using Cysharp.Threading.Tasks;
 using UnityEngine.Serialization;
-using Project.Tools;
 using ToolSystem;
 
 public class SolvitraEvaluationManager : MonoBehaviour

@@ -1,6 +1,5 @@
 using Cysharp.Threading.Tasks;
 using Project.Common;
-using Project.Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;

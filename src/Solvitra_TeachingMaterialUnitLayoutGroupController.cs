@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Project.Common;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using System.Collections;
 using UnityEngine.Events;
 

@@ -6,7 +6,7 @@ using Project.StudyHome;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 
 public class StudyHomeEnvsionManager : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using Project.Common;
 using Project.Home;
-using Project.NotificationLocal;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

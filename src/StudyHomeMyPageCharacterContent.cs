@@ -1,9 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using Project.Common;
-using Project.NotificationLocal;
 using Random = UnityEngine.Random;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 

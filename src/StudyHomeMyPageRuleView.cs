@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using UnityEngine.Events;
-using Project.Common.GameUtil;
 
 public class StudyHomeMyPageRuleView : StudyHomeMyPageViewBase
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Project.Common.GameUtil;
 
 /// <summary>
 /// Settings page for volumes and the voice cache limit. Sliders run 0–100 for volumes and 0–50 MB

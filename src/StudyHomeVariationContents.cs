@@ -1,6 +1,5 @@
 using Project.Common;
-using Project.Common.GameUtil;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 using UnityEngine;
 using UnityEngine.UI;
 

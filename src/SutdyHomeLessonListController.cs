@@ -4,7 +4,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Project.Common;
-using Project.Common.WebApiManager;
+using Project.StudyHome;
+using static Project.Common.WebApiManager;
 using UnityEngine.Events;
 
 /// <summary>

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Project.Common;
 using Project.Home;
 using System;
-using Project.NativeMethods;
 
 /// <summary>
 /// Controller for the "my page" top screen: fills account, ticket and profile data, routes menu

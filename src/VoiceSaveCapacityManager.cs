@@ -199,7 +199,7 @@ public class VoiceSaveCapacityManager : MonoBehaviour
             {
                 File.Delete(filePath);
             }
-            var isSuccess = AzureSpeechServiceManager.DeleteFile(element.Key);
+            AzureSpeechServiceManager.DeleteFile(element.Key);
             deleteCommandList = deleteCommandList + filePath + "\r\n";
             
             deleteFileList.Add(element.Key);

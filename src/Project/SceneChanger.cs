@@ -82,6 +82,19 @@ namespace Project
                 SolvitraAITalk,
 
                 AzureTTS,
+
+                // ログイン・登録の遷移先
+                AccountRegistration,
+                AccountSelect,
+                InputEntryCord,
+                BarcodeLoginReader,
+                MaterialList,
+                PlayUseOrganizationNo,
+                OrganizationRegistNickName,
+                Setting,
+                login,
+                start,
+                webSerch,
             }
 
             /// <summary>
@@ -165,6 +178,18 @@ namespace Project
                 {Scene.SolvitraAITalk, "SolvitraAITalk"},
 
                 {Scene.AzureTTS, "DebugAzureTTS"},
+
+                {Scene.AccountRegistration, "AccountRegistration"},
+                {Scene.AccountSelect, "AccountSelect"},
+                {Scene.InputEntryCord, "InputEntryCord"},
+                {Scene.BarcodeLoginReader, "BarcodeLoginReader"},
+                {Scene.MaterialList, "MaterialList"},
+                {Scene.PlayUseOrganizationNo, "PlayUseOrganizationNo"},
+                {Scene.OrganizationRegistNickName, "OrganizationRegistNickName"},
+                {Scene.Setting, "Setting"},
+                {Scene.login, "login"},
+                {Scene.start, "start"},
+                {Scene.webSerch, "webSerch"},
             };
 
             /// <summary>

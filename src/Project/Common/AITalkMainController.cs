@@ -10,8 +10,8 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using static WebApiManager;
-using static ScenarioData;
+using static Project.Common.WebApiManager;
+using static Project.Common.ScenarioData;
 
 namespace Project.Common
 {

@@ -41,8 +41,8 @@ namespace Project.Common
             // Only one OK action is kept; a second ShowOkPopup before the first closes replaces
             // it, and the first popup's OK then runs the newer action.
             setOkAction = okAction;
-            var type = isError ? PopupS_Controller.TitleType.TYPE_02 : PopupS_Controller.TitleType.TYPE_04;
-            var infoLevel = isError ? PopupS_Controller.InfoLevel.LEVEL_03 : PopupS_Controller.InfoLevel.LEVEL_01;
+            var type = isError ? PopupS_Controller.TitleType.Error : PopupS_Controller.TitleType.Hint;
+            var infoLevel = isError ? PopupS_Controller.InfoLevel.Error : PopupS_Controller.InfoLevel.Normal;
             var popup = PopupManager.GetErrorPopup().GetComponent<PopupS_Controller>();
             // Literal backslash-n sequences in server text become real line breaks before display.
             popup.OkPopup(type, infoLevel, message.Replace("\\n", "\n"), ReleasePopup, false);
@@ -55,10 +55,10 @@ namespace Project.Common
         {
             FadeManager.ReleaseConnectObject();
             setOkAction = okAction;
-            // Both branches give TYPE_02, so the title type does not change with isError here;
+            // Both branches give Error, so the title type does not change with isError here;
             // only the info level does.
-            var type = isError ? PopupS_Controller.TitleType.TYPE_02 : PopupS_Controller.TitleType.TYPE_02;
-            var infoLevel = isError ? PopupS_Controller.InfoLevel.LEVEL_03 : PopupS_Controller.InfoLevel.LEVEL_01;
+            var type = isError ? PopupS_Controller.TitleType.Error : PopupS_Controller.TitleType.Error;
+            var infoLevel = isError ? PopupS_Controller.InfoLevel.Error : PopupS_Controller.InfoLevel.Normal;
             var popup = PopupManager.GetDownloadPopupSmall().GetComponent<PopupS_Controller>();
             popup.OkPopup(type, infoLevel, message.Replace("\\n", "\n"), ReleasePopupDownload, false);
         }

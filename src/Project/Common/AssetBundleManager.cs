@@ -40,6 +40,13 @@ namespace Project.Common
 			Failed,
 			TimeOut,
 		}
+
+		// 規約の再送信サーバー設定（AssetBundleInfoList.termReServer）
+		public enum TermReServerType
+		{
+			REServerOFF = 0,
+			REServerON = 1,
+		}
 		#endregion
 		#region static
 		private static AssetBundleManager instance = null;

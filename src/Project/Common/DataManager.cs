@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Project.UI;
 using System.Text;
 using Live2D.Cubism.Core;
 using UnityEngine.U2D;

@@ -24,6 +24,14 @@ namespace Project.Common
         public List<int[]> failedList = new List<int[]>();
     }
 
+    /// <summary>
+    /// GuildQuestEnd(Request).playType の値: 1 はサブマスターによる確認プレイ（PlayData.isConfirmGuildQuest）
+    /// </summary>
+    public static class GuildQuestPlayType
+    {
+        public const int SUB_MASTER = 1;
+    }
+
     public class GuildQuestEnd
     {
         public int guildId;

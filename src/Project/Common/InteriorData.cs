@@ -698,7 +698,8 @@ namespace Project.Common
             Sundries, //雑貨
             Wall, //壁紙
             Rug, //敷物
-            Myset //マイセット
+            Myset, //マイセット
+            NONE //未設定
         }
 
         /// <summary>

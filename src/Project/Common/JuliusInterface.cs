@@ -534,6 +534,10 @@ namespace Project.Common
 				);
 		}
 
+		// The native engine keeps the function pointers, so the delegates behind them are kept alive here.
+		static readonly System.Collections.Generic.List<Delegate> keptCallbacks = new System.Collections.Generic.List<Delegate>();
+		static T Keep<T>(T callback) where T : Delegate { keptCallbacks.Add(callback); return callback; }
+
 		/// <summary>
 		/// Must run before StartRecog for events to reach the handlers. The handlers themselves can
 		/// be set or replaced at any time, because each callback reads its slot when it fires.
@@ -543,39 +547,39 @@ namespace Project.Common
 			// library is missing, the registrations after it are skipped and only a log line
 			// records the failure.
 			try{
-				unityjulius_regist_callback_event_speech_ready(SpeechReady);
-				unityjulius_regist_callback_event_speech_start(SpeechStart);
-				unityjulius_regist_callback_event_speech_stop(SpeecStop);
+				unityjulius_regist_callback_event_speech_ready(Keep<UnityJuliusEventCallback>(SpeechReady));
+				unityjulius_regist_callback_event_speech_start(Keep<UnityJuliusEventCallback>(SpeechStart));
+				unityjulius_regist_callback_event_speech_stop(Keep<UnityJuliusEventCallback>(SpeecStop));
 
-				unityjulius_regist_callback_event_recog_begin(RecBegin);
-				unityjulius_regist_callback_event_recog_end(RecEnd);
+				unityjulius_regist_callback_event_recog_begin(Keep<UnityJuliusEventCallback>(RecBegin));
+				unityjulius_regist_callback_event_recog_end(Keep<UnityJuliusEventCallback>(RecEnd));
 
-				unityjulius_regist_callback_event_pause(Pause);
-				unityjulius_regist_callback_event_resume(Resume);
+				unityjulius_regist_callback_event_pause(Keep<UnityJuliusEventCallback>(Pause));
+				unityjulius_regist_callback_event_resume(Keep<UnityJuliusEventCallback>(Resume));
 
-				unityjulius_regist_callback_event_pass1_begin(Pass1Begin);
-				unityjulius_regist_callback_event_pass1_end(Pass1End);
+				unityjulius_regist_callback_event_pass1_begin(Keep<UnityJuliusEventCallback>(Pass1Begin));
+				unityjulius_regist_callback_event_pass1_end(Keep<UnityJuliusEventCallback>(Pass1End));
 
-				unityjulius_regist_callback_event_pass2_begin(Pass2Begin);
-				unityjulius_regist_callback_event_pass2_end(Pass2End);
+				unityjulius_regist_callback_event_pass2_begin(Keep<UnityJuliusEventCallback>(Pass2Begin));
+				unityjulius_regist_callback_event_pass2_end(Keep<UnityJuliusEventCallback>(Pass2End));
 
 
-				unityjulius_regist_callback_result(CallbackResult);
-				unityjulius_regist_callback_result_pass1(CallbackResultPass1);
+				unityjulius_regist_callback_result(Keep<UnityJuliusResultCallback>(CallbackResult));
+				unityjulius_regist_callback_result_pass1(Keep<UnityJuliusResultCallback>(CallbackResultPass1));
 
-				unityjulius_regist_callback_result_pass1_interim(CallbackResultPass1_interim);
-				unityjulius_regist_callback_result_phoneme_prob(CallbackResult_phoneme_prob);
+				unityjulius_regist_callback_result_pass1_interim(Keep<UnityJuliusResultCallback>(CallbackResultPass1_interim));
+				unityjulius_regist_callback_result_phoneme_prob(Keep<UnityJuliusResultPhonemeProbCallback>(CallbackResult_phoneme_prob));
 
-				unityjulius_regist_callback_recog_result_pass1(ResultListPass1);
-				unityjulius_regist_callback_recog_result_pass2(ResultListPass2);
+				unityjulius_regist_callback_recog_result_pass1(Keep<UnityJuliusRecogResultCallback>(ResultListPass1));
+				unityjulius_regist_callback_recog_result_pass2(Keep<UnityJuliusRecogResultCallback>(ResultListPass2));
 
-				unityjulius_regist_callback_log(LogOutput);
-				unityjulius_regist_callback_error(Error);
+				unityjulius_regist_callback_log(Keep<UnityJuliusMessageCallback>(LogOutput));
+				unityjulius_regist_callback_error(Keep<UnityJuliusMessageCallback>(Error));
 
 
 				// Only the triggered variant is registered, so isAdinCaptured receives audio from
 				// the triggered path, not from the captured one.
-				unityjulius_regist_adin_triggered_callback(AdinCaptured);
+				unityjulius_regist_adin_triggered_callback(Keep<UnityJuliusVoiceCallback>(AdinCaptured));
 
 			}catch( Exception e ){
 				UnityEngine.Debug.Log( "コールバック設定のエラー：" + e.Message );

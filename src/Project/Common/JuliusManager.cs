@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 
-using Project.NetWork;
 
 namespace Project.Common
 {
@@ -1360,10 +1359,10 @@ namespace Project.Common
 				{
 					StartAsync();
 				};
-				// StartRecog blocks until recognition ends, so it runs through a delegate
-				// BeginInvoke on a worker thread. Every engine callback, and the status change to
-				// End, can therefore arrive off the main thread.
-				ac.BeginInvoke(null, null);
+				// StartRecog blocks until recognition ends, so it runs on a worker thread. Every
+				// engine callback, and the status change to End, can therefore arrive off the main
+				// thread.
+				System.Threading.Tasks.Task.Run(ac);
 			}
 			else
 			{

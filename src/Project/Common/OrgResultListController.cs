@@ -1,4 +1,3 @@
-using ClientWebApi;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using TMPro;
@@ -8,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using static WebApiManager;
+using static Project.Common.WebApiManager;
 using UI = UnityEngine.UI;
 
 
@@ -30,7 +29,7 @@ namespace Project.Common
         [SerializeField] private Text errorCountText = null;
 
         OrganizationLessonListResponse.ContentCase isCase = OrganizationLessonListResponse.ContentCase.LESSON;
-        OrgPlayError isOrgPlayError = OrgPlayError.CLEAR;
+        OrgPlayError isOrgPlayError = null;
         int isCnt = 0;
         int isErrorCont = 0;
         bool isPhonicsFestivalOK = false;

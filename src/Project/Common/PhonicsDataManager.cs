@@ -9,7 +9,6 @@ using Zenject;
 using ToolSystem.Gfx;
 using ToolSystem.Gfx.Param;
 using System.IO;
-using ScenarioGame;
 using static ToolSystem.Asset.AssetBundleManager;
 using DarkTonic.MasterAudio;
 

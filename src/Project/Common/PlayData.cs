@@ -53,7 +53,8 @@ namespace Project.Common
 		{
 			Learn = 1,
 			Practice,
-			Try
+			Try,
+			Test = Try
 		}
 
 		public enum TttleSelectedPlayMode
@@ -1637,6 +1638,14 @@ namespace Project.Common
 			Server
 		}
 
+		// 課金アイテムのアイテムID（バッテリー充電器 S/M/L）
+		public enum IapItem
+		{
+			LimitedBattery = 10010,
+			LimitedChargerV = 10020,
+			LimitedChargerGoldParchase = 10030,
+		}
+
 		public IAPRunStatus isIAPRun
 		{
 			set
@@ -2135,7 +2144,7 @@ namespace Project.Common
 				else
 				{
 					//ログが表示されていない場合は、キャッシュログを更新する
-					VoiceSaveCapacityManager.VoiceCacheDebugLogUpdate();
+					VoiceSaveCapacityManager.VoiceCacheDebugLogUpdate(null, "", "");
 
 				}
 			}
@@ -2820,7 +2829,7 @@ namespace Project.Common
 		/// <summary>
 		/// 発音ミス位置特定に必要となる音素データをリストにして保存
 		/// </summary>
-		public void AddPhonemeInfo(Project.Voice.PhonemeInfo phonemeData)
+		public void AddPhonemeInfo(PhonemeInfo phonemeData)
 		{
 			object[] param = new object[3];
 			param [0] = phonemeData.part;
@@ -2830,7 +2839,7 @@ namespace Project.Common
 		}
 
 		// ChatGPT Audio Sentence API
-		public void AddChatGPTPhonemeInfo(Project.Voice.ChatGPTPhonemeInfo chatGPTPhonemeData)
+		public void AddChatGPTPhonemeInfo(ChatGPTPhonemeInfo chatGPTPhonemeData)
 		{
 			object[] param = new object[4];
 			param[0] = chatGPTPhonemeData.part;
@@ -3621,7 +3630,7 @@ namespace Project.Common
 
 		#endregion
 
-		public Project.Voice.PhonemeInfo CheckMistakeInfo(List<Project.Voice.PhonemeInfo> list, int part)
+		public PhonemeInfo CheckMistakeInfo(List<PhonemeInfo> list, int part)
 		{
 			for (int i = 0; i < list.Count; i++)
 			{

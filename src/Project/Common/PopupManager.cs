@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ToolSystem.Gfx;
-using Functional;
 using UnityEngine.EventSystems;
 
 namespace Project.Common
@@ -118,7 +117,7 @@ namespace Project.Common
         /// </summary>
         /// <param name="message">ポップアップに表示するメッセージ</param>
         /// <param name="okAction">アクションを付けることができます</param>
-        public static void GetOkPopupSmall(string message, UnityEngine.Events.UnityAction okAction)
+        public static void GetOkPopupSmall(string message, UnityEngine.Events.UnityAction okAction = null)
         {
             // The plain OK popup always has an empty title and normal level. Only ShowErrorPopup
             // uses the Error variants.

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using SimpleJSON;
-using Project.SolvitraUi;
 
 namespace Project.Common {
 	/// <summary>

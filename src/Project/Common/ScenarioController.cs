@@ -398,7 +398,7 @@ namespace Project.Common
                 return;
             }
             // Julius is not running yet, so there is nothing to stop or restart.
-            if (JuliusManager.GetStatus() == JuliusManager.Status.None || JuliusManager.GetStatus() == JuliusManager.Status.Initialize)
+            if (JuliusManager.GetStatus() == JuliusManager.Status.Non || JuliusManager.GetStatus() == JuliusManager.Status.Initialize)
             {
                 return;
             }

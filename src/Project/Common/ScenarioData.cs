@@ -35,6 +35,19 @@ namespace Project.Common {
 			End = 14,
 			Start = 15,
 		}
+		// 画像コマンドの動き（ScenarioDetails.Move の文字列）
+		public enum Move {
+			In,
+			Out,
+			Move,
+		}
+		// 画像コマンドの演出（ScenarioDetails.Effect の文字列、未指定は None）
+		public enum SceneEffect {
+			None,
+			GoLeft,
+			GoRight,
+			Fade,
+		}
 		/// <summary>
 		/// Serializable so Unity's serializer can read and write these nested records.
 		/// </summary>

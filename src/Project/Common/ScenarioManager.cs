@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Project.ConnectData;
 using Project.Quest;
 using ToolSystem;
 using ToolSystem.Gfx;

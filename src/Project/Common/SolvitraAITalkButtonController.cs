@@ -14,11 +14,8 @@ using ToolSystem.Lib;
 using ToolSystem.Net;
 using ToolSystem.Gfx;
 
-using Project.InGame;
 using Project.Common;
 using Project.Home;
-using App;
-using susume;
 
 
 namespace Project.Common

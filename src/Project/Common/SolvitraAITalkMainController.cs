@@ -2269,7 +2269,7 @@ namespace Project.Common
             JuliusManager.Instance.Clear();
 
             // This waits until Julius is fully unloaded, not just stopped.
-            while (JuliusManager.GetStatus() != JuliusManager.Status.Unload)
+            while (JuliusManager.GetStatus() != JuliusManager.Status.Non)
             {
                 yield return null;
             }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using EasingCore;
+using ToolSystem;
 using ToolSystem.Gfx;
-using Project.Game;
 using System;
 using System.Linq;
 namespace Project.Common

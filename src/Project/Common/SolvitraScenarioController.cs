@@ -260,7 +260,7 @@ namespace Project.Common
         {
             if (_isStopPause) return;//ポーズフラグがOnならば処理を抜ける
 
-            if (JuliusManager.GetStatus() == JuliusManager.Status.LidSTart ||
+            if (JuliusManager.GetStatus() == JuliusManager.Status.Non ||
                 JuliusManager.GetStatus() == JuliusManager.Status.Initialize) return;
 
             if (pauseStatus)

@@ -232,6 +232,17 @@ namespace Project.Common
         }
 
         /// <summary>
+        /// 文字送りが終わるまで待つ
+        /// </summary>
+        public System.Collections.IEnumerator MonitorTransEnd()
+        {
+            while (isMonitored)
+            {
+                yield return null;
+            }
+        }
+
+        /// <summary>
         /// 強制プレビュー
         /// </summary>
         public void ForcePreview()

@@ -28,6 +28,11 @@ namespace Project.Common
 
     public class Reward
     {
+        // 報酬の種類（itemType）: 1 ポイント、2 インテリア、3 アイテム、4 アイコン
+        public enum ItemType { Point = 1, Interior, Item, Icon }
+        // ポイントの種類（pointType）: 1 マテリアル、2 ゴールド
+        public enum PointType { Material = 1, Coin }
+
         public int itemId = 0;
         public int itemType = 1;    //1: Item, 2: Gold, 3: IinePoint, 4: Exp, 5: Calorie
         public int itemNum = 0;

@@ -205,6 +205,14 @@ namespace Project.Common
         }
 
         /// <summary>
+        /// newVerFlg の値（Old 以外は新しいバージョンあり）
+        /// </summary>
+        public static class NewVerFlgType
+        {
+            public const int Old = 0;
+        }
+
+        /// <summary>
         /// OTP認証 API レスポンスデータ
         /// </summary>
         [System.Serializable]

@@ -706,6 +706,27 @@ namespace Project.Common {
                 /// (621) are the same numbers the study-end parser treats as having no item name.
                 /// </summary>
                 AITALK = 619,                       // AIトークゲーム
+                LESSON = 1,                         // レッスン（結果一覧の既定）
+                // レッスン一覧の見出し画像 g_l_s_contents_NN に合わせて 900 + NN
+                Basic = 900,
+                Summany = 901,
+                Transration = 902,
+                SentenceDic = 903,
+                SentenceQ = 904,
+                SentenceSolve = 905,
+                Test = 906,
+                PronTest = 907,
+                ReflectClassComplete = 908,
+                SimpleQuiz = 909,
+                ReflectClassPractice = 910,
+                Vocabulary = 911,
+                fourChoices = 912,
+                SatProAdmin = 913,
+                SatProExercise = 914,
+                SatProVocabulary = 915,
+                SatProVideo = 916,
+                SareProOtherVideo = 917,
+                ReflectClassVideo = 918,
             }
         }
 

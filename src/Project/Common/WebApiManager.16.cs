@@ -7,7 +7,6 @@ using UnityEngine;
 using BestHTTP.FormUpload;
 using BestHTTP.JSON.LitJson;
 using Newtonsoft.Json.Linq;
-using Project.Utils;
 using Cysharp.Threading.Tasks;
 using UnityEngine.Networking;
 

@@ -304,7 +304,7 @@ namespace Project.Common
             /// <summary>
             /// KJE判定　1：KJEユーザ　2：一般ユーザ
             /// </summary>
-            public bool isCYNEVEX;
+            public bool isKJE;
 
             /// <summary>
             /// 返答JSONコード
@@ -332,7 +332,7 @@ namespace Project.Common
                     // any other value gives false.
                     int counter = 1;
                     // KJE判定　1：KJEユーザ　2：一般ユーザ
-                    param.isCYNEVEX = (int) result.responseData[counter++] == 1;
+                    param.isKJE = (int) result.responseData[counter++] == 1;
                     param.responseRawData = result.responseRawData;
                     return param;
                 }
@@ -719,7 +719,7 @@ namespace Project.Common
             /// <summary>
             /// KJE判定　1：KJEユーザ　2：一般ユーザ
             /// </summary>
-            public bool isCYNEVEX;
+            public bool isKJE;
 
             /// <summary>
             /// 返答JSONコード
@@ -771,7 +771,7 @@ namespace Project.Common
                     }
 
                     // KJE判定　1：KJEユーザ　2：一般ユーザ
-                    param.isCYNEVEX = (int) result.responseData[counter++] == 1;
+                    param.isKJE = (int) result.responseData[counter++] == 1;
 
                     // The raw reply is stored only after a full parse.
                     param.responseRawData = result.responseRawData;

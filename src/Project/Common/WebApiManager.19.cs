@@ -143,6 +143,15 @@ namespace Project.Common
             }
         }
 
+        /// <summary>
+        /// 結果コード。IS_OK はレスポンスの responseCode と比べる
+        /// </summary>
+        public struct ERROR
+        {
+            public const int IS_OK = (int)ResponseCode.SUCCESSFUL;
+            public int code;
+        }
+
         //  サーバエラー情報格納クラス
         public class Error
         {
@@ -154,6 +163,13 @@ namespace Project.Common
             private bool toStringWithoutErrorCode { get; set; }
             public bool isInternalError { get; set; }
             public ClientBehavior isClientBehavior { get; set; }
+            //  失敗したAPIのURLと通信情報（通信エラー時）
+            public string failureApi { get; set; }
+            public ApiConnection apiConnection { get; set; }
+            //  エラーコード（数値）とメッセージ
+            public ERROR responseCode { get { int code; return new ERROR { code = int.TryParse(errorCode, out code) ? code : (int)errorResponseCode }; } }
+            public string responseMessage { get { return errorMessage; } }
+            public string debugMessage { get { return ToString(); } }
 
         //  クライアント挙動種別
             public enum ClientBehavior
@@ -345,6 +361,31 @@ namespace Project.Common
                     return this.responseCode != null && this.responseCode.Value == ResponseCode.SUCCESSFUL;
                 }
             }
+        }
+
+        /// <summary>
+        /// 受信したボディを解析する（NetworkHelper 経由の通信用）
+        /// </summary>
+        public static ApiResult ParseResult(string body)
+        {
+            return new ApiResult(new ReceivedBody(body));
+        }
+
+        //  受信済みのボディを、完了したリクエストとして ApiResult に渡す
+        private class ReceivedBody : BaseWebConnector.Request
+        {
+            private readonly string body;
+            public ReceivedBody(string body) { this.body = body; }
+            public override string url { get; set; }
+            public override bool isDone { get { return true; } }
+            public override bool isError { get { return false; } }
+            public override string text { get { return body; } }
+            public override byte[] bytes { get { return body == null ? null : Encoding.UTF8.GetBytes(body); } }
+            public override string error { get { return null; } }
+            public override long responseCode { get { return 200; } }
+            public override void Dispose() { }
+            public override IEnumerator Send() { yield break; }
+            public override void SetRequestHeader(string key, string value) { }
         }
 
         public class ApiResponse

@@ -1,12 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using BestHTTP.JSON;
+using BestHTTP.JSON.LitJson;
 using BestHTTP;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
-using Project.GameCommon;
-using StudyAI;
 
 namespace Project.Common
 {
@@ -50,18 +49,16 @@ namespace Project.Common
 					, ""
 					, ""
 					, OrgCode
-					, isAutoLogin: false
-					, isSpecial: true
+					, false
+					, true
 					);
 			}
 
 			var reqParams = new object[]{  };
 			ApiResult apiResult = null;
 			ApiConnection apiConnection = null;
-			// Unlike the other overload, this call passes isSpecial and isControlRetrySend as
-			// true. The positional flags are otherwise the same as line 24, except the ninth,
-			// which is false in both.
-			yield return Connect(g_ServerUri + "/api/account/logout", JsonMapper.ToJson(reqParams), true, true, true, isSpecial: true, true, isControlRetrySend: true, false, (ret, apiRet) => { apiResult = ret; apiConnection = apiRet; }, new ErrorHandler(errorHandler));
+			// The header flags are the same as the other overload's; the ninth is false in both.
+			yield return Connect(g_ServerUri + "/api/account/logout", JsonMapper.ToJson(reqParams), true, true, true, true, true, true, false, (ret, apiRet) => { apiResult = ret; apiConnection = apiRet; }, new ErrorHandler(errorHandler));
 			var response = AccountLogoutResponse.ParseResult(apiResult);
 			// success takes no arguments and is called once Connect returns, whatever apiResult
 			// holds.

@@ -55,7 +55,7 @@ namespace Project.Common
 		}
 
 		// アイテム解析補助
-		private static Project.Item AnalysisItem(Project.Item item)
+		private static Item AnalysisItem(Item item)
 		{
 			// Category is the digits above the hundred-millions place. For itemId 123456789 this
 			// gives 1. The value must be positive for the floor to match plain truncation.

@@ -21,7 +21,7 @@ namespace Project.Common
             var Sendmessage = new object[] {  };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/training/advice_list", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/training/advice_list", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = MiniLessonListResponse.ParseResult(webApiManagerRespons);
 
             // A success flag with an unparsable body shows a generic error popup. The callback
@@ -49,7 +49,7 @@ namespace Project.Common
             var Sendmessage = new object[] { miniLessonRetire.id, miniLessonRetire.retirePart, miniLessonRetire.failedList };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/training/advice_retire", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/training/advice_retire", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = MiniLessonRetireResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -67,7 +67,7 @@ namespace Project.Common
             var Sendmessage = new object[] { lessonId };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/training/advice_start", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/training/advice_start", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = MiniLessonStartResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -85,7 +85,7 @@ namespace Project.Common
             var Sendmessage = new object[] { achieveId };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/mission/a_reward", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/mission/a_reward", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = AchieveRewardResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -99,7 +99,7 @@ namespace Project.Common
             var Sendmessage = new object[] {  };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/mission/list", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/mission/list", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = MissionListResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -119,7 +119,7 @@ namespace Project.Common
             var Sendmessage = new object[] { dailyMissionNo, missionId, rewardToken };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/mission/m_reward", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/mission/m_reward", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = MissionRewardResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -137,7 +137,7 @@ namespace Project.Common
             var Sendmessage = new object[] {  };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/notice/list", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/notice/list", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = NoticeListResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -161,9 +161,8 @@ namespace Project.Common
             var Sendmessage = new object[] { loginId, affiliationCode};
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            // Error and result codes are not checked by Connect here. The parsed response carries
-            // the outcome.
-            yield return Connect(g_ServerUri + "/api/organization/check_qrcode", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:false, checkResultCode:false, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            // Sent without the session and user headers. The parsed response carries the outcome.
+            yield return Connect(g_ServerUri + "/api/organization/check_qrcode", LitJson.JsonMapper.ToJson(Sendmessage), true, true, false, false, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationCheckQRCodeResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response,apiConnection);
@@ -184,7 +183,7 @@ namespace Project.Common
             var Sendmessage = new object[] { organizationCode, affiliationCode, loginId};
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/confirm", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:false, checkResultCode:false, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/confirm", LitJson.JsonMapper.ToJson(Sendmessage), true, true, false, false, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationConfirmResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response,apiConnection);
@@ -198,14 +197,14 @@ namespace Project.Common
         /// <param name="loginId">先生ログインID</param>
         public IEnumerator OrganizationConfirm2(string organizationCode, string affiliationCode, string loginId, Action<OrganizationConfirm2Response,ApiConnection> result, Action<Error> errorHandler = null)
         {
-            // Same reset and relaxed code checks as OrganizationConfirm. Only the endpoint and
-            // response type differ.
+            // Same reset and headers as OrganizationConfirm. Only the endpoint and response type
+            // differ.
             InitReqCnt();
 
             var Sendmessage = new object[] { organizationCode, affiliationCode, loginId};
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/confirm2", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:false, checkResultCode:false, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/confirm2", LitJson.JsonMapper.ToJson(Sendmessage), true, true, false, false, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationConfirm2Response.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response,apiConnection);
@@ -249,7 +248,7 @@ namespace Project.Common
                 classRoomId, materialId};
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/end", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/end", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationEndResponse.ParseResult(webApiManagerRespons);
             // A success that cannot be parsed shows a generic error. The callback still runs with
             // a null response.
@@ -269,14 +268,14 @@ namespace Project.Common
         /// </summary>
         public IEnumerator OrganizationEnv(Action<OrganizationEnvResponse,ApiConnection> result, Action<Error> errorHandler = null)
         {
-            // Settings are fetched with a fresh request counter and without error or result code
-            // checks in Connect.
+            // Settings are fetched with a fresh request counter and without the session and user
+            // headers.
             InitReqCnt();
 
             var Sendmessage = new object[] {  };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/env", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:false, checkResultCode:false, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/env", LitJson.JsonMapper.ToJson(Sendmessage), true, true, false, false, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationEnvResponse.ParseResult(webApiManagerRespons);
 
             if ((webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
@@ -302,7 +301,7 @@ namespace Project.Common
             var Sendmessage = new object[] { favoriteCharacter };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/favorite_character_list", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/favorite_character_list", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationFavoriteCharacterListResponse.ParseResult(webApiManagerRespons);
             if (result == null) yield break;
             result(response, apiConnection);
@@ -337,7 +336,7 @@ namespace Project.Common
                 request.minigameList2, classRoomId, materialId };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/gameend", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/gameend", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationGameEndResponse.ParseResult(webApiManagerRespons);
 
             if ((webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
@@ -360,7 +359,7 @@ namespace Project.Common
                 request.minigameTotalTime, request.minigameList2, classRoomId, materialId };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/organization/gameend2", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/organization/gameend2", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationGameEnd2Response.ParseResult(webApiManagerRespons);
 
             if ((webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
@@ -383,7 +382,7 @@ namespace Project.Common
             var Sendmessage = new object[] { inAffiliationID, classRoomId, materialId };
             var webApiManagerRespons = (ApiResult)null;
             var apiConnection = (ApiConnection)null;
-            yield return Connect(g_ServerUri + "/api/material/lesson_list", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+            yield return Connect(g_ServerUri + "/api/material/lesson_list", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret,apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
             var response = OrganizationLessonListResponse.ParseResult(webApiManagerRespons);
 
             // A success with an unparsable lesson list shows a generic error. The callback still
@@ -421,9 +420,9 @@ namespace Project.Common
         var Sendmessage = new object[] { organizationCode, loginId, inAppVersion, inDataVersion, inPushToken };
         var webApiManagerRespons = (ApiResult)null;
         var apiConnection = (ApiConnection)null;
-        // Login leaves error and result codes unchecked in Connect, so the caller must read the
-        // outcome from the parsed response or the error callback.
-        yield return Connect(g_ServerUri + "/api/organization/login", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:false, checkResultCode:false, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+        // Login is sent without the session and user headers; the caller reads the outcome from
+        // the parsed response or the error callback.
+        yield return Connect(g_ServerUri + "/api/organization/login", LitJson.JsonMapper.ToJson(Sendmessage), true, true, false, false, true, true, true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
         var response = OrganizationLoginResponse.ParseResult(webApiManagerRespons);
 
         // A reported success whose payload cannot be parsed gets a generic error popup. The
@@ -453,8 +452,8 @@ namespace Project.Common
         var Sendmessage = new object[] { loginId };
         var webApiManagerRespons = (ApiResult)null;
         var apiConnection = (ApiConnection)null;
-        // Unlike login, the withdrawal notice has error and result codes checked by Connect.
-        yield return Connect(g_ServerUri + "/api/organization/delete_notify", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse:true, checkApiResultNullOrEmpty:true, checkErrorCode:true, checkResultCode:true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+        // Unlike login, the withdrawal notice is sent with the session and user headers.
+        yield return Connect(g_ServerUri + "/api/organization/delete_notify", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
         var response = OrganizationDeleteNotifyResponse.ParseResult(webApiManagerRespons);
 
         if (!webApiManagerRespons.isSuccess && (webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
@@ -665,7 +664,7 @@ namespace Project.Common
         var Sendmessage = new object[] { "", loginId, inAppVersion, inDataVersion, inPushToken, inPassWord };
         var webApiManagerRespons = (ApiResult)null;
         var apiConnection = (ApiConnection)null;
-        yield return Connect(g_ServerUri + "/api/organization/login2", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse: true, checkApiResultNullOrEmpty: true, checkErrorCode: false, checkResultCode: false, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+        yield return Connect(g_ServerUri + "/api/organization/login2", LitJson.JsonMapper.ToJson(Sendmessage), true, true, false, false, true, true, true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
         var response = OrganizationLoginResponse2.ParseResult(webApiManagerRespons);
 
         if ((webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
@@ -695,7 +694,7 @@ namespace Project.Common
         var Sendmessage = new object[] { loginId };
         var webApiManagerRespons = (ApiResult)null;
         var apiConnection = (ApiConnection)null;
-        yield return Connect(g_ServerUri + "/api/organization/delete_notify", LitJson.JsonMapper.ToJson(Sendmessage), checkResponse: true, checkApiResultNullOrEmpty: true, checkErrorCode: true, checkResultCode: true, checkReqCnt: true, checkSessionTag: true, checkSessionTimeout: true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
+        yield return Connect(g_ServerUri + "/api/organization/delete_notify", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
         var response = OrganizationDeleteNotifyResponse2.ParseResult(webApiManagerRespons);
 
         if (!webApiManagerRespons.isSuccess && (webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))

@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using BestHTTP.JSON.LitJson;
 
-using Project.Net;
 
 
 namespace Project.Common

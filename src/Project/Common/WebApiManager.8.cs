@@ -679,7 +679,7 @@ namespace Project.Common
                 string body = r.GetBody();
 
                 ApiResult apiResult = ParseResult(body);
-                ApiConnection apiConnection = new ApiConnection() { header = r.GetHeader(), postData = postData };
+                ApiConnection apiConnection = new ApiConnection() { headers = r.GetHeader(), postData = Encoding.UTF8.GetBytes(postData) };
 
                 if (result != null)
                 {
@@ -692,15 +692,12 @@ namespace Project.Common
                 {
                     // Logs the full request body together with the error status and body.
                     Debug.Log($"通信エラー ステータスコード{e.GetStatusCode()} Body内容:{e.GetErrorBody()} Requestデータ:{postData}");
-                    if (errorHandler != null)
+                    if (errorHandler != null && errorHandler.errorHandler != null)
                     {
-                        errorHandler.Invoke(
-                            new Error
-                            {
-                                apiCode = e.GetStatusCode(),
-                                apiMessage = e.GetErrorBody()
-                            }
-                        );
+                        var error = Error.CreateHttpError(e.GetStatusCode(), e.GetErrorBody());
+                        error.failureApi = url;
+                        error.apiConnection = new ApiConnection() { url = url, headers = headers, postData = Encoding.UTF8.GetBytes(postData) };
+                        errorHandler.errorHandler.Invoke(error);
                     }
                 }
             });

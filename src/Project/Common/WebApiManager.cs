@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using AccountType = Project.Common.PlayData.LoginAccountType;
 
 namespace Project.Common
 {

@@ -3,9 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Project.Common;
 using BestHTTP;
-using Project.Common.Net;
-using Project.Common.Net.Param;
-using Project.Common.Web;
 
 namespace Project.DebugScene
 {

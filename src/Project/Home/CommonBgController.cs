@@ -1527,7 +1527,7 @@ namespace Project.Home
         public void HowToPlayButton_OnClick()
         {
             SoundManager.Instance.PlaySE(SoundManager.AudioData.ButtonSelect);
-            PopupManager.GetHowToPlayPopup();
+            PopupManager.GetHowToPlayPopup((int)PlayData.HelpType.Home, true);
         }
     }
 }

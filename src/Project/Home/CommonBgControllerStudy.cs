@@ -986,7 +986,7 @@ namespace Project.Home
         public void HowToPlayButton_OnClick()
         {
             SoundManager.Instance.PlaySE(SoundManager.AudioData.ButtonSelect, false);
-            PopupManager.GetHowToPlayPopup();
+            PopupManager.GetHowToPlayPopup((int)PlayData.HelpType.Home, true);
         }
     }
 

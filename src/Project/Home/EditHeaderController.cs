@@ -48,9 +48,9 @@ namespace Project.Home
         }
         public IEnumerator ShowHowToPlayCoroutine()
         {
-            // The help page is shown automatically only when the player comes from Title or
+            // The help page is shown automatically only when the player comes from Home or
             // Factory into Edit and help page 7 is not flagged in PlayData.
-            if ((HomeManager.Instance().GetBeforePage() == HomeManager.PageType.Title ||
+            if ((HomeManager.Instance().GetBeforePage() == HomeManager.PageType.Home ||
                 HomeManager.Instance().GetBeforePage() == HomeManager.PageType.Factory) &&
                 HomeManager.Instance().GetNowPage() == HomeManager.PageType.Edit &&
                 !PlayData.Instance.GetHelpRedisplay(7))

@@ -89,7 +89,7 @@ namespace Project.Home
         /// </summary>
         public void IineButton_OnClick()
         {
-            Common.SoundManager.Instance.PlaySE(Common.SoundManager.AudioData.ButtonSelect, isOverWrite: false);
+            Common.SoundManager.Instance.PlaySE(Common.SoundManager.AudioData.ButtonSelect);
             Debug.Log("いいね！ボタン : " + m_activityId.ToString());
             // Nothing blocks a second tap before the popup's OK disables the button, so quick taps
             // can start overlapping sends that share the same isSuccess and point fields.
@@ -127,7 +127,7 @@ namespace Project.Home
                     m_mySelfIinePoint.View.StartAnimGoStop("00");
                     m_iineButton.GetComponent<LayoutUGUIButton>().SetValid(false);
                     HomeManager.Instance().ReleasePopup();
-                }, isEnableReturn: false, isQuestion: false);
+                });
             }
         }
     }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Project.Common;
+using ToolSystem;
 using ToolSystem.Gfx;
 using System.Collections;
 

@@ -134,7 +134,7 @@ namespace Project.Home
       }
 
       //解説初回表示
-      if (HomeManager.Instance().GetBeforePage() == HomeManager.PageType.Title)
+      if (HomeManager.Instance().GetBeforePage() == HomeManager.PageType.Home)
       {
         if (HomeManager.Instance().GetNowPage() == HomeManager.PageType.Guild)
         {

@@ -39,8 +39,8 @@ namespace Project.Home
             m_batteryButton.onClick.AddListener(BatteryChargeButton_OnClick);
 
             // Both setup calls go to the stamina gauge.
-            m_staminaGaugeCtrl.SetupGauge();
-            m_staminaGaugeCtrl.SetupGauge();
+            m_staminaGaugeCtrl.SetupGauge(false);
+            m_staminaGaugeCtrl.SetupGauge(false);
 
             UpdateHeaderInfo();
             // isHeaderOpen starts false, so this always plays the open animation once on start.

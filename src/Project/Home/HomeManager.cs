@@ -407,7 +407,7 @@ namespace Project.Home
                 SetEventEnable(false);
                 //ポップアップ表示バグ改修のため、一時的にWaitを入れる。
                 yield return new WaitForSeconds(0.5f);
-                PopupManager.GetHowToPlayPopup(HowToPlayController.PageType.Help, false, null);
+                PopupManager.GetHowToPlayPopup((int)PlayData.HelpType.Home, false, null);
                 SetEventEnable(true);
             }
             // None ends the sequence. Nothing in this class moves it again.
@@ -2048,7 +2048,7 @@ namespace Project.Home
         /// </summary>
         /// <param name="message"></param>
         /// <param name="okAction"></param>
-        public void ShowOkPopup(string message, UnityEngine.Events.UnityAction okAction, bool isError = false, bool isTextOverflow = false)
+        public void ShowOkPopup(string message, UnityEngine.Events.UnityAction okAction = null, bool isError = false, bool isTextOverflow = false)
         {
             // With isError, both the title and the info level switch to Error. Otherwise the title
             // is empty and the level is Normal.

@@ -51,15 +51,15 @@ namespace Project.Home
 
             // The tap id is passed to int.Parse, so tap ids must be numeric strings or this
             // throws.
-            Project.Home.ShopEditManager.Instance.isInteriorController.isInteriorView.SetTapAction((string id) =>
+            ShopEditManager.Instance.isInteriorController.isInteriorView.SetTapAction((string id) =>
             {
-                Project.Home.ShopEditManager.Instance.InteriroViewEvent(int.Parse(id));
+                ShopEditManager.Instance.InteriroViewEvent(int.Parse(id));
             });
 
             // Tapping outside any furniture clears the current selection in the edit manager.
-            Project.Home.ShopEditManager.Instance.isInteriorController.isInteriorView.UnSetTapAction(() =>
+            ShopEditManager.Instance.isInteriorController.isInteriorView.UnSetTapAction(() =>
             {
-                Project.Home.ShopEditManager.Instance.ResetSelectData();
+                ShopEditManager.Instance.ResetSelectData();
             });
         }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Project.Common;
-using Project.Common.InteriorData;
+using static Project.Common.InteriorData;
 using UnityEngine.EventSystems;
 
 namespace Project.Home
@@ -1527,7 +1527,7 @@ namespace Project.Home
         /// </summary>
         /// <param name="positionY"></param>
         /// <returns></returns>
-        public int GetSortingOrder(int positionY,SortOder inSourtOrder,int positionChildY)
+        public int GetSortingOrder(int positionY,SortOder inSourtOrder,int positionChildY = 0)
         {
             int ret = 0;
             switch (inSourtOrder)

@@ -1,5 +1,5 @@
 using Project.Common;
-using Project.Common.InteriorData;
+using static Project.Common.InteriorData;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -3,10 +3,11 @@ using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using StudyHome = Project.StudyHome.StudyHomeController;
 
 namespace Project.Home
 {
+    using StudyHome = Project.StudyHome.StudyHomeController;
+
     /// <summary>
     /// メニューに乗っけるボタンの処理
     /// </summary>

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Project.Common.InteriorData;
+using static Project.Common.InteriorData;
 using ToolSystem.Gfx;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections;
-using Project.Common.PackInfo;
-using Project.TitleData;
+using static Project.Common.PackInfo;
 using UnityEngine;
 using Project.Common;
 

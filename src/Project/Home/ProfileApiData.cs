@@ -1,6 +1,6 @@
 using System.Collections;
 using Project.Common;
-using Project.Common.WebApiManager;
+using static Project.Common.WebApiManager;
 
 namespace Project.Home
 {

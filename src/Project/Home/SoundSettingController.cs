@@ -271,7 +271,7 @@ namespace Project.Home
                 PopupS_Controller.TitleType.Empty,
                 PopupS_Controller.InfoLevel.Normal,
                 "キャッシュをクリアしました",
-                (ok) => { PopupManager.ReleasePopupS(); }, false);
+                () => { PopupManager.ReleasePopupS(); }, false);
         }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 using Project.Common;
 
-using Project.Common.InteriorData;
+using static Project.Common.InteriorData;
 
 namespace Project.Home {
     /// <summary>

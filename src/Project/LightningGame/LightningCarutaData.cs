@@ -1,7 +1,5 @@
 using UnityEngine;
 using Project.Common;
-using cs;
-using rs;
 using UnityEngine.UI;
 
 namespace Project.LightningGame

@@ -156,7 +156,7 @@ namespace Project.OrganizationRegist
                             // タイトルへ
                             : SceneChanger.Scene.Title;
                         var transType = PlayData.Instance.bRegistrationScene ?
-                            SceneChanger.TransType.None
+                            SceneChanger.TransType.Non
                             : SceneChanger.TransType.Loading;
                         SceneChanger.LoadScene(nextScene, transType);
                     });
@@ -576,8 +576,8 @@ namespace Project.OrganizationRegist
                 {
                     PopupManager.GetPopupEmptyMidium()
                         .GetComponent<Solvitra_PopupController>().DataRepair(
-                            message: $"既に登録済みのアカウントです。{System.Environment.NewLine}別のアカウントをご利用ください。",
-                            onClick1: () =>
+                            bodyText: $"既に登録済みのアカウントです。{System.Environment.NewLine}別のアカウントをご利用ください。",
+                            okAction: () =>
                             {
                                 PopupManager.ReleasePopup();
                                 PlayData.Instance.IsSolvitraFlag = true;
@@ -691,7 +691,7 @@ namespace Project.OrganizationRegist
             if (string.IsNullOrEmpty(PlayData.Instance.LoginId) == false && string.IsNullOrEmpty(PlayData.Instance.OrganizationCode) == false && PlayData.Instance.OrganizationCode != result.organizationCode)
             {
                 PopupManager.GetSolvitra_HomeOkCancelSmallPopup().GetComponent<Solvitra_PopupController>().DataRepair(null, "団体アカウントの登録", "この端末には既に別の団体アカウントが保存されて\nいます。\n団体登録を行うとアカウントが初期化され\nます。",
-                    onClick1: () => { 
+                    okAction: () => { 
                         PopupManager.ReleasePopup();
                         // A code with no organization or affiliation but with a login ID uses the
                         // personal identification path. Every other code goes through
@@ -707,7 +707,7 @@ namespace Project.OrganizationRegist
                             StartCoroutine(this.OrganizationRegist(result.organizationCode, result.affiliationCode, result.loginId, result.isNewQR));
                         }
                     },
-                    onClick2: () => {
+                    cancelAction: () => {
                         PopupManager.ReleasePopup();
                         SceneChanger.LoadScene(SceneChanger.Scene.Title, SceneChanger.TransType.Loading);
                     });
@@ -716,7 +716,7 @@ namespace Project.OrganizationRegist
             {
                 //ディクテーション端末へ登録
                 PopupManager.GetSolvitra_HomeOkCancelSmallPopup().GetComponent<Solvitra_PopupController>().DataRepair(null, "団体アカウントの登録", "この端末には既にアカウントが保存されて\nいます。\n団体登録を行うとアカウントが初期化され\nます。",
-                    onClick1: () => { 
+                    okAction: () => { 
                         PopupManager.ReleasePopup();
                         if (string.IsNullOrEmpty(result.organizationCode) && string.IsNullOrEmpty(result.affiliationCode) && !string.IsNullOrEmpty(result.loginId))
                         {
@@ -729,7 +729,7 @@ namespace Project.OrganizationRegist
                             StartCoroutine(this.OrganizationRegist(result.organizationCode, result.affiliationCode, result.loginId, result.isNewQR));
                         }
                     },
-                    onClick2: () => {
+                    cancelAction: () => {
                         PopupManager.ReleasePopup();
                         SceneChanger.LoadScene(SceneChanger.Scene.Title, SceneChanger.TransType.Loading);
                         
@@ -1562,7 +1562,7 @@ namespace Project.OrganizationRegist
                 data.fontId = 0;
             }
             PopupManager.GetOkCancelPopupSmall(data.affiliationName + "\nGROUP MODE を開始します。" + text,
-                onClick1: () =>
+                okAction: () =>
                 {
                     PopupManager.ReleasePopup();
                     PlayData.Instance.isAffiliationID = data.affiliationID;
@@ -1575,7 +1575,7 @@ namespace Project.OrganizationRegist
                     PlayData.Instance.isOrganization = true;
                     SceneChanger.LoadScene(SceneChanger.Scene.Download, SceneChanger.TransType.Loading);
                 }
-                , onClick2: () =>
+                , cancelAction: () =>
                 {
                     PopupManager.ReleasePopup();
                     isLoginWait = false;
@@ -1592,7 +1592,7 @@ namespace Project.OrganizationRegist
 
             isLoginWait = true;
             PopupManager.GetOkCancelPopupSmall(data.OrganizationName + "団体でよろしいですか？",
-                onClick1: () =>
+                okAction: () =>
                 {
                     // Clearing isOrgSel ends the organization wait in Affiliation, which then
                     // builds the affiliation stage from the ID stored here.
@@ -1600,7 +1600,7 @@ namespace Project.OrganizationRegist
                     //所属ID、教材ID、アカウント
                     isOrgSel = false;
                 }
-                , onClick2: () =>
+                , cancelAction: () =>
                 {
                     PopupManager.ReleasePopup();
                     isLoginWait = false;
@@ -1624,7 +1624,7 @@ namespace Project.OrganizationRegist
                 data.fontId = 0;
             }
             PopupManager.GetOkCancelPopupSmall(data.OrganizationName + "\n" + data.affiliationName + "\nGROUP MODE を開始します。" + text,
-                onClick1: () =>
+                okAction: () =>
                 {
                     Send2Action(data);
 
@@ -1634,7 +1634,7 @@ namespace Project.OrganizationRegist
                     isAffSel = false;
                     isMultipleGroups = false;//連続登録のループを抜ける
                 }
-                , onClick2: () =>
+                , cancelAction: () =>
                 {
                     PopupManager.ReleasePopup();
                     isLoginWait = false;
@@ -1689,14 +1689,14 @@ namespace Project.OrganizationRegist
         {
             var popup = ResourceAccessor.GetPrefab("solvitra_registconfirm_popup", GameObject.Find("uGuiCanvas").transform);
             popup.GetComponent<Solvitra_PopupController>().DataRepair(
-                message: null, onClick1: () => {
+                bodyText: null, okAction: () => {
 
                     var popup2 = ResourceAccessor.GetPrefab(OrganizationregistconfirmName, GameObject.Find("uGuiCanvas").transform);
                     popup2.GetComponent<Solvitra_OrganizationRegistConfirm>().DataRepair(DataManager.Instance.GetTermsStrings(),
-                        onFinish: () => {
+                        okAction: () => {
                             StartCoroutine(CheckAuthAgree());
                         }, 
-                        onCancel: () => SceneChanger.LoadScene(SceneChanger.Scene.Title, SceneChanger.TransType.Loading));
+                        cancelAction: () => SceneChanger.LoadScene(SceneChanger.Scene.Title, SceneChanger.TransType.Loading));
                 });
         }
 

@@ -30,6 +30,18 @@ namespace Project.PhonicsGame
 			set { GetComponent<LayoutUGUIRuntime>().Layout.Root.enabled = value; }
 		}
 
+		/// <summary>表示する文字。各文字画像をその文字のアニメーションにする</summary>
+		public string Alphabet
+		{
+			set
+			{
+				foreach (var f in fnt)
+				{
+					f.View.StartAnimGoStop(value);
+				}
+			}
+		}
+
 		private void Start()
 		{
 		}

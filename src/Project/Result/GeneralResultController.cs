@@ -7,16 +7,11 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using rlmp;
 using Project.Common;
 using Project.Home;
-using Project.Network;
-using Project.Store;
 using UnityEngine.Networking;
-using Project.Debug;
 using Newtonsoft.Json;
 using static Project.Common.PlayData;
-using Project.Tutorial;
 
 namespace Project.Result
 {

@@ -2,8 +2,6 @@ using System.Collections;
 using System.Linq;
 using Project.Common;
 using Project.Home;
-using Project.Phonics;
-using Project.SentenceScramble;
 using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.SceneManagement;

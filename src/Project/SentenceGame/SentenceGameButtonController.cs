@@ -339,7 +339,7 @@ namespace Project.SentenceGame
 			if (IsError)
 			{
 				PopupManager.ShowErrorPopup("データの取得に失敗しました。",
-					OnClickClose: () =>
+					okAction: () =>
 					{
 						Release();
 						if (PlayData.Instance.isOrganization)

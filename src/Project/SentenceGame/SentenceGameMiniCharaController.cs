@@ -60,7 +60,7 @@ namespace Project.SentenceGame
 		public static SentenceGameMiniCharaController Create(RectTransform inParent,Chara chara)
 		{
 			// The object's name comes from the enum name, for example "Alicia".
-			GameObject obj = InterfaceUI.CreateUI(inParent,chara.ToString());
+			GameObject obj = InterfaceUI.CreateUI(inParent,chara.ToString()).gameObject;
 
 			SentenceGameMiniCharaController scr = obj.AddComponent<SentenceGameMiniCharaController>();
 			scr.Init(chara);

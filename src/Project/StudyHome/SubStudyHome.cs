@@ -4,7 +4,6 @@ namespace Project.StudyHome
 	using UnityEngine.UI;
 	using System.Collections;
 	using Project.Common;
-	using Project.Solvitra;
 	using Project.Home;
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using Project.Common;
 using System.Collections;
+using ToolSystem;
 using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.Events;

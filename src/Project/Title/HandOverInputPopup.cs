@@ -1,4 +1,5 @@
 using System.Collections;
+using ToolSystem;
 using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.UI;

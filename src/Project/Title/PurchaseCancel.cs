@@ -1,3 +1,4 @@
+using ToolSystem;
 using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.UI;

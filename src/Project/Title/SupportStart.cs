@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using ToolSystem;
 using ToolSystem.Gfx;
 using Project.Common;
-using Common.Memory;
 using Project.Home;
 using static Project.Common.DataManager;
 using static Project.Common.PlayData;

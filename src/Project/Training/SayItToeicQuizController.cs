@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.Networking;
 using Project.Common;
 using UnityEngine.Events;
-using Project.Common.RecommendDebug;
 
 namespace Project.Training
 {

@@ -1,8 +1,6 @@
 using Project.Common;
-using Project.CommonBase;
 using Project.Home;
 using Project.StudyHome;
-using Project.Study;
 using System;
 using System.Collections;
 using System.Collections.Generic;

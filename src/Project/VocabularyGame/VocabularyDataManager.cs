@@ -7,7 +7,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Project.Utility;
 
 namespace Project.VocabularyGame
 {

@@ -1,5 +1,3 @@
-using cs;
-using rs;
 using System.Collections;
 using System.Collections.Generic;
 using ToolSystem.Gfx;

@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using ToolSystem.Gfx;
+using UnityEngine;
+
+namespace Project.Common
+{
+    /// <summary>
+    /// 長いリストを少数のセルの使い回しで表示するスクロール。データは AddItemDataOnly で積み、AddItemUpData で反映する
+    /// </summary>
+    public class ReuseScrollRect : MonoBehaviour
+    {
+        public enum Direction
+        {
+            Vertical,
+            Horizontal,
+        }
+
+        public ScrollRectEx isScrollRectEx;
+
+        private GameObject m_itemPrefab;
+        private Direction m_direction;
+        private int m_instantiatedItemCount = 10;
+        private float m_itemSize;
+        private int m_topIndex = -1;
+        private List<object> m_itemDatas = new List<object>();
+        private List<RectTransform> m_items = new List<RectTransform>();
+
+        /// <summary>
+        /// 対象のスクロールとセルのプレハブ（IScrollItem を持つ）を設定する
+        /// </summary>
+        public void SetScrollRect(ScrollRectEx scrollRect, GameObject itemPrefab, Direction direction)
+        {
+            isScrollRectEx = scrollRect;
+            m_itemPrefab = itemPrefab;
+            m_direction = direction;
+            Vector2 size = itemPrefab.GetComponent<RectTransform>().sizeDelta;
+            m_itemSize = direction == Direction.Vertical ? size.y : size.x;
+            scrollRect.onValueChanged.AddListener(pos => UpdateItems(false));
+        }
+
+        /// <summary>
+        /// 作るセルの数（画面に入る数より少し多く）
+        /// </summary>
+        public void SetInstantiatedItemCount(int count)
+        {
+            m_instantiatedItemCount = count;
+        }
+
+        public void ClearItemData()
+        {
+            m_itemDatas.Clear();
+        }
+
+        public void AddItemDataOnly(object data)
+        {
+            m_itemDatas.Add(data);
+        }
+
+        public int GetDataCount()
+        {
+            return m_itemDatas.Count;
+        }
+
+        /// <summary>
+        /// 積んだデータを表示に反映する（セルが無ければ作り、Content の長さをデータ数に合わせる）
+        /// </summary>
+        public void AddItemUpData()
+        {
+            RectTransform content = isScrollRectEx.content;
+            while (m_items.Count < m_instantiatedItemCount)
+            {
+                GameObject obj = Instantiate(m_itemPrefab, content, false);
+                m_items.Add(obj.GetComponent<RectTransform>());
+            }
+
+            Vector2 contentSize = content.sizeDelta;
+            if (m_direction == Direction.Vertical)
+            {
+                contentSize.y = m_itemSize * m_itemDatas.Count;
+            }
+            else
+            {
+                contentSize.x = m_itemSize * m_itemDatas.Count;
+            }
+            content.sizeDelta = contentSize;
+            UpdateItems(true);
+        }
+
+        /// <summary>
+        /// index 番目のデータが先頭に来る位置へ移動する
+        /// </summary>
+        public void MovePositionAt(int index)
+        {
+            RectTransform content = isScrollRectEx.content;
+            Vector2 pos = content.anchoredPosition;
+            if (m_direction == Direction.Vertical)
+            {
+                pos.y = index * m_itemSize;
+            }
+            else
+            {
+                pos.x = -index * m_itemSize;
+            }
+            content.anchoredPosition = pos;
+            UpdateItems(false);
+        }
+
+        /// <summary>
+        /// Content の位置から先頭のデータ番号を求め、各セルを位置に並べて中身を入れ替える
+        /// </summary>
+        private void UpdateItems(bool force)
+        {
+            if (m_items.Count == 0 || m_itemSize <= 0f)
+            {
+                return;
+            }
+            Vector2 contentPos = isScrollRectEx.content.anchoredPosition;
+            float offset = m_direction == Direction.Vertical ? contentPos.y : -contentPos.x;
+            int top = Mathf.Max(0, Mathf.FloorToInt(offset / m_itemSize));
+            if (!force && top == m_topIndex)
+            {
+                return;
+            }
+            m_topIndex = top;
+
+            for (int i = 0; i < m_items.Count; i++)
+            {
+                int dataIndex = top + i;
+                RectTransform item = m_items[i];
+                item.anchoredPosition = m_direction == Direction.Vertical
+                    ? new Vector2(item.anchoredPosition.x, -dataIndex * m_itemSize)
+                    : new Vector2(dataIndex * m_itemSize, item.anchoredPosition.y);
+
+                IScrollItem scrollItem = item.GetComponent<IScrollItem>();
+                if (dataIndex < m_itemDatas.Count)
+                {
+                    item.gameObject.SetActive(true);
+                    scrollItem.UpdateItemData(m_itemDatas[dataIndex]);
+                }
+                else
+                {
+                    scrollItem.Hide();
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in glue for the UnityJulius native plug-in (stubs/Native/julius.c): hands the engine the player's clock
+// and its settings (the sentence heard, the microphone's WAV), read when it listens.
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace StubHost
+{
+    static unsafe class JuliusBridge
+    {
+        [DllImport("UnityJulius")]
+        static extern void unityjulius_stub_bind(delegate* unmanaged<double> now, delegate* unmanaged<int, byte*, int, int> setting);
+
+#pragma warning disable CA2255 // the player and the tests load this library, so it binds itself
+        [ModuleInitializer]
+#pragma warning restore CA2255
+        internal static void Bind()
+        {
+            try { unityjulius_stub_bind(&Now, &Setting); }
+            catch (DllNotFoundException) { } // no native library beside this one: nothing to bind
+            catch (EntryPointNotFoundException) { }
+        }
+
+        [UnmanagedCallersOnly]
+        static double Now() => UnityEngine.Time.realtimeSinceStartup;
+
+        /// <summary>Setting 0 is the sentence heard, 1 the microphone's WAV file, as UTF-8 into buf; its length.</summary>
+        [UnmanagedCallersOnly]
+        static int Setting(int which, byte* buf, int size)
+        {
+            byte[] value = Encoding.UTF8.GetBytes((which == 0 ? Settings.JuliusHeard : Settings.MicrophoneWav) ?? "");
+            if (value.Length >= size) return value.Length;
+            Marshal.Copy(value, 0, (IntPtr)buf, value.Length);
+            buf[value.Length] = 0;
+            return value.Length;
+        }
+    }
+}

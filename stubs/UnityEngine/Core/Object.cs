@@ -1,0 +1,77 @@
+// Stand-in for UnityEngine.Object: identity that reads as null once destroyed, Destroy, Instantiate, Find.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using StubHost;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int nextId;
+        int id = ++nextId;
+        string objectName = "";
+        internal bool destroyed;
+
+        public virtual string name { get => objectName; set => objectName = value ?? ""; }
+        public HideFlags hideFlags { get; set; }
+        /// <summary>A field-for-field copy with its own identity (Instantiate of a non-scene object).</summary>
+        internal Object CloneShallow() { var c = (Object)MemberwiseClone(); c.id = ++nextId; return c; }
+
+        internal static bool Alive(Object o) => (object)o != null && !o.destroyed;
+        public static implicit operator bool(Object o) => Alive(o);
+        public static bool operator ==(Object a, Object b)
+        {
+            if ((object)a == null || (object)b == null) return !Alive(a) && !Alive(b);
+            return ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
+        public override int GetHashCode() => id;
+        public override string ToString() => Alive(this) ? $"{name} ({GetType().FullName})" : "null";
+
+        /// <summary>Takes effect at the end of the frame (or after t seconds of scaled time).</summary>
+        public static void Destroy(Object obj, float t = 0f)
+        {
+            if (!Alive(obj)) return;
+            if (t > 0f) Engine.After(t, () => Destroy(obj));
+            else Engine.QueueDestroy(obj);
+        }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Engine.DestroyNow(obj);
+
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (go != null) go.transform.root.gameObject.keep = true;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+        {
+            var clone = (T)Engine.Clone(original, parent, false);
+            Transform t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
+            if (t != null) { t.position = position; t.rotation = rotation; }
+            return clone;
+        }
+        public static Object Instantiate(Object original) => Engine.Clone(original, null, false);
+        public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false);
+        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Engine.Clone(original, parent, worldPositionStays);
+
+        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
+        public static Object FindObjectOfType(Type type) => FindObjectOfType(type, false);
+        public static Object FindObjectOfType(Type type, bool includeInactive) => Engine.FindObjects(type, includeInactive).FirstOrDefault();
+        public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).Cast<T>().ToArray();
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Engine.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
+        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
+    }
+
+    [Flags]
+    public enum HideFlags
+    {
+        None = 0, NotEditable = 8, HideAndDontSave = 61
+    }
+}
