@@ -351,8 +351,9 @@ public class VoiceSaveCapacityManager : MonoBehaviour
     {
         // float型 1024(1KB)
         var v = 1024f;
-        // Only a ready drive whose name contains "C:" counts; elsewhere 0 is returned.
-        var targetDrive = DriveInfo.GetDrives().FirstOrDefault(x => x.IsReady && x.Name.Contains("C:"));
+        // The ready drive that holds the cache folder counts; when none is found 0 is returned.
+        var root = Path.GetPathRoot(Path.GetFullPath(FileUtil.GetCachePath()));
+        var targetDrive = DriveInfo.GetDrives().FirstOrDefault(x => x.IsReady && x.Name == root);
         if (targetDrive != null)
         {
             return (long)(targetDrive.AvailableFreeSpace / v);

@@ -159,6 +159,7 @@ public class WhisperConnection:MonoBehaviour
                                         retryCount++;
                                         continue;
                                 }
+                                retryCount = 0;
 
                                 //送られてきたテキスト取得
                                 var deserializeObject = JsonUtility.FromJson<WhisperResponseModel>(

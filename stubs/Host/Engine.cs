@@ -73,12 +73,18 @@ namespace StubHost
         /// <summary>Makes this thread the frame loop's thread: async continuations come back to it.</summary>
         public static void Install() => SynchronizationContext.SetSynchronizationContext(context);
 
-        /// <summary>Loads the scene now (then calls afterLoad), then runs frames until the limit or Application.Quit; returns frames run.</summary>
-        public static int Run(string scene, int frames, Action afterLoad = null)
+        /// <summary>Loads the scene now, then calls afterLoad; no frame runs.</summary>
+        public static void Start(string scene, Action afterLoad = null)
         {
             Install();
             LoadSceneNow(scene);
             if (afterLoad != null) Guard(afterLoad);
+        }
+
+        /// <summary>Start, then runs frames until the limit or Application.Quit, then quits (OnApplicationQuit); returns frames run.</summary>
+        public static int Run(string scene, int frames, Action afterLoad = null)
+        {
+            Start(scene, afterLoad);
             int n = 0;
             while (n < frames && !QuitRequested) { RunFrame(); n++; }
             foreach (var b in behaviours.ToList())

@@ -7,6 +7,7 @@
 #include <ctype.h>
 #include <time.h>
 #include <unistd.h>
+#include <math.h>
 
 #define RATE 16000 /* Julius works on 16 kHz 16-bit mono */
 #define CHUNK 1600 /* samples handed on at a time (0.1 s) */
@@ -26,13 +27,23 @@ typedef struct { char *name, *dict, *dfa; int active; } grammar;
 static grammar gr[256];
 static int ngr, ready, tailmargin = 400, rejectlong = 0;
 static float scale = 1.0f;
-static volatile int stop_req, paused;
+static volatile int stop_req, paused, listening;
+static volatile double waiting_for = INFINITY; /* the clock time the listening thread waits for; -INFINITY while it works */
 
-/* The host (stubs/Native/JuliusBridge.cs) binds its clock and settings; without it real time and no sentence. */
+/* The host (stubs/Native/JuliusBridge.cs) binds its clock, its settings and a note that listening starts (so its frame
+   loop can keep pace with this engine); without it real time, no sentence. */
 static double (*host_now)(void);
 static int (*host_setting)(int which, char *buf, int size);
+static void (*host_listening)(void);
 
-void unityjulius_stub_bind(double (*now)(void), int (*setting)(int, char *, int)) { host_now = now; host_setting = setting; }
+void unityjulius_stub_bind(double (*now)(void), int (*setting)(int, char *, int), void (*listen)(void))
+{
+	host_now = now; host_setting = setting; host_listening = listen;
+}
+
+/* 1 while the listening thread has work due by the clock time t (the host waits for it before its time moves on) */
+int unityjulius_stub_due(double t) { return listening && !paused && waiting_for <= t; }
+int unityjulius_stub_listening(void) { return listening; }
 
 static double now(void)
 {
@@ -54,10 +65,12 @@ static void log_msg(const char *k, const char *v) { if (cb_log) cb_log(k, v); }
 /* waits until the engine's clock reaches t; 0 when a stop was requested first */
 static int wait_until(double t)
 {
+	waiting_for = t;
 	while (!stop_req) {
-		if (!paused && now() >= t) return 1;
+		if (!paused && now() >= t) { waiting_for = -INFINITY; return 1; }
 		usleep(1000);
 	}
+	waiting_for = -INFINITY;
 	return 0;
 }
 
@@ -397,10 +410,15 @@ int unityjulius_start_recog(void)
 	if (!ready) return -1;
 	char heard[4096];
 	stop_req = 0;
+	waiting_for = -INFINITY;
+	listening = 1;
+	if (host_listening) host_listening();
 	fire(EV_READY);
 	setting(0, heard, sizeof heard);
 	if (heard[0]) utterance(heard);
+	waiting_for = INFINITY; /* until the game stops it */
 	while (!stop_req) usleep(1000);
+	listening = 0;
 	return 0;
 }
 

@@ -107,7 +107,13 @@ namespace StubHost
         }
 
         /// <summary>Runs the game as Unity would start it: initialisers by load type around the first scene's load, then frames.</summary>
-        public static int Run(string scene, int frames)
+        public static int Run(string scene, int frames) => Engine.Run(scene, frames, Prepare());
+
+        /// <summary>Starts the game as Run does but runs no frame (so nothing quits): a test runs the frames.</summary>
+        public static void Start(string scene) => Engine.Start(scene, Prepare());
+
+        /// <summary>Fills the scene list and runs the initialisers that come before the first scene; returns those that come after.</summary>
+        static Action Prepare()
         {
             foreach (var s in Scenes) Engine.SceneRoots[s.Key] = s.Value;
             Assembly game = null;
@@ -116,7 +122,7 @@ namespace StubHost
             Engine.Install();
             Initialize(game, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
                 RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
-            return Engine.Run(scene, frames, () => Initialize(game, RuntimeInitializeLoadType.AfterSceneLoad));
+            return () => Initialize(game, RuntimeInitializeLoadType.AfterSceneLoad);
         }
 
         static void Initialize(Assembly game, params RuntimeInitializeLoadType[] loadTypes)

@@ -1,13 +1,13 @@
 namespace Project.Common
 {
     /// <summary>
-    /// 課金以外のアイテムID（課金アイテムは PlayData.IapItem）
+    /// 課金以外のアイテムID（課金アイテムは PlayData.IapItem）。値は AdminCommandManager のコマンドと同じ
     /// </summary>
     public enum ItemCode
     {
-        Material = 10000,       // マテリアル
+        Material = 1,           // マテリアル（素材ポイント ID:1）
         OpenAStore = 20010,     // 新規店舗権利書
-        Reconstruction = 20020, // リフォーム依頼書
+        Reconstruction = 30010, // リフォーム依頼書
     }
 
     /// <summary>

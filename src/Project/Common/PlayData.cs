@@ -1987,8 +1987,8 @@ namespace Project.Common
 			get
 			{
 				int iMaxCache = PlayerPrefs.GetInt("Omotenashi2_VoiceMaxCache", voiceMaxCacheSize);
-				voiceMaxCacheSize = iMaxCache / 1024;
-				return voiceMaxCacheSize;
+				voiceMaxCacheSize = iMaxCache;
+				return iMaxCache / 1024;
 			}
 			set
 			{

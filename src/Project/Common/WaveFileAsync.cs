@@ -23,10 +23,10 @@ namespace Project.Common
             {
                 CreateWave(filepath, samples);
             };
-            // Delegate BeginInvoke runs CreateWave on another thread; it is not supported on every
-            // .NET runtime and throws PlatformNotSupportedException where it is not. The caller's
-            // samples list is captured, so it should not be changed until the write finishes.
-            fileWrite.BeginInvoke(callback, null);
+            // CreateWave runs on a worker thread; the callback, if any, gets the finished task as
+            // its IAsyncResult. The caller's samples list is captured, so it should not be changed
+            // until the write finishes.
+            System.Threading.Tasks.Task.Run(() => fileWrite()).ContinueWith(t => callback?.Invoke(t));
         }
 
         /// <summary>

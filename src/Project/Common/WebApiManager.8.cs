@@ -680,6 +680,11 @@ namespace Project.Common
 
                 ApiResult apiResult = ParseResult(body);
                 ApiConnection apiConnection = new ApiConnection() { headers = r.GetHeader(), postData = Encoding.UTF8.GetBytes(postData) };
+                // A reply carrying a server error code goes to the error handler, where callers read the code.
+                if (apiResult.error != null && errorHandler != null && errorHandler.errorHandler != null)
+                {
+                    errorHandler.errorHandler(apiResult.error);
+                }
 
                 if (result != null)
                 {

@@ -191,37 +191,42 @@ namespace Project.LightningGame
         }
 
         /// <summary>
-        /// 正解: 基礎点にボーナス（速さ）とコンボを足す
+        /// 正解: 基礎点（残り時間で最大2倍）に速さのボーナスとコンボ（それまでの連続正解数倍）を足す。語彙ゲームと同じ採点
         /// </summary>
         private IEnumerator Correct(OrgPlayError row, float elapsed)
         {
             Parameter parameter = m_dataManager.isParameter;
+            float limit = m_dataManager.isQuestionParameter.isTime;
             CorrectCount++;
+            int baseScore = (int)(parameter.isBasePoint * (1 + (limit - elapsed) / limit) + 0.5f);
             int bonus = 0;
-            if (elapsed <= parameter.isBaseTime2)
+            int bonusType = 0;
+            if (elapsed < parameter.isBaseTime2)
             {
                 bonus = parameter.isBonusPoint2;
+                bonusType = 2;
                 lighningCount2++;
             }
-            else if (elapsed <= parameter.isBaseTime)
+            else if (elapsed < parameter.isBaseTime)
             {
                 bonus = parameter.isBonusPoint;
+                bonusType = 1;
                 lighningCount++;
             }
-            lighningScore += bonus;
-            score += parameter.isBasePoint;
-            totalScore = Mathf.Min(9999999, totalScore + parameter.isBasePoint + bonus + parameter.isComboBase * ComboCount);
+            lighningScore += Mathf.Max(0, bonus);
+            score += baseScore;
+            totalScore = Mathf.Min(9999999, totalScore + baseScore + bonus + parameter.isComboBase * ComboCount);
 
             row.time = elapsed;
             row.realTime = elapsed;
             row.crrect = true;
-            ComboCount++;
             MaxComboCount = Mathf.Max(MaxComboCount, ComboCount);
+            ComboCount++;
 
             if (m_evalmark != null)
             {
-                if (bonus == 0) yield return m_evalmark.Corect(elapsed, ComboCount - 1);
-                else if (bonus == parameter.isBonusPoint2) yield return m_evalmark.Corect2(elapsed, ComboCount - 1);
+                if (bonusType == 0) yield return m_evalmark.Corect(elapsed, ComboCount - 1);
+                else if (bonusType == 2) yield return m_evalmark.Corect2(elapsed, ComboCount - 1);
                 else yield return m_evalmark.Corect1(elapsed, ComboCount - 1);
             }
         }

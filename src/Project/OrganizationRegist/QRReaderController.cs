@@ -491,7 +491,7 @@ namespace Project.OrganizationRegist
 			};
 
 			//非同期処理の場合
-			action.BeginInvoke(null, null);
+			System.Threading.Tasks.Task.Run(action);
 			//待ち
 			yield return new WaitForSeconds( 0.1f );
 
@@ -666,7 +666,7 @@ namespace Project.OrganizationRegist
 				};
 
 				//非同期処理の場合
-				action.BeginInvoke(null, null);
+				System.Threading.Tasks.Task.Run(action);
 
 				//待ち
 				yield return new WaitForSeconds( 0.1f );
@@ -699,7 +699,7 @@ namespace Project.OrganizationRegist
 								}
 							};
 							//非同期処理の場合
-							action.BeginInvoke(null, null);
+							System.Threading.Tasks.Task.Run(action);
 							yield return new WaitForSeconds (0.3f);
 							if (!string.IsNullOrEmpty (text)) {
 								break;

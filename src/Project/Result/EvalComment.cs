@@ -3,7 +3,8 @@ using System.Collections.Generic;
 namespace Project.Result
 {
     /// <summary>
-    /// リザルトのコメント文。評価は 1 (S) が一番良く 5 (D) まで、6 以上は評価なし
+    /// リザルトのコメント文。文は GeneralResultControllerSolvitra の評価の文と同じ: 評価 1〜4 がそれぞれの文、
+    /// それ以外（評価なし）は「ナイストライ」
     /// </summary>
     public static class EvalComment
     {
@@ -12,71 +13,50 @@ namespace Project.Result
             public string commentJp = "";
         }
 
-        // 総合ランク (1〜5) ごとの本文
-        static Dictionary<int, string> s_rankComments;
-        // 一番低い項目への一言: 0 発音 / 1 印象 / 2 流暢さ / 3 会話
-        static string[] s_adviceComments;
+        // 評価 0（評価なし）〜4 の文
+        static List<string> s_comments;
 
         /// <summary>
         /// コメント表を作る（何度呼んでも同じ）
         /// </summary>
         public static void Initialize()
         {
-            if (s_rankComments != null)
+            if (s_comments != null)
             {
                 return;
             }
-            s_rankComments = new Dictionary<int, string>
+            s_comments = new List<string>
             {
-                { 1, "すばらしい！完璧な英語でした。" },
-                { 2, "とても上手に話せました。" },
-                { 3, "よくできました。この調子で続けましょう。" },
-                { 4, "もう少しです。お手本をよく聞いてみましょう。" },
-                { 5, "くり返し練習してみましょう。" },
-            };
-            s_adviceComments = new[]
-            {
-                "発音をお手本に近づけてみましょう。",
-                "もっと気持ちをこめて話してみましょう。",
-                "止まらずに、なめらかに話してみましょう。",
-                "場面に合った答えを選んでみましょう。",
+                "ナイストライ！\nどんどんチャレンジしていきましょう！",
+                "バッチリですね！\n英会話、ぜひ楽しんでください！",
+                "しっかり予習・復習できていますね。\n英会話ぜひ実践してみてください！",
+                "その調子です！\nさらなるレベルアップを目指しましょう！",
+                "練習あるのみです！\nぜひもう一度チャレンジしてみてください！",
             };
         }
 
+        static string GetText(int eval)
+        {
+            Initialize();
+            return s_comments[eval >= 1 && eval <= 4 ? eval : 0];
+        }
+
         /// <summary>
-        /// 発音・印象・流暢さ・会話の評価からコメントを選ぶ
+        /// 発音・印象・流暢さ・会話の評価（1 が最高、1〜5 が評価あり）の平均（四捨五入）でコメントを選ぶ
         /// </summary>
         public static CommentData GetCommnent(int pronunciationEval, int impressionEval, int fluencyEval, int talkEval)
         {
-            Initialize();
+            int sum = 0, count = 0;
+            foreach (int eval in new[] { pronunciationEval, impressionEval, fluencyEval, talkEval })
+            {
+                if (eval >= 1 && eval <= 5)
+                {
+                    sum += eval;
+                    count++;
+                }
+            }
             var data = new CommentData();
-            int[] evals = { pronunciationEval, impressionEval, fluencyEval, talkEval };
-            int sum = 0, count = 0, worst = -1;
-            for (int i = 0; i < evals.Length; i++)
-            {
-                if (evals[i] < 1 || evals[i] > 5)
-                {
-                    continue;
-                }
-                sum += evals[i];
-                count++;
-                if (worst < 0 || evals[i] > evals[worst])
-                {
-                    worst = i;
-                }
-            }
-            if (count == 0)
-            {
-                data.commentJp = "お疲れ様でした。";
-                return data;
-            }
-            int rank = (sum + count / 2) / count;
-            data.commentJp = s_rankComments[rank];
-            // 全部がSでなければ一番低い項目の一言を添える
-            if (evals[worst] > 1)
-            {
-                data.commentJp += "\n" + s_adviceComments[worst];
-            }
+            data.commentJp = GetText(count == 0 ? 0 : (sum + count / 2) / count);
             return data;
         }
 
@@ -88,48 +68,38 @@ namespace Project.Result
             return GetCommnent(pronunciationEval, impressionEval, fluencyEval, talkEval).commentJp;
         }
 
-        /// <summary>
-        /// 組織版 並べ替え（judgement 0 が通常、それ以外は全問正解）
-        /// </summary>
+        // 組織版のゲーム: judgement 0 が通常、それ以外は全問正解（レインボー表示）
+        static string GetTextByJudgement(int judgement)
+        {
+            return GetText(judgement == 0 ? 3 : 1);
+        }
+
         public static string GetCommnentORG_SentenceScramble(int judgement)
         {
-            return judgement == 0 ? "文の順番を考えながら、もう一度並べてみましょう。" : "すばらしい！すべての文を正しく並べられました。";
+            return GetTextByJudgement(judgement);
         }
 
         /// <summary>
-        /// 組織版 フォニックス（正解数）
+        /// 組織版 フォニックス（正解数。0 なら評価なし）
         /// </summary>
         public static string GetCommnentORG_PhonicsFestival(int correctNum)
         {
-            if (correctNum <= 0)
-            {
-                return "音をよく聞いて、もう一度ちょうせんしよう。";
-            }
-            return correctNum + "問正解！この調子で音と文字をつなげていこう。";
+            return GetText(correctNum > 0 ? 3 : 0);
         }
 
-        /// <summary>
-        /// 組織版 瞬間タッチ
-        /// </summary>
         public static string GetCommnentORG_LIGHTNING(int judgement)
         {
-            return judgement == 0 ? "すばやく正しい答えを選べるように練習しましょう。" : "すばらしい！すばやく正確に答えられました。";
+            return GetTextByJudgement(judgement);
         }
 
-        /// <summary>
-        /// 組織版 書き取り
-        /// </summary>
         public static string GetCommnentORG_LETSWRITE(int judgement)
         {
-            return judgement == 0 ? "お手本をよく見て、ていねいに書いてみましょう。" : "すばらしい！とてもきれいに書けました。";
+            return GetTextByJudgement(judgement);
         }
 
-        /// <summary>
-        /// 組織版 AI会話
-        /// </summary>
         public static string GetCommnentORG_AITALK(int judgement)
         {
-            return judgement == 0 ? "いろいろな言い方で会話を続けてみましょう。" : "すばらしい！会話をしっかり続けられました。";
+            return GetTextByJudgement(judgement);
         }
     }
 }

@@ -1405,9 +1405,9 @@ namespace Project.VocabularyGame
                                      );
                         }
 
-                        // score keeps only the time-scaled base points; addScore is worked out but
-                        // never added to totalScore here.
+                        // score keeps only the time-scaled base points; the total takes addScore.
                         context.score += iScore;
+                        UpdateScore(addScore);
 
                         yield return new WaitUntil(() => IsAnimEnd(answer));
                         UnityEngine.Object.Destroy(answer);

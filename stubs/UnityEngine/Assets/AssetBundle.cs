@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using UnityEngine.U2D;
 
@@ -120,13 +119,10 @@ namespace UnityEngine
             return sprite;
         }
 
-        // The view builder of StubHost.Views (CORE) is private; it is reached by reflection until it is offered to the stand-ins.
-        static readonly MethodInfo buildView = typeof(StubHost.Views).GetMethod("BuildView", BindingFlags.Static | BindingFlags.NonPublic);
-
         static GameObject View(string json, string path)
         {
             var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
-            return (GameObject)buildView.Invoke(null, new object[] { doc.RootElement, path });
+            return StubHost.Views.BuildView(doc.RootElement, path);
         }
     }
 }

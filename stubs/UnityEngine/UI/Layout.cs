@@ -1,5 +1,6 @@
 // Stand-in for the UnityEngine.UI layout components and RectOffset: settings are kept; sizes fit to a plain preferred-size estimate.
 using System;
+using System.Collections;
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -119,7 +120,8 @@ namespace UnityEngine.UI
         public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
     }
 
-    /// <summary>Sets the rect's size to its preferred (or minimum) size: when asked, on a rebuild, and once a frame.</summary>
+    /// <summary>Sets the rect's size to its preferred (or minimum) size: when asked, on a rebuild, and at the end of each frame
+    /// (after LateUpdate, Start or not), as Unity's canvas rebuild does, so a change is laid out before the next Update.</summary>
     public class ContentSizeFitter : UIBehaviour
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
@@ -141,7 +143,17 @@ namespace UnityEngine.UI
         public virtual void SetLayoutHorizontal() => Fit(0);
         public virtual void SetLayoutVertical() => Fit(1);
         internal void FitBoth() { Fit(0); Fit(1); }
-        protected virtual void LateUpdate() => FitBoth();
+        Coroutine fitting;
+        protected override void OnEnable() { base.OnEnable(); fitting = StartCoroutine(FitAtFrameEnds()); }
+        protected override void OnDisable() { if (fitting != null) StopCoroutine(fitting); fitting = null; base.OnDisable(); }
+        IEnumerator FitAtFrameEnds()
+        {
+            for (var end = new WaitForEndOfFrame(); ; )
+            {
+                yield return end;
+                FitBoth();
+            }
+        }
     }
 
     public static class LayoutRebuilder

@@ -44,7 +44,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -83,6 +83,12 @@ namespace UnityEngine.UI
                 if (!newGroup.toggles.Contains(this)) newGroup.toggles.Add(this);
                 if (m_IsOn) newGroup.NotifyToggleOn(this);
             }
+        }
+
+        /// <summary>A click switches it while it is active and interactable, as in Unity.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) isOn = !isOn;
         }
 
         protected override void OnEnable() { base.OnEnable(); SetToggleGroup(m_Group, false); }

@@ -1,0 +1,362 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using System.Text;
+using Project.Common;
+using Project.Training;
+using StubHost;
+using ToolSystem.Gfx;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The jobs of the game's own classes that issue 7 filled: Say It, the lightning game, result comments, input and list helpers.</summary>
+public class OwnTests
+{
+    /// <summary>Sets a serialized field as a view would.</summary>
+    static T Set<T>(T obj, string field, object value)
+    {
+        for (var t = obj.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (f != null) { f.SetValue(obj, value); return obj; }
+        }
+        throw new MissingFieldException(obj.GetType().Name, field);
+    }
+
+    static T Child<T>(GameObject parent, string name) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>A downloaded asset bundle in the game's cache (the list download that marks the bundles ready is another job).</summary>
+    static void Bundle(string name, params (string path, string text)[] files)
+    {
+        var manager = AssetBundleManager.Instance;
+        manager.isStatus = AssetBundleManager.Status.Success;
+        manager.isAssetBundleInfoList ??= new AssetBundleInfoList();
+        manager.UnloadAssetBundle(name, false);
+        var data = new MemoryStream();
+        using (var zip = new ZipArchive(data, ZipArchiveMode.Create, true))
+            foreach (var (path, text) in files)
+                using (var w = new StreamWriter(zip.CreateEntry(path).Open())) w.Write(text);
+        Directory.CreateDirectory(FileUtil.GetCachePath());
+        // the cache file is the bundle behind its hash
+        var hash = new Hash128().ToString();
+        File.WriteAllBytes(AssetBundleCacheManager.GetPath(name + "_" + hash), [.. Encoding.UTF8.GetBytes(hash), .. data.ToArray()]);
+    }
+
+    /// <summary>The common text bundle: no Live2D characters, an empty font table.</summary>
+    static void CommonBundle() => Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""));
+
+    /// <summary>The speech engine's settings bundle; its own grammar takes no sentence of the tests.</summary>
+    static void JuliusBundle()
+    {
+        string levels = JuliusManager.RECOGNITION_VOICE_LEVEL_DEFAULT;
+        Bundle("ju_0", ("Android", ""), ("Common", ""), ("RNNoise", ""), ("tailmargin_default", "400"), ("tailmargin_short", "600"),
+            ("tailmargin_long", "1500"), ("tailmargin_multiple_choice_mode", "short"), ("manualmode_stop_delay", "300"),
+            ("rejectlong_auto", "8000"), ("rejectlong_manual", "20000"), ("voicelevel_android", levels),
+            ("config_endz_mono16_train5.bytes", "c"), ("bin_mix_hmmdefs_mono16_train5.bytes", "h"),
+            ("mix_dict_dict.txt", "0 [ZZZ] z"), ("mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1"));
+    }
+
+    /// <summary>The "touch to start" screen as a plain object (its view is not in src/Resources); Clear is the touch.</summary>
+    sealed class TouchToStart : ResourceAccessor
+    {
+        public const string Key = "root_touch_to_start_layout_root";
+        public static void Show() => m_prefabsDict[Key] = new GameObject(Key);
+    }
+
+    static LayoutUGUIButton Button(GameObject parent, string name) => Child<LayoutUGUIButton>(parent, name);
+
+    /// <summary>The Say It screen's parts that SayItManager and the mic display bind.</summary>
+    static SayItManager SayItScreen()
+    {
+        var root = new GameObject("root_sayit_layout_root");
+        root.SetActive(false);
+        var voice = root.AddComponent<VoiceRecognitionManager>();
+        Set(voice, "m_mic", Child<UguiInfoComponent>(root, "mic"));
+        Set(voice, "m_micOnButton", Button(root, "micOn"));
+        Set(voice, "m_micOffButton", Button(root, "micOff"));
+        var manager = root.AddComponent<SayItManager>();
+        foreach (var text in new[] { "m_charNameText", "m_sentenceEnText", "m_sentenceJpText", "m_answerText", "m_timeText" })
+            Set(manager, text, Child<Text>(root, text));
+        foreach (var button in new[] { "m_recordingButton", "m_modelPlayButton", "m_retireButton", "m_nextButton" })
+            Set(manager, button, Button(root, button));
+        return manager;
+    }
+
+    /// <summary>One Say It pack of one question (what's this: "apple") and its grammar.</summary>
+    static void SayItPack(int pack, string heard)
+    {
+        TestHost.Start();
+        JuliusBundle();
+        CommonBundle();
+        string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/1/";
+        Bundle("sayit_" + pack, (dir + "sayit.csv", "5,,りんご,apple,apple,apple"),
+            (dir + "mix_dict_dict.txt", "0 [APPLE] a p l"), (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1"));
+        var play = PlayData.Instance;
+        play.isOrganization = false;
+        play.SelectedTrainingType = PlayData.TrainingType.SayIt;
+        play.SelectedSayItType = PlayData.SayItType.WhatsThis;
+        play.PlayGameInfo.smallItem.id = pack;
+        play.PlayGameInfo.questionInfo.questionList = new List<Question> { new Question { questionText = "What's this?", dictionaryId = 1 } };
+        Settings.JuliusHeard = heard;
+    }
+
+    /// <summary>Plays the pack's one question until it is judged (after next, if given, is true); what the game recorded for it.</summary>
+    static (int answer, OrgPlayRecord2 record) PlaySayIt(int pack, string heard, PlayData.SayItMode mode = PlayData.SayItMode.Quiz, Func<SayItManager, bool> next = null)
+    {
+        SayItPack(pack, heard);
+        PlayData.Instance.SelectedSayItMode = mode;
+        var screen = SayItScreen();
+        TouchToStart.Show();
+        screen.gameObject.SetActive(true);
+        try
+        {
+            TestHost.Frames(2);
+            ResourceAccessor.Clear(TouchToStart.Key);
+            if (next != null) Assert.True(TestHost.Until(() => next(screen), 300));
+            Assert.True(TestHost.Until(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
+            return (PlayData.Instance.GameResult.answerList[0][0], PlayData.Instance.GameResult.orgPlayRecord2[0]);
+        }
+        finally { Settings.JuliusHeard = null; JuliusManager.Instance.Clear(); }
+    }
+
+    [Fact]
+    public void SayItJudgesTheHeardAnswerCorrect()
+    {
+        var (answer, record) = PlaySayIt(701, "apple");
+        Assert.Equal((1, 1, "apple"), (answer, record.correctIncorrectFlag, record.answerText));
+    }
+
+    [Fact]
+    public void SayItQuizRunsOutOfTimeOnAnAnswerItCannotTake()
+    {
+        var (answer, record) = PlaySayIt(702, "banana");
+        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (answer, record.correctIncorrectFlag, record.answerText));
+        Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
+        // the quiz's 10 s limit, counted from the question
+        Assert.InRange(UnityEngine.Time.time, 10f, 12f);
+    }
+
+    [Fact]
+    public void SayItCheckModeOffersNextOnlyAfterAnAnswerWasJudgedAndRecordsTheMiss()
+    {
+        int pressesBeforeJudged = 0;
+        var (answer, record) = PlaySayIt(703, "banana", PlayData.SayItMode.Check, screen =>
+        {
+            // a tap on next counts only once it is valid, that is once an answer was judged
+            var button = (LayoutUGUIButton)typeof(SayItManager).GetField("m_nextButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
+            button.OnPointerClick(null);
+            if (!screen.isSpeak && screen.isNext) pressesBeforeJudged++;
+            return screen.isNext;
+        });
+        Assert.Equal(0, pressesBeforeJudged);
+        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_UNRECOGNIZABLE), (answer, record.correctIncorrectFlag, record.answerText));
+        Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
+    }
+
+    /// <summary>A lightning game of four questions (3 s each, two cards) on its screen, general or an organization's.</summary>
+    static (LocalServer server, Project.LightningGame.LightningGameButtonController game) LightningGame(int id, bool organization)
+    {
+        TestHost.Start();
+        CommonBundle();
+        string Row(params string[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
+        Bundle(organization ? "org_9_" + id : "lg_" + id, ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"),
+            ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
+            ("lightning_touch_para", Row("3", "50", "0", "1")),
+            ("lightning_touch_1", Row("1", "りんご", "apple", "", "2", "1", "2", "") + Row("2", "バナナ", "banana", "", "2", "2", "1", "")
+                + Row("3", "りんご", "apple", "", "2", "1", "2", "") + Row("4", "ぶどう", "banana", "", "2", "2", "1", "")));
+        var play = PlayData.Instance;
+        play.isOrganization = organization;
+        play.isTeachingMaterialsID = 9;
+        play.isConnectionType = WebApiManager.ConnectionType.Development;
+        play.PlayGameInfo.smallItem.id = id;
+        play.MiniGameStart.levelMagnification = 100;
+        var server = new LocalServer(req => (500, "")).Map("dev-api.learning-service.example");
+
+        var card = new GameObject("card");
+        card.SetActive(false);
+        card.AddComponent<Button>();
+        Child<Text>(card, "Text");
+        Child<RawImage>(card, "RawImage");
+        card.AddComponent<Project.LightningGame.LightningCarutaData>();
+        var root = new GameObject("lightning");
+        root.SetActive(false);
+        var game = root.AddComponent<Project.LightningGame.LightningGameButtonController>();
+        Set(game, "m_answerCanvas", root.transform);
+        Set(game, "m_carutaPrefab", card);
+        Set(game, "m_questionText", Child<Text>(root, "question"));
+        TouchToStart.Show();
+        root.SetActive(true);
+        TestHost.Frames(2);
+        ResourceAccessor.Clear(TouchToStart.Key);
+        return (server, game);
+    }
+
+    /// <summary>Taps the card that shows text once the question is up.</summary>
+    static void Tap(Project.LightningGame.LightningGameButtonController game, string question, string text)
+    {
+        Text shown = game.transform.Find("question").GetComponent<Text>();
+        Assert.True(TestHost.Until(() => shown.text == question && Array.Exists(game.GetComponentsInChildren<Project.LightningGame.LightningCarutaData>(), c => c.isEnable)));
+        TestHost.Frames(3);
+        Array.Find(game.GetComponentsInChildren<Project.LightningGame.LightningCarutaData>(), c => c.isText.text == text).isButton.onClick.Invoke();
+    }
+
+    [Fact]
+    public void LightningGameScoresFastAnswersWithBonusAndComboAndSendsTheTotal()
+    {
+        var (server, game) = LightningGame(801, false);
+        using (server)
+        {
+            Tap(game, "りんご", "apple");
+            Tap(game, "バナナ", "banana");
+            Tap(game, "りんご", "banana");
+            Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path.EndsWith("/api/minigame/end2")), 300));
+            var rows = PlayData.Instance.GameResult.orgPlayError;
+            Assert.Equal(new[] { true, true, false, false }, rows.ConvertAll(r => r.crrect));
+            // base 100 raised by the time left (up to twice), bonus 2 (200 - 100) below 0.5 s, combo 200 times the streak before
+            int Base(float t) => (int)(100 * (1 + (3 - t) / 3) + 0.5f);
+            int total = Base(rows[0].time) + 100 + Base(rows[1].time) + 100 + 200;
+            var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path.EndsWith("/api/minigame/end2")).Body);
+            Assert.Equal(total, (int)body[4]);
+            Assert.Equal("[1,1,0,0] 3000", $"[{body[3][0][0]},{body[3][1][0]},{body[3][2][0]},{body[3][3][0]}] {body[3][3][1]}");
+        }
+    }
+
+    [Fact]
+    public void OrganizationLightningGameIsOverAtTheThirdMiss()
+    {
+        var (server, game) = LightningGame(802, true);
+        using (server)
+        {
+            Tap(game, "りんご", "banana");
+            Tap(game, "バナナ", "apple");
+            Tap(game, "りんご", "banana");
+            Text shown = game.transform.Find("question").GetComponent<Text>();
+            bool fourthShown = false;
+            Assert.True(TestHost.Until(() => (fourthShown |= shown.text == "ぶどう") | server.Requests.Exists(r => r.Path.EndsWith("/api/organization/gameend2")), 300));
+            Assert.False(fourthShown);
+            var answers = new List<string>();
+            foreach (var row in Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path.EndsWith("/gameend2")).Body)[4])
+                answers.Add((string)row["answerText"]);
+            Assert.Equal(new[] { "banana", "apple", "banana", "ゲームオーバー（未回答）" }, answers);
+        }
+    }
+
+    /// <summary>The team quest result screen with its parts; the comment it shows for these grades (1 best .. 5, 6 and 7 no grade).</summary>
+    static string GuildResultComment(int pronunciation, int impression, int fluency, int talk)
+    {
+        TestHost.Start();
+        CommonBundle();
+        PlayData.Instance.GuildQuestEnd = new GuildQuestEnd
+        { pronunciationEval = pronunciation, impressionEval = impression, fluencyEval = fluency, talkEval = talk, judgement = 2 };
+        var root = new GameObject("root_guild_result");
+        root.SetActive(false);
+        root.AddComponent<LayoutUGUIRuntime>();
+        var result = root.AddComponent<Project.Result.GuildResultController>();
+        foreach (var f in typeof(Project.Result.GuildResultController).GetFields())
+            if (f.FieldType == typeof(UguiInfoComponent) || f.FieldType == typeof(Text) || f.FieldType == typeof(ImageEx))
+            {
+                var part = new GameObject(f.Name);
+                part.transform.SetParent(root.transform, false);
+                if (f.FieldType == typeof(UguiInfoComponent)) part.AddComponent<LayoutUGUIButton>();
+                f.SetValue(result, part.AddComponent(f.FieldType));
+            }
+        root.SetActive(true);
+        TestHost.Frames(3);
+        return result.m_commentJp.text;
+    }
+
+    [Fact]
+    public void ResultCommentFollowsTheAverageGrade()
+    {
+        Assert.Equal("バッチリですね！\n英会話、ぜひ楽しんでください！", GuildResultComment(1, 1, 1, 1));
+        // (2 + 3 + 3 + 7 no grade) / 3 rounds to 3
+        Assert.Equal("その調子です！\nさらなるレベルアップを目指しましょう！", GuildResultComment(2, 3, 3, 7));
+        Assert.Equal("ナイストライ！\nどんどんチャレンジしていきましょう！", GuildResultComment(5, 5, 4, 6));
+    }
+
+    /// <summary>The object at a slash path below root, made as needed.</summary>
+    static GameObject Make(GameObject root, string path)
+    {
+        var at = root;
+        foreach (var name in path.Split('/'))
+        {
+            var t = at.transform.Find(name);
+            if (t == null) { t = new GameObject(name).transform; t.SetParent(at.transform, false); }
+            at = t.gameObject;
+        }
+        return at;
+    }
+
+    /// <summary>The phrase book screen (home's) over twelve sentences: eleven of the first category, one of the second.</summary>
+    static Project.Home.SentenceBookController SentenceBook()
+    {
+        TestHost.Start();
+        var sentences = new StringBuilder("h\nh\nh\n\"1\",\"1\",\"Can I help you?\",\"\",\"\"\n");
+        for (int i = 2; i < 12; i++) sentences.Append($"\"{i}\",\"1\",\"Go {i}.\",\"\",\"\"\n");
+        sentences.Append("\"12\",\"2\",\"Can you see it?\",\"\",\"\"");
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), ("ms_sentence", sentences.ToString()));
+        PlayData.Instance.isOrganization = false;
+        new GameObject("uGuiCanvas").AddComponent<Project.Home.HomeManager>();
+
+        var node = new GameObject("SentenceNode");
+        node.SetActive(false);
+        node.GetComponent<RectTransform>().sizeDelta = new Vector2(713, 96);
+        node.AddComponent<Project.Home.SentenceNodeManager>();
+        foreach (var text in new[] { "BookLabel/BackGround/TextAlphabet", "SentenceNode/Fitter/NodeArea/txt_EN", "SentenceNode/Fitter/NodeArea/NodeDetail/txt_JP" })
+            Make(node, text).AddComponent<Text>();
+        Make(node, "SentenceNode/Fitter/img_Icon");
+        foreach (var button in new[] { "btn_Detail", "btn_Favorite", "btn_VoiceText" })
+            Make(node, "SentenceNode/Fitter/" + button).AddComponent<Button>();
+
+        var root = new GameObject("root_sentence_book");
+        root.SetActive(false);
+        root.AddComponent<LayoutUGUIRuntime>();
+        var book = root.AddComponent<Project.Home.SentenceBookController>();
+        book.m_sceneChoiceButton = Button(root, "scene");
+        book.m_serachInputField = Child<InputField>(root, "search");
+        book.m_scrollArea = Child<UguiInfoComponent>(root, "scrollArea");
+        book.m_scrollRect = Child<ScrollRectEx>(root, "scroll");
+        book.m_scrollRect.content = Make(root, "scroll/Content").GetComponent<RectTransform>();
+        book.m_nodePrefab = node;
+        book.m_inputMasks = new GameObject[0];
+        root.SetActive(true);
+        TestHost.Frames(5);
+        return book;
+    }
+
+    static List<string> Rows(Project.Home.SentenceBookController book)
+    {
+        var rows = new List<(float y, string text)>();
+        foreach (Transform row in book.m_scrollRect.content)
+            if (row.gameObject.activeSelf)
+                rows.Add((((RectTransform)row).anchoredPosition.y, row.Find("BookLabel").gameObject.activeSelf
+                    ? row.Find("BookLabel/BackGround/TextAlphabet").GetComponent<Text>().text : row.Find("SentenceNode/Fitter/NodeArea/txt_EN").GetComponent<Text>().text));
+        rows.Sort((a, b) => b.y.CompareTo(a.y));
+        return rows.ConvertAll(r => r.text);
+    }
+
+    [Fact]
+    public void PhraseBookSearchDropsEmojiAndListsTheSentencesThatStartWithTheWord()
+    {
+        var book = SentenceBook();
+        // 14 rows on the list's 10 reused cells: the top ones first, the last ones once it is scrolled to the bottom
+        Assert.Equal(new[] { "伝える", "Can I help you?", "Go 2." }, Rows(book).GetRange(0, 3));
+        book.m_scrollRect.verticalNormalizedPosition = 0;
+        TestHost.Frames(2);
+        Assert.Equal(new[] { "説明する", "Can you see it?" }, Rows(book).GetRange(Rows(book).Count - 2, 2));
+
+        book.m_serachInputField.text = "\U0001F600can";
+        Assert.Equal("can", book.m_serachInputField.text);
+        book.m_serachInputField.onEndEdit.Invoke(book.m_serachInputField.text);
+        TestHost.Frames(20);
+        Assert.Equal(new[] { "伝える", "Can I help you?", "説明する", "Can you see it?" }, Rows(book));
+    }
+}

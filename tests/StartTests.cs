@@ -1,0 +1,162 @@
+using System;
+using System.IO;
+using Project.Common;
+using StubHost;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The program's start: Boot, the scene change with its transition, Title's first screen.</summary>
+public class StartTests : IDisposable
+{
+    readonly string dataPath = Settings.DataPath;
+
+    public StartTests()
+    {
+        // A fresh device: no saved preferences.
+        Settings.DataPath = Directory.CreateTempSubdirectory("start").FullName;
+        TestHost.Start();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(Settings.DataPath, true);
+        Settings.DataPath = dataPath;
+    }
+
+    static bool Settled(string scene) => SceneManager.GetActiveScene().name == scene && !SceneController.Instance.isChangeScene;
+
+    /// <summary>Engine scenes are not written: once Title is loaded, and before its Start runs, the test sets up what
+    /// the Title scene holds (the canvas with its scaler and Main, and the title prefab that TitleStart creates).</summary>
+    static Project.Title.TitleStart titleSceneSetUp;
+
+    static bool TitleSceneStands()
+    {
+        var start = SceneManager.GetActiveScene().name == "Title" ? Object.FindObjectOfType<Project.Title.TitleStart>() : null;
+        if (start == null || start == titleSceneSetUp) return start != null;
+        titleSceneSetUp = start;
+        var canvas = new GameObject("uGuiCanvas");
+        canvas.AddComponent<Canvas>();
+        canvas.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
+        new GameObject("Main").transform.SetParent(canvas.transform, false);
+        typeof(Project.Title.TitleStart).GetField("m_solvitraTitlePrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(start, Resources.Load<GameObject>("Prefabs/Title/SolvitraTitle"));
+        return true;
+    }
+
+    /// <summary>Runs frames until Title stands with its title screen.</summary>
+    static Solvitra_TitleButtonController WaitTitle()
+    {
+        Assert.True(TestHost.Until(() => TitleSceneStands() && Settled("Title") && Object.FindObjectOfType<Solvitra_TitleButtonController>() != null, 300));
+        TestHost.Frames(2);
+        return Object.FindObjectOfType<Solvitra_TitleButtonController>();
+    }
+
+    static string Text(Component title, string child) => title.transform.Find(child).GetComponent<UnityEngine.UI.Text>().text;
+
+    [Fact]
+    public void BootGoesToTitleThroughTheSolvitraLoading()
+    {
+        Solvitra_TitleButtonController title = null;
+        bool covered = false;
+        PlayData data = null;
+        string log = TestHost.Log(() =>
+        {
+            Player.Start("Boot");
+            data = PlayData.Instance;
+            covered = TestHost.Until(() => GameObject.Find("_SceneController/SolvitraLoadingObj") != null, 5);
+            title = WaitTitle();
+        });
+        // BootStart's BeforeSplashScreen initialiser shrinks the 1920x1080 screen to 96 %; its Start logs the size.
+        Assert.Contains("[Log] Screen 1843:1036", log);
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.DoesNotContain("[Error]", log);
+        Assert.True(covered);
+        Assert.Null(GameObject.Find("SolvitraLoadingObj"));   // destroyed after its closing animation
+        // The scene change dropped Boot's objects and kept what the game marked DontDestroyOnLoad.
+        Assert.Null(Object.FindObjectOfType<Project.Boot.BootStart>());
+        Assert.True(data);
+        Assert.Same(data, PlayData.Instance);
+        // Title's start: the title under the canvas, the app's version written, waiting for a tap.
+        Assert.Same(title.transform.parent, GameObject.Find("uGuiCanvas/Main").transform);
+        Assert.Equal("APP Ver. " + Application.version, Text(title, "id"));
+        Assert.NotNull(GameObject.Find("uGuiCanvas/Filter/LetterBox"));
+    }
+
+    [Theory]
+    [InlineData(true, "StudyHome")]
+    [InlineData(false, "Home")]
+    public void HomeIsStudyHomeForAnOrganizationUser(bool organization, string scene)
+    {
+        TestHost.Log(() =>
+        {
+            Player.Start("Title"); TitleSceneStands();
+            WaitTitle();
+            PlayData.Instance.isOrganization = organization;
+            SceneChanger.LoadScene(SceneChanger.Scene.Home, SceneChanger.TransType.Non);
+            TestHost.Until(() => Settled(scene), 60);
+        });
+        Assert.Equal(scene, SceneManager.GetActiveScene().name);
+    }
+
+    [Theory]
+    [InlineData(true, "LoadingObj")]
+    [InlineData(false, "SolvitraLoadingObj")]
+    public void TitleLeavesThroughTheLoadingOfItsMode(bool generalMode, string loading)
+    {
+        bool covered = false;
+        TestHost.Log(() =>
+        {
+            Player.Start("Title"); TitleSceneStands();
+            WaitTitle();
+            PlayData.Instance.isGeneralMode = generalMode;
+            SceneChanger.LoadScene(SceneChanger.Scene.Download, SceneChanger.TransType.Loading);
+            covered = TestHost.Until(() => GameObject.Find("_SceneController/" + loading) != null, 5);
+            TestHost.Until(() => Settled("Download"), 300);
+        });
+        Assert.True(covered);
+        Assert.Equal("Download", SceneManager.GetActiveScene().name);
+        Assert.Null(GameObject.Find(loading));
+    }
+
+    [Fact]
+    public void TitleShowsTheAccountSavedInAnEarlierRun()
+    {
+        TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.UserCode = "U1"; data.OrganizationCode = "ORG1"; data.LoginStatus = true; data.DeviceID = "D1"; data.DataVersion = 12;
+            UserDataSave.Instance.Initialization();
+            UserDataSave.Instance.SetUserData(new UserData { UserCode = "U1", LoginID = "L1", OrganizationID = 7 });
+            UserDataSave.Instance.SaveData(UserDataSave.Instance.GetUserData());
+        });
+        TestHost.Start();   // the next run: no object is left, the preferences are read again from their file
+        Solvitra_TitleButtonController title = null;
+        TestHost.Log(() => { Player.Start("Title"); TitleSceneStands(); title = WaitTitle(); });
+        Assert.Equal("アカウントID <size=32>U1</size> <size=32>専用</size>", Text(title, "title"));
+        Assert.Equal("端末ID <size=32>D1</size>", Text(title, "code"));
+        Assert.Equal("DATA Ver. 12", Text(title, "version"));
+        // A saved account offers the account change in place of the first login.
+        Assert.True(title.transform.Find("loginChange").gameObject.activeSelf);
+        var saved = Assert.Single(UserDataSave.Instance.GetUserDataList());
+        Assert.Equal(("U1", "L1", 7), (saved.UserCode, saved.LoginID, saved.OrganizationID));
+    }
+
+    [Theory]
+    [InlineData(null, false)]     // nothing stored: general mode is closed
+    [InlineData("None", false)]   // no account and nothing bought: closed
+    [InlineData("General", true)] // the stored control flag is off: open
+    public void FirstLoginIsOfferedOnlyWhereGeneralModeIsOpen(string accountType, bool offered)
+    {
+        Solvitra_TitleButtonController title = null;
+        TestHost.Log(() =>
+        {
+            if (accountType != null) { PlayData.Instance.IsLoginAccountType = accountType; PlayData.Instance.GeneralModeControlFlag = false; }
+            Player.Start("Title"); TitleSceneStands();
+            title = WaitTitle();
+        });
+        var normalLogin = title.transform.Find("normalLogin").GetComponent<UnityEngine.UI.Button>();
+        Assert.Equal(offered, normalLogin.gameObject.activeSelf && normalLogin.interactable);
+    }
+}
