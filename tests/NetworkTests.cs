@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using Project.Common;
 using Project.Home;
 using UnityEngine;
@@ -243,8 +241,12 @@ public class NetworkTests
         using var cache = new TempCache();
         var list = Bundle(("list.json", ListJson), ("Terms.txt", "Terms of use"));
         var common = Bundle(("llm_param.json", "{\"model\":\"m\"}"));
-        using var server = new BundleServer(ApiHost, path =>
-            path == "/AssetBundle//219/List//lspack_0" ? list : path == "/AssetBundle//219/Base//commontext_project_" + Hash ? common : null);
+        using var server = new LocalServer(r =>
+        {
+            string path = r.Path.Split('?')[0];
+            var body = path == "/AssetBundle//219/List//lspack_0" ? list : path == "/AssetBundle//219/Base//commontext_project_" + Hash ? common : null;
+            return (body == null ? 404 : 200, body);
+        }).Map(ApiHost);
         var bundles = AssetBundleManager.Instance;
 
         bundles.Initialize();
@@ -260,7 +262,7 @@ public class NetworkTests
         Assert.Equal("{\"model\":\"m\"}", DataManager.Instance.GetCommonTextAsset("llm_param").text);
         Assert.True(Done(bundles.isAssetBundleInfoList.MakeDownloardList(), bundles));
         Assert.Equal(0, bundles.isAssetBundleInfoList.GetDownloadMaxNum()); // cached under its hash
-        Assert.Equal(2, server.Paths.Count);
+        Assert.Equal(2, server.Requests.Count);
     }
 
     static T Await<T>(Cysharp.Threading.Tasks.UniTask<T> task)
@@ -298,38 +300,6 @@ public class NetworkTests
             foreach (var (name, text) in assets)
                 using (var w = new StreamWriter(zip.CreateEntry("Assets/Data/" + name).Open())) w.Write(text);
         return m.ToArray();
-    }
-
-    /// <summary>Serves bundles, which are bytes (LocalServer answers text): a path's bytes, or 404, through the host map.</summary>
-    sealed class BundleServer : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        public readonly List<string> Paths = new List<string>();
-
-        public BundleServer(string host, Func<string, byte[]> files)
-        {
-            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            StubHost.Settings.HostMap[host] = port;
-            new Thread(() =>
-            {
-                for (HttpListenerContext c; listener.IsListening;)
-                {
-                    try { c = listener.GetContext(); } catch { return; }
-                    var body = files(c.Request.Url.AbsolutePath);
-                    lock (Paths) Paths.Add(c.Request.Url.AbsolutePath);
-                    c.Response.StatusCode = body == null ? 404 : 200;
-                    if (body != null) c.Response.OutputStream.Write(body, 0, body.Length);
-                    c.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Dispose() => listener.Close();
     }
 
     /// <summary>A fresh folder behind Application.temporaryCachePath for one test.</summary>

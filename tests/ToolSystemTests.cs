@@ -264,7 +264,7 @@ public class ToolSystemTests
         Assert.True(button.View.IsPlaying());
         var root = panel.GetComponent<LayoutUGUIRuntime>().Layout.Root;
         Assert.Equal("frm_title", root[0].ID);
-        Assert.Same(title.GetComponent<UguiInfoComponent>().View, ((AbsoluteLayout)root[0])["oth_title"][0]);
+        Assert.Same(title.GetComponent<UguiInfoComponent>().View, root[0][0][0]);
         Assert.True(root[0].IsPlaying());
         Assert.True(TestHost.Until(() => !root[0].IsPlaying() && !button.View.IsPlaying(), 10));
     }

@@ -69,7 +69,7 @@ namespace Cysharp.Threading.Tasks
     }
 
     /// <summary>A web request that ended in a connection or HTTP error; the message holds the error and the reply's text.</summary>
-    public class UnityWebRequestException : Exception
+    internal class UnityWebRequestException : Exception
     {
         public UnityWebRequestException(UnityWebRequest request)
             : base(request.error + Environment.NewLine + request.downloadHandler?.text) { }

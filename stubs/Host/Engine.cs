@@ -16,12 +16,10 @@ namespace StubHost
     public static class Engine
     {
         /// <summary>Seconds each frame adds to Time.time (scaled by Time.timeScale) and to unscaled time.</summary>
-        public const float Step = 1f / 30f;
+        const float Step = 1f / 30f;
         /// <summary>Scene file name -> full name of the start component its root holds (the player fills it).</summary>
         public static readonly Dictionary<string, string> SceneRoots = new Dictionary<string, string>();
-        public static int FrameCount { get; private set; }
         public static bool QuitRequested { get; private set; }
-        public static int ExitCode { get; private set; }
 
         internal static readonly List<Transform> RootTransforms = new List<Transform>();
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
@@ -32,7 +30,7 @@ namespace StubHost
         static readonly List<Task> tracked = new List<Task>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static string pendingScene;
-        static AsyncOperation pendingSceneOp;
+        static AsyncOperation pendingSceneOp;   // LoadSceneAsync's operation
         internal static Scene ActiveScene;
         static readonly FrameContext context = new FrameContext();
 
@@ -41,15 +39,15 @@ namespace StubHost
             public MonoBehaviour owner;
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public IEnumerator root;
-            public Coroutine handle = CreateHandle();
+            public Coroutine handle = new Coroutine();
             public int steppedFrame;
-            public float until = -1, realUntil = -1;
+            public float until = -1;
             public Coroutine waitRoutine;
             public AsyncOperation waitOp;
             public bool endOfFrame;
         }
 
-        sealed class Timer { public MonoBehaviour owner; public string method; public Action action; public float at; }
+        sealed class Timer { public Action action; public float at; }
 
         /// <summary>Runs the engine's continuations (async/await) on the frame loop, as Unity's context does.</summary>
         sealed class FrameContext : SynchronizationContext
@@ -59,32 +57,25 @@ namespace StubHost
             public override SynchronizationContext CreateCopy() => this;
         }
 
-        static Coroutine CreateHandle() => (Coroutine)Activator.CreateInstance(typeof(Coroutine), true);
-
         // ---- host API ----
 
         /// <summary>Runs an action on the frame loop, at the start of the next frame; safe from any thread.</summary>
-        public static void Post(Action action) => posted.Enqueue(action);
+        internal static void Post(Action action) => posted.Enqueue(action);
 
         /// <summary>Outside work (I/O) the frame loop waits for at the end of the frame, so its result
         /// arrives in the next frame however long it takes; the task must not need the frame loop itself.</summary>
-        public static void Track(Task task) { lock (tracked) tracked.Add(task); }
+        internal static void Track(Task task) { lock (tracked) tracked.Add(task); }
 
         /// <summary>Makes this thread the frame loop's thread: async continuations come back to it.</summary>
         public static void Install() => SynchronizationContext.SetSynchronizationContext(context);
 
-        /// <summary>Loads the scene now, then calls afterLoad; no frame runs.</summary>
-        public static void Start(string scene, Action afterLoad = null)
-        {
-            Install();
-            LoadSceneNow(scene);
-            if (afterLoad != null) Guard(afterLoad);
-        }
+        /// <summary>Loads the scene now; no frame runs.</summary>
+        public static void Start(string scene) => LoadSceneNow(scene);
 
         /// <summary>Start, then runs frames until the limit or Application.Quit, then quits (OnApplicationQuit); returns frames run.</summary>
-        public static int Run(string scene, int frames, Action afterLoad = null)
+        public static int Run(string scene, int frames)
         {
-            Start(scene, afterLoad);
+            Start(scene);
             int n = 0;
             while (n < frames && !QuitRequested) { RunFrame(); n++; }
             foreach (var b in behaviours.ToList())
@@ -94,8 +85,7 @@ namespace StubHost
 
         public static void RunFrame()
         {
-            FrameCount++;
-            Time.frameCount = FrameCount;
+            Time.frameCount++;
             Time.deltaTime = Step * Time.timeScale;
             Time.unscaledDeltaTime = Step;
             Time.time += Time.deltaTime;
@@ -111,25 +101,23 @@ namespace StubHost
             foreach (var t in timers.ToList())
             {
                 if (!timers.Contains(t) || Time.time < t.at) continue;
-                if (t.owner is object && !Object.Alive(t.owner)) { timers.Remove(t); continue; }
                 timers.Remove(t);
-                if (t.action != null) Guard(t.action);
-                else CallMessage(t.owner, t.method);
+                Guard(t.action);
             }
 
             foreach (var r in routines.ToList())
-                if (!r.endOfFrame && r.steppedFrame < FrameCount && Ready(r)) StepRoutine(r);
+                if (!r.endOfFrame && r.steppedFrame < Time.frameCount && Ready(r)) StepRoutine(r);
 
             foreach (var b in behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) CallMessage(b, "LateUpdate");
 
-            if (pendingScene != null && (pendingSceneOp == null || pendingSceneOp.allowSceneActivation))
+            if (pendingScene != null && pendingSceneOp.allowSceneActivation)
             {
                 string name = pendingScene;
                 var op = pendingSceneOp;
                 pendingScene = null; pendingSceneOp = null;
                 LoadSceneNow(name);
-                op?.Complete();
+                op.Complete();
             }
 
             foreach (var r in routines.Where(r => r.endOfFrame).ToList())
@@ -154,7 +142,7 @@ namespace StubHost
             while (posted.TryDequeue(out _)) { }
             lock (tracked) tracked.Clear();
             pendingScene = null; pendingSceneOp = null; ActiveScene = default;
-            FrameCount = 0; QuitRequested = false; ExitCode = 0;
+            QuitRequested = false;
             Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.frameCount = 0; Time.timeScale = 1;
             UnityEngine.Random.InitState(0);
             Screen.Reset();
@@ -163,7 +151,7 @@ namespace StubHost
             Views.Clear();
         }
 
-        internal static void RequestQuit(int code) { QuitRequested = true; ExitCode = code; }
+        internal static void RequestQuit() => QuitRequested = true;
 
         static void Guard(Action a)
         {
@@ -196,7 +184,7 @@ namespace StubHost
         }
 
         /// <summary>A type by full name in any loaded assembly (the game's assembly first).</summary>
-        public static Type FindType(string fullName) =>
+        internal static Type FindType(string fullName) =>
             AppDomain.CurrentDomain.GetAssemblies().OrderBy(a => a.GetName().Name == "Assembly-CSharp" ? 0 : 1)
                 .Select(a => a.GetType(fullName, false)).FirstOrDefault(t => t != null);
 
@@ -277,7 +265,7 @@ namespace StubHost
             if (!Object.Alive(o)) return;
             if (o is GameObject go)
             {
-                var all = Descendants(go, true, true).ToList();
+                var all = Descendants(go, true).ToList();
                 if (go.activeInHierarchy)
                     foreach (var g in all) foreach (var c in g.components.ToList()) if (c is Behaviour b) Disable(b);
                 foreach (var g in all) foreach (var c in g.components.ToList()) if (c is Behaviour b && b.awoken) CallMessage(b, "OnDestroy");
@@ -299,7 +287,7 @@ namespace StubHost
 
         static void MarkDestroyed(GameObject go)
         {
-            foreach (var g in Descendants(go, true, true).ToList())
+            foreach (var g in Descendants(go, true).ToList())
             {
                 foreach (var c in g.components) c.destroyed = true;
                 g.destroyed = true;
@@ -309,10 +297,10 @@ namespace StubHost
 
         /// <summary>go and the objects below it, depth first; inactive subtrees only when asked
         /// (views count as active here, so a loaded view answers GetComponentInChildren).</summary>
-        internal static IEnumerable<GameObject> Descendants(GameObject go, bool includeInactive, bool self = true)
+        internal static IEnumerable<GameObject> Descendants(GameObject go, bool includeInactive)
         {
             if (!includeInactive && !ActiveChain(go)) yield break;
-            if (self) yield return go;
+            yield return go;
             foreach (var c in go.transform.children.ToList())
                 foreach (var g in Descendants(c.gameObject, includeInactive)) yield return g;
         }
@@ -346,13 +334,13 @@ namespace StubHost
             return null;
         }
 
-        /// <summary>An instance method by name on the type or its bases, public or not (as Unity finds its messages).</summary>
+        /// <summary>A parameterless instance method by name on the type or its bases, public or not (as Unity finds its messages).</summary>
         internal static MethodInfo FindMethod(Type type, string name)
         {
             if (methods.TryGetValue((type, name), out var m)) return m;
             for (var t = type; t != null && t != typeof(Object) && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .Where(x => x.Name == name && x.GetParameters().Length <= 1).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+                    .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == 0);
             return methods[(type, name)] = m;
         }
 
@@ -360,7 +348,7 @@ namespace StubHost
         internal static void CallMessage(object target, string name)
         {
             var m = FindMethod(target.GetType(), name);
-            if (m == null || m.GetParameters().Length != 0) return;
+            if (m == null) return;
             try
             {
                 var r = m.Invoke(target, null);
@@ -390,7 +378,6 @@ namespace StubHost
         {
             if (!Object.Alive(r.owner)) { Finish(r); return false; }
             if (r.until >= 0 && Time.time < r.until) return false;
-            if (r.realUntil >= 0 && Time.unscaledTime < r.realUntil) return false;
             if (r.waitRoutine != null && !r.waitRoutine.done) return false;
             if (r.waitOp != null && !r.waitOp.isDone) return false;
             return true;
@@ -398,8 +385,8 @@ namespace StubHost
 
         static void StepRoutine(Routine r)
         {
-            r.steppedFrame = FrameCount;
-            r.until = r.realUntil = -1; r.waitRoutine = null; r.waitOp = null;
+            r.steppedFrame = Time.frameCount;
+            r.until = -1; r.waitRoutine = null; r.waitOp = null;
             while (r.stack.Count > 0 && !r.handle.done)
             {
                 var top = r.stack.Peek();
@@ -427,10 +414,8 @@ namespace StubHost
         internal static void StopCoroutine(MonoBehaviour owner, IEnumerator e) { foreach (var r in routines.Where(r => r.owner == owner && r.root == e).ToList()) Finish(r); }
         internal static void StopAllCoroutines(MonoBehaviour owner) { foreach (var r in routines.Where(r => r.owner == owner).ToList()) Finish(r); }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time) =>
-            timers.Add(new Timer { owner = owner, method = method, at = Time.time + time });
         /// <summary>Runs an action after some seconds of scaled time.</summary>
-        public static void After(float seconds, Action action) => timers.Add(new Timer { action = action, at = Time.time + seconds });
+        internal static void After(float seconds, Action action) => timers.Add(new Timer { action = action, at = Time.time + seconds });
 
         // ---- Instantiate ----
 
@@ -440,7 +425,7 @@ namespace StubHost
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
             {
-                var copy = Views.CopyAsset(original);
+                var copy = original.CloneShallow();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -465,7 +450,7 @@ namespace StubHost
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name, true) { tag = src.tag, layer = src.layer };
+            var go = new GameObject(src.name, true) { layer = src.layer };
             go.activeSelfValue = src.activeSelfValue;
             map[src] = go;
             map[src.transform] = go.transform;

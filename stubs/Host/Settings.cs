@@ -31,14 +31,14 @@ namespace StubHost
         public static string JuliusHeard = Environment.GetEnvironmentVariable("PLAYER_JULIUS_HEARD");
 
         /// <summary>A request for a mapped host goes to its port on 127.0.0.1 over plain HTTP; nothing else is rewritten.</summary>
-        public static Uri MapUri(Uri uri)
+        internal static Uri MapUri(Uri uri)
         {
             if (uri == null || !uri.IsAbsoluteUri || !HostMap.TryGetValue(uri.Host, out int port)) return uri;
             var b = new UriBuilder(uri) { Scheme = "http", Host = "127.0.0.1", Port = port };
             return b.Uri;
         }
 
-        public static Dictionary<string, int> ReadHosts(string text)
+        static Dictionary<string, int> ReadHosts(string text)
         {
             var map = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
             foreach (var pair in (text ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))

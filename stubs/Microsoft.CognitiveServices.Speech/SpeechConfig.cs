@@ -5,8 +5,6 @@ namespace Microsoft.CognitiveServices.Speech
 
     public class SpeechConfig
     {
-        internal SpeechSynthesisOutputFormat OutputFormat = SpeechSynthesisOutputFormat.Riff24Khz16BitMonoPcm;
-
         SpeechConfig() { }
 
         /// <summary>The key and region name the service account; no service is called, so they are not kept.</summary>
@@ -16,6 +14,7 @@ namespace Microsoft.CognitiveServices.Speech
         public string SpeechSynthesisLanguage { get; set; }
         public string SpeechSynthesisVoiceName { get; set; }
 
-        public void SetSpeechSynthesisOutputFormat(SpeechSynthesisOutputFormat format) => OutputFormat = format;
+        /// <summary>The one format the game asks for is the one the synthesizer gives.</summary>
+        public void SetSpeechSynthesisOutputFormat(SpeechSynthesisOutputFormat format) { }
     }
 }

@@ -5,7 +5,7 @@ namespace Microsoft.CognitiveServices.Speech
 {
     public enum ResultReason { SynthesizingAudioCompleted, Canceled }
     public enum CancellationReason { Error }
-    public enum CancellationErrorCode { NoError, BadRequest, RuntimeError }
+    public enum CancellationErrorCode { BadRequest, RuntimeError }
 
     public class SpeechSynthesisResult : IDisposable
     {

@@ -1,5 +1,5 @@
 // Stand-in for the Speech SDK's SpeechSynthesizer: the service can't be had, so the SSML's text is spoken by
-// Debian's espeak-ng (language and rate from the SSML) and returned in the asked format.
+// Debian's espeak-ng (language and rate from the SSML) and returned as 24 kHz 16-bit mono RIFF, the format the game asks for.
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -82,9 +82,9 @@ namespace Microsoft.CognitiveServices.Speech
             {
                 return new SpeechSynthesisResult(CancellationErrorCode.RuntimeError, "espeak-ng could not be started: " + e.Message);
             }
-            int sourceRate = 0;
-            var pcm = error == null ? ReadPcm(wav, out sourceRate) : null;
-            if (pcm == null) return new SpeechSynthesisResult(CancellationErrorCode.RuntimeError, "espeak-ng failed: " + (error ?? "no audio"));
+            // espeak-ng speaks mono; its streamed RIFF leaves the data size unfilled, which the WAV reader takes as "to the end"
+            if (error != null || !UnityEngine.AudioData.TryReadWav(wav, out float[] pcm, out _, out int sourceRate))
+                return new SpeechSynthesisResult(CancellationErrorCode.RuntimeError, "espeak-ng failed: " + (error ?? "no audio"));
             return new SpeechSynthesisResult(Riff(Resample(pcm, sourceRate, OutputRate), OutputRate));
         }
 
@@ -105,39 +105,16 @@ namespace Microsoft.CognitiveServices.Speech
             return value.Trim().EndsWith("%") ? 1 + d / 100 : d;
         }
 
-        /// <summary>The 16-bit mono samples of a streamed RIFF file (its sizes are not filled in); null if it is none.</summary>
-        static short[] ReadPcm(byte[] wav, out int rate)
+        /// <summary>Linear interpolation from one sample rate to another, into 16-bit samples.</summary>
+        static short[] Resample(float[] pcm, int from, int to)
         {
-            rate = 0;
-            if (wav.Length < 12 || wav[0] != 'R' || wav[8] != 'W') return null;
-            for (int p = 12; p + 8 <= wav.Length;)
-            {
-                string id = System.Text.Encoding.ASCII.GetString(wav, p, 4);
-                int size = BitConverter.ToInt32(wav, p + 4);
-                if (id == "fmt ") rate = BitConverter.ToInt32(wav, p + 12);
-                if (id == "data")
-                {
-                    int n = (wav.Length - p - 8) / 2;
-                    var pcm = new short[n];
-                    Buffer.BlockCopy(wav, p + 8, pcm, 0, n * 2);
-                    return rate > 0 ? pcm : null;
-                }
-                p += 8 + size;
-            }
-            return null;
-        }
-
-        /// <summary>Linear interpolation from one sample rate to another.</summary>
-        static short[] Resample(short[] pcm, int from, int to)
-        {
-            if (pcm.Length == 0 || from == to) return pcm;
             var r = new short[(int)((long)pcm.Length * to / from)];
             for (int i = 0; i < r.Length; i++)
             {
                 double x = (double)i * from / to;
                 int k = (int)x;
                 double f = x - k, b = k + 1 < pcm.Length ? pcm[k + 1] : pcm[k];
-                r[i] = (short)Math.Round(pcm[k] * (1 - f) + b * f);
+                r[i] = (short)Math.Round((pcm[k] * (1 - f) + b * f) * 32768);
             }
             return r;
         }

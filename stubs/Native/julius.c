@@ -21,7 +21,7 @@ enum { EV_READY, EV_START, EV_STOP, EV_RBEGIN, EV_REND, EV_PAUSE, EV_RESUME, EV_
 static ev_cb ev[EV_N];
 static kv_cb cb_result, cb_result1, cb_log, cb_error;
 static recog_cb cb_recog1, cb_recog2;
-static voice_cb cb_triggered, cb_captured;
+static voice_cb cb_triggered;
 
 typedef struct { char *name, *dict, *dfa; int active; } grammar;
 static grammar gr[256];
@@ -314,7 +314,6 @@ static int capture(short *pcm, int from, int to, double t0)
 	for (int i = from; i < to; i += CHUNK) {
 		int m = to - i < CHUNK ? to - i : CHUNK;
 		if (!wait_until(t0 + (double)(i + m) / RATE)) return 0;
-		if (cb_captured) cb_captured(pcm + i, m);
 		if (cb_triggered) cb_triggered(pcm + i, m);
 	}
 	return 1;
@@ -460,16 +459,9 @@ int unityjulius_regist_callback_error(kv_cb f) { cb_error = f; return 0; }
 int unityjulius_regist_callback_recog_result_pass1(recog_cb f) { cb_recog1 = f; return 0; }
 int unityjulius_regist_callback_recog_result_pass2(recog_cb f) { cb_recog2 = f; return 0; }
 int unityjulius_regist_adin_triggered_callback(voice_cb f) { cb_triggered = f; return 0; }
-int unityjulius_regist_adin_captured_callback(voice_cb f) { cb_captured = f; return 0; }
-/* interim results, phoneme probabilities and per-pass lists: kept, this engine gives none */
+/* interim results and phoneme probabilities: this engine gives none */
 int unityjulius_regist_callback_result_pass1_interim(void *f) { return 0; }
 int unityjulius_regist_callback_result_phoneme_prob(void *f) { return 0; }
-int unityjulius_regist_callback_result_str_list_pass1(void *f) { return 0; }
-int unityjulius_regist_callback_result_phoneme_list_pass1(void *f) { return 0; }
-int unityjulius_regist_callback_result_confidence_list_pass1(void *f) { return 0; }
-int unityjulius_regist_callback_result_str_list_pass2(void *f) { return 0; }
-int unityjulius_regist_callback_result_phoneme_list_pass2(void *f) { return 0; }
-int unityjulius_regist_callback_result_confidence_list_pass2(void *f) { return 0; }
 
 /* the app-side audio input: the same device, read in order */
 static short *adin;

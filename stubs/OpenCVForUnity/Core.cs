@@ -7,7 +7,7 @@ namespace OpenCVForUnity.CoreModule
     {
         public class MinMaxLocResult
         {
-            public double minVal, maxVal;
+            public double maxVal; // the game reads no minVal
         }
 
         /// <summary>flipCode 0 turns the rows upside down, a positive one mirrors the columns, a negative one both.</summary>
@@ -32,16 +32,12 @@ namespace OpenCVForUnity.CoreModule
             dst.Set(src.rows, src.cols, src.type, r);
         }
 
-        /// <summary>The least and greatest value of a single-channel Mat.</summary>
+        /// <summary>The greatest value of a single-channel Mat.</summary>
         public static MinMaxLocResult minMaxLoc(Mat src)
         {
             if (src.Channels != 1 || src.data.Length == 0) throw new ArgumentException("minMaxLoc takes a non-empty single-channel Mat");
-            var r = new MinMaxLocResult { minVal = double.MaxValue, maxVal = double.MinValue };
-            foreach (float v in src.data)
-            {
-                r.minVal = Math.Min(r.minVal, v);
-                r.maxVal = Math.Max(r.maxVal, v);
-            }
+            var r = new MinMaxLocResult { maxVal = double.MinValue };
+            foreach (float v in src.data) r.maxVal = Math.Max(r.maxVal, v);
             return r;
         }
     }

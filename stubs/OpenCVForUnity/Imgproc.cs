@@ -120,27 +120,23 @@ namespace OpenCVForUnity.ImgprocModule
             result.Set(rh, rw, CvType.CV_32FC1, r);
         }
 
-        /// <summary>A circle around center; filled when thickness is negative.</summary>
+        /// <summary>A filled circle around center; the game draws no outlines (thickness is negative).</summary>
         public static void circle(Mat img, Point center, int radius, Scalar color, int thickness)
         {
+            if (thickness >= 0) throw new ArgumentException("circle draws filled circles (thickness < 0)");
             int cx = (int)center.x, cy = (int)center.y;
-            double outer = thickness < 0 ? radius : radius + thickness / 2.0, inner = thickness < 0 ? -1 : radius - thickness / 2.0;
-            for (int y = Math.Max(0, (int)(cy - outer)); y <= Math.Min(img.rows - 1, (int)(cy + outer)); y++)
-                for (int x = Math.Max(0, (int)(cx - outer)); x <= Math.Min(img.cols - 1, (int)(cx + outer)); x++)
-                {
-                    double d2 = (x - cx) * (x - cx) + (y - cy) * (y - cy);
-                    if (d2 <= outer * outer && (inner < 0 || d2 >= inner * inner)) Paint(img, y, x, color);
-                }
+            for (int y = Math.Max(0, cy - radius); y <= Math.Min(img.rows - 1, cy + radius); y++)
+                for (int x = Math.Max(0, cx - radius); x <= Math.Min(img.cols - 1, cx + radius); x++)
+                    if ((x - cx) * (x - cx) + (y - cy) * (y - cy) <= radius * radius) Paint(img, y, x, color);
         }
 
-        /// <summary>The rectangle between two corners; filled when thickness is negative.</summary>
+        /// <summary>The filled rectangle between two corners; the game draws no outlines (thickness is negative).</summary>
         public static void rectangle(Mat img, Point pt1, Point pt2, Scalar color, int thickness)
         {
+            if (thickness >= 0) throw new ArgumentException("rectangle draws filled rectangles (thickness < 0)");
             int x0 = (int)Math.Min(pt1.x, pt2.x), x1 = (int)Math.Max(pt1.x, pt2.x), y0 = (int)Math.Min(pt1.y, pt2.y), y1 = (int)Math.Max(pt1.y, pt2.y);
-            int band = Math.Max(thickness, 1);
             for (int y = Math.Max(0, y0); y <= Math.Min(img.rows - 1, y1); y++)
-                for (int x = Math.Max(0, x0); x <= Math.Min(img.cols - 1, x1); x++)
-                    if (thickness < 0 || x < x0 + band || x > x1 - band || y < y0 + band || y > y1 - band) Paint(img, y, x, color);
+                for (int x = Math.Max(0, x0); x <= Math.Min(img.cols - 1, x1); x++) Paint(img, y, x, color);
         }
 
         static double At(Mat m, int y, int x, int c) => m.data[(y * m.cols + x) * m.Channels + c];

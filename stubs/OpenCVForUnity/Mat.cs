@@ -6,7 +6,7 @@ namespace OpenCVForUnity.CoreModule
     public static class CvType
     {
         public const int CV_8UC4 = 24;
-        internal const int CV_8UC1 = 0, CV_32FC1 = 5; // depth in the low 3 bits (8U = 0, 32F = 5), channels - 1 above
+        internal const int CV_32FC1 = 5; // depth in the low 3 bits (8U = 0, 32F = 5), channels - 1 above
     }
 
     /// <summary>An image: rows x cols pixels of channels values each, kept row by row (8-bit values are whole numbers).</summary>
@@ -17,17 +17,15 @@ namespace OpenCVForUnity.CoreModule
 
         public Mat() { }
 
-        public Mat(int rows, int cols, int type) { Create(rows, cols, type); }
-
-        internal int Channels => (type >> 3) + 1;
-        internal bool Is8U => (type & 7) == 0;
-
-        /// <summary>Gives the Mat a new size and type (an output of an operation); the values start at 0.</summary>
-        internal void Create(int rows, int cols, int type)
+        /// <summary>The values start at 0.</summary>
+        public Mat(int rows, int cols, int type)
         {
             this.rows = rows; this.cols = cols; this.type = type;
             data = new float[rows * cols * Channels];
         }
+
+        internal int Channels => (type >> 3) + 1;
+        internal bool Is8U => (type & 7) == 0;
 
         internal void Set(int rows, int cols, int type, float[] data)
         {
@@ -60,19 +58,19 @@ namespace OpenCVForUnity.CoreModule
 
     public class Point
     {
-        public double x, y;
+        internal double x, y;
         public Point(double x, double y) { this.x = x; this.y = y; }
     }
 
     public class Size
     {
-        public double width, height;
+        internal double width, height;
         public Size(double width, double height) { this.width = width; this.height = height; }
     }
 
     public class Scalar
     {
-        public double[] val;
+        internal double[] val;
         public Scalar(double v0, double v1, double v2, double v3) { val = new[] { v0, v1, v2, v3 }; }
     }
 }

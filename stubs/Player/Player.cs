@@ -11,7 +11,7 @@ namespace StubHost
     {
         /// <summary>Scene file name (SceneChanger.isSceneName) -> full name of the start component its root holds;
         /// null where the game's code has none. Scenes without a *Start class name their main controller.</summary>
-        public static readonly Dictionary<string, string> Scenes = new Dictionary<string, string>
+        static readonly Dictionary<string, string> Scenes = new Dictionary<string, string>
         {
             ["Boot"] = "Project.Boot.BootStart",
             ["Title"] = "Project.Title.TitleStart",
@@ -103,43 +103,35 @@ namespace StubHost
             }
             int frames = Run(scene, Settings.FrameLimit);
             Console.WriteLine($"[Player] {frames} frames run, scene {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}" + (Engine.QuitRequested ? ", quit" : ""));
-            return Engine.ExitCode;
+            return 0;
         }
 
-        /// <summary>Runs the game as Unity would start it: initialisers by load type around the first scene's load, then frames.</summary>
-        public static int Run(string scene, int frames) => Engine.Run(scene, frames, Prepare());
+        /// <summary>Runs the game as Unity would start it: initialisers, the first scene's load, then frames.</summary>
+        static int Run(string scene, int frames) { Prepare(); return Engine.Run(scene, frames); }
 
         /// <summary>Starts the game as Run does but runs no frame (so nothing quits): a test runs the frames.</summary>
-        public static void Start(string scene) => Engine.Start(scene, Prepare());
+        public static void Start(string scene) { Prepare(); Engine.Start(scene); }
 
-        /// <summary>Fills the scene list and runs the initialisers that come before the first scene; returns those that come after.</summary>
-        static Action Prepare()
+        /// <summary>Fills the scene list and runs the initialisers, which come before the first scene (BeforeSplashScreen).</summary>
+        static void Prepare()
         {
             foreach (var s in Scenes) Engine.SceneRoots[s.Key] = s.Value;
             Assembly game = null;
             try { game = Assembly.Load("Assembly-CSharp"); }
             catch (Exception e) { Debug.LogError("The game's assembly is not there: " + e.Message); }
             Engine.Install();
-            Initialize(game, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
-                RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
-            return () => Initialize(game, RuntimeInitializeLoadType.AfterSceneLoad);
-        }
-
-        static void Initialize(Assembly game, params RuntimeInitializeLoadType[] loadTypes)
-        {
             if (game == null) return;
             Type[] types;
             try { types = game.GetTypes(); }
             catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
             var all = types.OrderBy(t => t.FullName, StringComparer.Ordinal)
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>())).Where(x => x.a != null).ToList();
-            foreach (var lt in loadTypes)
-                foreach (var (m, _) in all.Where(x => x.a.loadType == lt))
-                {
-                    try { m.Invoke(null, null); }
-                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-                }
+                .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)));
+            foreach (var m in all)
+            {
+                try { m.Invoke(null, null); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            }
         }
     }
 }

@@ -50,11 +50,15 @@ public sealed class LocalServer : IDisposable
     public sealed class Request { public string Method, Path, Body; public Dictionary<string, string> Headers = new Dictionary<string, string>(); }
 
     readonly HttpListener listener = new HttpListener();
-    readonly Func<Request, (int status, string body)> handler;
+    readonly Func<Request, (int status, byte[] body)> handler;
     public readonly List<Request> Requests = new List<Request>();
     public int Port { get; }
 
     public LocalServer(Func<Request, (int status, string body)> handler)
+        : this(r => { var (status, body) = handler(r); return (status, Encoding.UTF8.GetBytes(body ?? "")); }) { }
+
+    /// <summary>Answers with bytes (an asset bundle, say); a null body is empty.</summary>
+    public LocalServer(Func<Request, (int status, byte[] body)> handler)
     {
         this.handler = handler;
         for (int attempt = 0; ; attempt++)
@@ -86,10 +90,9 @@ public sealed class LocalServer : IDisposable
             foreach (string k in ctx.Request.Headers.AllKeys) req.Headers[k] = ctx.Request.Headers[k];
             lock (Requests) Requests.Add(req);
             var (status, body) = handler(req);
-            var bytes = Encoding.UTF8.GetBytes(body ?? "");
             ctx.Response.StatusCode = status;
             ctx.Response.ContentType = "application/json";
-            ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            if (body != null) ctx.Response.OutputStream.Write(body, 0, body.Length);
             ctx.Response.Close();
         }
     }

@@ -44,7 +44,6 @@ namespace Project.Common
 		// 規約の再送信サーバー設定（AssetBundleInfoList.termReServer）
 		public enum TermReServerType
 		{
-			REServerOFF = 0,
 			REServerON = 1,
 		}
 		#endregion

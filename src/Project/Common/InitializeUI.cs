@@ -7,8 +7,8 @@ namespace Project.Common
     /// </summary>
     public class InitializeUI : MonoBehaviour
     {
-        public const string CANVAS_NAME = "uGuiCanvas";
-        public const string MAIN_NAME = "Main";
+        const string CANVAS_NAME = "uGuiCanvas";
+        const string MAIN_NAME = "Main";
 
         [SerializeField]
         Transform m_main = null;

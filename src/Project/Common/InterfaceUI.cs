@@ -68,7 +68,7 @@ namespace Project.Common
     /// </summary>
     public static class InterfaceUI
     {
-        public const string FONT_PATH = "Font/FOT-UDKakugo/FOT-UDKakugo_SmallPr6-R";
+        const string FONT_PATH = "Font/FOT-UDKakugo/FOT-UDKakugo_SmallPr6-R";
 
         /// <summary>
         /// 空の UI オブジェクトを親の中央に作る

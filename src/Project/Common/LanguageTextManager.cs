@@ -1,27 +1,15 @@
 namespace Project.Common
 {
     /// <summary>
-    /// 現在の言語設定で MultilingualString の文字列を引く
+    /// 現在の言語設定で MultilingualString の文字列を引く（MultilingualString.GetString(type) の窓口）
     /// </summary>
     public class LanguageTextManager
     {
-        static LanguageTextManager instance;
-
-        public static LanguageTextManager Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new LanguageTextManager();
-                }
-                return instance;
-            }
-        }
+        public static LanguageTextManager Instance { get; } = new LanguageTextManager();
 
         public string GetString(MultilingualString.StringType type)
         {
-            return MultilingualString.GetString(PlayData.Instance.Language, type);
+            return MultilingualString.GetString(type);
         }
     }
 }

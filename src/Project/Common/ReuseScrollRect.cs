@@ -9,16 +9,15 @@ namespace Project.Common
     /// </summary>
     public class ReuseScrollRect : MonoBehaviour
     {
+        /// <summary>並べる向き（呼び出し側は縦だけ）</summary>
         public enum Direction
         {
             Vertical,
-            Horizontal,
         }
 
         public ScrollRectEx isScrollRectEx;
 
         private GameObject m_itemPrefab;
-        private Direction m_direction;
         private int m_instantiatedItemCount = 10;
         private float m_itemSize;
         private int m_topIndex = -1;
@@ -32,9 +31,7 @@ namespace Project.Common
         {
             isScrollRectEx = scrollRect;
             m_itemPrefab = itemPrefab;
-            m_direction = direction;
-            Vector2 size = itemPrefab.GetComponent<RectTransform>().sizeDelta;
-            m_itemSize = direction == Direction.Vertical ? size.y : size.x;
+            m_itemSize = itemPrefab.GetComponent<RectTransform>().sizeDelta.y;
             scrollRect.onValueChanged.AddListener(pos => UpdateItems(false));
         }
 
@@ -73,16 +70,7 @@ namespace Project.Common
                 m_items.Add(obj.GetComponent<RectTransform>());
             }
 
-            Vector2 contentSize = content.sizeDelta;
-            if (m_direction == Direction.Vertical)
-            {
-                contentSize.y = m_itemSize * m_itemDatas.Count;
-            }
-            else
-            {
-                contentSize.x = m_itemSize * m_itemDatas.Count;
-            }
-            content.sizeDelta = contentSize;
+            content.sizeDelta = new Vector2(content.sizeDelta.x, m_itemSize * m_itemDatas.Count);
             UpdateItems(true);
         }
 
@@ -92,16 +80,7 @@ namespace Project.Common
         public void MovePositionAt(int index)
         {
             RectTransform content = isScrollRectEx.content;
-            Vector2 pos = content.anchoredPosition;
-            if (m_direction == Direction.Vertical)
-            {
-                pos.y = index * m_itemSize;
-            }
-            else
-            {
-                pos.x = -index * m_itemSize;
-            }
-            content.anchoredPosition = pos;
+            content.anchoredPosition = new Vector2(content.anchoredPosition.x, index * m_itemSize);
             UpdateItems(false);
         }
 
@@ -114,9 +93,7 @@ namespace Project.Common
             {
                 return;
             }
-            Vector2 contentPos = isScrollRectEx.content.anchoredPosition;
-            float offset = m_direction == Direction.Vertical ? contentPos.y : -contentPos.x;
-            int top = Mathf.Max(0, Mathf.FloorToInt(offset / m_itemSize));
+            int top = Mathf.Max(0, Mathf.FloorToInt(isScrollRectEx.content.anchoredPosition.y / m_itemSize));
             if (!force && top == m_topIndex)
             {
                 return;
@@ -127,9 +104,7 @@ namespace Project.Common
             {
                 int dataIndex = top + i;
                 RectTransform item = m_items[i];
-                item.anchoredPosition = m_direction == Direction.Vertical
-                    ? new Vector2(item.anchoredPosition.x, -dataIndex * m_itemSize)
-                    : new Vector2(dataIndex * m_itemSize, item.anchoredPosition.y);
+                item.anchoredPosition = new Vector2(item.anchoredPosition.x, -dataIndex * m_itemSize);
 
                 IScrollItem scrollItem = item.GetComponent<IScrollItem>();
                 if (dataIndex < m_itemDatas.Count)

@@ -78,11 +78,6 @@ namespace Project.Common
             m_mic.View.StartAnimGoStop(((int)status).ToString("00"));
         }
 
-        public MicStatus GetMicStatus()
-        {
-            return m_micStatus;
-        }
-
         /// <summary>
         /// 待機中の表示（自動認識かプッシュトーク）
         /// </summary>

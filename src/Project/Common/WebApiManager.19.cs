@@ -149,7 +149,6 @@ namespace Project.Common
         public struct ERROR
         {
             public const int IS_OK = (int)ResponseCode.SUCCESSFUL;
-            public int code;
         }
 
         //  サーバエラー情報格納クラス
@@ -166,8 +165,8 @@ namespace Project.Common
             //  失敗したAPIのURLと通信情報（通信エラー時）
             public string failureApi { get; set; }
             public ApiConnection apiConnection { get; set; }
-            //  エラーコード（数値）とメッセージ
-            public ERROR responseCode { get { int code; return new ERROR { code = int.TryParse(errorCode, out code) ? code : (int)errorResponseCode }; } }
+            //  結果コード（呼び出し側は受け取るだけで中を見ない）とメッセージ
+            public ERROR responseCode { get { return new ERROR(); } }
             public string responseMessage { get { return errorMessage; } }
             public string debugMessage { get { return ToString(); } }
 

@@ -11,10 +11,7 @@ namespace Project.Home
             /// Label row marking the start of a letter.
             /// </summary>
             lavel = 0,
-            NormalOff,
-            NormalOn,
             SayItOff,
-            SayItOn,
         }
 
         public Status isStatus;

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -141,7 +140,7 @@ namespace ToolSystem.Gfx
     {
         GameObject m_current;
 
-        /// <summary>True from Initialize until the new layout is shown.</summary>
+        /// <summary>True from Initialize until the new layout is shown (still true after a load that failed).</summary>
         public bool IsBusy { get; private set; }
 
         public void Initialize(GameObject prefab, TexUVFilePack[] packs)
@@ -149,13 +148,8 @@ namespace ToolSystem.Gfx
             if (m_current != null) Destroy(m_current);
             m_current = Instantiate(prefab, transform, false);
             IsBusy = true;
-            StartCoroutine(Load(m_current.GetComponent<LayoutUGUIRuntime>(), packs));
-        }
-
-        IEnumerator Load(LayoutUGUIRuntime runtime, TexUVFilePack[] packs)
-        {
+            var runtime = m_current.GetComponent<LayoutUGUIRuntime>();
             runtime.Initialize(packs.Select(p => p.CreateUvManager()).ToArray());
-            if (!runtime.IsReady) yield return null;
             runtime.PasteTexture(runtime.CollectUseTextureSet(packs));
             runtime.IsUpdate = true;
             IsBusy = false;

@@ -11,8 +11,8 @@ namespace ToolSystem.Gfx
     public class LayoutUGUIScrollSupport : MonoBehaviour
     {
         bool m_adding;
+        float m_contentWidth;
 
-        public float ContentWidth { get; set; }
         public float ContentHeight { get; set; }
 
         public ScrollRect ScrollRect
@@ -34,14 +34,14 @@ namespace ToolSystem.Gfx
         {
             Place(view, new Vector2(0f, -ContentHeight));
             ContentHeight += height;
-            ContentWidth = Mathf.Max(ContentWidth, width);
+            m_contentWidth = Mathf.Max(m_contentWidth, width);
             if (!m_adding) EndAddView();
         }
 
         public void AddViewH(GameObject view, float width, float height)
         {
-            Place(view, new Vector2(ContentWidth, 0f));
-            ContentWidth += width;
+            Place(view, new Vector2(m_contentWidth, 0f));
+            m_contentWidth += width;
             ContentHeight = Mathf.Max(ContentHeight, height);
             if (!m_adding) EndAddView();
         }
@@ -49,7 +49,7 @@ namespace ToolSystem.Gfx
         public void EndAddView()
         {
             m_adding = false;
-            ScrollContent.sizeDelta = new Vector2(ContentWidth, ContentHeight);
+            ScrollContent.sizeDelta = new Vector2(m_contentWidth, ContentHeight);
         }
 
         void Place(GameObject view, Vector2 position)

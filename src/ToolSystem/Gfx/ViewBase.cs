@@ -14,7 +14,6 @@ namespace ToolSystem.Gfx
     {
         readonly UguiInfoComponent m_info;
         bool m_enabled = true;
-        Color? m_color;
 
         internal ViewBase(UguiInfoComponent info)
         {
@@ -52,23 +51,16 @@ namespace ToolSystem.Gfx
             get { return Children()[index]; }
         }
 
-        /// <summary>A sub-view by ID, or null.</summary>
-        public ViewBase this[string id]
-        {
-            get { return Children().Find(v => v.ID == id); }
-        }
-
         /// <summary>The colour of the view's graphics.</summary>
         public Color Col
         {
             get
             {
                 var g = m_info.GetComponent<Graphic>();
-                return m_color ?? (g != null ? g.color : Color.white);
+                return g != null ? g.color : Color.white;
             }
             set
             {
-                m_color = value;
                 foreach (var g in m_info.GetComponents<Graphic>()) g.color = value;
             }
         }
@@ -227,7 +219,6 @@ namespace ToolSystem.Gfx
         public void StartAllAnimGoStop(string label) { foreach (var v in All()) v.StartAnimGoStop(label); }
         public void StartAllAnimGoStop(string fromLabel, string toLabel) { foreach (var v in All()) v.StartAnimGoStop(fromLabel, toLabel); }
         public void StartAllAnimGoStopFrame(int startFrame, int endFrame) { foreach (var v in All()) v.StartAnimGoStopFrame(startFrame, endFrame); }
-        public void StartAllAnimLoop(string label) { foreach (var v in All()) v.StartAnimLoop(label); }
         public void StartAllAnimLoop(string fromLabel, string toLabel) { foreach (var v in All()) v.StartAnimLoop(fromLabel, toLabel); }
         public void StartAllAnimLoopFrame(int startFrame, int endFrame) { foreach (var v in All()) v.StartAnimLoopFrame(startFrame, endFrame); }
         public void StopAllAnim() { foreach (var v in All()) v.StopAnim(); }
@@ -287,7 +278,7 @@ namespace ToolSystem.Gfx
         public float CenterX { get { return m_centerX; } set { m_centerX = value; Apply(); } }
         public float CenterY { get { return m_centerY; } set { m_centerY = value; Apply(); } }
 
-        public float ScaleX
+        internal float ScaleX
         {
             get { return m_rect.localScale.x; }
             set { m_rect.localScale = new Vector3(value, m_rect.localScale.y, m_rect.localScale.z); Apply(); }

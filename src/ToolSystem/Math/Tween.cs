@@ -14,7 +14,7 @@ namespace ToolSystem.Math
             EaseInOutSine,
         }
 
-        public static float Ease(EasingFunc func, float t)
+        static float Ease(EasingFunc func, float t)
         {
             switch (func)
             {

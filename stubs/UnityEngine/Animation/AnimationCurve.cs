@@ -11,10 +11,10 @@ namespace UnityEngine
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
         }
-        public float time { get; set; }
-        public float value { get; set; }
-        public float inTangent { get; set; }
-        public float outTangent { get; set; }
+        internal float time { get; }
+        internal float value { get; }
+        internal float inTangent { get; }
+        internal float outTangent { get; }
     }
 
     [Serializable]

@@ -12,7 +12,6 @@ namespace UnityEngine
         public class State { public string name; public float length = 1f; public bool loop; }
 
         [SerializeField] List<State> m_States = new List<State>();
-        readonly HashSet<string> triggers = new HashSet<string>();
         string current = "", pending;
         float start, played, advanced;   // state start (Time.time), Play's time, time added by Update(dt)
         int playFrame;
@@ -38,7 +37,8 @@ namespace UnityEngine
             Play(name, layer, normalizedTime);
         }
 
-        public void SetTrigger(string name) => triggers.Add(name);
+        /// <summary>No controller, so no transition waits for a trigger: it changes nothing.</summary>
+        public void SetTrigger(string name) { }
 
         /// <summary>Evaluates now: a pending Play takes effect and the state advances by deltaTime.</summary>
         public void Update(float deltaTime)
@@ -60,7 +60,7 @@ namespace UnityEngine
         {
             Settle();
             var s = Find(current);
-            return new[] { new AnimatorClipInfo(new AnimationClip(current, s.length, s.loop)) };
+            return new[] { new AnimatorClipInfo(new AnimationClip(current, s.loop)) };
         }
 
         void Settle()
@@ -100,9 +100,7 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        AnimationClip() { }
-        internal AnimationClip(string name, float length, bool loop) { this.name = name; this.length = length; isLooping = loop; }
-        public float length { get; }
+        internal AnimationClip(string name, bool loop) { this.name = name; isLooping = loop; }
         public bool isLooping { get; }
     }
 

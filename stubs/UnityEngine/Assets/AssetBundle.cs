@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Text.Json;
 using UnityEngine.U2D;
 
 namespace UnityEngine
@@ -59,7 +58,7 @@ namespace UnityEngine
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
 
-        public Object LoadAsset(string name, Type type) =>
+        Object LoadAsset(string name, Type type) =>
             Candidates(name).Select(path => Load(path, type)).FirstOrDefault(a => a != null);
 
         public Object[] LoadAllAssets() => entries.Keys.Select(p => Load(p, typeof(Object))).Where(a => a != null).ToArray();
@@ -101,7 +100,7 @@ namespace UnityEngine
         {
             byte[] data = entries[path];
             string name = Path.GetFileNameWithoutExtension(path);
-            if (made == typeof(GameObject)) return View(System.Text.Encoding.UTF8.GetString(data), path);
+            if (made == typeof(GameObject)) return StubHost.Views.BuildView(StubHost.Views.Parse(System.Text.Encoding.UTF8.GetString(data)), path);
             if (made == typeof(AudioClip)) return AudioData.Decode(data, name);
             if (made == typeof(SpriteAtlas))
             {
@@ -117,12 +116,6 @@ namespace UnityEngine
             var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             sprite.name = name;
             return sprite;
-        }
-
-        static GameObject View(string json, string path)
-        {
-            var doc = JsonDocument.Parse(json, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true });
-            return StubHost.Views.BuildView(doc.RootElement, path);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
 
-        public static object FromJson(string json, Type type)
+        static object FromJson(string json, Type type)
         {
             if (string.IsNullOrEmpty(json)) return null;
             if (type.IsAbstract || typeof(Object).IsAssignableFrom(type))
@@ -37,7 +37,7 @@ namespace UnityEngine
             try { token = JToken.Parse(json); }
             catch (JsonReaderException e) { throw new ArgumentException("JSON parse error: " + e.Message); }
             if (!(token is JObject o)) throw new ArgumentException("JSON must represent an object type.");
-            object obj = Create(type);
+            object obj = StubHost.Views.New(type);
             Populate(obj, o);
             return obj;
         }
@@ -64,11 +64,6 @@ namespace UnityEngine
         static Type ElementType(Type t) =>
             t.IsArray && t.GetArrayRank() == 1 ? t.GetElementType()
             : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
-
-        static object Create(Type t) =>
-            t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true)
-                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 
         static void WriteObject(JsonWriter w, object o, int depth)
         {
@@ -97,7 +92,7 @@ namespace UnityEngine
                 w.WriteEndArray();
             }
             else if (depth > MaxDepth) { w.WriteStartObject(); w.WriteEndObject(); }
-            else WriteObject(w, v ?? Create(t), depth);   // a null class is written with its defaults, as Unity does
+            else WriteObject(w, v ?? StubHost.Views.New(t), depth);   // a null class is written with its defaults, as Unity does
         }
 
         static void Populate(object obj, JObject j)
@@ -117,7 +112,7 @@ namespace UnityEngine
                     case JTokenType.Null: return current;
                     case JTokenType.Object:
                         if (e != null || t.IsPrimitive || t.IsEnum || t == typeof(string)) return current;
-                        object inst = current ?? Create(t);
+                        object inst = current ?? StubHost.Views.New(t);
                         Populate(inst, (JObject)v);
                         return inst;
                     case JTokenType.Array:

@@ -9,7 +9,7 @@ namespace UnityEngine
         OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17, WSAPlayerX64 = 19
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -26,13 +26,12 @@ namespace UnityEngine
         /// <summary>Handlers may refuse the quit by returning false.</summary>
         public static event Func<bool> wantsToQuit;
 
-        public static void Quit() => Quit(0);
-        public static void Quit(int exitCode)
+        public static void Quit()
         {
             if (wantsToQuit != null)
                 foreach (Func<bool> f in wantsToQuit.GetInvocationList())
                     if (!f()) return;
-            Engine.RequestQuit(exitCode);
+            Engine.RequestQuit();
         }
 
         /// <summary>A desktop player asks nobody: access is granted at once.</summary>

@@ -12,11 +12,10 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() => Engine.ActiveScene;
-        /// <summary>The scene replaces the current one at the end of the frame.</summary>
-        public static void LoadScene(string sceneName) => Engine.QueueScene(sceneName, null);
+        /// <summary>The scene replaces the current one at the end of the frame (while allowSceneActivation).</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            var op = new AsyncOperation { progress = 0.9f };
+            var op = new AsyncOperation();
             Engine.QueueScene(sceneName, op);
             return op;
         }

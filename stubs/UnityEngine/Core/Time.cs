@@ -4,11 +4,11 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
+        internal static float unscaledTime { get; set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
+        internal static float unscaledDeltaTime { get; set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
+        internal static float timeScale { get; set; } = 1f;
+        internal static int frameCount { get; set; }
     }
 }

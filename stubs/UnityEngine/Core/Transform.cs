@@ -30,7 +30,7 @@ namespace UnityEngine
             get => parentValue == null ? m_LocalRotation : parentValue.rotation * m_LocalRotation;
             set => m_LocalRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value;
         }
-        public Vector3 lossyScale => parentValue == null ? m_LocalScale : Vector3.Scale(parentValue.lossyScale, m_LocalScale);
+        internal Vector3 lossyScale => parentValue == null ? m_LocalScale : Vector3.Scale(parentValue.lossyScale, m_LocalScale);
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
@@ -80,7 +80,7 @@ namespace UnityEngine
     /// <summary>The anchored position is what is kept; localPosition follows from the parent's rect.</summary>
     public sealed class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
+        internal enum Axis { Horizontal, Vertical }
 
         [SerializeField] internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         [SerializeField] internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
@@ -114,7 +114,7 @@ namespace UnityEngine
             get
             {
                 Vector2 size = Vector2.Scale(ParentSize, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
-                return new Rect(-Vector2.Scale(m_Pivot, size), size);
+                return new Rect(Vector2.zero - Vector2.Scale(m_Pivot, size), size);
             }
         }
         public Vector2 offsetMin
@@ -127,7 +127,7 @@ namespace UnityEngine
             get => m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
             set { Vector2 d = value - offsetMax; m_SizeDelta += d; m_AnchoredPosition += Vector2.Scale(d, m_Pivot); }
         }
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        internal void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             int i = (int)axis;
             Vector2 s = m_SizeDelta;
@@ -149,9 +149,8 @@ namespace UnityEngine
         }
     }
 
-    public class UnityException : Exception
+    class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 }

@@ -49,9 +49,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
         /// <summary>Marks the operation done.</summary>
-        internal void Complete() { isDone = true; progress = 1f; }
+        internal void Complete() => isDone = true;
     }
 }

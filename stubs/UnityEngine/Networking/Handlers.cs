@@ -1,17 +1,15 @@
 // Stand-in for UnityEngine.Networking's download and upload handlers: the body is kept as bytes; the audio handler decodes it into a clip.
-using System;
 using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         byte[] body;
         public byte[] data => body;
         public string text => body == null ? "" : Encoding.UTF8.GetString(body);
         internal void Receive(byte[] bytes) { body = bytes; Complete(); }
         private protected virtual void Complete() { }
-        public void Dispose() { }
     }
 
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
@@ -30,11 +28,10 @@ namespace UnityEngine.Networking
         public static AudioClip GetContent(UnityWebRequest www) => ((DownloadHandlerAudioClip)www.downloadHandler).clip;
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
-        public byte[] data { get; private protected set; }
-        public string contentType { get; set; }
-        public void Dispose() { }
+        internal byte[] data;
+        internal string contentType;
     }
 
     public sealed class UploadHandlerRaw : UploadHandler

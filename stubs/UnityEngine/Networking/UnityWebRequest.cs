@@ -13,7 +13,7 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, ProtocolError }
 
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
@@ -23,7 +23,7 @@ namespace UnityEngine.Networking
         volatile bool aborted;
 
         public string url { get; set; }
-        readonly string method = "GET";
+        internal string method = "GET";   // set by the BestHTTP stand-in
         /// <summary>Seconds; 0 waits for ever.</summary>
         public int timeout { get; set; }
         public UploadHandler uploadHandler { get; set; }
@@ -77,8 +77,6 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             if (operation != null && !isDone) Abort();
-            uploadHandler?.Dispose();
-            downloadHandler?.Dispose();
         }
 
         /// <summary>The response's headers, or null before a response came.</summary>
@@ -162,6 +160,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
-        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequest webRequest { get; }
     }
 }

@@ -75,9 +75,9 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Hits the graphics below it whose rect holds the point: raycast targets, not under a group that lets rays through.</summary>
-    public class GraphicRaycaster : BaseRaycaster
+    public class GraphicRaycaster : UIBehaviour
     {
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        internal void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var graphics = GetComponentsInChildren<Graphic>();
             for (int i = 0; i < graphics.Length; i++)
@@ -86,7 +86,7 @@ namespace UnityEngine.UI
                 if (!g.IsActive() || !g.raycastTarget || !BlocksRaycasts(g.transform)) continue;
                 RectTransformUtility.ScreenPointToLocalPointInRectangle(g.rectTransform, eventData.position, null, out Vector2 local);
                 if (g.rectTransform.rect.Contains(local))
-                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, module = this, depth = i });
+                    resultAppendList.Add(new RaycastResult { gameObject = g.gameObject, depth = i });
             }
         }
 

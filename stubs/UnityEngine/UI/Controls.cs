@@ -42,7 +42,6 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] string m_Text;
-            public OptionData() { }
             public OptionData(string text) { m_Text = text; }
             public string text { get => m_Text; set => m_Text = value; }
         }
@@ -88,7 +87,7 @@ namespace UnityEngine.UI
     /// <summary>No keyboard: nothing takes focus and no editing ends; setting text is the way in.</summary>
     public class InputField : Selectable
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard }
 
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }

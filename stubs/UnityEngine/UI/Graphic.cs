@@ -16,7 +16,6 @@ namespace UnityEngine.UI
         public Vector4 raycastPadding { get => m_RaycastPadding; set => m_RaycastPadding = value; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
         public RectTransform rectTransform => transform as RectTransform;
-        public virtual void SetNativeSize() { }
 
         /// <summary>The renderer that holds the faded alpha; added with the first use, as Unity requires one beside a graphic.</summary>
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>();
@@ -42,13 +41,6 @@ namespace UnityEngine.UI
                 yield return null;
             }
         }
-
-        /// <summary>Sets the rect to a size in pixels, anchors together, as SetNativeSize does in Unity.</summary>
-        protected void SetSize(Vector2 size)
-        {
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = size;
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -59,29 +51,13 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum Type { Simple, Sliced, Tiled }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type;
-        [SerializeField] bool m_PreserveAspect;
-        [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
-        [SerializeField] float m_FillAmount = 1f;
-        [SerializeField] bool m_FillClockwise = true;
-        [SerializeField] int m_FillOrigin;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Type type { get => m_Type; set => m_Type = value; }
-        public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
-        public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
-        public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
-        public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
-
-        public override void SetNativeSize()
-        {
-            if (m_Sprite != null) SetSize(m_Sprite.rect.size);
-        }
     }
 
     public class RawImage : MaskableGraphic
@@ -92,9 +68,12 @@ namespace UnityEngine.UI
         public Texture texture { get => m_Texture; set => m_Texture = value; }
         public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
 
-        public override void SetNativeSize()
+        /// <summary>Sets the rect to the shown part of the texture in pixels, anchors together, as in Unity.</summary>
+        public void SetNativeSize()
         {
-            if (m_Texture != null) SetSize(new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height));
+            if (m_Texture == null) return;
+            rectTransform.anchorMax = rectTransform.anchorMin;
+            rectTransform.sizeDelta = new Vector2(m_Texture.width * m_UVRect.width, m_Texture.height * m_UVRect.height);
         }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
     public class RectOffset
     {
         [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
-        public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
         public int left { get => m_Left; set => m_Left = value; }
         public int right { get => m_Right; set => m_Right = value; }
@@ -24,7 +23,7 @@ namespace UnityEngine.UI
     /// <summary>Children are not moved (nothing is drawn); a group only reports the size its children need.</summary>
     public abstract class LayoutGroup : UIBehaviour
     {
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
+        [SerializeField] protected RectOffset m_Padding = new RectOffset(0, 0, 0, 0);
         [SerializeField] protected TextAnchor m_ChildAlignment;
 
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
@@ -37,9 +36,7 @@ namespace UnityEngine.UI
         internal abstract float Preferred(int axis);
         protected float Padding(int axis) => axis == 0 ? m_Padding.left + m_Padding.right : m_Padding.top + m_Padding.bottom;
         protected RectTransform[] Children() =>
-            transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy)
-                .Select(t => (RectTransform)t)
-                .Where(t => !t.GetComponents<LayoutElement>().Any(e => e.enabled && e.ignoreLayout)).ToArray();
+            transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t => (RectTransform)t).ToArray();
     }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -78,9 +75,9 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-        public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Corner { UpperLeft }
+        public enum Axis { Horizontal }
+        public enum Constraint { Flexible, FixedColumnCount }
 
         [SerializeField] Corner m_StartCorner;
         [SerializeField] Axis m_StartAxis;
@@ -96,25 +93,22 @@ namespace UnityEngine.UI
         public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
         public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Math.Max(1, value); }
 
-        /// <summary>Cells in the fixed number of columns (rows); a flexible grid counts as one row (column).</summary>
+        /// <summary>Cells in the fixed number of columns; a flexible grid counts as one row.</summary>
         internal override float Preferred(int axis)
         {
             int n = Children().Length;
-            int fixedAxis = m_Constraint == Constraint.FixedRowCount ? 1 : 0;
             int along = m_Constraint == Constraint.Flexible ? (axis == 0 ? n : Math.Min(n, 1))
-                : axis == fixedAxis ? Math.Min(n, m_ConstraintCount) : (n + m_ConstraintCount - 1) / m_ConstraintCount;
+                : axis == 0 ? Math.Min(n, m_ConstraintCount) : (n + m_ConstraintCount - 1) / m_ConstraintCount;
             return along * m_CellSize[axis] + Math.Max(0, along - 1) * m_Spacing[axis] + Padding(axis);
         }
     }
 
     public class LayoutElement : UIBehaviour
     {
-        [SerializeField] bool m_IgnoreLayout;
         [SerializeField] float m_MinHeight = -1f;
         [SerializeField] float m_PreferredWidth = -1f;
         [SerializeField] float m_PreferredHeight = -1f;
 
-        public bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
         public float minHeight { get => m_MinHeight; set => m_MinHeight = value; }
         public float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
         public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
@@ -140,7 +134,6 @@ namespace UnityEngine.UI
             float size = mode == FitMode.MinSize ? LayoutUtility.GetMinSize(rt, axis) : LayoutUtility.GetPreferredSize(rt, axis);
             rt.SetSizeWithCurrentAnchors((RectTransform.Axis)axis, size);
         }
-        public virtual void SetLayoutHorizontal() => Fit(0);
         public virtual void SetLayoutVertical() => Fit(1);
         internal void FitBoth() { Fit(0); Fit(1); }
         Coroutine fitting;
@@ -174,7 +167,7 @@ namespace UnityEngine.UI
             foreach (var e in rect.GetComponents<LayoutElement>())
             {
                 float v = axis == 0 ? e.preferredWidth : e.preferredHeight;
-                if (e.enabled && !e.ignoreLayout && v >= 0f) return v;
+                if (e.enabled && v >= 0f) return v;
             }
             float size = 0f;
             foreach (var t in rect.GetComponents<Text>()) if (t.enabled) size = Math.Max(size, axis == 0 ? t.preferredWidth : t.preferredHeight);
@@ -185,7 +178,7 @@ namespace UnityEngine.UI
         internal static float GetMinSize(RectTransform rect, int axis)
         {
             foreach (var e in rect.GetComponents<LayoutElement>())
-                if (e.enabled && !e.ignoreLayout && axis == 1 && e.minHeight >= 0f) return e.minHeight;
+                if (e.enabled && axis == 1 && e.minHeight >= 0f) return e.minHeight;
             return 0f;
         }
 

@@ -9,7 +9,7 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+        public enum Transition { None, ColorTint }
 
         [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] Graphic m_TargetGraphic;
@@ -20,7 +20,7 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         /// <summary>As in Unity: interactable, and no enabled CanvasGroup above forbids interaction.</summary>
-        public virtual bool IsInteractable()
+        internal bool IsInteractable()
         {
             if (!m_Interactable) return false;
             for (Transform t = transform; t != null; t = t.parent)

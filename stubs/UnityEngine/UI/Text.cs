@@ -4,8 +4,9 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    /// <summary>The anchors src uses, with Unity's values.</summary>
+    public enum TextAnchor { UpperLeft, UpperCenter, MiddleLeft = 3, MiddleCenter, MiddleRight }
+    public enum FontStyle { Normal, Bold }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
 }
@@ -22,7 +23,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_LineSpacing = 1f;
         [SerializeField] bool m_RichText = true;
         [SerializeField] bool m_BestFit;
-        [SerializeField] int m_MinSize = 10;
         [SerializeField] int m_MaxSize = 40;
         [SerializeField] HorizontalWrapMode m_HorizontalOverflow;
         [SerializeField] VerticalWrapMode m_VerticalOverflow;
@@ -36,7 +36,6 @@ namespace UnityEngine.UI
         public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
         public bool supportRichText { get => m_RichText; set => m_RichText = value; }
         public bool resizeTextForBestFit { get => m_BestFit; set => m_BestFit = value; }
-        public int resizeTextMinSize { get => m_MinSize; set => m_MinSize = value; }
         public int resizeTextMaxSize { get => m_MaxSize; set => m_MaxSize = value; }
         public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set => m_HorizontalOverflow = value; }
         public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set => m_VerticalOverflow = value; }
