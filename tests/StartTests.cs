@@ -70,6 +70,7 @@ public class StartTests : IDisposable
         });
         // BootStart's BeforeSplashScreen initialiser shrinks the 1920x1080 screen to 96 %; its Start logs the size.
         Assert.Contains("[Log] Screen 1843:1036", log);
+        Assert.Contains("[Player] TitleStart.Start runs", log);
         Assert.DoesNotContain("[Exception]", log);
         Assert.DoesNotContain("[Error]", log);
         Assert.True(covered);

@@ -32,6 +32,7 @@ namespace StubHost
         static string pendingScene;
         static AsyncOperation pendingSceneOp;   // LoadSceneAsync's operation
         internal static Scene ActiveScene;
+        static Component sceneStart;            // the start component of the scene loaded last
         static readonly FrameContext context = new FrameContext();
 
         sealed class Routine
@@ -94,7 +95,11 @@ namespace StubHost
             for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
 
             foreach (var b in behaviours.ToList())
-                if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; CallMessage(b, "Start"); }
+                if (!b.started && b.awoken && b.isActiveAndEnabled) {
+                    b.started = true;
+                    if (b == sceneStart) Debug.Log($"[Player] {b.GetType().Name}.Start runs");
+                    CallMessage(b, "Start");
+                }
             foreach (var b in behaviours.ToList())
                 if (b.started && b.isActiveAndEnabled) CallMessage(b, "Update");
 
@@ -161,7 +166,11 @@ namespace StubHost
 
         // ---- scenes ----
 
-        internal static void QueueScene(string name, AsyncOperation op) { pendingScene = name; pendingSceneOp = op; }
+        internal static void QueueScene(string name, AsyncOperation op)
+        {
+            Debug.Log($"[Player] scene '{name}' requested");
+            pendingScene = name; pendingSceneOp = op;
+        }
 
         static void LoadSceneNow(string name)
         {
@@ -180,7 +189,11 @@ namespace StubHost
             if (typeName == null) { Debug.LogWarning($"Scene '{name}': the game's code has no start component for it; the scene stays empty"); return; }
             Type type = FindType(typeName);
             if (type == null) Debug.LogError($"Scene '{name}': its start component {typeName} is not in the build; the scene stays empty");
-            else root.AddComponent(type);
+            else
+            {
+                Debug.Log($"[Player] scene '{name}' loaded with its start component {type.Name}");
+                sceneStart = root.AddComponent(type);
+            }
         }
 
         /// <summary>A type by full name in any loaded assembly (the game's assembly first).</summary>

@@ -36,7 +36,7 @@ namespace StubHost
             ["Quest"] = "Project.Quest.QuestManager",
             ["SayIt"] = "Project.Training.SayItStart",
             ["SpeachTraining"] = "Project.Training.SpeachTrainingStart",
-            ["SpeachTrainingORG"] = "Project.Training.SpeachTrainingStart",
+            ["SpeachTrainingORG"] = "Project.Training.SpeachTrainingStartORG",
             ["MiniLesson"] = "Project.Training.MiniLessonManager",
             ["RolePlay"] = "Project.Training.RolePlayManager",
             ["SolvitraRolePlay"] = "Project.Training.SolvitraRolePlayManager",
@@ -129,6 +129,7 @@ namespace StubHost
                 .Where(m => m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)));
             foreach (var m in all)
             {
+                Debug.Log($"[Player] {m.DeclaringType.Name}.{m.Name} runs (RuntimeInitializeOnLoadMethod)");
                 try { m.Invoke(null, null); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             }

@@ -42,7 +42,9 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null) go.transform.root.gameObject.keep = true;
+            if (go == null || go.transform.root.gameObject.keep) return;
+            go.transform.root.gameObject.keep = true;
+            Debug.Log($"[Player] {go.transform.root.name} kept across scenes (DontDestroyOnLoad)");
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false);
