@@ -120,8 +120,9 @@ public class OwnTests
         {
             TestHost.Frames(2);
             ResourceAccessor.Clear(TouchToStart.Key);
-            if (next != null) Assert.True(TestHost.Until(() => next(screen), 300));
-            Assert.True(TestHost.Until(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
+            // Julius listens on a worker thread: frames are paced so that it starts within the game's time.
+            if (next != null) Assert.True(SpeechTests.Paced(() => next(screen), 300));
+            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
             return (PlayData.Instance.GameResult.answerList[0][0], PlayData.Instance.GameResult.orgPlayRecord2[0]);
         }
         finally { Settings.JuliusHeard = null; JuliusManager.Instance.Clear(); }

@@ -146,8 +146,8 @@ public class SpeechTests : IDisposable
         var result = julius.GetResult();
         string base64 = null;
         julius.StartCoroutine(result.GetPhoneme(r => base64 = r));
-        // The game gives the writing thread one second; real time passes too.
-        Assert.True(Paced(() => base64 != null, 120));
+        // The game gives the writing thread one second of its time: these frames pass in real time.
+        Assert.True(TestHost.Until(() => { System.Threading.Thread.Sleep(17); return base64 != null; }, 120));
 
         byte[] file = Convert.FromBase64String(base64);
         int samples = result.isSamples.Count;
