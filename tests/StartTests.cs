@@ -121,6 +121,25 @@ public class StartTests : IDisposable
         Assert.Null(GameObject.Find(loading));
     }
 
+    [Theory]
+    [InlineData(SceneChanger.TransType.SolvitraTalkStart, "SolvitraTalkStart")]
+    [InlineData(SceneChanger.TransType.SolvitraTalkEnd, "SolvitraTalkEnd")]
+    public void TheTalkTransitionsCoverTheSceneChangeWithTheirViews(SceneChanger.TransType type, string canvas)
+    {
+        bool covered = false;
+        TestHost.Log(() =>
+        {
+            Player.Start("Title"); TitleSceneStands();
+            WaitTitle();
+            SceneChanger.LoadScene(SceneChanger.Scene.Download, type);
+            covered = TestHost.Until(() => GameObject.Find($"_SceneController/{canvas}/root_loading_trans_{canvas}(Clone)/fade") != null, 5);
+            TestHost.Until(() => Settled("Download"), 300);
+        });
+        Assert.True(covered);
+        Assert.Equal("Download", SceneManager.GetActiveScene().name);
+        Assert.Null(GameObject.Find(canvas));   // destroyed after its closing animation
+    }
+
     [Fact]
     public void TitleShowsTheAccountSavedInAnEarlierRun()
     {
