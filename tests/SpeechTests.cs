@@ -74,7 +74,7 @@ public class SpeechTests : IDisposable
     }
 
     /// <summary>Frames until the condition holds, each given a little real time: the engine listens on the game's worker thread.</summary>
-    internal static bool Paced(Func<bool> done, int frames = 600) => TestHost.Until(() => { System.Threading.Thread.Sleep(1); return done(); }, frames);
+    internal static bool Paced(Func<bool> done, int frames = 600, int sleepMs = 1) => TestHost.Until(() => { System.Threading.Thread.Sleep(sleepMs); return done(); }, frames);
 
     static void Finish(JuliusManager julius)
     {
@@ -147,7 +147,7 @@ public class SpeechTests : IDisposable
         string base64 = null;
         julius.StartCoroutine(result.GetPhoneme(r => base64 = r));
         // The game gives the writing thread one second of its time: these frames pass in real time.
-        Assert.True(TestHost.Until(() => { System.Threading.Thread.Sleep(17); return base64 != null; }, 120));
+        Assert.True(Paced(() => base64 != null, 120, 17));
 
         byte[] file = Convert.FromBase64String(base64);
         int samples = result.isSamples.Count;

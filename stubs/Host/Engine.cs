@@ -95,7 +95,8 @@ namespace StubHost
             for (int n = posted.Count; n > 0 && posted.TryDequeue(out var a); n--) Guard(a);
 
             foreach (var b in behaviours.ToList())
-                if (!b.started && b.awoken && b.isActiveAndEnabled) {
+                if (!b.started && b.awoken && b.isActiveAndEnabled)
+                {
                     b.started = true;
                     if (b == sceneStart) Debug.Log($"[Player] {b.GetType().Name}.Start runs");
                     CallMessage(b, "Start");
