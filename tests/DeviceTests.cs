@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Collections.Generic;
 using Live2D.Cubism.Framework;
 using Live2D.Cubism.Framework.MouthMovement;
@@ -14,6 +13,7 @@ using StubHost;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 /// <summary>The camera's code reader, the hand-written word check and the Live2D model's face, through the game's controllers.</summary>
 public class DeviceTests : IDisposable
@@ -21,10 +21,6 @@ public class DeviceTests : IDisposable
     public DeviceTests() => TestHost.Start();
 
     public void Dispose() => Settings.WebCamImage = null;
-
-    /// <summary>Sets a serialized field as a view does.</summary>
-    static void Set(object component, string field, object value) =>
-        component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(component, value);
 
     static T Child<T>(GameObject parent, string name) where T : Component
     {

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
-using System.Reflection;
 using System.Text;
+using System.Reflection;
 using Project.Common;
 using Project.Training;
 using StubHost;
@@ -11,43 +10,16 @@ using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 /// <summary>The jobs of the game's own classes that issue 7 filled: Say It, the lightning game, result comments, input and list helpers.</summary>
 public class OwnTests
 {
-    /// <summary>Sets a serialized field as a view would.</summary>
-    static T Set<T>(T obj, string field, object value)
-    {
-        for (var t = obj.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) { f.SetValue(obj, value); return obj; }
-        }
-        throw new MissingFieldException(obj.GetType().Name, field);
-    }
-
     static T Child<T>(GameObject parent, string name) where T : Component
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
         return go.AddComponent<T>();
-    }
-
-    /// <summary>A downloaded asset bundle in the game's cache (the list download that marks the bundles ready is another job).</summary>
-    static void Bundle(string name, params (string path, string text)[] files)
-    {
-        var manager = AssetBundleManager.Instance;
-        manager.isStatus = AssetBundleManager.Status.Success;
-        manager.isAssetBundleInfoList ??= new AssetBundleInfoList();
-        manager.UnloadAssetBundle(name, false);
-        var data = new MemoryStream();
-        using (var zip = new ZipArchive(data, ZipArchiveMode.Create, true))
-            foreach (var (path, text) in files)
-                using (var w = new StreamWriter(zip.CreateEntry(path).Open())) w.Write(text);
-        Directory.CreateDirectory(FileUtil.GetCachePath());
-        // the cache file is the bundle behind its hash
-        var hash = new Hash128().ToString();
-        File.WriteAllBytes(AssetBundleCacheManager.GetPath(name + "_" + hash), [.. Encoding.UTF8.GetBytes(hash), .. data.ToArray()]);
     }
 
     /// <summary>The common text bundle: no Live2D characters, an empty font table.</summary>

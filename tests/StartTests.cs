@@ -5,6 +5,7 @@ using StubHost;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>The program's start: Boot, the scene change with its transition, Title's first screen.</summary>
@@ -25,25 +26,8 @@ public class StartTests : IDisposable
         Settings.DataPath = dataPath;
     }
 
-    static bool Settled(string scene) => SceneManager.GetActiveScene().name == scene && !SceneController.Instance.isChangeScene;
-
-    /// <summary>Engine scenes are not written: once Title is loaded, and before its Start runs, the test sets up what
-    /// the Title scene holds (the canvas with its scaler and Main, and the title prefab that TitleStart creates).</summary>
-    static Project.Title.TitleStart titleSceneSetUp;
-
-    static bool TitleSceneStands()
-    {
-        var start = SceneManager.GetActiveScene().name == "Title" ? Object.FindObjectOfType<Project.Title.TitleStart>() : null;
-        if (start == null || start == titleSceneSetUp) return start != null;
-        titleSceneSetUp = start;
-        var canvas = new GameObject("uGuiCanvas");
-        canvas.AddComponent<Canvas>();
-        canvas.AddComponent<UnityEngine.UI.CanvasScaler>().referenceResolution = new Vector2(1920, 1080);
-        new GameObject("Main").transform.SetParent(canvas.transform, false);
-        typeof(Project.Title.TitleStart).GetField("m_solvitraTitlePrefab", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-            .SetValue(start, Resources.Load<GameObject>("Prefabs/Title/SolvitraTitle"));
-        return true;
-    }
+    /// <summary>Title's scene file holds the title prefab that TitleStart creates.</summary>
+    static bool TitleSceneStands() => Stands<Project.Title.TitleStart>(start => Set(start, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
 
     /// <summary>Runs frames until Title stands with its title screen.</summary>
     static Solvitra_TitleButtonController WaitTitle()

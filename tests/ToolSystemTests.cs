@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Project.Common;
 using Project.Home;
 using Project.PhonicsGame;
@@ -10,21 +9,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Scenes;
 
 /// <summary>The game's layout framework (src/ToolSystem) as the game's controllers use it; views are built in code.</summary>
 public class ToolSystemTests
 {
-    /// <summary>Sets a serialized field (any visibility, base classes too), as the view loader does.</summary>
-    internal static void Set(object target, string field, object value)
-    {
-        for (var t = target.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
-        }
-        throw new MissingFieldException(target.GetType().Name, field);
-    }
-
     internal static GameObject Node(string name, Transform parent)
     {
         var go = new GameObject(name);
@@ -74,12 +63,6 @@ public class ToolSystemTests
         var number = View<UguiInfoComponent>(name, parent).gameObject.AddComponent<LayoutUGUINumber>();
         var places = Enumerable.Range(0, 3).Select(i => ImageView($"num_{i} (ImageView)", number.transform, digits)).ToArray();
         return (number, places);
-    }
-
-    /// <summary>A tap on the component's object: every click handler on it hears it, as the event system sends it.</summary>
-    internal static void Click(Component c)
-    {
-        foreach (var h in c.GetComponents<Component>().OfType<IPointerClickHandler>()) h.OnPointerClick(new PointerEventData(EventSystem.current));
     }
 
     [Fact]

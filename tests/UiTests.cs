@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using static ToolSystemTests;
+using static Scenes;
 
 /// <summary>The UI stand-in (UnityEngine.UI, EventSystems, Events) as the game's own controllers use it.</summary>
 public class UiTests
