@@ -134,10 +134,11 @@ public class OwnTests
         Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
     }
 
-    /// <summary>A lightning game of four questions (3 s each, two cards) on its screen, general or an organization's.</summary>
+    /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start".</summary>
     static (LocalServer server, Project.LightningGame.LightningGameButtonController game) LightningGame(int id, bool organization)
     {
         TestHost.Start();
+        Player.Start("LightningGame");
         CommonBundle();
         string Row(params string[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
         Bundle(organization ? "org_9_" + id : "lg_" + id, ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"),
@@ -147,28 +148,19 @@ public class OwnTests
                 + Row("3", "りんご", "apple", "", "2", "1", "2", "") + Row("4", "ぶどう", "banana", "", "2", "2", "1", "")));
         var play = PlayData.Instance;
         play.isOrganization = organization;
+        play.PlayGameInfo.isOrgCase = WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING;
         play.isTeachingMaterialsID = 9;
-        play.isConnectionType = WebApiManager.ConnectionType.Development;
         play.PlayGameInfo.smallItem.id = id;
+        play.SelectedCategory = PlayData.Category.MiniGame;
+        play.SelectedMiniGameType = PlayData.MiniGameType.Lightning;
+        play.PlayGameInfo.isLitningLevel = new MiniGameLevelInfo { level = 2 };
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
         play.MiniGameStart.levelMagnification = 100;
-        var server = new LocalServer(req => (500, "")).Map("dev-api.learning-service.example");
-
-        var card = new GameObject("card");
-        card.SetActive(false);
-        card.AddComponent<Button>();
-        Child<Text>(card, "Text");
-        Child<RawImage>(card, "RawImage");
-        card.AddComponent<Project.LightningGame.LightningCarutaData>();
-        var root = new GameObject("lightning");
-        root.SetActive(false);
-        var game = root.AddComponent<Project.LightningGame.LightningGameButtonController>();
-        Set(game, "m_answerCanvas", root.transform);
-        Set(game, "m_carutaPrefab", card);
-        Set(game, "m_questionText", Child<Text>(root, "question"));
-        TouchToStart.Show();
-        root.SetActive(true);
-        TestHost.Frames(2);
-        ResourceAccessor.Clear(TouchToStart.Key);
+        var server = new LocalServer(MiniGameTests.Replies(4, 2)).Map(MiniGameTests.ApiHost);
+        Project.LightningGame.LightningGameButtonController game = null;
+        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { MiniGameTests.LetterBox(); Set(s, "miniGamePrefab", View("Prefabs/LightningGame/miniGamePrefab")); })
+            && (game = UnityEngine.Object.FindObjectOfType<Project.LightningGame.LightningGameButtonController>()) != null));
+        Assert.True(MiniGameTests.TouchToStart());
         return (server, game);
     }
 
@@ -199,6 +191,8 @@ public class OwnTests
             var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path.EndsWith("/api/minigame/end2")).Body);
             Assert.Equal(total, (int)body[4]);
             Assert.Equal("[1,1,0,0] 3000", $"[{body[3][0][0]},{body[3][1][0]},{body[3][2][0]},{body[3][3][0]}] {body[3][3][1]}");
+            // the result shows the total
+            Assert.Equal(total, MiniGameTests.Result<Project.Result.MiniGameLightningResultController>("Result").totalScoreNum.Number);
         }
     }
 
@@ -219,31 +213,22 @@ public class OwnTests
             foreach (var row in Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path.EndsWith("/gameend2")).Body)[4])
                 answers.Add((string)row["answerText"]);
             Assert.Equal(new[] { "banana", "apple", "banana", "ゲームオーバー（未回答）" }, answers);
+            // the organization's result comments on the judgement the server sent (0: not all right)
+            Assert.Equal("その調子です！\nさらなるレベルアップを目指しましょう！",
+                MiniGameTests.Result<Project.Result.GeneralResultControllerORG>("ResultORG").m_commentJp.text);
         }
     }
 
-    /// <summary>The team quest result screen with its parts; the comment it shows for these grades (1 best .. 5, 6 and 7 no grade).</summary>
+    /// <summary>The team quest's result as the Result scene shows it; its comment for these grades (1 best .. 5, 6 and 7 no grade).</summary>
     static string GuildResultComment(int pronunciation, int impression, int fluency, int talk)
     {
         TestHost.Start();
+        Player.Start("Result");
         CommonBundle();
+        PlayData.Instance.isPlayGuildQuest = true;
         PlayData.Instance.GuildQuestEnd = new GuildQuestEnd
         { pronunciationEval = pronunciation, impressionEval = impression, fluencyEval = fluency, talkEval = talk, judgement = 2 };
-        var root = new GameObject("root_guild_result");
-        root.SetActive(false);
-        root.AddComponent<LayoutUGUIRuntime>();
-        var result = root.AddComponent<Project.Result.GuildResultController>();
-        foreach (var f in typeof(Project.Result.GuildResultController).GetFields())
-            if (f.FieldType == typeof(UguiInfoComponent) || f.FieldType == typeof(Text) || f.FieldType == typeof(ImageEx))
-            {
-                var part = new GameObject(f.Name);
-                part.transform.SetParent(root.transform, false);
-                if (f.FieldType == typeof(UguiInfoComponent)) part.AddComponent<LayoutUGUIButton>();
-                f.SetValue(result, part.AddComponent(f.FieldType));
-            }
-        root.SetActive(true);
-        TestHost.Frames(3);
-        return result.m_commentJp.text;
+        return MiniGameTests.Result<Project.Result.GuildResultController>("Result").m_commentJp.text;
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input, Touch and TouchPhase: no mouse button is pressed and no finger touches.
+// Stand-in for UnityEngine.Input, Touch and TouchPhase: no finger touches; the mouse's left button is held only while a test
+// plays a user's drag (StubHost.Mouse.Held).
 using System;
 
 namespace UnityEngine
@@ -17,8 +18,17 @@ namespace UnityEngine
         public static Vector3 mousePosition => default;
         public static int touchCount => 0;
         public static Touch GetTouch(int index) => throw new ArgumentOutOfRangeException(nameof(index));
-        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButton(int button) => button == 0 && StubHost.Mouse.Held;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
+    }
+}
+
+namespace StubHost
+{
+    /// <summary>The mouse: its left button is held while a test drags as a user would (never in a run).</summary>
+    public static class Mouse
+    {
+        public static bool Held;
     }
 }

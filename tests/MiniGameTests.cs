@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Project.Common;
+using StubHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>The five mini-games and the result scenes, each started through its scene's start component with the shipped views.</summary>
+public class MiniGameTests
+{
+    internal const string ApiHost = "api.learning-service.example";
+
+    /// <summary>The server's replies: a mini-game's end with the counts given (general: the unit, questions, right answers, rate,
+    /// times, no grade, no high score...; organization: the unit, counts, times, judgement 0, bronze medal) and an empty success for anything else.</summary>
+    internal static Func<LocalServer.Request, (int, string)> Replies(int questions, int right) => r => r.Path switch
+    {
+        "/api/minigame/end" => (200, "[0,0,null,[],10,0,[],[1,5,5,0,10,100,[0,1,2,3]]]"),
+        "/api/minigame/end2" => (200, $"[0,\"Unit 1\",{questions},{right},50,1500,0,0,1,0,null,[],10,0,[],[1,5,5,0,10,100,[0,1,2,3]]]"),
+        "/api/organization/gameend2" => (200, $"[0,3,\"Unit 1\",{questions},{right},50,1500,0,0,0,3]"),
+        _ => (200, "[0]"),
+    };
+
+    /// <summary>The common text bundle: no Live2D characters, an empty font table.</summary>
+    internal static void CommonBundle() => Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""));
+
+    /// <summary>A lightning (vocabulary) pack of two cards, apple and banana, 3 s a question; each question is its text and its right card (1, 2).</summary>
+    internal static void LightningPack(int id, bool organization, params (string text, int card)[] questions)
+    {
+        string Row(params object[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
+        var rows = string.Concat(questions.Select((q, i) => Row(i + 1, q.text, q.card == 1 ? "apple" : "banana", "", 2, q.card, 3 - q.card, "")));
+        Bundle(organization ? "org_9_" + id : "lg_" + id, ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"),
+            ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
+            ("lightning_touch_para", Row("3", "50", "0", "1")), ("lightning_touch_1", rows));
+    }
+
+    /// <summary>Play data as the lesson list leaves it for a mini-game of the pack: mode, content, the signed-in account.</summary>
+    internal static PlayData Selected(int id, bool organization, PlayData.MiniGameType type, WebApiManager.OrganizationLessonListResponse.ContentCase content)
+    {
+        var play = PlayData.Instance;
+        play.isOrganization = organization;
+        play.isTeachingMaterialsID = 9;
+        play.PlayGameInfo.smallItem.id = id;
+        play.PlayGameInfo.isOrgCase = content;
+        play.SelectedCategory = PlayData.Category.MiniGame;
+        play.SelectedMiniGameType = type;
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
+        play.isOrganizationLessonLists = new WebApiManager.OrganizationLessonListResponse.LessonList
+        { contens = { new WebApiManager.OrganizationLessonListResponse.ContentList { contentID = id, contentCase = (int)content } } };
+        return play;
+    }
+
+    /// <summary>What a game or result scene holds besides the canvas: the letter box under Main (debug builds put their buttons there).</summary>
+    internal static void LetterBox() => new GameObject("LetterBox").transform.SetParent(GameObject.Find("uGuiCanvas/Main").transform, false);
+
+    /// <summary>Taps the "touch to start" screen once it takes a tap; true when it has gone.</summary>
+    internal static bool TouchToStart()
+    {
+        TouchToStartController touch = null;
+        if (!TestHost.Until(() => (touch = Object.FindObjectOfType<TouchToStartController>()) != null && !touch.IsPlaying(), 300)) return false;
+        Click(touch.transform.Find("PanelButton").GetComponent<Button>());
+        return TestHost.Until(() => touch == null, 300);
+    }
+
+    [Fact]
+    public void VocabularyGameOfAnOrganizationsSolvitraLessonJudgesTwoAnswersAndShowsItsResult()
+    {
+        TestHost.Start();
+        Player.Start("LightningGame");
+        CommonBundle();
+        LightningPack(901, true, ("りんご", 1), ("バナナ", 2));
+        Selected(901, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
+        using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
+        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { LetterBox(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
+            && Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>() != null));
+        var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
+        void Tap(string question, string card)
+        {
+            Assert.True(TestHost.Until(() => game.GetQuestionText().text == question && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main));
+            Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
+        }
+        Tap("りんご", "apple");
+        Tap("バナナ", "apple");
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 300));
+        Assert.Equal(new[] { true, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
+        var result = Result<Project.Result.GeneralResultControllerSolvitra>("ResultORG");
+        TestHost.Frames(2);
+        Assert.Equal(("その調子です！\nさらなるレベルアップを目指しましょう！", "1", "2"), (Text(result, "_evaluationText"), Text(result, "_answerText"), Text(result, "_answerTotalText")));
+        // the vocabulary page lists the answers
+        Assert.Equal(new[] { "apple", "banana" }, result.transform.Find("vocabulary/scroll/content").GetComponentsInChildren<VocabularySolvitraResultPanel>(true).Select(p => Text(p, "ans")));
+    }
+
+    /// <summary>Drags the ball into the pipe as a user does: the mouse held over the ball, moved, released over the pipe.</summary>
+    static void Drop(Project.PhonicsGame.AlphabetBallInfo ball, Project.PhonicsGame.AlphabetPipeInfo pipe)
+    {
+        var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        Mouse.Held = true;
+        try
+        {
+            ball.transform.Find("look/normalBall/bg_f_ball1 (ImageView)").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnDrag(pointer);
+            TestHost.Frames(2);
+            pipe.transform.Find("hit").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnDrop(pointer);
+        }
+        finally { Mouse.Held = false; }
+        TestHost.Frames(2);
+    }
+
+    [Fact]
+    public void PhonicsGameTakesAWordOfTheDictionaryReturnsAMissAndSendsTheScoreWhenTimeIsUp()
+    {
+        TestHost.Start();
+        Player.Start("PhonicsGame");
+        // six three-letter words of c, a and a last letter; every letter is its own phonics piece (id = image + 1)
+        string[] words = { "cat", "cap", "can", "cab", "car", "cam" };
+        int Image(char c) => c - 'a';
+        var letters = string.Concat(words).Distinct().Select(c => $"{Image(c) + 1},{Image(c)},{c},1,,{c},{c}");
+        var level = words.Select((w, i) => $"{i + 1},{w},{w}-jp,1,0,{string.Join(",", w.Select(c => Image(c) + 1))},");
+        var all = words.Select((w, i) => $"{i + 1},{w},{w}-jp,{string.Join(",", w.Select(c => Image(c) + 1))},");
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), ("minigame_alphabet_phonics_org", string.Join("\n", letters)),
+            ("minigame_level1_answer", string.Join("\n", level)), ("minigame_all_answer_org", string.Join("\n", all)));
+        var play = Selected(601, false, PlayData.MiniGameType.Phonics, WebApiManager.OrganizationLessonListResponse.ContentCase.PHONICSFESTIVAL);
+        play.PlayGameInfo.smallItem.level = 1;
+        play.MiniGameStart.levelMagnification = 1;
+        using var server = new LocalServer(Replies(0, 0)).Map(ApiHost);
+        Assert.True(TestHost.Until(() => Stands<Project.PhonicsGame.PhonicsGameStart>(s => { LetterBox(); GameObject.Find("uGuiCanvas").AddComponent<PhonicsDataManager>(); Set(s, "miniGamePrefab", View("Prefabs/PhonicsGame/miniGamePrefab")); })
+            && Object.FindObjectOfType<Project.PhonicsGame.PhonicsGameButtonController>() != null));
+        Assert.True(TouchToStart());
+        var game = Object.FindObjectOfType<Project.PhonicsGame.PhonicsGameButtonController>();
+        bool Playing() => game.GetState() == Project.PhonicsGame.PhonicsGameButtonController.GameState.Playing;
+        Assert.True(TestHost.Until(Playing));
+
+        var pipes = game.GetComponentsInChildren<Project.PhonicsGame.AlphabetPipeInfo>().Where(p => !p.isDummy).ToArray();
+        var balls = game.GetComponentsInChildren<Project.PhonicsGame.AlphabetBallInfo>().ToList();
+        char Letter(Project.PhonicsGame.AlphabetBallInfo b) => (char)('a' + b.ImageID);
+        // a word the balls spell, and a ball that makes its first two letters no word
+        var word = words.First(w => w.GroupBy(c => c).All(g => balls.Count(b => Letter(b) == g.Key) >= g.Count()));
+        var used = word.Select(c => { var b = balls.First(x => Letter(x) == c); balls.Remove(b); return b; }).ToArray();
+        var miss = balls.First(b => !words.Contains(word.Substring(0, 2) + Letter(b)));
+        Assert.Equal(3, pipes.Length);
+        Drop(used[0], pipes[0]);
+        Drop(used[1], pipes[1]);
+        Drop(miss, pipes[2]);
+        // a miss: the last ball goes back and the game goes on
+        Assert.True(TestHost.Until(() => Playing() && pipes[2].inBall == null));
+        Assert.Same(used[1], pipes[1].inBall);
+        Drop(used[2], pipes[2]);
+        // a word: fireworks, then a new field
+        Assert.True(TestHost.Until(() => game.GetState() == Project.PhonicsGame.PhonicsGameButtonController.GameState.CheckAnswer));
+        Assert.True(TestHost.Until(Playing, 1200));
+
+        // 180 s after the start the time is up and the score goes to the server
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end"), 6000));
+        var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end").Body);
+        Assert.Equal((601, 1), ((int)body[0], (int)body[2]));
+        Assert.True((int)body[1] > 0);
+        Assert.True(TestHost.Until(() => Result<Project.Result.MiniGameResultController>("Result").m_totalScore.Number == (int)body[1], 600));
+    }
+
+    /// <summary>A result scene started on the play data that a lesson left: its result view once it shows.</summary>
+    static T Shown<T>(string scene, Action<PlayData> lesson) where T : Component
+    {
+        TestHost.Start();
+        Player.Start(scene);
+        CommonBundle();
+        lesson(PlayData.Instance);
+        return Result<T>(scene);
+    }
+
+    [Fact]
+    public void ResultScenesShowTheGradesCommentAndCountsThatALessonLeft()
+    {
+        var quest = Shown<Project.Result.GeneralResultController>("Result", play =>
+        {
+            play.PlayGameInfo.category = PlayData.Category.Quest;
+            play.StudyEnd = new StudyEnd { middleItemName = "At the shop", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2 };
+        });
+        Assert.Equal(("At the shop", "バッチリですね！\n英会話、ぜひ楽しんでください！"), (quest.m_middleNameText.text, quest.m_commentJp.text));
+
+        // an organization's picture lesson (Say It, quiz): the grade table and its comment
+        var picture = Shown<Project.Result.GeneralResultControllerORG>("ResultORG", play =>
+        {
+            play.isOrganization = true;
+            play.PlayGameInfo.isOrgCase = WebApiManager.OrganizationLessonListResponse.ContentCase.PICTURE;
+            play.SelectedSayItMode = PlayData.SayItMode.Quiz;
+            play.StudyEnd = new StudyEnd { middleItemName = "Fruit", questionsNum = 5, correctNum = 3, pronunciationEval = 3, impressionEval = 3, fluencyEval = 4, talkEval = 3, judgement = 2 };
+        });
+        Assert.Equal(("PICTURE", "Fruit", "その調子です！\nさらなるレベルアップを目指しましょう！", 5, 3),
+            (picture.m_middleNameText.text, picture.m_smallNameText.text, picture.m_commentJp.text, picture.m_questionNums[0].Number, picture.m_correctNums[0].Number));
+
+        // a role play with the other side (OPPT): the right answers of the questions asked
+        var oppt = Shown<Project.Result.OpptResultController>("Result", play =>
+        {
+            play.SelectedCategory = PlayData.Category.Training;
+            play.SelectedTrainingType = PlayData.TrainingType.RolePlay;
+            play.SelectedRolePlayType = PlayData.RolePlayType.OPPT;
+            play.GameResult.questionList.AddRange(new[] { "Where is it?", "Who is he?" });
+            play.GameResult.answerList.AddRange(new[] { new[] { 1 }, new[] { 0 } });
+        });
+        Assert.Equal("正解数：1/2", Text(oppt, "opptAnswer"));
+        Assert.Equal(2, oppt.transform.Find("m_scrollRect/content").childCount);
+    }
+
+    static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
+
+    /// <summary>The result scene stands with its view (T), as the game's end loaded it.</summary>
+    internal static T Result<T>(string scene) where T : Component
+    {
+        Assert.True(TestHost.Until(() => (scene == "Result" ? Stands<Project.Result.ResultStart>(s => LetterBox()) : Stands<Project.Result.ResultStartORG>(s => LetterBox()))
+            && Settled(scene) && Object.FindObjectOfType<T>() != null, 600));
+        TestHost.Frames(5);   // its first screen is filled over its first frames
+        return Object.FindObjectOfType<T>();
+    }
+}
