@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using Project.Common;
+using StubHost;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>The Solvitra popups (src/Resources/Prefabs/UI) on the game's paths from Title.</summary>
+public class SolvitraPopupTests : IDisposable
+{
+    readonly string dataPath = Settings.DataPath, cachePath = Settings.CachePath;
+
+    public SolvitraPopupTests()
+    {
+        // A fresh device: no saved preferences, an empty cache.
+        Settings.DataPath = Directory.CreateTempSubdirectory("popups").FullName;
+        Settings.CachePath = Directory.CreateTempSubdirectory("popups-cache").FullName;
+        TestHost.Start();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(Settings.DataPath, true);
+        Directory.Delete(Settings.CachePath, true);
+        Settings.DataPath = dataPath;
+        Settings.CachePath = cachePath;
+    }
+
+    /// <summary>Title with its title screen, as its scene file holds it.</summary>
+    static Transform Title()
+    {
+        Player.Start("Title");
+        Assert.True(TestHost.Until(() => Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")))
+            && Settled("Title") && Object.FindObjectOfType<Solvitra_TitleButtonController>() != null, 300));
+        TestHost.Frames(2);
+        return Object.FindObjectOfType<Solvitra_TitleButtonController>().transform;
+    }
+
+    static GameObject Popup(string key) => GameObject.Find(key + "(Clone)");
+
+    static string Text(GameObject popup, string child) => popup.transform.Find(child).GetComponent<Text>().text;
+
+    /// <summary>Once the popup has started, taps its button, then runs frames until the popup is gone (its close animation has ended).</summary>
+    static void Close(GameObject popup, string button)
+    {
+        TestHost.Frames(1);
+        Click(popup.transform.Find(button).GetComponent<Button>());
+        Assert.True(TestHost.Until(() => popup == null, 120));
+    }
+
+    [Fact]
+    public void AMissingAssetListShowsTheRepairAdviceAndFails()
+    {
+        using var server = new LocalServer(r => (404, "")).Map("api.learning-service.example");
+        string log = TestHost.Log(() =>
+        {
+            var title = Title();
+            PlayData.Instance.LoginStatus = true;   // a general account: its login first fetches the asset list
+            Click(title.Find("organizationLogin").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => Popup("solvitra_error_small_popup") != null, 300));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(AssetBundleManager.Status.Fail, AssetBundleManager.Instance.isStatus);
+        Assert.Equal("/AssetBundle//219/List//lspack_0", server.Requests[0].Path.Split('?')[0]);
+        var popup = Popup("solvitra_error_small_popup");
+        Assert.StartsWith("コンテンツデータが正しくダウンロードできませんでした。", Text(popup, "body"));
+
+        TestHost.Log(() => { Close(popup, "ok"); TestHost.Until(() => SceneManager.GetActiveScene().name == "Boot", 300); });
+        Assert.Equal("Boot", SceneManager.GetActiveScene().name);   // OK starts over
+    }
+
+    [Fact]
+    public void DataRepairAsksFirstAndOnOkEmptiesTheCache()
+    {
+        string cached = Path.Combine(FileUtil.GetCachePath(), "bundle_0123");
+        GameObject support = null;
+        string log = TestHost.Log(() =>
+        {
+            var title = Title();
+            Directory.CreateDirectory(FileUtil.GetCachePath());
+            File.WriteAllText(cached, "bundle");
+            Click(title.Find("support").GetComponent<Button>());
+            TestHost.Frames(2);
+            support = Popup("solvitra_home_support");
+            Assert.Equal("サポート", Text(support, "subTitle"));
+
+            // Cancel closes the question and keeps the cache.
+            Click(support.transform.Find("dataRepair").GetComponent<Button>());
+            var ask = Popup("solvitra_home_okcancel_large");
+            Assert.StartsWith("データ修復には", Text(ask, "subTitle"));
+            Close(ask, "cancel");
+            Assert.True(File.Exists(cached));
+
+            // OK empties the cache and tells so.
+            Click(support.transform.Find("dataRepair").GetComponent<Button>());
+            Close(Popup("solvitra_home_okcancel_large"), "ok");
+            Assert.False(File.Exists(cached));
+            var done = Popup("solvitra_home_ok_small");
+            Assert.Equal("データ修復が完了しました", Text(done, "body"));
+            Close(done, "ok");
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.False(support.transform.Find("dataRepair").GetComponent<Button>().interactable);   // nothing left to repair
+    }
+}
