@@ -20,6 +20,8 @@ public class PopupTests
 
     static string Text(UguiInfoComponent view) => view.GetComponent<Text>().text;
 
+    static void Tap(UguiInfoComponent button) => Click(button.GetComponent<LayoutUGUIButton>());
+
     [Fact]
     public void ErrorPopupShowsItsMessageAndOkAnswersAndClosesIt()
     {
@@ -34,11 +36,45 @@ public class PopupTests
         var popup = Object.FindObjectOfType<PopupS_Controller>();
         Assert.Same(GameObject.Find("uGuiCanvas").transform, popup.transform.parent);
         Assert.Equal("Server busy", Text(popup.m_attention2Text));
-        Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+        Tap(popup.m_buttonOK);
         TestHost.Frames(5);
         Assert.Equal(0, answered);   // its close animation runs first
         Assert.True(TestHost.Until(() => answered == 1 && popup == null, 30));
         Assert.False(PopupManager.IsExistErrorPopUp());
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void ErrorPopupIsSharedWhileItStandsAndEachButtonRunsItsOwnAction()
+    {
+        TestHost.Start();
+        string answers = "";
+        string log = TestHost.Log(() =>
+        {
+            DebugScene();
+            // A second error while the first stands rewrites the same popup; OK without an action releases it.
+            PopupManager.ShowErrorPopup("first");
+            PopupManager.ShowErrorPopup("second");
+            TestHost.Frames(2);
+            var error = Assert.Single(Object.FindObjectsOfType<PopupS_Controller>());
+            Assert.Equal("second", Text(error.m_attention2Text));
+            Tap(error.m_buttonOK);
+            Assert.True(TestHost.Until(() => error == null && !PopupManager.IsExistErrorPopUp(), 30));
+
+            PopupManager.GetOkCancelPopupSmall("Sure?", () => answers += "ok ", () => { answers += "cancel "; PopupManager.ReleasePopupS(); });
+            TestHost.Frames(2);
+            Tap(Object.FindObjectOfType<PopupS_Controller>().m_buttonCancel);
+            Assert.True(TestHost.Until(() => Object.FindObjectOfType<PopupS_Controller>() == null, 30));
+
+            // The retry popup takes its actions as (cancel, retry) and hands them on to the right buttons.
+            PopupManager.ShowConnectRetryPopup("Retry?", () => answers += "give up ", () => { answers += "retry"; PopupManager.ReleasePopupM(); });
+            TestHost.Frames(2);
+            var retry = Object.FindObjectOfType<PopupM_Controller>();
+            Assert.Equal("Retry?", retry.m_allText.GetComponent<Text>().text);
+            Tap(retry.m_buttonOK);
+            Assert.True(TestHost.Until(() => retry == null, 30));
+        });
+        Assert.Equal("cancel retry", answers);
         Assert.DoesNotContain("[Exception]", log);
     }
 }
