@@ -63,7 +63,14 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Engine.FindObjects(type, false).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
+        /// <summary>An array of the requested type, as Unity gives it (so a cast to Text[] holds).</summary>
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = Engine.FindObjects(type, false).ToArray();
+            var result = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, result, found.Length);
+            return result;
+        }
     }
 
     [Flags]
