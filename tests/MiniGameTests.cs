@@ -53,8 +53,12 @@ public class MiniGameTests
         return play;
     }
 
-    /// <summary>What a game or result scene holds besides the canvas: the letter box under Main (debug builds put their buttons there).</summary>
-    internal static void LetterBox() => new GameObject("LetterBox").transform.SetParent(GameObject.Find("uGuiCanvas/Main").transform, false);
+    /// <summary>What a game or result scene holds besides the canvas: its camera, and the letter box under Main (debug builds put their buttons there).</summary>
+    internal static void SceneParts()
+    {
+        new GameObject("Main Camera").AddComponent<Camera>();
+        new GameObject("LetterBox").transform.SetParent(GameObject.Find("uGuiCanvas/Main").transform, false);
+    }
 
     /// <summary>Taps the "touch to start" screen once it takes a tap; true when it has gone.</summary>
     internal static bool TouchToStart()
@@ -74,7 +78,7 @@ public class MiniGameTests
         LightningPack(901, true, ("りんご", 1), ("バナナ", 2));
         Selected(901, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
         using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
-        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { LetterBox(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
+        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
             && Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>() != null));
         var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
         void Tap(string question, string card)
@@ -125,7 +129,7 @@ public class MiniGameTests
         play.PlayGameInfo.smallItem.level = 1;
         play.MiniGameStart.levelMagnification = 1;
         using var server = new LocalServer(Replies(0, 0)).Map(ApiHost);
-        Assert.True(TestHost.Until(() => Stands<Project.PhonicsGame.PhonicsGameStart>(s => { LetterBox(); GameObject.Find("uGuiCanvas").AddComponent<PhonicsDataManager>(); Set(s, "miniGamePrefab", View("Prefabs/PhonicsGame/miniGamePrefab")); })
+        Assert.True(TestHost.Until(() => Stands<Project.PhonicsGame.PhonicsGameStart>(s => { SceneParts(); GameObject.Find("uGuiCanvas").AddComponent<PhonicsDataManager>(); Set(s, "miniGamePrefab", View("Prefabs/PhonicsGame/miniGamePrefab")); })
             && Object.FindObjectOfType<Project.PhonicsGame.PhonicsGameButtonController>() != null));
         Assert.True(TouchToStart());
         var game = Object.FindObjectOfType<Project.PhonicsGame.PhonicsGameButtonController>();
@@ -157,6 +161,50 @@ public class MiniGameTests
         Assert.Equal((601, 1), ((int)body[0], (int)body[2]));
         Assert.True((int)body[1] > 0);
         Assert.True(TestHost.Until(() => Result<Project.Result.MiniGameResultController>("Result").m_totalScore.Number == (int)body[1], 600));
+    }
+
+    [Fact]
+    public void SentenceGameJudgesTheChoiceOnTheBlockAndSendsTheScoreWhenTimeIsUp()
+    {
+        TestHost.Start();
+        Player.Start("SentenceGame");
+        // one question: a block of two choices (run, runs); the answer takes the second
+        var fields = new[] { "1", "彼は走る", "", "run", "1" }.Concat(Enumerable.Repeat("", 18)).Append("runs#1:2").Concat(Enumerable.Repeat("", 11));
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), ("minigame_sentence_level1", "\"" + string.Join("\",\"", fields) + "\""),
+            ("minigame_sentence_selectword_org", "1,run,plain,,runs,plain,"));
+        var play = Selected(701, false, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
+        play.PlayGameInfo.smallItem.level = 1;
+        play.MiniGameStart.limitTime = 60;
+        play.MiniGameStart.penaltySec = 5;
+        using var server = new LocalServer(Replies(0, 0)).Map(ApiHost);
+        Assert.True(TestHost.Until(() => Stands<Project.SentenceGame.SentenceGameStart>(s =>
+            { SceneParts(); GameObject.Find("uGuiCanvas").AddComponent<SentenceDataManager>(); Set(s, "miniGamePrefab", View("Prefabs/SentenceGame/miniGamePrefab")); })
+            && Object.FindObjectOfType<Project.SentenceGame.SentenceGameButtonController>() != null));
+        Assert.True(TouchToStart());
+        var game = Object.FindObjectOfType<Project.SentenceGame.SentenceGameButtonController>();
+        var answer = game.transform.Find("answerButton").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>();
+        bool Main() => game.State == Project.SentenceGame.SentenceGameButtonController.SentenceGameStateBase.GameState.Main;
+        Project.SentenceGame.WordPlaceRect block = null;
+        string Shown() => block.GetSelectObject().GetComponentInChildren<Project.SentenceGame.WordPlace>().answerBlock.word;
+        Assert.True(TestHost.Until(() => Main() && (block = game.GetComponentsInChildren<Project.SentenceGame.WordPlaceRect>().FirstOrDefault(b => !b.isDummy)) != null));
+
+        // the block shows "run": a miss costs time and the question stays
+        Assert.Equal("run", Shown());
+        Click(answer);
+        Assert.True(TestHost.Until(() => !Main()));
+        Assert.True(TestHost.Until(Main));
+        Assert.Equal(0, game.transform.Find("correctNumber").GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number);
+        // the next page shows "runs": right, and the question comes again
+        Click(block.transform.Find("arrowPrefab(Clone)/bt_next_page (AbsoluteLayout)").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>());
+        Assert.True(TestHost.Until(() => Shown() == "runs" && Main()));
+        Click(answer);
+        Assert.True(TestHost.Until(() => game.transform.Find("correctNumber").GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number == 1, 600));
+
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end"), 3000));
+        var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end").Body);
+        Assert.Equal((701, 0), ((int)body[0], (int)body[2]));
+        Assert.True((int)body[1] > 0);
+        Assert.Equal((int)body[1], Result<Project.Result.MiniGameResultController>("Result").m_totalScore.Number);
     }
 
     /// <summary>A result scene started on the play data that a lesson left: its result view once it shows.</summary>
@@ -208,7 +256,7 @@ public class MiniGameTests
     /// <summary>The result scene stands with its view (T), as the game's end loaded it.</summary>
     internal static T Result<T>(string scene) where T : Component
     {
-        Assert.True(TestHost.Until(() => (scene == "Result" ? Stands<Project.Result.ResultStart>(s => LetterBox()) : Stands<Project.Result.ResultStartORG>(s => LetterBox()))
+        Assert.True(TestHost.Until(() => (scene == "Result" ? Stands<Project.Result.ResultStart>(s => SceneParts()) : Stands<Project.Result.ResultStartORG>(s => SceneParts()))
             && Settled(scene) && Object.FindObjectOfType<T>() != null, 600));
         TestHost.Frames(5);   // its first screen is filled over its first frames
         return Object.FindObjectOfType<T>();

@@ -158,7 +158,7 @@ public class OwnTests
         play.MiniGameStart.levelMagnification = 100;
         var server = new LocalServer(MiniGameTests.Replies(4, 2)).Map(MiniGameTests.ApiHost);
         Project.LightningGame.LightningGameButtonController game = null;
-        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { MiniGameTests.LetterBox(); Set(s, "miniGamePrefab", View("Prefabs/LightningGame/miniGamePrefab")); })
+        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { MiniGameTests.SceneParts(); Set(s, "miniGamePrefab", View("Prefabs/LightningGame/miniGamePrefab")); })
             && (game = UnityEngine.Object.FindObjectOfType<Project.LightningGame.LightningGameButtonController>()) != null));
         Assert.True(MiniGameTests.TouchToStart());
         return (server, game);
