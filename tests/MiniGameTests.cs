@@ -15,11 +15,12 @@ public class MiniGameTests
     internal const string ApiHost = "api.learning-service.example";
 
     /// <summary>The server's replies: a mini-game's end with the counts given (general: the unit, questions, right answers, rate,
-    /// times, no grade, no high score...; organization: the unit, counts, times, judgement 0, bronze medal) and an empty success for anything else.</summary>
+    /// times, no grade, no high score...; organization: the unit, counts, (times,) judgement 0, bronze medal) and an empty success for anything else.</summary>
     internal static Func<LocalServer.Request, (int, string)> Replies(int questions, int right) => r => r.Path switch
     {
         "/api/minigame/end" => (200, "[0,0,null,[],10,0,[],[1,5,5,0,10,100,[0,1,2,3]]]"),
         "/api/minigame/end2" => (200, $"[0,\"Unit 1\",{questions},{right},50,1500,0,0,1,0,null,[],10,0,[],[1,5,5,0,10,100,[0,1,2,3]]]"),
+        "/api/organization/gameend" => (200, $"[0,3,\"Unit 1\",{right},0,3]"),
         "/api/organization/gameend2" => (200, $"[0,3,\"Unit 1\",{questions},{right},50,1500,0,0,0,3]"),
         _ => (200, "[0]"),
     };
@@ -160,18 +161,28 @@ public class MiniGameTests
         var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end").Body);
         Assert.Equal((601, 1), ((int)body[0], (int)body[2]));
         Assert.True((int)body[1] > 0);
-        Assert.True(TestHost.Until(() => Result<Project.Result.MiniGameResultController>("Result").m_totalScore.Number == (int)body[1], 600));
+        var result = Result<Project.Result.MiniGameResultController>("Result");
+        Assert.True(TestHost.Until(() => result.m_totalScore.Number == (int)body[1], 600));   // counted up
     }
+
+    /// <summary>A sentence question of one block with two choices, run and runs; the answer takes the second.</summary>
+    static string Sentence(string question)
+    {
+        var fields = new[] { "1", question, "", "run", "1" }.Concat(Enumerable.Repeat("", 18)).Append("runs#1:2").Concat(Enumerable.Repeat("", 11));
+        return "\"" + string.Join("\",\"", fields) + "\"";
+    }
+
+    static readonly (string, string) RunOrRuns = ("minigame_sentence_selectword_org", "1,run,plain,,runs,plain,");
+
+    /// <summary>Taps a block's arrow to show its next choice.</summary>
+    static void NextChoice(Component block) => Click(block.transform.Find("arrowPrefab(Clone)/bt_next_page (AbsoluteLayout)").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>());
 
     [Fact]
     public void SentenceGameJudgesTheChoiceOnTheBlockAndSendsTheScoreWhenTimeIsUp()
     {
         TestHost.Start();
         Player.Start("SentenceGame");
-        // one question: a block of two choices (run, runs); the answer takes the second
-        var fields = new[] { "1", "彼は走る", "", "run", "1" }.Concat(Enumerable.Repeat("", 18)).Append("runs#1:2").Concat(Enumerable.Repeat("", 11));
-        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), ("minigame_sentence_level1", "\"" + string.Join("\",\"", fields) + "\""),
-            ("minigame_sentence_selectword_org", "1,run,plain,,runs,plain,"));
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), ("minigame_sentence_level1", Sentence("彼は走る")), RunOrRuns);
         var play = Selected(701, false, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
         play.PlayGameInfo.smallItem.level = 1;
         play.MiniGameStart.limitTime = 60;
@@ -195,7 +206,7 @@ public class MiniGameTests
         Assert.True(TestHost.Until(Main));
         Assert.Equal(0, game.transform.Find("correctNumber").GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number);
         // the next page shows "runs": right, and the question comes again
-        Click(block.transform.Find("arrowPrefab(Clone)/bt_next_page (AbsoluteLayout)").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>());
+        NextChoice(block);
         Assert.True(TestHost.Until(() => Shown() == "runs" && Main()));
         Click(answer);
         Assert.True(TestHost.Until(() => game.transform.Find("correctNumber").GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number == 1, 600));
@@ -204,7 +215,47 @@ public class MiniGameTests
         var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end").Body);
         Assert.Equal((701, 0), ((int)body[0], (int)body[2]));
         Assert.True((int)body[1] > 0);
-        Assert.Equal((int)body[1], Result<Project.Result.MiniGameResultController>("Result").m_totalScore.Number);
+        var result = Result<Project.Result.MiniGameResultController>("Result");
+        Assert.True(TestHost.Until(() => result.m_totalScore.Number == (int)body[1], 600));   // counted up
+    }
+
+    [Fact]
+    public void GrammarGameOfAnOrganizationsSolvitraLessonJudgesEachQuestionOnceAndShowsItsResult()
+    {
+        TestHost.Start();
+        Player.Start("SentenceGame");
+        CommonBundle();
+        Bundle("org_9_711", ("level", "1"), ("minigame_sentence_level1", Sentence("彼は走る") + "\n" + Sentence("彼女は走る")));
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), RunOrRuns);
+        var play = Selected(711, true, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
+        play.IsSolvitraFlag = true;
+        play.PlayGameInfo.miniGameType = PlayData.MiniGameType.Sentence;
+        using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
+        Project.SentenceGame.GrammarButtonController game = null;
+        Assert.True(TestHost.Until(() => Stands<Project.SentenceGame.SentenceGameStart>(s =>
+            { SceneParts(); GameObject.Find("uGuiCanvas").AddComponent<SentenceDataManager>(); Set(s, "grammarPrefab", View("Prefabs/SentenceGame/grammarPrefab")); })
+            && (game = Object.FindObjectOfType<Project.SentenceGame.GrammarButtonController>()) != null));
+        var period = game.transform.Find("layoutLowerPanelPeriodButton").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>();
+        void Answer(bool right)
+        {
+            Project.SentenceGame.GrammarWordPlaceRect block = null;
+            string Shown() => block.GetSelectObject().GetComponentInChildren<Project.SentenceGame.GrammarWordPlace>().answerBlock.word;
+            int answered = play.GameResult.orgPlayError.Count;
+            Assert.True(TestHost.Until(() => game.State == Project.SentenceGame.GrammarButtonController.SentenceGameStateBase.GameState.Main
+                && (block = game.GetComponentsInChildren<Project.SentenceGame.GrammarWordPlaceRect>().FirstOrDefault(b => !b.isDummy)) != null, 600));
+            if (right) NextChoice(block);
+            Assert.True(TestHost.Until(() => Shown() == (right ? "runs" : "run")));
+            Click(period);
+            Assert.True(TestHost.Until(() => play.GameResult.orgPlayError.Count > answered));
+        }
+        Answer(false);
+        Answer(true);
+        Assert.Equal(new[] { false, true }, play.GameResult.orgPlayError.ConvertAll(r => r.crrect));
+
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend"), 600));
+        var result = Result<Project.Result.GeneralResultControllerSolvitra>("ResultORG");
+        Assert.True(result.transform.Find("grammar").gameObject.activeSelf);
+        Assert.Equal(("1", "2"), (Text(result, "_answerText"), Text(result, "_answerTotalText")));
     }
 
     /// <summary>A result scene started on the play data that a lesson left: its result view once it shows.</summary>
