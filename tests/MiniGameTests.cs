@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using Project.Common;
 using StubHost;
 using UnityEngine;
@@ -84,7 +88,9 @@ public class MiniGameTests
         var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
         void Tap(string question, string card)
         {
-            Assert.True(TestHost.Until(() => game.GetQuestionText().text == question && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main));
+            // the cards take a tap once the question is read out (speech may be made on a worker thread)
+            Assert.True(SpeechTests.Paced(() => game.GetQuestionText().text == question && !game.isAudioSource.isPlaying
+                && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
             Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
         }
         Tap("りんご", "apple");
@@ -168,7 +174,7 @@ public class MiniGameTests
     /// <summary>A sentence question of one block with two choices, run and runs; the answer takes the second.</summary>
     static string Sentence(string question)
     {
-        var fields = new[] { "1", question, "", "run", "1" }.Concat(Enumerable.Repeat("", 18)).Append("runs#1:2").Concat(Enumerable.Repeat("", 11));
+        var fields = new[] { "1", question, "", "run", "1" }.Concat(Enumerable.Repeat("", 18)).Append("runs#1:2").Concat(Enumerable.Repeat("", 12));
         return "\"" + string.Join("\",\"", fields) + "\"";
     }
 
@@ -240,11 +246,12 @@ public class MiniGameTests
         {
             Project.SentenceGame.GrammarWordPlaceRect block = null;
             string Shown() => block.GetSelectObject().GetComponentInChildren<Project.SentenceGame.GrammarWordPlace>().answerBlock.word;
-            int answered = play.GameResult.orgPlayError.Count;
             Assert.True(TestHost.Until(() => game.State == Project.SentenceGame.GrammarButtonController.SentenceGameStateBase.GameState.Main
                 && (block = game.GetComponentsInChildren<Project.SentenceGame.GrammarWordPlaceRect>().FirstOrDefault(b => !b.isDummy)) != null, 600));
+            int answered = play.GameResult.orgPlayError.Count;
+            TestHost.Frames(2);   // the block is laid out
             if (right) NextChoice(block);
-            Assert.True(TestHost.Until(() => Shown() == (right ? "runs" : "run")));
+            Assert.True(TestHost.Until(() => Shown() == (right ? "runs" : "run") && period.IsValidTouch));
             Click(period);
             Assert.True(TestHost.Until(() => play.GameResult.orgPlayError.Count > answered));
         }
@@ -256,6 +263,86 @@ public class MiniGameTests
         var result = Result<Project.Result.GeneralResultControllerSolvitra>("ResultORG");
         Assert.True(result.transform.Find("grammar").gameObject.activeSelf);
         Assert.Equal(("1", "2"), (Text(result, "_answerText"), Text(result, "_answerTotalText")));
+    }
+
+    /// <summary>A downloaded asset bundle of images (PNG), as Scenes.Bundle caches one of texts.</summary>
+    static void ImageBundle(string name, params (string path, Texture2D image)[] files)
+    {
+        Bundle(name);
+        var data = new MemoryStream();
+        using (var zip = new ZipArchive(data, ZipArchiveMode.Create, true))
+            foreach (var (path, image) in files)
+                using (var w = zip.CreateEntry(path + ".png").Open()) w.Write(image.EncodeToPNG());
+        var hash = new Hash128().ToString();
+        File.WriteAllBytes(AssetBundleCacheManager.GetPath(name + "_" + hash), [.. Encoding.UTF8.GetBytes(hash), .. data.ToArray()]);
+    }
+
+    /// <summary>The WriteWordsGame scene's objects (its start component is the controller): the shipped screen's parts under the
+    /// scene's root, each field of the controller pointing at the part of its name; the root's layout runtime, texture pack and voice.</summary>
+    static void WriteWordsScene(Project.WriteWordsGame.WriteWordButtonController game)
+    {
+        SceneParts();
+        foreach (var part in Object.Instantiate(View("Prefabs/WriteWordsGame/WriteWordsGame")).transform.Cast<Transform>().ToArray())
+            part.SetParent(game.transform, false);
+        game.gameObject.AddComponent<ToolSystem.Gfx.LayoutUGUIRuntime>();
+        game.gameObject.AddComponent<AudioSource>();
+        Set(game, "m_texUVFilePack", Resources.Load<ToolSystem.Gfx.TexUVFilePack>("Prefabs/000_Common/UI/NoTextures"));
+        foreach (var f in typeof(Project.WriteWordsGame.WriteWordButtonController).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            if (typeof(Object).IsAssignableFrom(f.FieldType) && game.transform.Find(f.Name) is Transform part)
+                f.SetValue(game, f.FieldType == typeof(GameObject) ? part.gameObject : part.GetComponents<Component>().FirstOrDefault(f.FieldType.IsInstanceOfType));
+    }
+
+    /// <summary>Writes a stroke on the pad with a finger, through the points given (pad pixels, 0..600 from the lower left).</summary>
+    static void Write(RawImage pad, params Vector2[] points)
+    {
+        var trigger = pad.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+        UnityEngine.EventSystems.PointerEventData At(Vector2 p) => new(UnityEngine.EventSystems.EventSystem.current)
+        { position = (Vector2)pad.transform.TransformPoint(p - new Vector2(300, 300)) + new Vector2(Screen.width, Screen.height) / 2 };
+        trigger.OnPointerDown(At(points[0]));
+        foreach (var p in points.Skip(1)) trigger.OnDrag(At(p));
+        trigger.OnPointerUp(At(points[^1]));
+    }
+
+    [Fact]
+    public void WriteWordsGameTakesALetterLikeTheSampleAndLetsAMissBeSkipped()
+    {
+        TestHost.Start();
+        Player.Start("WriteWordsGame");
+        CommonBundle();
+        // the sample of l: a bar down the middle, on a clear ground
+        var sample = new Texture2D(600, 600);
+        sample.SetPixels32(Enumerable.Range(0, 600 * 600).Select(i => i % 600 is >= 270 and < 330 && i / 600 is >= 100 and < 500
+            ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 0)).ToArray());
+        ImageBundle("lwcmn_judgedata", ("small_l", sample));
+        // two words of one letter; no model writing
+        Bundle("org_9_721", ("writewords_param.csv", "0,0,0,0"), ("writewords_question.csv", "1,l,エル,l,,Write l.\n2,l,エル,l,,Write l."));
+        var play = Selected(721, true, PlayData.MiniGameType.Non, WebApiManager.OrganizationLessonListResponse.ContentCase.WRITEWORDS);
+        using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
+        Project.WriteWordsGame.WriteWordButtonController game = null;
+        Assert.True(TestHost.Until(() => Stands<Project.WriteWordsGame.WriteWordButtonController>(WriteWordsScene)
+            && (game = Object.FindObjectOfType<Project.WriteWordsGame.WriteWordButtonController>()) != null));
+        Assert.True(TouchToStart());
+        var pad = game.transform.Find("paintImage").GetComponent<RawImage>();
+        var judge = game.transform.Find("judgeBtn").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>();
+        var skip = game.transform.Find("skipBtn").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>();
+
+        // an l down the middle: like the sample, it may be judged
+        Assert.True(TestHost.Until(() => skip.IsValidTouch));
+        Write(pad, new Vector2(300, 100), new Vector2(300, 300), new Vector2(300, 500));
+        // the pad is judged on a worker thread: frames are paced so that it keeps up
+        Assert.True(SpeechTests.Paced(() => judge.IsValidTouch, 600, 5));
+        Click(judge);
+        // the next word: a line across is no l; it cannot be judged, only skipped
+        Assert.True(TestHost.Until(() => !skip.IsValidTouch));
+        // the word is read out (speech may be made on a worker thread), then the next one comes
+        Assert.True(SpeechTests.Paced(() => skip.IsValidTouch, 900, 2));
+        Write(pad, new Vector2(100, 300), new Vector2(300, 300), new Vector2(500, 300));
+        Assert.False(SpeechTests.Paced(() => judge.IsValidTouch, 200, 5));
+        Click(skip);
+
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/writing_end"), 900));
+        Assert.Equal(new[] { (1, false), (0, true) }, play.GameResult.orgPlayError.Select(r => (r.letswriteAnswerInfo[0].eval, r.letswriteAnswerInfo[0].skip)));
+        Assert.Equal("バッチリですね！\n英会話、ぜひ楽しんでください！", Result<Project.Result.GeneralResultControllerORG>("ResultORG").m_commentJp.text);
     }
 
     /// <summary>A result scene started on the play data that a lesson left: its result view once it shows.</summary>
