@@ -2927,8 +2927,8 @@ namespace Project.Common
         private IEnumerator WaitJuliusClear()
         {
             JuliusManager.Instance.Clear();
-            // The release counts as finished only when Julius reports Initialize.
-            while (JuliusManager.GetStatus() != JuliusManager.Status.Initialize)
+            // Clear always ends in Non, so the release counts as finished when Julius reports Non.
+            while (JuliusManager.GetStatus() != JuliusManager.Status.Non)
             {
                 yield return null;
             }
