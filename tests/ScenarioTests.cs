@@ -6,6 +6,7 @@ using Project.Common;
 using StubHost;
 using ToolSystem.Gfx;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static Scenes;
@@ -147,10 +148,161 @@ public class ScenarioTests : IDisposable
             Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab")); })
                 && (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
             TestHost.Frames(15);
-            Assert.Equal("シナリオデータが見つかりませんでした。", popup.m_attention2Text.GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("シナリオデータが見つかりませんでした。", popup.m_attention2Text.GetComponent<Text>().text);
             Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
             TestHost.Until(() => SceneManager.GetActiveScene().name == "Home", 300);
         });
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>A student of a school's teaching material, signed in on their own device.</summary>
+    static void Student()
+    {
+        var play = PlayData.Instance;
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse { userCode = "U-7" };
+        play.UserCode = "U-7";
+        play.isOrganization = true;
+        play.IsSolvitraFlag = true;
+        play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
+        play.teachingMaterialName = "English 1";
+    }
+
+    // The unit's lessons (number, id, title, progress, contents, medals) and the student's page (name, code, nickname, school, tickets).
+    const string LessonList = "[0,[\"Unit 3\"],0,[[2,12,\"Shopping\",1,0,[[101,202,0,1,\"At the shop\",0]],[]],[1,11,\"Greetings\",1,1,[[101,201,0,1,\"Hello\",0]],[]]]]";
+    const string UserInfo = "[0,\"Hanako\",\"S01\",\"hana\",\"Sakura School\",0,0,3,5,\"Every day\",1]";
+
+    static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
+
+    [Fact]
+    public void AfterTheDownloadSubStudyHomeGoesOnToStudyHomeWhichListsTheLessonsAndOpensMyPage()
+    {
+        Student();
+        using var server = new LocalServer(r => (200, r.Path switch
+        {
+            "/api/material/lesson_list" => LessonList,
+            "/api/material/user_info" => UserInfo,
+            _ => "[0,[]]",
+        })).Map(ApiHost);
+        GameObject home = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("SubStudyHome");
+            // SubStudyHome puts up the school's letterbox, then Home is a student's StudyHome.
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.SubStudyHome>() && GameObject.Find("uGuiCanvas/Filter/LetterBox") != null, 10));
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
+                && (home = GameObject.Find("uGuiCanvas/Main/root_solvitra_home_layout_root(Clone)")) != null
+                && home.transform.Find("lesson/top/scroll/content").childCount > 3, 300));
+            // A card for each lesson, in the order of their numbers.
+            Assert.Equal(new[] { "001 Greetings", "002 Shopping" }, home.transform.Find("lesson/top/scroll/content").GetComponentsInChildren<StudyHomeLessonTopContent>()
+                .Select(c => Shown(c.gameObject, "number") + " " + Shown(c.gameObject, "title")));
+            Assert.Equal(("English 1", "Unit 3"), (Shown(home, "lesson/top/teachingMaterial"), Shown(home, "lesson/top/unit")));
+
+            Click(home.transform.Find("tabs/myPage").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => home.transform.Find("myPage").gameObject.activeSelf && !FadeManager.IsFade(), 300));
+            TestHost.Frames(2);
+        });
+        Assert.Contains(server.Requests, r => r.Path == "/api/material/lesson_list");
+        Assert.False(home.transform.Find("lesson").gameObject.activeSelf);
+        Assert.Equal(("Hanako", "U-7", "Sakura School", "3"), (Shown(home, "myPage/top/account/user/name"), Shown(home, "myPage/top/account/accountId"),
+            Shown(home, "myPage/top/account/organization"), Shown(home, "myPage/top/tickets/count/num")));
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    // The login's reply: user, session, no new version, the school and class, the class list (name, id, material, font), the user's code,
+    // the device, the material, flags, the API key, nothing to continue, the materials (name, id, flags, units, next class), no notices.
+    const string LoginUnits = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,[[\"Class 1\",5,7,0]],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
+        + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null],[32,\"Unit 2\",\"\"]],0,0]],0,[],0,[],0]";
+
+    [Fact]
+    public void TheTeachingMaterialListOpensAClassesUnitsAndDownloadsTheChosenOne()
+    {
+        var play = PlayData.Instance;
+        (play.OrganizationCode, play.affilationCode, play.LoginId) = ("ORG", "AFF", "L1");
+        play.isTitleSelectedPlayMode = PlayData.TttleSelectedPlayMode.OrganizationMode;
+        play.IsSolvitraFlag = true;
+        using var server = new LocalServer(r => (200, r.Path switch
+        {
+            "/api/organization/login_add_unitlist" => LoginUnits,
+            "/api/setting/load" => "[0,0,0,0,0,1,0,0,0]",   // the app's settings: automatic recognition, no Whisper
+            _ => "[0]",
+        })).Map(ApiHost);
+        Transform list = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("MaterialList");
+            Assert.True(TestHost.Until(() => Stands<Solvitra_TeachingMaterialListController>(s =>
+            {
+                // The scene's list screen, and the view of a material's button.
+                var screen = Object.Instantiate(View("Prefabs/MaterialList/MaterialList"), GameObject.Find("uGuiCanvas/Main").transform, false).transform;
+                list = screen.Find("scroll/content");
+                Set(s, "m_listButtonPrefab", View("Prefabs/MaterialList/m_listButtonPrefab"));
+                Set(s, "m_cancelButton", screen.Find("cancel").GetComponent<Button>());
+                Set(s, "m_continueButton", screen.Find("continue").GetComponent<Button>());
+                Set(s, "m_scrollContent", list);
+                Set(s, "m_listVerticalLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
+                Set(s, "m_scrollContentLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
+                Set(s, "m_contentSizeFitter", list.GetComponent<ContentSizeFitter>());
+            }) && list.childCount == 1 && !FadeManager.IsFade(), 300));
+            var material = list.GetChild(0);
+            Assert.Equal("Class 1", Shown(material.gameObject, "button/name"));
+            Click(material.Find("button").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => material.Find("button/up").gameObject.activeSelf, 30));
+            var units = material.GetComponentsInChildren<Solvitra_TeachingMaterialUnitContentController>();
+            Assert.Equal(new[] { "Unit 1", "Unit 2" }, units.Select(u => Shown(u.gameObject, "text")));
+
+            Click(units[1].GetComponent<Button>());
+            Solvitra_PopupTeachingMaterialConfirm confirm = null;
+            Assert.True(TestHost.Until(() => (confirm = Object.FindObjectOfType<Solvitra_PopupTeachingMaterialConfirm>()) != null, 30));
+            TestHost.Frames(40);
+            Click(confirm.transform.Find("ok").GetComponent<Button>());
+            TestHost.Until(() => SceneManager.GetActiveScene().name == "Download", 300);
+        });
+        Assert.Equal("Download", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.DoesNotContain("[Error]", log);
+        Assert.Equal((32, 5, 7, true), (play.unitID, play.isAffiliationID, play.isTeachingMaterialsID, play.isOrganization));
+    }
+
+    /// <summary>The row that follows the one showing the text, in the communication screen's list.</summary>
+    static T Below<T>(string text) where T : Component
+    {
+        var row = Object.FindObjectsOfType<Text>().First(t => t.text == text).transform;
+        while (row.parent.GetComponent<VerticalLayoutGroup>() == null) row = row.parent;
+        return row.parent.GetChild(row.GetSiblingIndex() + 1).GetComponentInChildren<T>();
+    }
+
+    [Fact]
+    public void CommunicationSendsACommandAndShowsTheReplyOrTheServersErrorInItsPopup()
+    {
+        string[] replies = { "[-10000,\"No such command\"]", "[0,[5,10,20,0,30,100,[0,111,222,333]]]" };
+        int n = 0;
+        using var server = new LocalServer(r => (200, replies[n++])).Map(ApiHost);
+        PopupS_Controller popup = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("Communication");
+            Assert.True(TestHost.Until(() => Stands<Project.Communication.CommunicationStart>(s => s.isCanvas = GameObject.Find("uGuiCanvas").GetComponent<Canvas>()), 5));
+            TestHost.Frames(2);
+            var command = Below<InputField>("チートコマンド");
+            var send = Object.FindObjectsOfType<Text>().First(t => t.text == "↑入力コマンド実行↑").GetComponentInParent<Button>();
+
+            command.text = "nosuch 1";
+            Click(send);
+            Assert.True(TestHost.Until(() => (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
+            TestHost.Frames(15);
+            Assert.Equal("No such command\n(-10000)", popup.m_attention2Text.GetComponent<Text>().text);
+            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Assert.True(TestHost.Until(() => popup == null, 60));
+
+            command.text = "addp 2 222";
+            Click(send);
+            TestHost.Until(() => PlayData.Instance.isMoney == 222, 60);
+            TestHost.Frames(3);
+        });
+        Assert.Equal(new[] { "/api/admincmd/cheat [\"nosuch 1\"]", "/api/admincmd/cheat [\"addp 2 222\"]" }, server.Requests.Select(r => r.Path + " " + r.Body));
+        var shown = Object.FindObjectsOfType<Text>().Select(t => t.text).ToArray();
+        Assert.Contains("[受信文字列]\n" + replies[1], shown);
+        Assert.Equal((5, 222), (PlayData.Instance.isLevel, PlayData.Instance.isMoney));
+        Assert.DoesNotContain("[Exception]", log);
     }
 }
