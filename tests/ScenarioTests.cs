@@ -32,7 +32,8 @@ public class ScenarioTests : IDisposable
         Settings.DataPath = dataPath;
     }
 
-    /// <summary>The scenario scenes' manager sits on the scene's canvas, whose Main holds the LetterBox.</summary>
+    /// <summary>The scenario scenes' manager sits on the scene's canvas (it puts its views under its own Main, and the main view finds
+    /// it at its root); Main holds the LetterBox that the debug build's buttons go on.</summary>
     static void OnCanvas(Component manager)
     {
         var canvas = GameObject.Find("uGuiCanvas");
@@ -56,9 +57,10 @@ public class ScenarioTests : IDisposable
             ("mix_dict_dict.txt", "0 [] silB\n1 [] silE\n2 [yes] y eh s\n"), ("mix_dict_dfa.txt", "0 1 1 0 0\n1 2 2 0 0\n2 0 3 0 0\n3 -1 -1 1 0\n"));
     }
 
-    // A script of a place title, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
+    // A script of a place title, Emmy's help, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
     const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\",\"ScenarioList\":["
-        + "\"Start\",\"Intro;公園;1\",\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
+        + "\"Start\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
+        + "\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
         + "\"Switch;Case;0;元気です;I am fine.;I am fine.;I AM FINE;fine;100;0\",\"Switch;Default;0;;;;;fine;0;0\","
         + "\"Speak\",\"Label;fine\",\"End\"]}";
     const string Dict = "0 [] silB\n1 [] silE\n2 [I] AY\n3 [AM] ae m\n4 [FINE] f ay n\n";
