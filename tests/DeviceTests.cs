@@ -30,7 +30,7 @@ public class DeviceTests : IDisposable
     }
 
     /// <summary>The camera shows a QR code of the text (a plain white picture when text is null).</summary>
-    static void Camera(string text)
+    internal static void Camera(string text)
     {
         const int size = 240;
         var bits = text == null ? null : new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, size, size);
@@ -46,18 +46,7 @@ public class DeviceTests : IDisposable
     }
 
     /// <summary>The camera view the registration screens instantiate: the reader with its preview, image button and loading animation.</summary>
-    static QRReaderController Reader()
-    {
-        var view = new GameObject("CameraImage");
-        view.SetActive(false);
-        ((RectTransform)view.transform).sizeDelta = new Vector2(1080, 1080);
-        var reader = view.AddComponent<QRReaderController>();
-        Set(reader, "m_rawImage", Child<RawImage>(view, "Preview"));
-        Set(reader, "m_imageChoiceButton", Child<Button>(view, "ImageChoice"));
-        Set(reader, "loadingAnim", Child<Animator>(view, "Loading"));
-        view.SetActive(true);
-        return reader;
-    }
+    static QRReaderController Reader() => UnityEngine.Object.Instantiate(View("Prefabs/OrganizationRegist/m_cameraImage")).GetComponent<QRReaderController>();
 
     [Fact]
     public void TheQRReaderReadsTheCameraCodeAndFiresItsSuccessEvent()

@@ -244,7 +244,7 @@ public class NetworkTests
         using var server = new LocalServer(r =>
         {
             string path = r.Path.Split('?')[0];
-            var body = path == "/AssetBundle//219/List//lspack_0" ? list : path == "/AssetBundle//219/Base//commontext_project_" + Hash ? common : null;
+            var body = path == "/AssetBundle//219/List/Windows/lspack_0" ? list : path == "/AssetBundle//219/Base/Windows/commontext_project_" + Hash ? common : null;
             return (body == null ? 404 : 200, body);
         }).Map(ApiHost);
         var bundles = AssetBundleManager.Instance;

@@ -370,8 +370,7 @@ namespace Project.OrganizationRegist
 				string[] data = readText.Split ('/');
 
 				// In MaterialAddQR, a code like "studyassist_classroom/x/hash" sends data[2] to
-				// readMaterialHashSuccess. Any other text shows a popup, then still falls through
-				// to the organization checks below.
+				// readMaterialHashSuccess. Any other text shows a popup and is not read further.
 				if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "MaterialAddQR") {
 
 					if (readText.StartsWith("studyassist_classroom/") && data.Length == 3) {
@@ -382,6 +381,7 @@ namespace Project.OrganizationRegist
 							isScan = true;
 							PopupManager.ReleasePopup ();
 						}, null, null, null);
+						return;
 					}
 				}
 

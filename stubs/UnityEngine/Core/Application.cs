@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, WebGLPlayer = 17, WSAPlayerX64 = 19
+        OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, WebGLPlayer = 17, WSAPlayerX64 = 19
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
@@ -18,7 +18,7 @@ namespace UnityEngine
         public static string version => "1.0.0";
         public static string identifier => "com.player.app";
         public static string productName => "App";
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;   // the game's Windows build (Microsoft Store)
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;

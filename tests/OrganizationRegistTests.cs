@@ -1,0 +1,225 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Project.Common;
+using Project.Download;
+using Project.OrganizationRegist;
+using StubHost;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>Organization registration by the camera's code, its confirmation and class list, a teaching material by code, the content download.</summary>
+public class OrganizationRegistTests : IDisposable
+{
+    const string Api = "api.learning-service.example";
+    readonly string cachePath = Settings.CachePath;
+
+    public OrganizationRegistTests()
+    {
+        Settings.CachePath = Directory.CreateTempSubdirectory("org").FullName;
+        TestHost.Start();
+    }
+
+    public void Dispose()
+    {
+        Settings.WebCamImage = null;
+        Directory.Delete(Settings.CachePath, true);
+        Settings.CachePath = cachePath;
+    }
+
+    /// <summary>Runs frames (paced for the code reader's worker) while each scene gets its canvas, until the condition holds.</summary>
+    static bool Until(Func<bool> done, int frames = 600) => SpeechTests.Paced(() =>
+    {
+        Stands<OrganizationRegistStart>(); Stands<OrganizationRegistConfStart>(); Stands<OrganizationRegistListStart>(); Stands<MaterialAddQR>();
+        Stands<DownloadStart>(s =>
+        {
+            Set(s, "m_solvitra_prefabMainPanel", View("Prefabs/Download/m_solvitra_prefabMainPanel"));
+            Set(s, "m_prefabMainPanel", View("Prefabs/Download/m_prefabMainPanel"));
+            Set(s, "m_texUVFilePack", Resources.Load<ToolSystem.Gfx.TexUVFilePack>("Prefabs/000_Common/UI/NoTextures"));
+        });
+        return done();
+    }, frames);
+
+    static string DLog(Action a, [System.Runtime.CompilerServices.CallerMemberName] string n = "")
+    {
+        var w = new StringWriter(); var o = Console.Out; Console.SetOut(w);
+        try { a(); } finally { Console.SetOut(o); File.WriteAllText("/tmp/org-download/" + n + ".log", w.ToString()); }
+        return w.ToString();
+    }
+
+    static string Text(Component view, string path) => view.transform.Find(path).GetComponent<Text>().text;
+
+    static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene;
+
+    static bool Shows(string text) => Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(text));
+
+    /// <summary>A tap on the button the shown popup's controller holds in the field.</summary>
+    static void Tap<T>(string field) where T : Component
+    {
+        var popup = Object.FindObjectsOfType<T>().First(p => p.gameObject.activeInHierarchy);
+        for (var t = typeof(T); ; t = t.BaseType)
+            if (t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo f) { Click((Component)f.GetValue(popup)); return; }
+    }
+
+    static QRReaderController.ReadResult Read => new QRReaderController.ReadResult
+        { organizationCode = "ORG1", organizationName = "North School", affiliationCode = "AFF1", affiliationName = "Class A", loginId = "T0002" };
+
+    [Fact]
+    public void TheCameraCodeIsCheckedAndTheConfirmationShowsTheSchoolAndClass()
+    {
+        using var server = new LocalServer(r => (200, "[0,1,\"North School\",3,\"Class A\",4,1]")).Map(Api);
+        CodeCheckController check = null;
+        string log = DLog(() =>
+        {
+            // A blank picture: the reader keeps scanning and asks nothing.
+            DeviceTests.Camera(null);
+            Player.Start("OrganizationRegist");
+            Until(() => false, 90);
+            Assert.Empty(server.Requests);
+
+            DeviceTests.Camera("valtavo/ORG1/AFF1/T0002");
+            Player.Start("OrganizationRegist");
+            Assert.True(Until(() => Settled("OrganizationRegistConf") && (check = Object.FindObjectOfType<CodeCheckController>()) != null));
+            TestHost.Frames(2);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        var req = server.Requests.Single();
+        Assert.Equal(("/api/organization/check_qrcode", "[\"T0002\",\"ACCOUNT_TYPE_EXCLUSIVE\"]"), (req.Path, req.Body));
+        Assert.Equal(("North School", "Class A"), (Text(check, "tbl_info (AbsoluteLayout)/txt_org (TextView)"), Text(check, "tbl_info (AbsoluteLayout)/txt_aff (TextView)")));
+        Assert.Equal("T0002", PlayData.Instance.isQRReaderControllerReadResult.loginId);
+    }
+
+    [Fact]
+    public void TheConfirmationRegistersTheReadAccount()
+    {
+        // The login: user 5, organization 7 "North School", a dedicated terminal (4), terms version 100, a school.
+        using var server = new LocalServer(r => (200, "[0,5,\"S5\",0,\"Taro\",0,\"North School\",7,4,100,0,0,1,[],\"U5\",\"D5\",0,\"\",\"\",[],0,0,0,0,0,0]")).Map(Api);
+        PlayData.Instance.isQRReaderControllerReadResult = Read;
+        UserDataSave.Instance.Initialization();   // as the title does
+        string log = DLog(() =>
+        {
+            Player.Start("OrganizationRegistConf");
+            Assert.True(Until(() => Object.FindObjectOfType<CodeCheckController>() != null));
+            TestHost.Frames(2);
+            var check = Object.FindObjectOfType<CodeCheckController>();
+            Assert.Equal(("North School", "Class A"), (Text(check, "tbl_info (AbsoluteLayout)/txt_org (TextView)"), Text(check, "tbl_info (AbsoluteLayout)/txt_aff (TextView)")));
+            Tap<CodeCheckController>("m_okButton");
+            Assert.True(Until(() => Shows("団体登録完了")));
+            Click(GameObject.Find("solvitra_group_login_comp_popup(Clone)/bt_ok").GetComponent<Button>());
+            Assert.True(Until(() => Loaded("PlayUseOrganizationNo")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        var req = server.Requests.Single();
+        Assert.Equal("/api/account/login", req.Path);
+        Assert.StartsWith("[\"T0002\",\"\",\"\",", req.Body);
+        Assert.Equal(("ORG1", "U5", "DedicatedTerminal", true), (PlayData.Instance.OrganizationCode, PlayData.Instance.UserCode, PlayData.Instance.IsLoginAccountType, PlayData.Instance.LoginStatus));
+    }
+
+    [Fact]
+    public void TheClassListSignsInAndTheChosenClassGoesToTheDownload()
+    {
+        // The organization login: two classes, "Class B" with material 6 and font 1.
+        using var server = new LocalServer(r => r.Path == "/api/organization/login"
+            ? (200, "[0,9,\"S9\",0,\"Taro\",0,\"North School\",7,\"\",0,[[\"Class A\",11,5,0],[\"Class B\",12,6,1]],\"U9\",\"D9\",0,0,0,\"\"]")
+            : (404, "")).Map(Api);
+        PlayData.Instance.isQRReaderControllerReadResult = Read;
+        string log = DLog(() =>
+        {
+            Player.Start("OrganizationRegistList");
+            Assert.True(Until(() => Object.FindObjectsOfType<BtCellButtonController>().Length == 2 && !FadeManager.IsFade()));
+            TestHost.Frames(2);
+            var classes = Object.FindObjectsOfType<BtCellButtonController>();
+            Assert.Equal(new[] { "Class A", "Class B" }, classes.Select(c => Text(c, "txt_label (TextView)")));
+            Click(classes[1]);
+            Assert.True(Until(() => Shows("Class B\nGROUP MODE を開始します。")));
+            Tap<PopupS_Controller>("m_buttonOK");
+            Assert.True(Until(() => Loaded("Download")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal("[\"ORG1\",\"T0002\",", server.Requests.First().Body[..17]);
+        Assert.Equal((12, 6, 1, true), (PlayData.Instance.isAffiliationID, PlayData.Instance.isTeachingMaterialsID, PlayData.Instance.fontID, PlayData.Instance.isOrganization));
+    }
+
+    [Fact]
+    public void AMaterialCodeIsAddedAfterTheOkPopupAndAnOrganizationCodeIsRefused()
+    {
+        using var server = new LocalServer(r => (200, r.Path == "/api/material/qr_info"
+            ? "[0,11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]"
+            : "[0,[[11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]]]")).Map(Api);
+        PlayData.Instance.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
+        string log = DLog(() =>
+        {
+            // An organization's code is not a material's: a popup says so and nothing is asked.
+            DeviceTests.Camera("valtavo/ORG1/AFF1/T0002");
+            Player.Start("MaterialAddQR");
+            Assert.True(Until(() => Shows("教材の二次元コードではありません")));
+            Until(() => false, 30);
+            Assert.Empty(server.Requests);
+
+            DeviceTests.Camera("studyassist_classroom/1/HASH1");
+            Player.Start("MaterialAddQR");
+            Assert.True(Until(() => Shows("この教材を追加しますか？") && Shows("Atlas L1")));
+            Tap<PopupTeachingMaterialAdd>("m_okButton");
+            Assert.True(Until(() => Loaded("OrganizationRegistList")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(new[] { ("/api/material/qr_info", "[\"HASH1\"]"), ("/api/material/add", "[\"HASH1\"]") }, server.Requests.Select(r => (r.Path, r.Body)));
+        Assert.True(PlayData.Instance.IsMaterialAddSnackBar);
+        Assert.Equal("Atlas L1", PlayData.Instance.accountLoginResponseData.affiliationList[0].teachingMaterialClassList[0].teachingMaterialName);
+    }
+
+    const string Hash = "0123456789abcdef0123456789abcdef";
+
+    /// <summary>An asset bundle in the stand-in's form: a zip of the assets at their paths.</summary>
+    static byte[] Bundle(string name, string text)
+    {
+        var m = new MemoryStream();
+        using (var zip = new ZipArchive(m, ZipArchiveMode.Create, true))
+            using (var w = new StreamWriter(zip.CreateEntry("Assets/Data/" + name).Open())) w.Write(text);
+        return m.ToArray();
+    }
+
+    [Theory]
+    [InlineData(200)]
+    [InlineData(500)]
+    public void TheDownloadFetchesTheClassContentAndGoesOnOrFailsWithItsPopup(int listStatus)
+    {
+        // The list names the class's material 6 (3 MB) and another material's bundle, which an organization user skips.
+        var list = Bundle("list.json", "{\"lists\":[{\"isName\":\"org_6_1\",\"isHath\":\"" + Hash + "\",\"isSize\":3000000},{\"isName\":\"org_8_1\",\"isHath\":\"" + Hash + "\",\"isSize\":1}]}");
+        var content = Bundle("unit.csv", "1,Hello");
+        using var server = new LocalServer(r => r.Path.StartsWith("/AssetBundle//219/List/Windows/lspack_0") ? (listStatus, list)
+            : r.Path.StartsWith("/AssetBundle//219/Base/Windows/org_6_1_" + Hash) ? (200, content) : (404, null)).Map(Api);
+        PlayData.Instance.IsSolvitraFlag = true;
+        PlayData.Instance.isOrganization = true;
+        PlayData.Instance.isTeachingMaterialsID = 6;
+        string log = DLog(() =>
+        {
+            AssetBundleManager.Instance.Initialize();   // as the title does before it changes scenes
+            Player.Start("Download");
+            if (listStatus != 200)
+            {
+                Assert.True(Until(() => Shows("データのダウンロードに失敗しました")));
+                return;
+            }
+            Assert.True(Until(() => Shows("およそ 2MB")));
+            Tap<Solvitra_PopupController>("m_okButton");
+            Assert.True(Until(() => Loaded("SubStudyHome")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        if (listStatus != 200)
+        {
+            Assert.Equal(AssetBundleManager.Status.Fail, AssetBundleManager.Instance.isStatus);
+            Assert.Single(server.Requests);
+            return;
+        }
+        Assert.Equal(2, server.Requests.Count);
+        Assert.True(AssetBundleCacheManager.HasCache("org_6_1", Hash128.Parse(Hash)));
+        Assert.Equal("1,Hello", AssetBundleManager.Instance.GetAssetBundle("org_6_1").LoadAsset<TextAsset>("unit.csv").text);
+    }
+}
