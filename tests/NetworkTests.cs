@@ -293,7 +293,7 @@ public class NetworkTests
     }
 
     /// <summary>An asset bundle in the stand-in's form: a zip of the assets at their paths.</summary>
-    static byte[] Bundle(params (string name, string text)[] assets)
+    internal static byte[] Bundle(params (string name, string text)[] assets)
     {
         var m = new MemoryStream();
         using (var zip = new ZipArchive(m, ZipArchiveMode.Create, true))

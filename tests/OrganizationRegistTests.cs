@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using Project.Common;
 using Project.Download;
 using Project.OrganizationRegist;
@@ -46,22 +44,16 @@ public class OrganizationRegistTests : IDisposable
         return done();
     }, frames);
 
-    static string DLog(Action a, [System.Runtime.CompilerServices.CallerMemberName] string n = "")
-    {
-        var w = new StringWriter(); var o = Console.Out; Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(o); File.WriteAllText("/tmp/org-download/" + n + ".log", w.ToString()); }
-        return w.ToString();
-    }
-
     static string Text(Component view, string path) => view.transform.Find(path).GetComponent<Text>().text;
 
     static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene;
 
     static bool Shows(string text) => Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(text));
 
-    /// <summary>A tap on the button the shown popup's controller holds in the field.</summary>
+    /// <summary>Once the shown popup has started, a tap on the button its controller holds in the field.</summary>
     static void Tap<T>(string field) where T : Component
     {
+        TestHost.Frames(1);
         var popup = Object.FindObjectsOfType<T>().First(p => p.gameObject.activeInHierarchy);
         for (var t = typeof(T); ; t = t.BaseType)
             if (t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) is FieldInfo f) { Click((Component)f.GetValue(popup)); return; }
@@ -75,7 +67,7 @@ public class OrganizationRegistTests : IDisposable
     {
         using var server = new LocalServer(r => (200, "[0,1,\"North School\",3,\"Class A\",4,1]")).Map(Api);
         CodeCheckController check = null;
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             // A blank picture: the reader keeps scanning and asks nothing.
             DeviceTests.Camera(null);
@@ -102,7 +94,7 @@ public class OrganizationRegistTests : IDisposable
         using var server = new LocalServer(r => (200, "[0,5,\"S5\",0,\"Taro\",0,\"North School\",7,4,100,0,0,1,[],\"U5\",\"D5\",0,\"\",\"\",[],0,0,0,0,0,0]")).Map(Api);
         PlayData.Instance.isQRReaderControllerReadResult = Read;
         UserDataSave.Instance.Initialization();   // as the title does
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             Player.Start("OrganizationRegistConf");
             Assert.True(Until(() => Object.FindObjectOfType<CodeCheckController>() != null));
@@ -129,7 +121,7 @@ public class OrganizationRegistTests : IDisposable
             ? (200, "[0,9,\"S9\",0,\"Taro\",0,\"North School\",7,\"\",0,[[\"Class A\",11,5,0],[\"Class B\",12,6,1]],\"U9\",\"D9\",0,0,0,\"\"]")
             : (404, "")).Map(Api);
         PlayData.Instance.isQRReaderControllerReadResult = Read;
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             Player.Start("OrganizationRegistList");
             Assert.True(Until(() => Object.FindObjectsOfType<BtCellButtonController>().Length == 2 && !FadeManager.IsFade()));
@@ -142,7 +134,9 @@ public class OrganizationRegistTests : IDisposable
             Assert.True(Until(() => Loaded("Download")));
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Equal("[\"ORG1\",\"T0002\",", server.Requests.First().Body[..17]);
+        var login = server.Requests.First();
+        Assert.Equal("/api/organization/login", login.Path);
+        Assert.StartsWith("[\"ORG1\",\"T0002\",", login.Body);
         Assert.Equal((12, 6, 1, true), (PlayData.Instance.isAffiliationID, PlayData.Instance.isTeachingMaterialsID, PlayData.Instance.fontID, PlayData.Instance.isOrganization));
     }
 
@@ -153,7 +147,7 @@ public class OrganizationRegistTests : IDisposable
             ? "[0,11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]"
             : "[0,[[11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]]]")).Map(Api);
         PlayData.Instance.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             // An organization's code is not a material's: a popup says so and nothing is asked.
             DeviceTests.Camera("valtavo/ORG1/AFF1/T0002");
@@ -176,50 +170,55 @@ public class OrganizationRegistTests : IDisposable
 
     const string Hash = "0123456789abcdef0123456789abcdef";
 
-    /// <summary>An asset bundle in the stand-in's form: a zip of the assets at their paths.</summary>
-    static byte[] Bundle(string name, string text)
+    /// <summary>The server of a class user's download: it answers the asset list with the status; the list names the class's
+    /// bundle (material 6, 3 MB) and another material's, which the user skips.</summary>
+    static LocalServer ListServer(int listStatus)
     {
-        var m = new MemoryStream();
-        using (var zip = new ZipArchive(m, ZipArchiveMode.Create, true))
-            using (var w = new StreamWriter(zip.CreateEntry("Assets/Data/" + name).Open())) w.Write(text);
-        return m.ToArray();
+        var list = NetworkTests.Bundle(("list.json", "{\"lists\":[{\"isName\":\"org_6_1\",\"isHath\":\"" + Hash + "\",\"isSize\":3000000},"
+            + "{\"isName\":\"org_8_1\",\"isHath\":\"" + Hash + "\",\"isSize\":1}]}"));
+        var content = NetworkTests.Bundle(("unit.csv", "1,Hello"));
+        return new LocalServer(r => r.Path.StartsWith("/AssetBundle//219/List/Windows/lspack_0") ? (listStatus, list)
+            : r.Path.StartsWith("/AssetBundle//219/Base/Windows/org_6_1_" + Hash) ? (200, content) : (404, null)).Map(Api);
     }
 
-    [Theory]
-    [InlineData(200)]
-    [InlineData(500)]
-    public void TheDownloadFetchesTheClassContentAndGoesOnOrFailsWithItsPopup(int listStatus)
+    /// <summary>A Solvitra school's class user (material 6) comes to Download; the title has asked for the asset list.</summary>
+    static void StartDownload()
     {
-        // The list names the class's material 6 (3 MB) and another material's bundle, which an organization user skips.
-        var list = Bundle("list.json", "{\"lists\":[{\"isName\":\"org_6_1\",\"isHath\":\"" + Hash + "\",\"isSize\":3000000},{\"isName\":\"org_8_1\",\"isHath\":\"" + Hash + "\",\"isSize\":1}]}");
-        var content = Bundle("unit.csv", "1,Hello");
-        using var server = new LocalServer(r => r.Path.StartsWith("/AssetBundle//219/List/Windows/lspack_0") ? (listStatus, list)
-            : r.Path.StartsWith("/AssetBundle//219/Base/Windows/org_6_1_" + Hash) ? (200, content) : (404, null)).Map(Api);
         PlayData.Instance.IsSolvitraFlag = true;
         PlayData.Instance.isOrganization = true;
         PlayData.Instance.isTeachingMaterialsID = 6;
-        string log = DLog(() =>
+        AssetBundleManager.Instance.Initialize();
+        Player.Start("Download");
+    }
+
+    [Fact]
+    public void TheDownloadAsksForTheSizeFetchesAndCachesTheClassContentThenGoesOn()
+    {
+        using var server = ListServer(200);
+        string log = TestHost.Log(() =>
         {
-            AssetBundleManager.Instance.Initialize();   // as the title does before it changes scenes
-            Player.Start("Download");
-            if (listStatus != 200)
-            {
-                Assert.True(Until(() => Shows("データのダウンロードに失敗しました")));
-                return;
-            }
+            StartDownload();
             Assert.True(Until(() => Shows("およそ 2MB")));
             Tap<Solvitra_PopupController>("m_okButton");
             Assert.True(Until(() => Loaded("SubStudyHome")));
         });
         Assert.DoesNotContain("[Exception]", log);
-        if (listStatus != 200)
-        {
-            Assert.Equal(AssetBundleManager.Status.Fail, AssetBundleManager.Instance.isStatus);
-            Assert.Single(server.Requests);
-            return;
-        }
         Assert.Equal(2, server.Requests.Count);
         Assert.True(AssetBundleCacheManager.HasCache("org_6_1", Hash128.Parse(Hash)));
         Assert.Equal("1,Hello", AssetBundleManager.Instance.GetAssetBundle("org_6_1").LoadAsset<TextAsset>("unit.csv").text);
+    }
+
+    [Fact]
+    public void AServerErrorOnTheListEndsInFailWithItsPopup()
+    {
+        using var server = ListServer(500);
+        string log = TestHost.Log(() =>
+        {
+            StartDownload();
+            Assert.True(Until(() => Shows("データのダウンロードに失敗しました")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(AssetBundleManager.Status.Fail, AssetBundleManager.Instance.isStatus);
+        Assert.True(Loaded("Download"));
     }
 }

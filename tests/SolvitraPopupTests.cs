@@ -65,7 +65,7 @@ public class SolvitraPopupTests : IDisposable
         });
         Assert.DoesNotContain("[Exception]", log);
         Assert.Equal(AssetBundleManager.Status.Fail, AssetBundleManager.Instance.isStatus);
-        Assert.Equal("/AssetBundle//219/List//lspack_0", server.Requests[0].Path.Split('?')[0]);
+        Assert.Equal("/AssetBundle//219/List/Windows/lspack_0", server.Requests[0].Path.Split('?')[0]);
         var popup = Popup("solvitra_error_small_popup");
         Assert.StartsWith("コンテンツデータが正しくダウンロードできませんでした。", Text(popup, "body"));
 
