@@ -46,7 +46,7 @@ public class DeviceTests : IDisposable
     }
 
     /// <summary>The camera view the registration screens instantiate: the reader with its preview, image button and loading animation.</summary>
-    static QRReaderController Reader() => UnityEngine.Object.Instantiate(View("Prefabs/OrganizationRegist/m_cameraImage")).GetComponent<QRReaderController>();
+    static QRReaderController Reader() => UnityEngine.Object.Instantiate(View("Prefabs/UI/root_group_login_layout_root/m_cameraImage")).GetComponent<QRReaderController>();
 
     [Fact]
     public void TheQRReaderReadsTheCameraCodeAndFiresItsSuccessEvent()
