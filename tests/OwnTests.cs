@@ -5,6 +5,7 @@ using System.Text;
 using System.Reflection;
 using Project.Common;
 using Project.Training;
+using UnityEngine.SceneManagement;
 using StubHost;
 using ToolSystem.Gfx;
 using UnityEngine;
@@ -45,92 +46,75 @@ public class OwnTests
 
     static LayoutUGUIButton Button(GameObject parent, string name) => Child<LayoutUGUIButton>(parent, name);
 
-    /// <summary>The Say It screen's parts that SayItManager and the mic display bind.</summary>
-    static SayItManager SayItScreen()
-    {
-        var root = new GameObject("root_sayit_layout_root");
-        root.SetActive(false);
-        var voice = root.AddComponent<VoiceRecognitionManager>();
-        Set(voice, "m_mic", Child<UguiInfoComponent>(root, "mic"));
-        Set(voice, "m_micOnButton", Button(root, "micOn"));
-        Set(voice, "m_micOffButton", Button(root, "micOff"));
-        var manager = root.AddComponent<SayItManager>();
-        foreach (var text in new[] { "m_charNameText", "m_sentenceEnText", "m_sentenceJpText", "m_answerText", "m_timeText" })
-            Set(manager, text, Child<Text>(root, text));
-        foreach (var button in new[] { "m_recordingButton", "m_modelPlayButton", "m_retireButton", "m_nextButton" })
-            Set(manager, button, Button(root, button));
-        return manager;
-    }
-
-    /// <summary>One Say It pack of one question (what's this: "apple") and its grammar.</summary>
-    static void SayItPack(int pack, string heard)
+    /// <summary>A Say It pack of what's-this questions, one a dictionary with its grammar, and Say It started from its scene with the
+    /// shipped screen, "touch to start" tapped; the screen.</summary>
+    static SayItManager SayIt(int pack, PlayData.SayItMode mode, params string[] answers)
     {
         TestHost.Start();
         JuliusBundle();
         CommonBundle();
-        string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/1/";
-        Bundle("sayit_" + pack, (dir + "sayit.csv", "5,,りんご,apple,apple,apple"),
-            (dir + "mix_dict_dict.txt", "0 [APPLE] a p l"), (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1"));
+        var files = new List<(string, string)>();
         var play = PlayData.Instance;
+        play.PlayGameInfo.questionInfo.questionList = new List<Question>();
+        for (int i = 1; i <= answers.Length; i++)
+        {
+            string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/{i}/", word = answers[i - 1];
+            files.AddRange(new[] { (dir + "sayit.csv", $"5,,{word}の絵,{word},{word},{word}"), (dir + "mix_dict_dict.txt", $"0 [{word.ToUpper()}] {word}"),
+                (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1") });
+            play.PlayGameInfo.questionInfo.questionList.Add(new Question { questionText = "What's this?", dictionaryId = i });
+        }
+        Bundle("sayit_" + pack, files.ToArray());
         play.isOrganization = false;
         play.SelectedTrainingType = PlayData.TrainingType.SayIt;
         play.SelectedSayItType = PlayData.SayItType.WhatsThis;
+        play.SelectedSayItMode = mode;
         play.PlayGameInfo.smallItem.id = pack;
-        play.PlayGameInfo.questionInfo.questionList = new List<Question> { new Question { questionText = "What's this?", dictionaryId = 1 } };
-        Settings.JuliusHeard = heard;
-    }
-
-    /// <summary>Plays the pack's one question until it is judged (after next, if given, is true); what the game recorded for it.</summary>
-    static (int answer, OrgPlayRecord2 record) PlaySayIt(int pack, string heard, PlayData.SayItMode mode = PlayData.SayItMode.Quiz, Func<SayItManager, bool> next = null)
-    {
-        SayItPack(pack, heard);
-        PlayData.Instance.SelectedSayItMode = mode;
-        var screen = SayItScreen();
-        TouchToStart.Show();
-        screen.gameObject.SetActive(true);
-        try
-        {
-            TestHost.Frames(2);
-            ResourceAccessor.Clear(TouchToStart.Key);
-            // Julius listens on a worker thread: frames are paced so that it starts within the game's time.
-            if (next != null) Assert.True(SpeechTests.Paced(() => next(screen), 300));
-            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
-            return (PlayData.Instance.GameResult.answerList[0][0], PlayData.Instance.GameResult.orgPlayRecord2[0]);
-        }
-        finally { Settings.JuliusHeard = null; JuliusManager.Instance.Clear(); }
+        Player.Start("SayIt");
+        Assert.True(TestHost.Until(() => Stands<SayItStart>(s => new GameObject("Main").transform.SetParent(s.transform, false))));
+        TalkTests.Touch();
+        return UnityEngine.Object.FindObjectOfType<SayItManager>();
     }
 
     [Fact]
-    public void SayItJudgesTheHeardAnswerCorrect()
+    public void SayItJudgesTheHeardAnswersAndSendsTheResult()
     {
-        var (answer, record) = PlaySayIt(701, "apple");
-        Assert.Equal((1, 1, "apple"), (answer, record.correctIncorrectFlag, record.answerText));
+        using var server = new LocalServer(r => (200, r.Path == "/api/sayit/end" ? "[0,1,\"s\",1,2,1,1,1,1,[],0,0,[],[1,1,1,0,0,1,[0,0,0,0]]]" : "[0]"))
+            .Map("api.learning-service.example");
+        Settings.JuliusHeard = "apple";
+        try
+        {
+            var next = SayIt(701, PlayData.SayItMode.Check, "apple", "orange").transform.Find("next").GetComponent<LayoutUGUIButton>();
+            // Next counts only once the answer was judged; then the second question hears a word that is not its answer.
+            Click(next);
+            Assert.True(SpeechTests.Paced(() => next.IsValidTouch, 600));
+            Settings.JuliusHeard = "banana";
+            Click(next);
+            Assert.True(SpeechTests.Paced(() => !next.IsValidTouch) && SpeechTests.Paced(() => next.IsValidTouch, 600));
+            Click(next);
+            Assert.True(SpeechTests.Paced(() => SceneManager.GetActiveScene().name == "Result", 900));
+        }
+        finally { Settings.JuliusHeard = null; }
+        var result = PlayData.Instance.GameResult;
+        Assert.Equal(new[] { (1, "apple"), (0, DefineText.ANSWER_TEXT_UNRECOGNIZABLE) }, result.orgPlayRecord2.ConvertAll(r => (r.correctIncorrectFlag, r.answerText)));
+        Assert.Equal("orange", Assert.Single(result.orgPlayError).answerEn);
+        Assert.StartsWith("[701,1,[[1],[0]],", Assert.Single(server.Requests, r => r.Path == "/api/sayit/end").Body);
     }
 
     [Fact]
     public void SayItQuizRunsOutOfTimeOnAnAnswerItCannotTake()
     {
-        var (answer, record) = PlaySayIt(702, "banana");
-        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (answer, record.correctIncorrectFlag, record.answerText));
-        Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
-        // the quiz's 10 s limit, counted from the question
-        Assert.InRange(UnityEngine.Time.time, 10f, 12f);
-    }
-
-    [Fact]
-    public void SayItCheckModeOffersNextOnlyAfterAnAnswerWasJudgedAndRecordsTheMiss()
-    {
-        int pressesBeforeJudged = 0;
-        var (answer, record) = PlaySayIt(703, "banana", PlayData.SayItMode.Check, screen =>
+        Settings.JuliusHeard = "banana";
+        try
         {
-            // a tap on next counts only once it is valid, that is once an answer was judged
-            var button = (LayoutUGUIButton)typeof(SayItManager).GetField("m_nextButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(screen);
-            button.OnPointerClick(null);
-            if (!screen.isSpeak && screen.isNext) pressesBeforeJudged++;
-            return screen.isNext;
-        });
-        Assert.Equal(0, pressesBeforeJudged);
-        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_UNRECOGNIZABLE), (answer, record.correctIncorrectFlag, record.answerText));
+            SayIt(702, PlayData.SayItMode.Quiz, "apple");
+            float touched = UnityEngine.Time.time;
+            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
+            // the quiz's 10 s limit, counted from the question
+            Assert.InRange(UnityEngine.Time.time - touched, 10f, 12f);
+        }
+        finally { Settings.JuliusHeard = null; JuliusManager.Instance.Clear(); }
+        var record = PlayData.Instance.GameResult.orgPlayRecord2[0];
+        Assert.Equal((new[] { 0 }, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0], record.correctIncorrectFlag, record.answerText));
         Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
     }
 

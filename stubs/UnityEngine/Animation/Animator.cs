@@ -37,8 +37,8 @@ namespace UnityEngine
             Play(name, layer, normalizedTime);
         }
 
-        /// <summary>No controller, so no transition waits for a trigger: it changes nothing.</summary>
-        public void SetTrigger(string name) { }
+        /// <summary>No controller: a trigger plays the state of its name, as the game's controllers name each motion's trigger and state alike.</summary>
+        public void SetTrigger(string name) => Play(name);
 
         /// <summary>Evaluates now: a pending Play takes effect and the state advances by deltaTime.</summary>
         public void Update(float deltaTime)
