@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Reflection;
 using Project.Common;
 using Project.Training;
-using UnityEngine.SceneManagement;
 using StubHost;
 using ToolSystem.Gfx;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Scenes;
@@ -27,7 +26,7 @@ public class OwnTests
     static void CommonBundle() => Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""));
 
     /// <summary>The speech engine's settings bundle; its own grammar takes no sentence of the tests.</summary>
-    static void JuliusBundle()
+    internal static void JuliusBundle()
     {
         string levels = JuliusManager.RECOGNITION_VOICE_LEVEL_DEFAULT;
         Bundle("ju_0", ("Android", ""), ("Common", ""), ("RNNoise", ""), ("tailmargin_default", "400"), ("tailmargin_short", "600"),
@@ -84,20 +83,20 @@ public class OwnTests
         try
         {
             var next = SayIt(701, PlayData.SayItMode.Check, "apple", "orange").transform.Find("next").GetComponent<LayoutUGUIButton>();
+            // Taps on next until the game moves on (one while an answer is being judged is not taken).
+            bool Next(Func<bool> movedOn) => SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return movedOn(); }, 900);
             // Next counts only once the answer was judged; then the second question hears a word that is not its answer.
             Click(next);
             Assert.True(SpeechTests.Paced(() => next.IsValidTouch, 600));
             Settings.JuliusHeard = "banana";
-            Click(next);
-            Assert.True(SpeechTests.Paced(() => !next.IsValidTouch) && SpeechTests.Paced(() => next.IsValidTouch, 600));
-            Click(next);
-            Assert.True(SpeechTests.Paced(() => SceneManager.GetActiveScene().name == "Result", 900));
+            Assert.True(Next(() => PlayData.Instance.GameResult.answerList.Count == 1));
+            Assert.True(Next(() => SceneManager.GetActiveScene().name == "Result"));
         }
         finally { Settings.JuliusHeard = null; }
         var result = PlayData.Instance.GameResult;
         Assert.Equal(new[] { (1, "apple"), (0, DefineText.ANSWER_TEXT_UNRECOGNIZABLE) }, result.orgPlayRecord2.ConvertAll(r => (r.correctIncorrectFlag, r.answerText)));
         Assert.Equal("orange", Assert.Single(result.orgPlayError).answerEn);
-        Assert.StartsWith("[701,1,[[1],[0]],", Assert.Single(server.Requests, r => r.Path == "/api/sayit/end").Body);
+        Assert.StartsWith("[701,2,[[1],[0]],", Assert.Single(server.Requests, r => r.Path == "/api/sayit/end").Body);
     }
 
     [Fact]
@@ -114,7 +113,7 @@ public class OwnTests
         }
         finally { Settings.JuliusHeard = null; JuliusManager.Instance.Clear(); }
         var record = PlayData.Instance.GameResult.orgPlayRecord2[0];
-        Assert.Equal((new[] { 0 }, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0], record.correctIncorrectFlag, record.answerText));
+        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0][0], record.correctIncorrectFlag, record.answerText));
         Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
     }
 

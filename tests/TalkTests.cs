@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -21,39 +20,29 @@ public class TalkTests : IDisposable
     const string ApiHost = "api.learning-service.example";
     const string Key = "0123456789abcdef", Iv = "fedcba9876543210";
 
-    public TalkTests()
-    {
-        TestHost.Start();
-        Settings.JuliusHeard = null;
-        Settings.MicrophoneWav = null;
-    }
+    public TalkTests() => TestHost.Start();
 
+    /// <summary>The learner's voice and the paid account are this test's only.</summary>
     public void Dispose()
     {
-        Settings.JuliusHeard = null;
-        Settings.MicrophoneWav = null;
+        (Settings.JuliusHeard, Settings.MicrophoneWav) = (null, null);
         PlayData.Instance.IsPaidAccount = false;
     }
 
-    /// <summary>The server's bundles as a finished download leaves them: the common texts (characters, speech keys and voices),
-    /// the teacher's Live2D model, the speech engine's files, and the lesson's own.</summary>
-    static void Bundles(params (string name, (string path, object data)[] files)[] lesson)
+    /// <summary>The server's bundles as a finished download leaves them: the speech engine's files, the common texts (characters,
+    /// speech keys and voices), the teacher's Live2D model, and the lesson's own.</summary>
+    static void Bundles(params (string name, (string path, string text)[] files)[] lesson)
     {
+        OwnTests.JuliusBundle();
         string aes = "{\"key\":\"" + Key + "\",\"iv\":\"" + Iv + "\"}";
-        var common = ("commontext_project", new (string, object)[] {
-            ("ChearToNumber", "Emmy,emmy\nEmmyTeacher,emmy"), ("azuretts_key_aes", aes), ("azure_chatgpt_key_aes", aes),
+        Bundle("commontext_project", ("ChearToNumber", "Emmy,emmy\nEmmyTeacher,emmy"), ("azuretts_key_aes", aes), ("azure_chatgpt_key_aes", aes),
             ("azure_transcription_key_aes", aes), ("azuretts_rate", ""),
-            ("voiceparams_azure", "{\"Emmy\":{\"voiceid\":\"en-US-EmmaNeural\",\"pitch\":\"0\",\"rate\":\"0\"}}") });
+            ("voiceparams_azure", "{\"Emmy\":{\"voiceid\":\"en-US-EmmaNeural\",\"pitch\":\"0\",\"rate\":\"0\"}}"));
         // The model: its mouth speaks through its audio source; its controller's states are the motions it plays.
-        var model = ("ch_emmy", new (string, object)[] { ("Assets/Chara/Emmy.prefab",
+        Bundle("ch_emmy", ("Assets/Chara/Emmy.prefab",
             "{\"name\":\"Emmy\",\"components\":[{\"$type\":\"Live2D.Cubism.Core.CubismModel\"},{\"$type\":\"UnityEngine.AudioSource\"}," +
-            "{\"$type\":\"Live2D.Cubism.Framework.MouthMovement.CubismAudioMouthInput\",\"AudioInput\":{\"ref\":\"\"}},{\"$type\":\"UnityEngine.Animator\"}]}") });
-        var julius = ("ju_0", new (string, object)[] {
-            ("Android", ""), ("Common", ""), ("RNNoise", ""), ("tailmargin_default", "300"), ("tailmargin_short", "300"), ("tailmargin_long", "600"),
-            ("tailmargin_multiple_choice_mode", "short"), ("manualmode_stop_delay", "300"), ("rejectlong_auto", "8000"), ("rejectlong_manual", "20000"),
-            ("voicelevel_android", JuliusManager.RECOGNITION_VOICE_LEVEL_DEFAULT), ("config_endz_mono16_train5.bytes", "c"),
-            ("bin_mix_hmmdefs_mono16_train5.bytes", "h"), ("mix_dict_dict.txt", "0 [ZZZ] z"), ("mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1") });
-        SpeechTests.Content(lesson.Prepend(julius).Prepend(model).Prepend(common).ToArray());
+            "{\"$type\":\"Live2D.Cubism.Framework.MouthMovement.CubismAudioMouthInput\",\"AudioInput\":{\"ref\":\"\"}},{\"$type\":\"UnityEngine.Animator\"}]}"));
+        foreach (var (name, files) in lesson) Bundle(name, files);
         AzureSpeechServiceManager.SetSetting();   // as the lesson's start does
     }
 
@@ -73,18 +62,15 @@ public class TalkTests : IDisposable
 
     /// <summary>Starts the scene; once its start component stands, its canvas gets Main (and a LetterBox under the scene canvas's Main)
     /// and the component the fields the scene file gives it.</summary>
-    static T Scene<T>(string scene, Action<T> fields = null) where T : Component
+    static void Scene<T>(string scene, Action<T> fields = null) where T : Component
     {
-        T start = null;
         Player.Start(scene);
         Assert.True(TestHost.Until(() => Stands<T>(s =>
         {
-            start = s;
             new GameObject("Main").transform.SetParent(s.transform, false);
             new GameObject("LetterBox").transform.SetParent(GameObject.Find("uGuiCanvas/Main").transform, false);
             fields?.Invoke(s);
         })));
-        return start;
     }
 
     /// <summary>Taps "touch to start" until it is gone.</summary>
@@ -101,12 +87,11 @@ public class TalkTests : IDisposable
 
     static bool Loaded(string scene, int frames = 3000) => SpeechTests.Paced(() => SceneManager.GetActiveScene().name == scene, frames);
 
-    /// <summary>A tone of a second at 16 kHz, the learner's voice in the microphone.</summary>
+    /// <summary>The learner says "I like apples": a second of sound in the microphone, the sentence the speech engine hears.</summary>
     static void Voice()
     {
-        var tone = Enumerable.Range(0, 16000).Select(i => (short)(8000 * Math.Sin(i * 2 * Math.PI * 440 / 16000))).ToArray();
         string wav = Path.Combine(Settings.CachePath, "voice.wav");
-        File.WriteAllBytes(wav, SpeechTests.Wave(tone, 16000));
+        File.WriteAllBytes(wav, SpeechTests.Wave(Enumerable.Repeat((short)4000, 16000).ToArray(), 16000));
         Settings.MicrophoneWav = wav;
         Settings.JuliusHeard = "I like apples";
     }
@@ -115,13 +100,12 @@ public class TalkTests : IDisposable
 
     /// <summary>An organization's AI conversation of one learner turn: its prompt bundle, the background, the account, the voice;
     /// the chat host (the opening, then the answer to the learner) and the transcription host.</summary>
-    static (LocalServer chat, LocalServer transcribe) AiConversation(string transcribeHost, int firstTranscriptionStatus)
+    static (LocalServer chat, LocalServer transcribe) AiConversation(string transcribeHost, bool firstTranscriptionFails)
     {
-        var background = new Texture2D(4, 4).EncodeToPNG();
-        Bundles(("org_9_77", new (string, object)[] { ("prompt",
+        SpeechTests.Content(("bg_0044", new (string, object)[] { ("Assets/Bg/0044.png", new Texture2D(4, 4).EncodeToPNG()) }));
+        Bundles(("org_9_77", new[] { ("prompt",
             "{\n\"first\": {\n\"prompt\": \"You are a teacher.\",\n\"last_question\": \"Bye?\"\n},\n" +
-            "\"second\": {\n\"prompt\": \"Wrap up.\",\n\"max_count\": \"1\"\n},\n\"temperature\": 0.5\n}") }),
-            ("bg_0044", new (string, object)[] { ("Assets/Bg/0044.png", background) }));
+            "\"second\": {\n\"prompt\": \"Wrap up.\",\n\"max_count\": \"1\"\n},\n\"temperature\": 0.5\n}") }));
         SignedIn();
         Voice();
         var play = PlayData.Instance;
@@ -134,14 +118,14 @@ public class TalkTests : IDisposable
         string Reply(string text) => "{\"choices\":[{\"index\":0,\"message\":{\"role\":\"assistant\",\"content\":\"" + text + "\"}}]}";
         int chats = 0, transcriptions = 0;
         var chat = new LocalServer(r => (200, Reply(chats++ == 0 ? Opening : "Apples are great."))).Map("assistant-openai.example");
-        var transcribe = new LocalServer(r => transcriptions++ == 0 ? (firstTranscriptionStatus, "") : (200, "{\"text\":\"I like apples.\"}")).Map(transcribeHost);
+        var transcribe = new LocalServer(r => transcriptions++ == 0 && firstTranscriptionFails ? (500, "") : (200, "{\"text\":\"I like apples.\"}")).Map(transcribeHost);
         return (chat, transcribe);
     }
 
     [Fact]
     public void AiConversationTalksWithTheChatHostUntilItsEndIsSent()
     {
-        var (chat, transcribe) = AiConversation("api.openai.com", 500);
+        var (chat, transcribe) = AiConversation("api.openai.com", true);
         using var game = GameServer("/chatgpt_end", "[0]");
         using (chat) using (transcribe)
         {
@@ -154,6 +138,7 @@ public class TalkTests : IDisposable
         }
         // The recording was transcribed on the second try; the learner's words went to the chat host and into the end.
         Assert.Equal(2, transcribe.Requests.Count);
+        Assert.Contains("WAVEfmt", transcribe.Requests[1].Body);
         Assert.Contains("{\"role\":\"user\",\"content\":\"I like apples.\"}", chat.Requests[1].Body);
         var end = Assert.Single(game.Requests, r => r.Path == "/api/organization/chatgpt_end");
         Assert.Contains("I like apples.", end.Body);
@@ -163,7 +148,7 @@ public class TalkTests : IDisposable
     [Fact]
     public void OrganizationAiConversationTalksWithItsCharacterUntilItsEndIsSent()
     {
-        var (chat, transcribe) = AiConversation("transcribe.example", 200);
+        var (chat, transcribe) = AiConversation("transcribe.example", false);
         using var game = GameServer("/chatgpt_end", "[0]");
         using (chat) using (transcribe)
         {
@@ -180,7 +165,7 @@ public class TalkTests : IDisposable
     }
 
     /// <summary>A speaking training quest of one sentence ("I like apples.") and its grammar, at the bundle path dir.</summary>
-    static (string, object)[] Sentence(string dir) => new (string, object)[] {
+    static (string, string)[] Sentence(string dir) => new[] {
         (dir + "data.csv", "1,,りんごが好きです。,I like apples.,I like apples.,I like apples"),
         (dir + "mix_dict_dict.txt", "0 [] silB\n1 [] silE\n2 [I] AY\n3 [like] L AY K\n4 [apples] ae p ax l z\n"),
         (dir + "mix_dict_dfa.txt", "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n") };
@@ -191,7 +176,10 @@ public class TalkTests : IDisposable
         using var game = GameServer(end, reply);
         Scene<TStart>(scene);
         Touch();
-        var next = Object.FindObjectOfType<SayItManager>().transform.Find("next").GetComponent<LayoutUGUIButton>();
+        var screen = Object.FindObjectOfType<SayItManager>();
+        var next = screen.transform.Find("next").GetComponent<LayoutUGUIButton>();
+        // The sentence is up and recording; next is offered once it was judged.
+        Assert.True(TestHost.Until(() => screen.isRecording));
         Assert.True(SpeechTests.Paced(() => next.IsValidTouch));
         Click(next);
         Assert.True(Loaded(result));
@@ -211,7 +199,7 @@ public class TalkTests : IDisposable
 
         var end = SpeakingTraining<SpeachTrainingStart>("SpeachTraining", "/api/spkng_tr/end",
             "[0,1,\"m\",1,\"s\",0,0,1,1,1,1,1,[],0,0,[],[1,1,1,0,0,1,[0,0,0,0]]]", "Result");
-        Assert.StartsWith("[301,", end.Body);
+        Assert.StartsWith("{\"play_game_id\":301,", end.Body);
         Assert.Equal(new[] { 1 }, Assert.Single(PlayData.Instance.GameResult.answerList));
     }
 
