@@ -22,11 +22,12 @@ public class TalkTests : IDisposable
 
     public TalkTests() => TestHost.Start();
 
-    /// <summary>The learner's voice and the paid account are this test's only.</summary>
+    /// <summary>The learner's voice, the account and the lesson's play data are this test's only.</summary>
     public void Dispose()
     {
         (Settings.JuliusHeard, Settings.MicrophoneWav) = (null, null);
         PlayData.Instance.IsPaidAccount = false;
+        PlayData.Instance.InitOrganization();
     }
 
     /// <summary>The server's bundles as a finished download leaves them: the speech engine's files, the common texts (characters,
@@ -174,6 +175,7 @@ public class TalkTests : IDisposable
     static LocalServer.Request SpeakingTraining<TStart>(string scene, string end, string reply, string result) where TStart : Component
     {
         using var game = GameServer(end, reply);
+        PlayData.Instance.IsPaidAccount = false;   // no speech service: the model voice is the quest's own or none
         Scene<TStart>(scene);
         Touch();
         var screen = Object.FindObjectOfType<SayItManager>();
