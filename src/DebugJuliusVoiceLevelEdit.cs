@@ -50,6 +50,8 @@ public class DebugJuliusVoiceLevelEdit : MonoBehaviour {
 
         // Adds a listener on every Init, so calling Init twice would fire the close handler twice.
         m_closeButton.onClick.AddListener(CloseButton_OnClick);
+        m_lvInputField.onValueChanged.AddListener(text => LVPointSlider_OnValueChanged());
+        m_zcInputField.onValueChanged.AddListener(text => ZCPointSlider_OnValueChanged());
 
         Debug.Log(m_lvInputField.text == null);
         Debug.Log(PlayData.Instance.DebugJuliusSoundLv.ToString());

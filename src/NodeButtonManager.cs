@@ -18,6 +18,7 @@ public class NodeButtonManager : MonoBehaviour
     {
         face = GameObject.Find("uGuiCanvas/GameObject/FaceText").GetComponent<Text>();
         motion = GameObject.Find("uGuiCanvas/GameObject/MotionText").GetComponent<Text>();
+        GetComponent<Button>().onClick.AddListener(NodeButton_OnClick);
     }
 
     // Update is called once per frame

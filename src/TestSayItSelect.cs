@@ -19,9 +19,9 @@ public class TestSayItSelect : MonoBehaviour
     [SerializeField] private Text m_questDetailText;        // 選択中の問題リスト
     [SerializeField] private Text[] m_detailText;           // 現在選択中の詳細情報
 
-    private List<int> m_packList;                           // 対象の問題IDリストIDのリスト
-    private Dictionary<int, List<int>> isDatas;             // リストID毎の辞書のリスト
-    private QuestionInfo m_questInfo;                       // 問題情報
+    private List<int> m_packList = new List<int>();                           // 対象の問題IDリストIDのリスト
+    private Dictionary<int, List<int>> isDatas = new Dictionary<int, List<int>>();             // リストID毎の辞書のリスト
+    private QuestionInfo m_questInfo = new QuestionInfo();                       // 問題情報
 
     /// <summary>
     /// Pack ids grouped by the type named in the comment on each row.

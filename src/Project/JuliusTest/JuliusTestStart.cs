@@ -138,6 +138,8 @@ namespace Project.JuliusTest
             
             // The option field starts with the recognizer's current parameter string, so testers
             // edit the live values rather than typing them from scratch.
+            // The parameters are in the speech engine's bundle, which only Initialize loads (and unloads).
+            DataManager.Instance.LoadJuliusAssetBundle();
             SetInputTextChear( JuliusParameter.option, rect.content, JuliusManager.Instance.GetParameter( isCTC ) );
             SetInputTitle( rect.content, "● -lvscale" );
             SetInputTitle( rect.content, "    音声入力の振幅の事後スケーリング" );

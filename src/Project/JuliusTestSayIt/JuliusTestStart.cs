@@ -130,6 +130,8 @@ namespace Project.JuliusTestSayIt
 
             // The option field shows the manager's current parameter string as its starting value,
             // and this text is sent back unchanged by the button below.
+            // The parameters are in the speech engine's bundle, which only Initialize loads (and unloads).
+            DataManager.Instance.LoadJuliusAssetBundle();
             SetInputTextChear(JuliusParameter.option, isScroll.content, JuliusManager.Instance.GetParameter(isRateProfile));
 
             SetInputTitle(isScroll.content, "● -lvscale");
