@@ -1,0 +1,310 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Project.Common;
+using StubHost;
+using ToolSystem.Gfx;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using Xunit;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>The scenario scenes (story, quest, special, guild quest, mini lesson, role play), study home and communication, each from its start component.</summary>
+public class ScenarioTests : IDisposable
+{
+    const string ApiHost = "api.learning-service.example"; // the Production server, the default connection type
+    readonly string dataPath = Settings.DataPath;
+
+    public ScenarioTests()
+    {
+        Settings.DataPath = Directory.CreateTempSubdirectory("scenario").FullName;
+        Settings.JuliusHeard = null;
+        TestHost.Start();
+    }
+
+    public void Dispose()
+    {
+        Settings.JuliusHeard = null;
+        Directory.Delete(Settings.DataPath, true);
+        Settings.DataPath = dataPath;
+    }
+
+    /// <summary>The scenario scenes' manager sits on the scene's canvas (it puts its views under its own Main, and the main view finds
+    /// it at its root); Main holds the LetterBox that the debug build's buttons go on.</summary>
+    static void OnCanvas(Component manager)
+    {
+        var canvas = GameObject.Find("uGuiCanvas");
+        var main = canvas.transform.Find("Main");
+        main.SetParent(manager.transform, false);
+        Object.DestroyImmediate(canvas);
+        manager.name = "uGuiCanvas";
+        manager.gameObject.AddComponent<Canvas>();
+        Object.Instantiate(View("Prefabs/000_Common/UI/LetterBox"), main, false).name = "LetterBox";
+    }
+
+    static readonly TexUVFilePack NoTextures = Resources.Load<TexUVFilePack>("Prefabs/000_Common/UI/NoTextures");
+
+    /// <summary>The speech engine's bundle (parameters, models, its own grammar).</summary>
+    static void JuliusBundle()
+    {
+        Bundle("ju_0", ("Android", ""), ("Common", ""), ("RNNoise", ""), ("tailmargin_default", "300"), ("tailmargin_short", "300"),
+            ("tailmargin_long", "600"), ("tailmargin_multiple_choice_mode", "short"), ("manualmode_stop_delay", "300"),
+            ("rejectlong_auto", "8000"), ("rejectlong_manual", "20000"), ("voicelevel_android", JuliusManager.RECOGNITION_VOICE_LEVEL_DEFAULT),
+            ("config_endz_mono16_train5.bytes", "c"), ("bin_mix_hmmdefs_mono16_train5.bytes", "h"),
+            ("mix_dict_dict.txt", "0 [] silB\n1 [] silE\n2 [yes] y eh s\n"), ("mix_dict_dfa.txt", "0 1 1 0 0\n1 2 2 0 0\n2 0 3 0 0\n3 -1 -1 1 0\n"));
+    }
+
+    // A script of a place title, Emmy's help, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
+    const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\",\"ScenarioList\":["
+        + "\"Start\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
+        + "\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
+        + "\"Switch;Case;0;元気です;I am fine.;I am fine.;I AM FINE;fine;100;0\",\"Switch;Default;0;;;;;fine;0;0\","
+        + "\"Speak\",\"Label;fine\",\"End\"]}";
+    const string Dict = "0 [] silB\n1 [] silE\n2 [I] AY\n3 [AM] ae m\n4 [FINE] f ay n\n";
+    const string Dfa = "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n";
+
+    /// <summary>The script in the bundle of its kind (a guild quest's comes from the server, in the play data).</summary>
+    static void Scenario(string bundle, string folder)
+    {
+        if (bundle == null)
+        {
+            PlayData.Instance.guildQuestInfo = new GuildQuestInfo { scenarioJsonData = Script };
+            PlayData.Instance.guildQuestInfo.dictList.Add(new GuildQuestDictionary { dictData = Encoding.ASCII.GetBytes(Dict), dfaData = Encoding.ASCII.GetBytes(Dfa) });
+            return;
+        }
+        string dict = $"Assets/Project/Data/AssetBundle/{folder}/S901/S901_Dict1/";
+        Bundle(bundle + "901", ("901", Script), (dict + "mix_dict_dict.txt", Dict), (dict + "mix_dict_dfa.txt", Dfa));
+    }
+
+    /// <summary>A signed-in, returning user who answers by Julius alone and has seen the speaking help.</summary>
+    static void Player(PlayData.Category category, PlayData.TrainingType training, int id)
+    {
+        var play = PlayData.Instance;
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
+        play.SelectedCategory = category;
+        play.SelectedTrainingType = training;
+        play.PlayGameInfo.smallItem.id = id;
+        play.IsUseWhisper = false;
+        play.SetHelpRedisplay((int)HelpView.HELP_TYPE.SPEAK_FIRST, true);
+    }
+
+    // The ends' replies: the study's items and grades, no reward, experience, no level-up, the user's state.
+    const string StudyEnd = "[0,1,\"m\",1,\"s\",0,1,1,1,1,1,[],10,0,[],[1,5,5,0,10,100,[0,0,0,0]]]";
+    const string LessonEnd = "[0,1,\"s\",1,1,1,1,[],10,0,[],[1,5,5,0,10,100,[0,0,0,0]]]";
+    const string GuildEnd = "[0,1,901,\"q\",0,0,1,1,1,1,1,[],[1,5,5,0,10,100,[0,0,0,0]]]";
+
+    /// <summary>Starts the scene on its main view, the user says the answer, and the scene runs to its end request and Result.</summary>
+    static void PlayToResult<T>(string scene, string mainView, string end, string reply) where T : Component
+    {
+        using var server = new LocalServer(r => (200, reply)).Map(ApiHost);
+        Settings.JuliusHeard = "I am fine";
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start(scene);
+            SpeechTests.Paced(() => Stands<T>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View(mainView)); Set(s, "m_titleTexUVFilePack", NoTextures); })
+                && SceneManager.GetActiveScene().name == "Result", 3000);
+        });
+        Assert.Equal("Result", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'Result' loaded")));
+        // The end carries the heard answer's grades: pronunciation, impression, fluency.
+        Assert.Matches("16\\D+70\\D+100", Assert.Single(server.Requests, r => r.Path == end).Body);
+    }
+
+    [Theory]
+    [InlineData("Story", PlayData.Category.Story, PlayData.TrainingType.Non, "scs_", "ScenarioStory", "/api/story/end", StudyEnd)]
+    [InlineData("Quest", PlayData.Category.Quest, PlayData.TrainingType.Non, "sc_", "Scenario", "/api/quest/end", StudyEnd)]
+    [InlineData("Special", PlayData.Category.Special, PlayData.TrainingType.Non, "scsp_", "ScenarioSpecial", "/api/collaboration/end", StudyEnd)]
+    [InlineData("GuildQuest", PlayData.Category.Guild, PlayData.TrainingType.Non, null, null, "/api/guild/quest_end", GuildEnd)]
+    [InlineData("MiniLesson", PlayData.Category.Training, PlayData.TrainingType.MiniLesson, "sct_", "ScenarioTraining", "/api/training/advice_end", LessonEnd)]
+    [InlineData("RolePlay", PlayData.Category.Training, PlayData.TrainingType.RolePlay, "srp_", "RolePlay", "/api/roleplay/end", StudyEnd)]
+    public void AScenarioHearsTheAnswerAndSendsItsEndOnToResult(string scene, PlayData.Category category, PlayData.TrainingType training, string bundle, string folder, string end, string reply)
+    {
+        JuliusBundle();
+        Scenario(bundle, folder);
+        Player(category, training, 901);
+        PlayToResult<ScenarioManager>(scene, "Prefabs/Story/m_mainPrefab", end, reply);
+    }
+
+    [Fact]
+    public void SolvitraRolePlayHearsTheAnswerAndSendsItsEndOnToResult()
+    {
+        JuliusBundle();
+        Scenario("srp_", "RolePlay");
+        Player(PlayData.Category.Training, PlayData.TrainingType.RolePlay, 901);
+        PlayData.Instance.IsSolvitraFlag = true;
+        PlayToResult<SolvitraScenarioManager>("SolvitraRolePlay", "Prefabs/SolvitraRolePlay/m_mainPrefab", "/api/roleplay/end", StudyEnd);
+    }
+
+    [Fact]
+    public void AStoryWithoutItsScriptShowsTheErrorAndGoesHome()
+    {
+        PopupS_Controller popup = null;
+        JuliusBundle();
+        Player(PlayData.Category.Story, PlayData.TrainingType.Non, 902);
+        TestHost.Log(() =>
+        {
+            StubHost.Player.Start("Story");
+            Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab")); })
+                && (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
+            TestHost.Frames(15);
+            Assert.Equal("シナリオデータが見つかりませんでした。", popup.m_attention2Text.GetComponent<Text>().text);
+            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            TestHost.Until(() => SceneManager.GetActiveScene().name == "Home", 300);
+        });
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+    }
+
+    /// <summary>A student of a school's teaching material, signed in on their own device.</summary>
+    static void Student()
+    {
+        var play = PlayData.Instance;
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse { userCode = "U-7" };
+        play.UserCode = "U-7";
+        play.isOrganization = true;
+        play.IsSolvitraFlag = true;
+        play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
+        play.teachingMaterialName = "English 1";
+    }
+
+    // The unit's lessons (number, id, title, progress, contents, medals) and the student's page (name, code, nickname, school, tickets).
+    const string LessonList = "[0,[\"Unit 3\"],0,[[2,12,\"Shopping\",1,0,[[101,202,0,1,\"At the shop\",0]],[]],[1,11,\"Greetings\",1,1,[[101,201,0,1,\"Hello\",0]],[]]]]";
+    const string UserInfo = "[0,\"Hanako\",\"S01\",\"hana\",\"Sakura School\",0,0,3,5,\"Every day\",1]";
+
+    static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
+
+    [Fact]
+    public void AfterTheDownloadSubStudyHomeGoesOnToStudyHomeWhichListsTheLessonsAndOpensMyPage()
+    {
+        Student();
+        using var server = new LocalServer(r => (200, r.Path switch
+        {
+            "/api/material/lesson_list" => LessonList,
+            "/api/material/user_info" => UserInfo,
+            _ => "[0,[]]",
+        })).Map(ApiHost);
+        GameObject home = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("SubStudyHome");
+            // SubStudyHome puts up the school's letterbox, then Home is a student's StudyHome.
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.SubStudyHome>() && GameObject.Find("uGuiCanvas/Filter/LetterBox") != null, 10));
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
+                && (home = GameObject.Find("uGuiCanvas/Main/root_solvitra_home_layout_root(Clone)")) != null
+                && home.transform.Find("lesson/top/scroll/content").childCount > 3, 300));
+            // A card for each lesson, in the order of their numbers.
+            Assert.Equal(new[] { "001 Greetings", "002 Shopping" }, home.transform.Find("lesson/top/scroll/content").GetComponentsInChildren<StudyHomeLessonTopContent>()
+                .Select(c => Shown(c.gameObject, "number") + " " + Shown(c.gameObject, "title")));
+            Assert.Equal(("English 1", "Unit 3"), (Shown(home, "lesson/top/teachingMaterial"), Shown(home, "lesson/top/unit")));
+
+            Click(home.transform.Find("tabs/myPage").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => home.transform.Find("myPage").gameObject.activeSelf && !FadeManager.IsFade(), 300));
+            TestHost.Frames(2);
+        });
+        Assert.Contains(server.Requests, r => r.Path == "/api/material/lesson_list");
+        Assert.False(home.transform.Find("lesson").gameObject.activeSelf);
+        Assert.Equal(("Hanako", "U-7", "Sakura School", "3"), (Shown(home, "myPage/top/account/user/name"), Shown(home, "myPage/top/account/accountId"),
+            Shown(home, "myPage/top/account/organization"), Shown(home, "myPage/top/tickets/count/num")));
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    // The login's reply: user, session, no new version, the school and class, the class list (name, id, material, font), the user's code,
+    // the device, the material, flags, the API key, nothing to continue, the materials (name, id, flags, units, next class), no notices.
+    const string LoginUnits = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,[[\"Class 1\",5,7,0]],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
+        + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null],[32,\"Unit 2\",\"\"]],0,0]],0,[],0,[],0]";
+
+    [Fact]
+    public void TheTeachingMaterialListOpensAClassesUnitsAndDownloadsTheChosenOne()
+    {
+        var play = PlayData.Instance;
+        (play.OrganizationCode, play.affilationCode, play.LoginId) = ("ORG", "AFF", "L1");
+        play.isTitleSelectedPlayMode = PlayData.TttleSelectedPlayMode.OrganizationMode;
+        play.IsSolvitraFlag = true;
+        using var server = new LocalServer(r => (200, r.Path switch
+        {
+            "/api/organization/login_add_unitlist" => LoginUnits,
+            "/api/setting/load" => "[0,0,0,0,0,1,0,0,0]",   // the app's settings: automatic recognition, no Whisper
+            _ => "[0]",
+        })).Map(ApiHost);
+        Transform list = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("MaterialList");
+            Assert.True(TestHost.Until(() => Stands<Solvitra_TeachingMaterialListController>(s =>
+            {
+                // The scene's list screen, and the view of a material's button.
+                var screen = Object.Instantiate(View("Prefabs/MaterialList/MaterialList"), GameObject.Find("uGuiCanvas/Main").transform, false).transform;
+                list = screen.Find("scroll/content");
+                Set(s, "m_listButtonPrefab", View("Prefabs/MaterialList/m_listButtonPrefab"));
+                Set(s, "m_cancelButton", screen.Find("cancel").GetComponent<Button>());
+                Set(s, "m_continueButton", screen.Find("continue").GetComponent<Button>());
+                Set(s, "m_scrollContent", list);
+                Set(s, "m_listVerticalLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
+                Set(s, "m_scrollContentLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
+                Set(s, "m_contentSizeFitter", list.GetComponent<ContentSizeFitter>());
+            }) && list.childCount == 1 && !FadeManager.IsFade(), 300));
+            var material = list.GetChild(0);
+            Assert.Equal("Class 1", Shown(material.gameObject, "button/name"));
+            Click(material.Find("button").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => material.Find("button/up").gameObject.activeSelf, 30));
+            var units = material.GetComponentsInChildren<Solvitra_TeachingMaterialUnitContentController>();
+            Assert.Equal(new[] { "Unit 1", "Unit 2" }, units.Select(u => Shown(u.gameObject, "text")));
+
+            Click(units[1].GetComponent<Button>());
+            Solvitra_PopupTeachingMaterialConfirm confirm = null;
+            Assert.True(TestHost.Until(() => (confirm = Object.FindObjectOfType<Solvitra_PopupTeachingMaterialConfirm>()) != null, 30));
+            TestHost.Frames(40);
+            Click(confirm.transform.Find("ok").GetComponent<Button>());
+            TestHost.Until(() => SceneManager.GetActiveScene().name == "Download", 300);
+        });
+        Assert.Equal("Download", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.DoesNotContain("[Error]", log);
+        Assert.Equal((32, 5, 7, true), (play.unitID, play.isAffiliationID, play.isTeachingMaterialsID, play.isOrganization));
+    }
+
+    /// <summary>The row that follows the one showing the text, in the communication screen's list.</summary>
+    static T Below<T>(string text) where T : Component
+    {
+        var row = Object.FindObjectsOfType<Text>().First(t => t.text == text).transform;
+        while (row.parent.GetComponent<VerticalLayoutGroup>() == null) row = row.parent;
+        return row.parent.GetChild(row.GetSiblingIndex() + 1).GetComponentInChildren<T>();
+    }
+
+    [Fact]
+    public void CommunicationSendsACommandAndShowsTheReplyOrTheServersErrorInItsPopup()
+    {
+        string[] replies = { "[-10000,\"No such command\"]", "[0,[5,10,20,0,30,100,[0,111,222,333]]]" };
+        int n = 0;
+        using var server = new LocalServer(r => (200, replies[n++])).Map(ApiHost);
+        PopupS_Controller popup = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("Communication");
+            Assert.True(TestHost.Until(() => Stands<Project.Communication.CommunicationStart>(s => s.isCanvas = GameObject.Find("uGuiCanvas").GetComponent<Canvas>()), 5));
+            TestHost.Frames(2);
+            var command = Below<InputField>("チートコマンド");
+            var send = Object.FindObjectsOfType<Text>().First(t => t.text == "↑入力コマンド実行↑").GetComponentInParent<Button>();
+
+            command.text = "nosuch 1";
+            Click(send);
+            Assert.True(TestHost.Until(() => (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
+            TestHost.Frames(15);
+            Assert.Equal("No such command\n(-10000)", popup.m_attention2Text.GetComponent<Text>().text);
+            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Assert.True(TestHost.Until(() => popup == null, 60));
+
+            command.text = "addp 2 222";
+            Click(send);
+            TestHost.Until(() => PlayData.Instance.isMoney == 222, 60);
+            TestHost.Frames(3);
+        });
+        Assert.Equal(new[] { "/api/admincmd/cheat [\"nosuch 1\"]", "/api/admincmd/cheat [\"addp 2 222\"]" }, server.Requests.Select(r => r.Path + " " + r.Body));
+        var shown = Object.FindObjectsOfType<Text>().Select(t => t.text).ToArray();
+        Assert.Contains("[受信文字列]\n" + replies[1], shown);
+        Assert.Equal((5, 222), (PlayData.Instance.isLevel, PlayData.Instance.isMoney));
+        Assert.DoesNotContain("[Exception]", log);
+    }
+}
