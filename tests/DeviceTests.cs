@@ -150,7 +150,8 @@ public class DeviceTests : IDisposable
         PlayData.Instance.isTeachingMaterialsID = 5;
         PlayData.Instance.PlayGameInfo.smallItem.id = 7;
         SpeechTests.Content(("org_5_7", new (string, object)[] { ("writewords_param.csv", "0,0,0,0"), ("writewords_question.csv", "1,L,エル,L,l,Trace the letter.") }),
-            ("lwcmn_judgedata", new (string, object)[] { ("caps_L.png", model.EncodeToPNG()) }));
+            ("lwcmn_judgedata", new (string, object)[] { ("caps_L.png", model.EncodeToPNG()) }),
+            ("commontext_project", new (string, object)[] { ("ChearToNumber", ""), ("FontValue_org_0", "") }));
 
         // The screen: the drawing pad, the model, the buttons and texts the controller is given.
         new GameObject("Line").AddComponent<DrawLine>();
@@ -187,7 +188,7 @@ public class DeviceTests : IDisposable
         screen.SetActive(true);
         TestHost.Frames(3);
         UnityEngine.Object.Destroy(touch); // the player touches the screen
-        TestHost.Frames(3);
+        Assert.True(TestHost.Until(() => pad.raycastTarget, 60)); // the pad takes strokes once the letter is shown
         var button = judge.GetComponent<LayoutUGUIButton>();
         Assert.False(button.IsValidTouch);
 
