@@ -63,6 +63,8 @@ public class Solvitra_PopupSupportStart : Solvitra_PopupController
         m_inquiryButton.onClick.AddListener(InquiryButton_OnClick);
         // アカウント削除ボタンの押下処理を設定
         m_accountDeleteButton.onClick.AddListener(AccountDeleteButton_OnClick);
+        // サブスクリプション解約
+        m_subscriptionCancelButton.onClick.AddListener(SubscriptionCancelButton_OnClick);
         // ログアウト
         SetDataRepairInteractable();
         // Listeners are cleared before the logout handler is added at the end of Start, so calling
@@ -490,6 +492,71 @@ public class Solvitra_PopupSupportStart : Solvitra_PopupController
         _isButtonPushed = true;
 
         StartCoroutine(AccountDelete());  
+    }
+
+    /// <summary>
+    /// サブスクリプション解約押下
+    /// </summary>
+    void SubscriptionCancelButton_OnClick()
+    {
+        Debug.Log("サブスクリプション解約押下");
+        StartCoroutine(SubscriptionCancel());
+    }
+
+    /// <summary>
+    /// As the support screen's subscription cancel: without an account, or for an organization account, only the guide
+    /// is shown. A general account's contract is checked with the server first; unpaid shows the no-contract text, and
+    /// only a purchase opens the purchase popup with its contract.
+    /// </summary>
+    IEnumerator SubscriptionCancel()
+    {
+        if (string.IsNullOrEmpty(PlayData.Instance.OrganizationCode) && string.IsNullOrEmpty(PlayData.Instance.UserCode))
+        {
+            SubscriptionGuide(DataManager.PurchaseCheckType.AccountErrorDialog);
+            yield break;
+        }
+
+        if (PlayData.Instance.IsLoginAccountType != PlayData.LoginAccountType.General.ToString() &&
+            PlayData.Instance.IsLoginAccountType != PlayData.LoginAccountType.None.ToString())
+        {
+            SubscriptionGuide(DataManager.PurchaseCheckType.OrganizationText);
+            yield break;
+        }
+
+        //継続課金状態確認
+        bool continueResult = false;
+        yield return ContinueCheck(x => continueResult = x);
+        if (!continueResult)
+        {
+            SubscriptionGuide(DataManager.PurchaseCheckType.AccountErrorDialog);
+            yield break;
+        }
+
+        bool isIapCheckSuccess = false;
+        yield return IAPManager.Instance.IAPCheck(x => isIapCheckSuccess = x);
+        if (!isIapCheckSuccess)
+        {
+            ApiPopupController.Instance.ShowOkPopup(LanguageTextManager.Instance.GetString(MultilingualString.StringType.error_network),
+                () => SceneChanger.LoadScene(SceneChanger.Scene.Boot, SceneChanger.TransType.Base), true);
+            yield break;
+        }
+
+        //非課金
+        if (!PlayData.Instance.isIAP)
+        {
+            SubscriptionGuide(DataManager.PurchaseCheckType.NoContractDialogText);
+            yield break;
+        }
+
+        var popup = PopupManager.GetSolvitra_HomePurchase().GetComponent<Solvitra_PopupPurchase>();
+        popup.SetExpire(PlayData.Instance.m_dateIapExpire != null);
+        popup.DataRepair(null, null, null, null, PopupManager.ReleasePopupSolvitra_HomePurchase);
+    }
+
+    void SubscriptionGuide(DataManager.PurchaseCheckType type)
+    {
+        PopupManager.GetSolvitra_HomeOkSmallPopup().GetComponent<Solvitra_PopupController>().DataRepair(null, "",
+            DataManager.Instance.GetSubscriptionCancel(type).text, PopupManager.ReleasePopupSolvitra_HomeOkSmall);
     }
 
     /// <summary>

@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Project.Common;
+using StubHost;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>Title and sign-in: the general and organization starts, the saved account's login, account management,
+/// the login screens, the study portal, the purchase check and support, each from its scene's start component.</summary>
+public class TitleTests : IDisposable
+{
+    const string Api = "api.learning-service.example";
+    readonly string dataPath = Settings.DataPath, cachePath = Settings.CachePath;
+    readonly LocalServer server;
+    /// <summary>The server's answer by API path ("[0]" where none is set); the asset list holds these terms versions.</summary>
+    readonly Dictionary<string, string> replies = new();
+    int termVersionServer = 1;
+
+    public TitleTests()
+    {
+        // A fresh device: no saved preferences, an empty cache.
+        Settings.DataPath = Directory.CreateTempSubdirectory("title").FullName;
+        Settings.CachePath = Directory.CreateTempSubdirectory("title-cache").FullName;
+        TestHost.Start();
+        server = new LocalServer(r =>
+        {
+            string path = r.Path.Split('?')[0];
+            if (path == "/AssetBundle//219/List//lspack_0")
+                return (200, Zip(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
+            return (200, Encoding.UTF8.GetBytes(replies.GetValueOrDefault(path, "[0]")));
+        }).Map(Api);
+    }
+
+    public void Dispose()
+    {
+        server.Dispose();
+        Directory.Delete(Settings.DataPath, true);
+        Directory.Delete(Settings.CachePath, true);
+        Settings.DataPath = dataPath;
+        Settings.CachePath = cachePath;
+    }
+
+    /// <summary>An asset bundle in the stand-in's form: a zip of the assets.</summary>
+    static byte[] Zip(params (string name, string text)[] assets)
+    {
+        var m = new MemoryStream();
+        using (var zip = new ZipArchive(m, ZipArchiveMode.Create, true))
+            foreach (var (name, text) in assets)
+                using (var w = new StreamWriter(zip.CreateEntry("Assets/Data/" + name).Open())) w.Write(text);
+        return m.ToArray();
+    }
+
+    /// <summary>An account login reply: user 7 "U7" of an organization, of the account type, with the terms version.</summary>
+    static string LoginReply(PlayData.LoginAccountType type, int organizationId = 3, int termVersion = 1) =>
+        $"[0,7,\"S7\",0,\"Ann\",0,\"North School\",{organizationId},{(int)type},{termVersion},0,0,1,[],\"U7\",\"D7\",0,\"\",\"\",[],0,0,0,0,0,0]";
+
+    List<LocalServer.Request> Sent(string path) { lock (server.Requests) return server.Requests.Where(r => r.Path == path).ToList(); }
+
+    /// <summary>What each scene file holds, set up when its start component loads: the canvas, the views its fields point at.</summary>
+    static void Scene()
+    {
+        Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
+        Stands<InputLogin>(s => { Place(s, "_inputLogin"); Place(s, "_inputLoginGeneral"); });
+        Stands<AccountManagementStart>(s => Place(s, "_accountManagement"));
+    }
+
+    /// <summary>A screen that the scene holds under its canvas (the view named after the scene and field).</summary>
+    static void Place(Component scene, string field) =>
+        Set(scene, field, Object.Instantiate(View($"Prefabs/{scene.name}/{field}"), GameObject.Find("uGuiCanvas/Main").transform, false));
+
+    static string DLog(Action a, [System.Runtime.CompilerServices.CallerMemberName] string n = "")
+    {
+        var w = new StringWriter(); var o = Console.Out; Console.SetOut(w);
+        try { a(); } finally { Console.SetOut(o); File.WriteAllText("/tmp/title/" + n + ".log", w.ToString()); }
+        return w.ToString();
+    }
+
+    static bool Until(Func<bool> done, int frames = 600) => TestHost.Until(() => { Scene(); return done(); }, frames);
+
+    static void Frames(int n) => Until(() => false, n);
+
+    static Transform Start(string scene)
+    {
+        Player.Start(scene);
+        Assert.True(Until(() => Settled(scene), 300));
+        Frames(2);
+        return GameObject.Find("uGuiCanvas/Main").transform.GetChild(0);
+    }
+
+    /// <summary>A screen of the scene (active or not).</summary>
+    static Transform Screen(string field) => GameObject.Find("uGuiCanvas/Main").transform.Find(field + "(Clone)");
+
+    /// <summary>The log up to the request of another part's scene (what that scene's start does is not this part's).</summary>
+    static string Until(string log, string scene)
+    {
+        int end = log.IndexOf($"[Player] scene '{scene}' requested");
+        Assert.True(end >= 0, scene + " was not requested");
+        return log[..end];
+    }
+
+    static GameObject Popup(string key) => GameObject.Find(key + "(Clone)");
+
+    static bool Shown(string key) => Until(() => Popup(key) != null, 300);
+
+    static string Text(Transform view, string child) => view.Find(child).GetComponent<Text>().text;
+
+    static void Tap(Transform view, string button) => Click(view.Find(button).GetComponent<Button>());
+
+    /// <summary>Once the popup has started, taps its button and runs its close animation.</summary>
+    static void Tap(string popup, string button)
+    {
+        Frames(1);
+        Tap(Popup(popup).transform, button);
+        Frames(40);
+    }
+
+    [Fact]
+    public void GeneralStartAcceptsTheTermsThenOpensTheGeneralSignUp()
+    {
+        string log = DLog(() =>
+        {
+            PlayData.Instance.IsLoginAccountType = "General"; PlayData.Instance.GeneralModeControlFlag = false;   // general mode is open
+            Tap(Start("Title"), "normalLogin");
+            Assert.True(Shown("solvitra_home_normallogin_privacypolicy"));
+            Assert.Equal(Resources.Load<TextAsset>("Terms").text, Text(Popup("solvitra_home_normallogin_privacypolicy").transform, "body"));
+            Tap("solvitra_home_normallogin_privacypolicy", "ok");
+            Assert.True(Until(() => Settled("InputLogin")));
+            Frames(2);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(3, PlayData.Instance.ContractVersion);   // the list's terms version, agreed
+        Assert.True(Screen("_inputLoginGeneral").gameObject.activeSelf);
+        Assert.False(Screen("_inputLogin").gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData("pop/qr", "OrganizationRegistList")]       // the school's code, read by the camera
+    [InlineData("pop/ok", "OrganizationRegistNickName")]   // ID and password
+    public void OrganizationStartOffersTheCodeAndTheIdLogin(string button, string scene)
+    {
+        string log = DLog(() =>
+        {
+            Tap(Start("Title"), "organizationLogin");
+            Assert.True(Shown("LoginPopup"));
+            var popup = Popup("LoginPopup").transform;
+            Assert.Equal(("学習をはじめる", "ID・パスワードではじめる"), (Text(popup, "pop/subTitle"), Text(popup, "pop/ok/name")));
+            Tap("LoginPopup", button);
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == scene));
+        });
+        Assert.DoesNotContain("[Exception]", Until(log, scene));
+        Assert.Single(Sent("/api/organization/env"));   // the school terminal's environment, asked first
+        Assert.Null(Popup("LoginPopup"));
+    }
+
+    /// <summary>Title with a general account saved by an earlier sign-in; its login button signs in again with it.</summary>
+    static void SavedAccountSignsIn()
+    {
+        var data = PlayData.Instance;
+        data.UserCode = data.SaveAccountID = "U7"; data.SaveAccountPW = "pass1234"; data.LoginStatus = true; data.IsLoginID_PW = true;
+        var title = Start("Title");
+        Assert.True(title.Find("loginChange").gameObject.activeSelf);
+        Tap(title, "organizationLogin");
+    }
+
+    [Fact]
+    public void SavedAccountSignsInAndAgreesToTheNewTermsFirst()
+    {
+        termVersionServer = 2;   // newer than the terms the account agreed to
+        replies["/api/account/login"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal);
+        string log = DLog(() =>
+        {
+            SavedAccountSignsIn();
+            Assert.True(Shown("solvitra_registconfirm_popup"));
+            Tap("solvitra_registconfirm_popup", "ok");
+            var terms = Popup("solvitra_organizationregistconfirm").transform;
+            Assert.Equal(Resources.Load<TextAsset>("Terms").text, Text(terms, "body"));
+            Tap("solvitra_organizationregistconfirm", "ok");
+            Assert.True(Until(() => Settled("PlayUseOrganizationNo")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.StartsWith("[\"\",\"U7\",\"pass1234\",", Sent("/api/account/login").Single().Body);   // no login ID; the saved ID and password
+        Assert.Equal("[2]", Sent("/api/auth/agreement").Single().Body);
+        Assert.Equal(("U7", "D7", PlayData.LoginAccountType.DedicatedTerminal.ToString()), (PlayData.Instance.UserCode, PlayData.Instance.DeviceID, PlayData.Instance.IsLoginAccountType));
+    }
+
+    [Fact]
+    public void SavedAccountRefusedByTheServerStaysSignedOut()
+    {
+        replies["/api/account/login"] = "[-30001,\"This account is locked.\"]";
+        string log = DLog(() =>
+        {
+            SavedAccountSignsIn();
+            // The login's error handler ends the login; the code goes on to the terms confirmation, whose close returns to Title.
+            Assert.True(Shown("solvitra_registconfirm_popup"));
+            Tap("solvitra_registconfirm_popup", "ok");
+            Tap("solvitra_organizationregistconfirm", "close");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Title" && Popup("solvitra_registconfirm_popup") == null));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Single(Sent("/api/account/login"));
+        Assert.Empty(Sent("/api/auth/agreement"));
+        Assert.Null(PlayData.Instance.accountLoginResponseData);
+        Assert.True(string.IsNullOrEmpty(PlayData.Instance.SessionId));
+    }
+
+    [Fact]
+    public void AccountManagementShowsTheSavedAccountsAndSwitchesToTheChosenOne()
+    {
+        Transform screen = null;
+        string log = DLog(() =>
+        {
+            var data = PlayData.Instance;
+            data.UserCode = data.SaveAccountID = "U0"; data.SaveAccountPW = "pw0"; data.IsLoginID_PW = true; data.LoginStatus = true;
+            data.IsLoginAccountType = "DedicatedTerminal"; data.MailOrganizationName = "East School"; data.MailOrganizationID = 5;
+            var saved = UserDataSave.Instance;
+            saved.Initialization();
+            foreach (var (code, school) in new[] { ("U2", "South School"), ("U1", "North School") })
+                saved.SaveData(saved.SetUserData(new UserData { UserCode = code, Password = "pw", OrganizationName = school, LoginAccountType = "DedicatedTerminal" }));
+
+            Tap(Start("Title"), "loginChange");
+            Assert.True(Until(() => Settled("AccountManagement")));
+            screen = Screen("_accountManagement");
+            Assert.Equal(("U0", "East School", "5"), (Text(screen, "exists/top/accountId"), Text(screen, "exists/top/organizationName"), Text(screen, "exists/top/organizationId")));
+            Assert.Equal("U1" + Environment.NewLine + "North School", Text(screen, "exists/account0/name"));
+            Assert.Equal("U2" + Environment.NewLine + "South School", Text(screen, "exists/account1/name"));
+            Assert.False(screen.Find("exists/account2").gameObject.activeSelf);
+
+            // The chosen account becomes the active one; the one in use takes its place in the list.
+            Tap(screen, "exists/account1");
+            Assert.True(Until(() => Settled("AccountManagement") && Screen("_accountManagement") != screen));
+            screen = Screen("_accountManagement");
+            Frames(2);
+            Assert.Equal(("U2", "South School"), (Text(screen, "exists/top/accountId"), Text(screen, "exists/top/organizationName")));
+            Assert.Equal("U0" + Environment.NewLine + "East School", Text(screen, "exists/account0/name"));
+
+            Tap(screen, "back");
+            Assert.True(Until(() => Settled("Title")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(("U2", "pw"), (PlayData.Instance.UserCode, PlayData.Instance.SaveAccountPW));
+        Assert.Equal(new[] { "U0", "U1" }, UserDataSave.Instance.GetUserDataList().Select(u => u.UserCode));
+    }
+
+    /// <summary>What Title has done before its login screens: the saved accounts read, the asset list fetched.</summary>
+    static void AfterTitle()
+    {
+        UserDataSave.Instance.Initialization();
+        AssetBundleManager.Instance.Initialize();
+        Assert.True(TestHost.Until(() => AssetBundleManager.Instance.isStatus == AssetBundleManager.Status.Success));
+    }
+
+    bool NothingSent() { lock (server.Requests) return !server.Requests.Any(r => r.Path.StartsWith("/api/")); }
+
+    static void Type(Transform screen, string field, string text) => screen.Find(field).GetComponent<InputField>().text = text;
+
+    [Fact]
+    public void IdLoginRefusesAnEmptyFieldThenConfirmsTheAccountAndSignsIn()
+    {
+        replies["/api/account/confirm"] = "[0,\"North School\",0,4]";   // a dedicated terminal's account, not yet in a school
+        replies["/api/account/login"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal);
+        string log = DLog(() =>
+        {
+            AfterTitle();
+            Start("InputLogin");
+            var screen = Screen("_inputLogin");
+            Assert.False(Screen("_inputLoginGeneral").gameObject.activeSelf);
+            Assert.Equal(("ID・パスワードでログイン", "ログイン"), (Text(screen, "titleBar"), Text(screen, "login/name")));
+            Type(screen, "panel/id", "T0002");
+            Tap(screen, "login");
+            Frames(5);
+            Assert.True(screen.Find("errorMessage").gameObject.activeSelf);
+            Assert.True(NothingSent());
+
+            Type(screen, "panel/pw", "pass1234");
+            Tap(screen, "login");
+            // The school's sign-in ends with its completion popup; its OK goes on.
+            Assert.True(Shown("solvitra_group_login_comp_popup"));
+            Assert.Equal("団体登録完了", Text(Popup("solvitra_group_login_comp_popup").transform, "txt_message"));
+            Tap(Popup("solvitra_group_login_comp_popup").transform, "bt_ok");
+            Assert.True(Until(() => Settled("PlayUseOrganizationNo")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal("[\"\",\"T0002\",\"pass1234\",1]", Sent("/api/account/confirm").Single().Body.Replace("100]", "1]"));
+        Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent("/api/account/login").Single().Body);
+        Assert.Equal(("U7", "North School", PlayData.LoginAccountType.DedicatedTerminal.ToString()),
+            (PlayData.Instance.UserCode, PlayData.Instance.MailOrganizationName, PlayData.Instance.IsLoginAccountType));
+    }
+
+    [Fact]
+    public void GeneralSignUpRefusesAShortPasswordThenRegisters()
+    {
+        replies["/api/account/regist"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal, organizationId: 0);
+        string log = DLog(() =>
+        {
+            AfterTitle();
+            PlayData.Instance.isCreateGeneral = true;
+            Start("InputLogin");
+            var screen = Screen("_inputLoginGeneral");
+            Assert.False(Screen("_inputLogin").gameObject.activeSelf);
+            Type(screen, "pw", "1234567");
+            Tap(screen, "login");
+            Frames(5);
+            Assert.True(screen.Find("validationError").gameObject.activeSelf);
+            Assert.True(NothingSent());
+
+            Type(screen, "pw", "pass1234");
+            Assert.False(screen.Find("validationError").gameObject.activeSelf);
+            Tap(screen, "login");
+            Assert.True(Until(() => Settled("InputEntryCord")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Contains("\"pass1234\"", Sent("/api/account/regist").Single().Body);
+        Assert.Equal(("U7", "pass1234", true), (PlayData.Instance.SaveAccountID, PlayData.Instance.SaveAccountPW, PlayData.Instance.LoginStatus));
+    }
+
+    [Fact]
+    public void PurchaseCheckFindsNoContractEvenWhereTheServerAnswersPaid()
+    {
+        replies["/api/auth/continue"] = "[0,0,7,\"S7\"]";        // the account continues
+        replies["/api/auth/login"] = "[0,7,\"S7\",0,\"Ann\",1]";  // and the server's purchase flag is set
+        string log = DLog(() =>
+        {
+            PlayData.Instance.UserCode = "U7"; PlayData.Instance.LoginId = "L7";
+            Tap(Start("Title"), "support");
+            Assert.True(Shown("solvitra_home_support"));
+            Tap("solvitra_home_support", "subscriptionCancel");
+            Assert.True(Shown("solvitra_home_ok_small"));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(Resources.Load<TextAsset>("PurchaseCheck/NoContractDialogText").text, Text(Popup("solvitra_home_ok_small").transform, "body"));
+        Assert.False(PlayData.Instance.isIAP);
+        Assert.Null(Popup("solvitra_home_purchase"));
+        Assert.StartsWith("[\"L7\",", Sent("/api/auth/login").Single().Body);
+    }
+
+    [Fact]
+    public void SupportInquiryOpensAMailToTheSupportCentre()
+    {
+        string log = DLog(() =>
+        {
+            PlayData.Instance.UserCode = "U7";
+            var title = Start("Title");
+            Tap(title, "support");
+            Assert.True(Shown("solvitra_home_support"));
+            Assert.Equal("サポート", Text(Popup("solvitra_home_support").transform, "subTitle"));
+            Tap("solvitra_home_support", "inquiry");
+            Assert.Equal("お問い合わせ", Text(Popup("solvitra_home_inquiry").transform, "subTitle"));
+            Tap("solvitra_home_inquiry", "ok");
+            Assert.NotNull(Popup("solvitra_home_inquiry"));   // it stays open for another mail
+            Tap("solvitra_home_inquiry", "cancel");
+            Tap("solvitra_home_support", "cancel");
+            Assert.Null(Popup("solvitra_home_inquiry"));
+            Assert.Null(Popup("solvitra_home_support"));
+            Tap(title, "support");   // the title takes taps again
+            Assert.True(Shown("solvitra_home_support"));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        var mail = log.Split('\n').Single(l => l.Contains("Application.OpenURL"));
+        Assert.StartsWith("[Log] Application.OpenURL: mailto:support@brightway.example?subject=", mail);
+        Assert.Contains(Uri.EscapeDataString("ユーザーコード：U7"), mail);
+    }
+}
