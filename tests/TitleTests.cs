@@ -70,6 +70,11 @@ public class TitleTests : IDisposable
         Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
         Stands<InputLogin>(s => { Place(s, "_inputLogin"); Place(s, "_inputLoginGeneral"); });
         Stands<AccountManagementStart>(s => Place(s, "_accountManagement"));
+        Stands<PortalModalStart>(s =>
+        {
+            foreach (var mode in new[] { "Vocabulary", "Grammar", "Practice", "AIConversation", "General" })
+                Set(s, $"m_{mode}PortalModalPrefab", View($"Prefabs/PortalModal/m_{mode}PortalModalPrefab"));
+        });
     }
 
     /// <summary>A screen that the scene holds under its canvas (the view named after the scene and field).</summary>
@@ -366,5 +371,36 @@ public class TitleTests : IDisposable
         var mail = log.Split('\n').Single(l => l.Contains("Application.OpenURL"));
         Assert.StartsWith("[Log] Application.OpenURL: mailto:support@brightway.example?subject=", mail);
         Assert.Contains(Uri.EscapeDataString("ユーザーコード：U7"), mail);
+    }
+
+    [Theory]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5")]
+    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text)
+    {
+        // Lesson 5 of teaching material 2, with Ann to talk to, and its downloaded data: the sentence game's level and one
+        // question, the AI talk's prompt, the practice's script, the characters' numbers.
+        var content = new WebApiManager.OrganizationLessonListResponse.ContentList { contentCase = (int)mode, contentID = 5, lpt = 1, title = "Lesson 5",
+            characterList = new() { new() { characterId = 1, characterNameJp = "アン", characterNameEn = "Ann" } } };
+        Bundle("org_2_5", ("level", "1"), ("minigame_sentence_level1", "\"1\",\"Q\",\"C\""),
+            ("prompt", "{\"defaultCharacter\":\"Ann\",\"first\":{\"prompt\":\"Hi\"},\"second\":{\"prompt\":\"Go on\"}}"),
+            ("5", "{\"Ver\":2,\"Name\":\"S5\",\"IPA\":\"0\",\"Config\":{\"NumberOfCharacters\":1,\"DefaultCharacters\":[\"Ann\"]},\"ScenarioList\":[\"Start\",\"End\"]}"));
+        Bundle("commontext_project", ("ChearToNumber", "Ann,1"));
+        Transform shown = null;
+        string log = DLog(() =>
+        {
+            var data = PlayData.Instance;
+            data.isOrganization = true; data.IsSolvitraFlag = true; data.isTeachingMaterialsID = 2;
+            data.isOrganizationLessonLists = new() { contens = new() { content } };
+            data.SetPlayGameInfoSolvitra(content);
+            shown = Start("PortalModal");
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Null(Popup("solvitra_error_small_popup"));
+        Assert.Contains(shown.GetComponents<MonoBehaviour>(), c => c.GetType() == popup);
+        if (child != null) Assert.Equal(text, Text(shown, child));
     }
 }
