@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Support popup: data repair, inquiry mail, logout, clearing stored accounts and account deletion.
+/// Support popup: data repair, inquiry mail, logout, clearing stored accounts, subscription cancel and account deletion.
 /// Each button is wired in Start; availability depends on the current PlayData login state.
 /// </summary>
 public class Solvitra_PopupSupportStart : Solvitra_PopupController

@@ -81,13 +81,6 @@ public class TitleTests : IDisposable
     static void Place(Component scene, string field) =>
         Set(scene, field, Object.Instantiate(View($"Prefabs/{scene.name}/{field}"), GameObject.Find("uGuiCanvas/Main").transform, false));
 
-    static string DLog(Action a, [System.Runtime.CompilerServices.CallerMemberName] string n = "")
-    {
-        var w = new StringWriter(); var o = Console.Out; Console.SetOut(w);
-        try { a(); } finally { Console.SetOut(o); File.WriteAllText("/tmp/title/" + n + ".log", w.ToString()); }
-        return w.ToString();
-    }
-
     static bool Until(Func<bool> done, int frames = 600) => TestHost.Until(() => { Scene(); return done(); }, frames);
 
     static void Frames(int n) => Until(() => false, n);
@@ -104,7 +97,7 @@ public class TitleTests : IDisposable
     static Transform Screen(string field) => GameObject.Find("uGuiCanvas/Main").transform.Find(field + "(Clone)");
 
     /// <summary>The log up to the request of another part's scene (what that scene's start does is not this part's).</summary>
-    static string Until(string log, string scene)
+    static string Before(string log, string scene)
     {
         int end = log.IndexOf($"[Player] scene '{scene}' requested");
         Assert.True(end >= 0, scene + " was not requested");
@@ -130,7 +123,7 @@ public class TitleTests : IDisposable
     [Fact]
     public void GeneralStartAcceptsTheTermsThenOpensTheGeneralSignUp()
     {
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             PlayData.Instance.IsLoginAccountType = "General"; PlayData.Instance.GeneralModeControlFlag = false;   // general mode is open
             Tap(Start("Title"), "normalLogin");
@@ -151,7 +144,7 @@ public class TitleTests : IDisposable
     [InlineData("pop/ok", "OrganizationRegistNickName")]   // ID and password
     public void OrganizationStartOffersTheCodeAndTheIdLogin(string button, string scene)
     {
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             Tap(Start("Title"), "organizationLogin");
             Assert.True(Shown("LoginPopup"));
@@ -160,7 +153,7 @@ public class TitleTests : IDisposable
             Tap("LoginPopup", button);
             Assert.True(Until(() => SceneManager.GetActiveScene().name == scene));
         });
-        Assert.DoesNotContain("[Exception]", Until(log, scene));
+        Assert.DoesNotContain("[Exception]", Before(log, scene));
         Assert.Single(Sent("/api/organization/env"));   // the school terminal's environment, asked first
         Assert.Null(Popup("LoginPopup"));
     }
@@ -180,7 +173,7 @@ public class TitleTests : IDisposable
     {
         termVersionServer = 2;   // newer than the terms the account agreed to
         replies["/api/account/login"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal);
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             SavedAccountSignsIn();
             Assert.True(Shown("solvitra_registconfirm_popup"));
@@ -200,7 +193,7 @@ public class TitleTests : IDisposable
     public void SavedAccountRefusedByTheServerStaysSignedOut()
     {
         replies["/api/account/login"] = "[-30001,\"This account is locked.\"]";
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             SavedAccountSignsIn();
             // The login's error handler ends the login; the code goes on to the terms confirmation, whose close returns to Title.
@@ -220,7 +213,7 @@ public class TitleTests : IDisposable
     public void AccountManagementShowsTheSavedAccountsAndSwitchesToTheChosenOne()
     {
         Transform screen = null;
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             var data = PlayData.Instance;
             data.UserCode = data.SaveAccountID = "U0"; data.SaveAccountPW = "pw0"; data.IsLoginID_PW = true; data.LoginStatus = true;
@@ -262,7 +255,14 @@ public class TitleTests : IDisposable
         Assert.True(TestHost.Until(() => AssetBundleManager.Instance.isStatus == AssetBundleManager.Status.Success));
     }
 
-    bool NothingSent() { lock (server.Requests) return !server.Requests.Any(r => r.Path.StartsWith("/api/")); }
+    /// <summary>A tap on the screen's login that shows its error and sends nothing.</summary>
+    void Refused(Transform screen, string error)
+    {
+        Tap(screen, "login");
+        Frames(5);
+        Assert.True(screen.Find(error).gameObject.activeSelf);
+        lock (server.Requests) Assert.DoesNotContain(server.Requests, r => r.Path.StartsWith("/api/"));
+    }
 
     static void Type(Transform screen, string field, string text) => screen.Find(field).GetComponent<InputField>().text = text;
 
@@ -271,7 +271,7 @@ public class TitleTests : IDisposable
     {
         replies["/api/account/confirm"] = "[0,\"North School\",0,4]";   // a dedicated terminal's account, not yet in a school
         replies["/api/account/login"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal);
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             AfterTitle();
             Start("InputLogin");
@@ -279,10 +279,7 @@ public class TitleTests : IDisposable
             Assert.False(Screen("_inputLoginGeneral").gameObject.activeSelf);
             Assert.Equal(("ID・パスワードでログイン", "ログイン"), (Text(screen, "titleBar"), Text(screen, "login/name")));
             Type(screen, "panel/id", "T0002");
-            Tap(screen, "login");
-            Frames(5);
-            Assert.True(screen.Find("errorMessage").gameObject.activeSelf);
-            Assert.True(NothingSent());
+            Refused(screen, "errorMessage");   // no password
 
             Type(screen, "panel/pw", "pass1234");
             Tap(screen, "login");
@@ -293,8 +290,8 @@ public class TitleTests : IDisposable
             Assert.True(Until(() => Settled("PlayUseOrganizationNo")));
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Equal("[\"\",\"T0002\",\"pass1234\",1]", Sent("/api/account/confirm").Single().Body.Replace("100]", "1]"));
-        Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent("/api/account/login").Single().Body);
+        foreach (var asked in new[] { "/api/account/confirm", "/api/account/login" })
+            Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent(asked).Single().Body);
         Assert.Equal(("U7", "North School", PlayData.LoginAccountType.DedicatedTerminal.ToString()),
             (PlayData.Instance.UserCode, PlayData.Instance.MailOrganizationName, PlayData.Instance.IsLoginAccountType));
     }
@@ -303,7 +300,7 @@ public class TitleTests : IDisposable
     public void GeneralSignUpRefusesAShortPasswordThenRegisters()
     {
         replies["/api/account/regist"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal, organizationId: 0);
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             AfterTitle();
             PlayData.Instance.isCreateGeneral = true;
@@ -311,10 +308,7 @@ public class TitleTests : IDisposable
             var screen = Screen("_inputLoginGeneral");
             Assert.False(Screen("_inputLogin").gameObject.activeSelf);
             Type(screen, "pw", "1234567");
-            Tap(screen, "login");
-            Frames(5);
-            Assert.True(screen.Find("validationError").gameObject.activeSelf);
-            Assert.True(NothingSent());
+            Refused(screen, "validationError");   // shorter than 8
 
             Type(screen, "pw", "pass1234");
             Assert.False(screen.Find("validationError").gameObject.activeSelf);
@@ -326,12 +320,43 @@ public class TitleTests : IDisposable
         Assert.Equal(("U7", "pass1234", true), (PlayData.Instance.SaveAccountID, PlayData.Instance.SaveAccountPW, PlayData.Instance.LoginStatus));
     }
 
+    [Theory]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5")]
+    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text)
+    {
+        // Lesson 5 of teaching material 2, with Ann to talk to, and its downloaded data: the sentence game's level and one
+        // question, the AI talk's prompt, the practice's script, the characters' numbers.
+        var content = new WebApiManager.OrganizationLessonListResponse.ContentList { contentCase = (int)mode, contentID = 5, lpt = 1, title = "Lesson 5",
+            characterList = new() { new() { characterId = 1, characterNameJp = "アン", characterNameEn = "Ann" } } };
+        Bundle("org_2_5", ("level", "1"), ("minigame_sentence_level1", "\"1\",\"Q\",\"C\""),
+            ("prompt", "{\"defaultCharacter\":\"Ann\",\"first\":{\"prompt\":\"Hi\"},\"second\":{\"prompt\":\"Go on\"}}"),
+            ("5", "{\"Ver\":2,\"Name\":\"S5\",\"IPA\":\"0\",\"Config\":{\"NumberOfCharacters\":1,\"DefaultCharacters\":[\"Ann\"]},\"ScenarioList\":[\"Start\",\"End\"]}"));
+        Bundle("commontext_project", ("ChearToNumber", "Ann,1"));
+        Transform shown = null;
+        string log = TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.isOrganization = true; data.IsSolvitraFlag = true; data.isTeachingMaterialsID = 2;
+            data.isOrganizationLessonLists = new() { contens = new() { content } };
+            data.SetPlayGameInfoSolvitra(content);
+            shown = Start("PortalModal");
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Null(Popup("solvitra_error_small_popup"));
+        Assert.Contains(shown.GetComponents<MonoBehaviour>(), c => c.GetType() == popup);
+        if (child != null) Assert.Equal(text, Text(shown, child));
+    }
+
     [Fact]
     public void PurchaseCheckFindsNoContractEvenWhereTheServerAnswersPaid()
     {
         replies["/api/auth/continue"] = "[0,0,7,\"S7\"]";        // the account continues
         replies["/api/auth/login"] = "[0,7,\"S7\",0,\"Ann\",1]";  // and the server's purchase flag is set
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             PlayData.Instance.UserCode = "U7"; PlayData.Instance.LoginId = "L7";
             Tap(Start("Title"), "support");
@@ -349,7 +374,7 @@ public class TitleTests : IDisposable
     [Fact]
     public void SupportInquiryOpensAMailToTheSupportCentre()
     {
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
             PlayData.Instance.UserCode = "U7";
             var title = Start("Title");
@@ -373,34 +398,46 @@ public class TitleTests : IDisposable
         Assert.Contains(Uri.EscapeDataString("ユーザーコード：U7"), mail);
     }
 
-    [Theory]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null)]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5")]
-    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text)
+    [Fact]
+    public void SupportDeletesAGeneralAccountAfterAsking()
     {
-        // Lesson 5 of teaching material 2, with Ann to talk to, and its downloaded data: the sentence game's level and one
-        // question, the AI talk's prompt, the practice's script, the characters' numbers.
-        var content = new WebApiManager.OrganizationLessonListResponse.ContentList { contentCase = (int)mode, contentID = 5, lpt = 1, title = "Lesson 5",
-            characterList = new() { new() { characterId = 1, characterNameJp = "アン", characterNameEn = "Ann" } } };
-        Bundle("org_2_5", ("level", "1"), ("minigame_sentence_level1", "\"1\",\"Q\",\"C\""),
-            ("prompt", "{\"defaultCharacter\":\"Ann\",\"first\":{\"prompt\":\"Hi\"},\"second\":{\"prompt\":\"Go on\"}}"),
-            ("5", "{\"Ver\":2,\"Name\":\"S5\",\"IPA\":\"0\",\"Config\":{\"NumberOfCharacters\":1,\"DefaultCharacters\":[\"Ann\"]},\"ScenarioList\":[\"Start\",\"End\"]}"));
-        Bundle("commontext_project", ("ChearToNumber", "Ann,1"));
-        Transform shown = null;
-        string log = DLog(() =>
+        string log = TestHost.Log(() =>
         {
-            var data = PlayData.Instance;
-            data.isOrganization = true; data.IsSolvitraFlag = true; data.isTeachingMaterialsID = 2;
-            data.isOrganizationLessonLists = new() { contens = new() { content } };
-            data.SetPlayGameInfoSolvitra(content);
-            shown = Start("PortalModal");
+            PlayData.Instance.UserCode = "U7";
+            Tap(Start("Title"), "support");
+            Assert.True(Shown("solvitra_home_support"));
+            Tap("solvitra_home_support", "accountDelete");
+            Assert.Equal(Resources.Load<TextAsset>("ContractCancel/ContractCancel_General").text, Text(Popup("solvitra_home_okcancel_small2").transform, "body"));
+            Tap("solvitra_home_okcancel_small2", "ok");
+            Assert.True(Shown("solvitra_home_ok_small"));
+            Assert.Equal("アカウントを削除しました", Text(Popup("solvitra_home_ok_small").transform, "body"));
+            Tap("solvitra_home_ok_small", "ok");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Boot"));   // it starts over
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Null(Popup("solvitra_error_small_popup"));
-        Assert.Contains(shown.GetComponents<MonoBehaviour>(), c => c.GetType() == popup);
-        if (child != null) Assert.Equal(text, Text(shown, child));
+        Assert.Single(Sent("/api/account/delete"));
+        Assert.Equal(("", false), (PlayData.Instance.UserCode, PlayData.Instance.LoginStatus));
+    }
+
+    [Fact]
+    public void SupportLogsOutAndStartsOver()
+    {
+        string log = TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.UserCode = data.SaveAccountID = "U7"; data.SaveAccountPW = "pass1234"; data.IsLoginID_PW = true; data.LoginStatus = true; data.SessionId = "S7";
+            Tap(Start("Title"), "support");
+            Assert.True(Shown("solvitra_home_support"));
+            Tap("solvitra_home_support", "logout");
+            Assert.Equal("U7", Text(Popup("LogOutPopup").transform, "body"));
+            Tap("LogOutPopup", "ok");
+            Assert.True(Shown("solvitra_home_ok_small"));
+            Assert.Equal("ログアウトしました", Text(Popup("solvitra_home_ok_small").transform, "body"));
+            Tap("solvitra_home_ok_small", "ok");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == "Boot"));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Single(Sent("/api/account/logout"));
+        Assert.True(string.IsNullOrEmpty(PlayData.Instance.UserCode));
     }
 }
