@@ -33,7 +33,7 @@ public class TitleTests : IDisposable
         server = new LocalServer(r =>
         {
             string path = r.Path.Split('?')[0];
-            if (path == "/AssetBundle//219/List//lspack_0")
+            if (path == "/AssetBundle//219/List/Windows/lspack_0")
                 return (200, Zip(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
             return (200, Encoding.UTF8.GetBytes(replies.GetValueOrDefault(path, "[0]")));
         }).Map(Api);
