@@ -27,6 +27,7 @@ public class OrganizationRegistTests : IDisposable
     public void Dispose()
     {
         Settings.WebCamImage = null;
+        PlayData.Instance.IsPaidAccount = false;
         Directory.Delete(Settings.CachePath, true);
         Settings.CachePath = cachePath;
     }
@@ -140,13 +141,19 @@ public class OrganizationRegistTests : IDisposable
         Assert.Equal((12, 6, 1, true), (PlayData.Instance.isAffiliationID, PlayData.Instance.isTeachingMaterialsID, PlayData.Instance.fontID, PlayData.Instance.isOrganization));
     }
 
+    /// <summary>A school's material list: the code's material is added and listed with the snack bar, its unit opens the download.</summary>
     [Fact]
     public void AMaterialCodeIsAddedAfterTheOkPopupAndAnOrganizationCodeIsRefused()
     {
         using var server = new LocalServer(r => (200, r.Path == "/api/material/qr_info"
             ? "[0,11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]"
+            : r.Path == "/api/material/unit_list" ? "[0,0,0,11,[[31,\"Unit 1\",\"Hello\"]]]"
             : "[0,[[11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]]]")).Map(Api);
         PlayData.Instance.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
+        PlayData.Instance.IsSolvitraFlag = true;
+        PlayData.Instance.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
+        PlayData.Instance.IsPaidAccount = true;   // the login's isAzureTTS
+        Animator snackBar = null;
         string log = TestHost.Log(() =>
         {
             // An organization's code is not a material's: a popup says so and nothing is asked.
@@ -160,12 +167,70 @@ public class OrganizationRegistTests : IDisposable
             Player.Start("MaterialAddQR");
             Assert.True(Until(() => Shows("この教材を追加しますか？") && Shows("Atlas L1")));
             Tap<PopupTeachingMaterialAdd>("m_okButton");
-            Assert.True(Until(() => Loaded("OrganizationRegistList")));
+            Assert.True(Until(() => (snackBar = Object.FindObjectOfType<Solvitra_TeachingMaterialSnackBarController>()?.GetComponent<Animator>()) != null
+                && snackBar.GetCurrentAnimatorStateInfo(0).IsName("SnackBarShowAnimation")));
+            Assert.False(PlayData.Instance.IsMaterialAddSnackBar);
+            var material = Object.FindObjectOfType<TeachingMaterialListContentController>();
+            Assert.Equal(("Atlas L1", "Class A"), (Text(material, "button/name"), Text(snackBar.transform.parent, "classChange/text")));
+            Assert.True(Until(() => snackBar.GetCurrentAnimatorStateInfo(0).IsName("SnackBarHideAnimation")));
+
+            Click(material.transform.Find("button").GetComponent<Button>());
+            // the unit rows open out, the arrow turned up
+            Assert.True(Until(() => material.transform.Find("units").GetComponent<VerticalLayoutGroup>().spacing == 1));
+            Assert.True(Shows("Unit 1") && material.transform.Find("button/up").gameObject.activeSelf);
+            Click(Object.FindObjectOfType<Solvitra_TeachingMaterialUnitContentController>());
+            Assert.True(Until(() => Shows("この教材の内容を学びますか？")));
+            Tap<Solvitra_PopupController>("m_okButton");
+            Assert.True(Until(() => Loaded("Download")));
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Equal(new[] { ("/api/material/qr_info", "[\"HASH1\"]"), ("/api/material/add", "[\"HASH1\"]") }, server.Requests.Select(r => (r.Path, r.Body)));
-        Assert.True(PlayData.Instance.IsMaterialAddSnackBar);
-        Assert.Equal("Atlas L1", PlayData.Instance.accountLoginResponseData.affiliationList[0].teachingMaterialClassList[0].teachingMaterialName);
+        Assert.Equal(new[] { ("/api/material/qr_info", "[\"HASH1\"]"), ("/api/material/add", "[\"HASH1\"]"), ("/api/material/unit_list", "[21,11]") },
+            server.Requests.Select(r => (r.Path, r.Body)));
+        Assert.Equal((11, 21, 31, "Atlas L1", true), (PlayData.Instance.isAffiliationID, PlayData.Instance.isTeachingMaterialsID, PlayData.Instance.unitID,
+            PlayData.Instance.teachingMaterialName, PlayData.Instance.isOrganization));
+    }
+
+    /// <summary>A school's list from the login: classes past their limit dropped, the first class when the saved one is gone, a material
+    /// not open yet locked; the class change asks for the chosen class's materials; the last lesson continues at the download.</summary>
+    [Fact]
+    public void ASchoolsListFromTheLoginChangesClassAndContinuesTheLastLesson()
+    {
+        using var server = new LocalServer(r => (200, "[0,[[22,\"Atlas L2\",0,null,null]]]")).Map(Api);
+        var play = PlayData.Instance;
+        play.IsSolvitraFlag = true;
+        play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
+        play.CurrentAffiliationID = 99;
+        play.continuationTeachingMaterialsId = play.continuationUnitId = play.continuationContentsId = 1;
+        var day = TimeSpan.FromDays(1);
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse { affiliationList = new() {
+            new() { id = 12, affiliationName = "Class B", startTime = DateTime.Now - day, limitTime = DateTime.Now + day },
+            new() { id = 13, affiliationName = "Class C", limitTime = DateTime.Now - day },
+            new() { id = 11, affiliationName = "Class A", teachingMaterialClassList = new() {
+                new() { teachingMaterialID = 21, teachingMaterialName = "Atlas L1", startTime = new DateTime(2099, 4, 1) } } } } };
+        string log = TestHost.Log(() =>
+        {
+            Player.Start("OrganizationRegistList");
+            TeachingMaterialListContentController material = null;
+            Assert.True(Until(() => (material = Object.FindObjectOfType<TeachingMaterialListContentController>()) != null));
+            var list = Object.FindObjectOfType<TeachingMaterialListController>();
+            Assert.Equal(("Class A", "Atlas L1", "2099年4月1日からご利用いただけます"), (Text(list, "classChange/text"), Text(material, "button/name"), Text(material, "lock/text")));
+            Assert.False(material.transform.Find("button").GetComponent<Button>().enabled);
+            Assert.Equal(11, play.CurrentAffiliationID);
+
+            Click(list.transform.Find("classChange").GetComponent<Button>());
+            Assert.True(Until(() => Shows("Class B")));
+            TestHost.Frames(1);
+            var rows = Object.FindObjectsOfType<Text>().Where(t => t.name == "class_name").ToList();
+            Assert.Equal(new[] { "Class A", "Class B" }, rows.Select(t => t.text));
+            Click(rows[1].transform.parent.Find("bg").GetComponent<Button>());
+            Assert.True(Until(() => Text(list, "classChange/text") == "Class B" && Object.FindObjectsOfType<TeachingMaterialListContentController>().Length == 1 && Shows("Atlas L2")));
+
+            Click(list.transform.Find("continue").GetComponent<Button>());
+            Assert.True(Until(() => Loaded("Download")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(("/api/material/list", "[12]"), (server.Requests.Single().Path, server.Requests.Single().Body));
+        Assert.Equal(12, play.CurrentAffiliationID);
     }
 
     const string Hash = "0123456789abcdef0123456789abcdef";
