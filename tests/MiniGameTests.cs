@@ -14,9 +14,25 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>The five mini-games and the result scenes, each started through its scene's start component with the shipped views.</summary>
-public class MiniGameTests
+public class MiniGameTests : IDisposable
 {
     internal const string ApiHost = "api.learning-service.example";
+
+    /// <summary>The played game and its result are kept in static play data: another test starts without them.</summary>
+    public void Dispose() => Forget();
+
+    internal static void Forget()
+    {
+        var play = PlayData.Instance;
+        play.InitOrganization();
+        play.GameResultClear();
+        (play.StudyEnd, play.MiniGameStart, play.MiniGameEnd, play.GuildQuestEnd) = (new StudyEnd(), new MiniGameStart(), new MiniGameEnd(), new GuildQuestEnd());
+    }
+
+    /// <summary>Forget() once the block ends.</summary>
+    internal static IDisposable Forgotten() => new Forgetting();
+
+    sealed class Forgetting : IDisposable { public void Dispose() => Forget(); }
 
     /// <summary>The server's replies: a mini-game's end with the counts given (general: the unit, questions, right answers, rate,
     /// times, no grade, no high score...; organization: the unit, counts, (times,) judgement 0, bronze medal) and an empty success for anything else.</summary>
@@ -98,7 +114,6 @@ public class MiniGameTests
         Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 300));
         Assert.Equal(new[] { true, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
         var result = Result<Project.Result.GeneralResultControllerSolvitra>("ResultORG");
-        TestHost.Frames(2);
         Assert.Equal(("その調子です！\nさらなるレベルアップを目指しましょう！", "1", "2"), (Text(result, "_evaluationText"), Text(result, "_answerText"), Text(result, "_answerTotalText")));
         // the vocabulary page lists the answers
         Assert.Equal(new[] { "apple", "banana" }, result.transform.Find("vocabulary/scroll/content").GetComponentsInChildren<VocabularySolvitraResultPanel>(true).Select(p => Text(p, "ans")));
@@ -163,9 +178,15 @@ public class MiniGameTests
         Assert.True(TestHost.Until(Playing, 1200));
 
         // 180 s after the start the time is up and the score goes to the server
-        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end"), 6000));
+        ScoreSentAndShown(server, 601, 1, 6000);
+    }
+
+    /// <summary>The game's end reaches the server (the game, a score, whether time ran out) and Result counts up to that score.</summary>
+    static void ScoreSentAndShown(LocalServer server, int id, int timeUp, int frames)
+    {
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end"), frames));
         var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end").Body);
-        Assert.Equal((601, 1), ((int)body[0], (int)body[2]));
+        Assert.Equal((id, timeUp), ((int)body[0], (int)body[2]));
         Assert.True((int)body[1] > 0);
         var result = Result<Project.Result.MiniGameResultController>("Result");
         Assert.True(TestHost.Until(() => result.m_totalScore.Number == (int)body[1], 600));   // counted up
@@ -217,12 +238,7 @@ public class MiniGameTests
         Click(answer);
         Assert.True(TestHost.Until(() => game.transform.Find("correctNumber").GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number == 1, 600));
 
-        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end"), 3000));
-        var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end").Body);
-        Assert.Equal((701, 0), ((int)body[0], (int)body[2]));
-        Assert.True((int)body[1] > 0);
-        var result = Result<Project.Result.MiniGameResultController>("Result");
-        Assert.True(TestHost.Until(() => result.m_totalScore.Number == (int)body[1], 600));   // counted up
+        ScoreSentAndShown(server, 701, 0, 3000);
     }
 
     [Fact]
@@ -230,7 +246,6 @@ public class MiniGameTests
     {
         TestHost.Start();
         Player.Start("SentenceGame");
-        CommonBundle();
         Bundle("org_9_711", ("level", "1"), ("minigame_sentence_level1", Sentence("彼は走る") + "\n" + Sentence("彼女は走る")));
         Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), RunOrRuns);
         var play = Selected(711, true, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);

@@ -123,21 +123,9 @@ public class OwnTests
         TestHost.Start();
         Player.Start("LightningGame");
         CommonBundle();
-        string Row(params string[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
-        Bundle(organization ? "org_9_" + id : "lg_" + id, ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"),
-            ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
-            ("lightning_touch_para", Row("3", "50", "0", "1")),
-            ("lightning_touch_1", Row("1", "りんご", "apple", "", "2", "1", "2", "") + Row("2", "バナナ", "banana", "", "2", "2", "1", "")
-                + Row("3", "りんご", "apple", "", "2", "1", "2", "") + Row("4", "ぶどう", "banana", "", "2", "2", "1", "")));
-        var play = PlayData.Instance;
-        play.isOrganization = organization;
-        play.PlayGameInfo.isOrgCase = WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING;
-        play.isTeachingMaterialsID = 9;
-        play.PlayGameInfo.smallItem.id = id;
-        play.SelectedCategory = PlayData.Category.MiniGame;
-        play.SelectedMiniGameType = PlayData.MiniGameType.Lightning;
+        MiniGameTests.LightningPack(id, organization, ("りんご", 1), ("バナナ", 2), ("りんご", 1), ("ぶどう", 2));
+        var play = MiniGameTests.Selected(id, organization, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING);
         play.PlayGameInfo.isLitningLevel = new MiniGameLevelInfo { level = 2 };
-        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
         play.MiniGameStart.levelMagnification = 100;
         var server = new LocalServer(MiniGameTests.Replies(4, 2)).Map(MiniGameTests.ApiHost);
         Project.LightningGame.LightningGameButtonController game = null;
@@ -161,6 +149,7 @@ public class OwnTests
     {
         var (server, game) = LightningGame(801, false);
         using (server)
+        using (MiniGameTests.Forgotten())
         {
             Tap(game, "りんご", "apple");
             Tap(game, "バナナ", "banana");
@@ -184,6 +173,7 @@ public class OwnTests
     {
         var (server, game) = LightningGame(802, true);
         using (server)
+        using (MiniGameTests.Forgotten())
         {
             Tap(game, "りんご", "banana");
             Tap(game, "バナナ", "apple");
@@ -211,7 +201,7 @@ public class OwnTests
         PlayData.Instance.isPlayGuildQuest = true;
         PlayData.Instance.GuildQuestEnd = new GuildQuestEnd
         { pronunciationEval = pronunciation, impressionEval = impression, fluencyEval = fluency, talkEval = talk, judgement = 2 };
-        return MiniGameTests.Result<Project.Result.GuildResultController>("Result").m_commentJp.text;
+        using (MiniGameTests.Forgotten()) return MiniGameTests.Result<Project.Result.GuildResultController>("Result").m_commentJp.text;
     }
 
     [Fact]
