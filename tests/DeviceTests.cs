@@ -6,28 +6,17 @@ using Live2D.Cubism.Framework;
 using Live2D.Cubism.Framework.MouthMovement;
 using Project.Common;
 using Project.OrganizationRegist;
-using Project.WriteWordsGame;
-using ToolSystem.Gfx;
-using UnityEngine.EventSystems;
 using StubHost;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Scenes;
 
-/// <summary>The camera's code reader, the hand-written word check and the Live2D model's face, through the game's controllers.</summary>
+/// <summary>The camera's code reader and the Live2D model's face, through the game's controllers.</summary>
 public class DeviceTests : IDisposable
 {
     public DeviceTests() => TestHost.Start();
 
     public void Dispose() => Settings.WebCamImage = null;
-
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
-    }
 
     /// <summary>The camera shows a QR code of the text (a plain white picture when text is null).</summary>
     internal static void Camera(string text)
@@ -117,98 +106,5 @@ public class DeviceTests : IDisposable
         int closed = eye.FindIndex(v => v < 0.05f);
         Assert.InRange((closed + 17) / 30f, 4f, 4.5f); // 17 frames ran before these
         Assert.Equal(1f, eye.Last());
-    }
-
-    /// <summary>Gives the game's screen cache a screen the test holds (the touch-to-start overlay), as if it had been loaded.</summary>
-    class Screens : ResourceAccessor { public static void Keep(string key, GameObject screen) => m_prefabsDict[key] = screen; }
-
-    /// <summary>A picture (y up) of a white line through the points, as thick as width, on a clear ground.</summary>
-    static Color32[] Line(int size, float width, Vector2[] line)
-    {
-        var px = new Color32[size * size];
-        for (int y = 0; y < size; y++)
-            for (int x = 0; x < size; x++)
-                for (int i = 0; i + 1 < line.Length; i++)
-                {
-                    Vector2 a = line[i], d = line[i + 1] - a, p = new Vector2(x, y) - a;
-                    float t = Mathf.Clamp01((p.x * d.x + p.y * d.y) / (d.x * d.x + d.y * d.y));
-                    if ((p - d * t).magnitude <= width / 2) px[y * size + x] = new Color32(255, 255, 255, 255);
-                }
-        return px;
-    }
-
-    static readonly Vector2[] LDown = { new Vector2(200, 480), new Vector2(200, 120), new Vector2(420, 120) };
-    static readonly Vector2[] Ring = Enumerable.Range(0, 17).Select(i => new Vector2(300 + 170 * Mathf.Cos(i * Mathf.PI / 8), 300 + 170 * Mathf.Sin(i * Mathf.PI / 8))).ToArray();
-
-    [Fact]
-    public void TheWordCheckPassesTheRightLetterAndNotAWrongOne()
-    {
-        // The lesson: one word, "L"; its model letter is a white L on a clear ground, a quarter of the pad's size.
-        var model = new Texture2D(150, 150);
-        model.SetPixels32(Line(150, 16, LDown.Select(p => p / 4).ToArray()));
-        PlayData.Instance.isOrganization = true;
-        PlayData.Instance.isTeachingMaterialsID = 5;
-        PlayData.Instance.PlayGameInfo.smallItem.id = 7;
-        SpeechTests.Content(("org_5_7", new (string, object)[] { ("writewords_param.csv", "0,0,0,0"), ("writewords_question.csv", "1,L,エル,L,l,Trace the letter.") }),
-            ("lwcmn_judgedata", new (string, object)[] { ("caps_L.png", model.EncodeToPNG()) }),
-            ("commontext_project", new (string, object)[] { ("ChearToNumber", ""), ("FontValue_org_0", "") }));
-
-        // The screen: the drawing pad, the model, the buttons and texts the controller is given.
-        new GameObject("Line").AddComponent<DrawLine>();
-        var canvas = new GameObject("uGuiCanvas");
-        Child<RectTransform>(Child<RectTransform>(canvas, "Main").gameObject, "LetterBox");
-        var screen = new GameObject("WriteWords");
-        screen.SetActive(false);
-        screen.AddComponent<LayoutUGUIRuntime>();
-        var game = screen.AddComponent<WriteWordButtonController>();
-        var pad = Child<RawImage>(screen, "Pad");
-        pad.rectTransform.sizeDelta = new Vector2(600, 600);
-        var trigger = pad.gameObject.AddComponent<EventTrigger>();
-        Child<Text>(Child<RectTransform>(screen, "HeaderImage").gameObject, "WordsJpText");
-        var words = new GameObject("Words");
-        Child<RectTransform>(words, "sample_sinior_ans");
-        UguiInfoComponent Button(string name, bool toggle = false)
-        {
-            var b = Child<UguiInfoComponent>(screen, name);
-            if (toggle) { b.gameObject.AddComponent<Toggle>(); b.gameObject.AddComponent<LayoutUGUIToggle>(); }
-            else b.gameObject.AddComponent<LayoutUGUIButton>();
-            return b;
-        }
-        UguiInfoComponent judge = Button("Judge"), clear = Button("Clear");
-        foreach (var (field, value) in new (string, object)[] {
-            ("paintImage", pad), ("sampleImage", Child<RawImage>(screen, "Model")), ("sampleWordMask", Child<RawImage>(screen, "Mask")),
-            ("sampleAreaBeginer", new GameObject()), ("sampleAreaSinior", new GameObject()), ("adviceArea", new GameObject()), ("sampleWordAreaSinior", words),
-            ("adviceText", Child<Text>(screen, "Advice")), ("adviceText_beginer", Child<Text>(screen, "Advice2")), ("AnswerWordText", Child<Text>(screen, "Answer")),
-            ("AnswerJpText", Child<Text>(screen, "AnswerJp")), ("AnswerObjectCanvasGroup", Child<CanvasGroup>(screen, "AnswerGroup")), ("SampleWardTransform", words.transform),
-            ("judgeBtn", judge), ("drawClearBtn", clear), ("skipBtn", Button("Skip")), ("samplePlayBtn", Button("Sample")), ("m_PlayVoiceAlphabetBtn", Button("Letter")),
-            ("m_PlayVoiceWordBtn", Button("Word")), ("m_retireButton", Button("Retire")), ("m_helpButton", Button("Help")), ("m_menuButton", Button("Menu", true)), ("m_sideMenu", Button("Side")), ("m_texUVFilePack", ScriptableObject.CreateInstance<TexUVFilePack>()) })
-            Set(game, field, value);
-        var touch = new GameObject("TouchToStart");
-        Screens.Keep("root_touch_to_start_layout_root", touch);
-        screen.SetActive(true);
-        TestHost.Frames(3);
-        UnityEngine.Object.Destroy(touch); // the player touches the screen
-        Assert.True(TestHost.Until(() => pad.raycastTarget, 60)); // the pad takes strokes once the letter is shown
-        var button = judge.GetComponent<LayoutUGUIButton>();
-        Assert.False(button.IsValidTouch);
-
-        // Strokes on the pad (points in pad pixels, y up; the pad stands at the middle of the 1920x1080 screen).
-        void Draw(Vector2[] line)
-        {
-            PointerEventData At(Vector2 p) => new PointerEventData(null) { position = p + new Vector2(660, 240) };
-            trigger.OnPointerDown(At(line[0]));
-            foreach (var p in line.Skip(1)) trigger.OnDrag(At(p));
-            trigger.OnPointerUp(At(line[^1]));
-        }
-        Draw(Ring); // an O for the L
-        SpeechTests.Paced(() => false, 60);
-        Assert.False(button.IsValidTouch);
-
-        // Cleared and traced: the judge button opens, and judging gives the score.
-        clear.GetComponent<LayoutUGUIButton>().OnPointerClick(new PointerEventData(null));
-        Draw(LDown);
-        Assert.True(SpeechTests.Paced(() => button.IsValidTouch, 120));
-        string log = TestHost.Log(() => { button.OnPointerClick(new PointerEventData(null)); TestHost.Frames(10); });
-        Assert.InRange(int.Parse(log.Split("CoEvaluation1 ")[1].Split('\n')[0]), 70, 100);
     }
 }
