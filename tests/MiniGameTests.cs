@@ -297,7 +297,7 @@ public class MiniGameTests : IDisposable
     static void WriteWordsScene(Project.WriteWordsGame.WriteWordButtonController game)
     {
         SceneParts();
-        foreach (var part in Object.Instantiate(View("Prefabs/WriteWordsGame/WriteWordsGame")).transform.Cast<Transform>().ToArray())
+        foreach (var part in Object.Instantiate(View("Prefabs/WriteWordsGame/Screen")).transform.Cast<Transform>().ToArray())
             part.SetParent(game.transform, false);
         game.gameObject.AddComponent<ToolSystem.Gfx.LayoutUGUIRuntime>();
         game.gameObject.AddComponent<AudioSource>();

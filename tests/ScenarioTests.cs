@@ -235,7 +235,7 @@ public class ScenarioTests : IDisposable
             Assert.True(TestHost.Until(() => Stands<Solvitra_TeachingMaterialListController>(s =>
             {
                 // The scene's list screen, and the view of a material's button.
-                var screen = Object.Instantiate(View("Prefabs/MaterialList/MaterialList"), GameObject.Find("uGuiCanvas/Main").transform, false).transform;
+                var screen = Object.Instantiate(View("Prefabs/MaterialList/Screen"), GameObject.Find("uGuiCanvas/Main").transform, false).transform;
                 list = screen.Find("scroll/content");
                 Set(s, "m_listButtonPrefab", View("Prefabs/MaterialList/m_listButtonPrefab"));
                 Set(s, "m_cancelButton", screen.Find("cancel").GetComponent<Button>());
