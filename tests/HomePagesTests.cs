@@ -1,0 +1,269 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using Project.Common;
+using Project.Home;
+using StubHost;
+using ToolSystem.Gfx;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>Home's guild, friend, mission, present, inventory, record and handover pages through the shipped views.</summary>
+public class HomePagesTests : IDisposable
+{
+    const string ApiHost = "api.learning-service.example";
+    readonly ITestOutputHelper output;
+    readonly string dataPath = Settings.DataPath;
+
+    /// <summary>A fresh device: no saved preferences, so each first visit shows its help.</summary>
+    public HomePagesTests(ITestOutputHelper output)
+    {
+        this.output = output;
+        Settings.DataPath = Directory.CreateTempSubdirectory("homepages").FullName;
+        TestHost.Start();
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(Settings.DataPath, true);
+        Settings.DataPath = dataPath;
+    }
+
+    /// <summary>The server's reply to /api/home/shop: shop 1, no notices or bonuses.</summary>
+    const string Shop = "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,1,[12,3,5,0,30,100,[0,1234567,50,0]]]";
+
+    /// <summary>Starts Home as the scene file holds it (HomeManager on the canvas beside InitializeUI) and closes the first help.</summary>
+    static HomeManager StartHome()
+    {
+        Player.Start("Home");
+        Assert.True(TestHost.Until(() => Stands<HomeManager>(home =>
+        {
+            home.name = "uGuiCanvas";
+            home.gameObject.AddComponent<Canvas>();
+            home.gameObject.AddComponent<InitializeUI>();
+            new GameObject("Main Camera").AddComponent<Camera>();
+        }), 10));
+        // The downloaded interior master (the default wall and floor, a chair), its art and the icons.
+        Bundle("commontext_project", ("InteriorMaster", string.Join("\n", "id", "header", "header",
+            "330020425,0000,0,wall,wall,1,1,1,3,330,1,0,0,0,,0,12,8,12,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0",
+            "420020411,0000,0,floor,floor,1,1,1,4,420,1,0,0,0,,0,12,13,12,13,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0",
+            "120010001,0000,0,chair,chair,1,1,1,1,120,1,1,0,0,,0,2,2,2,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0")));
+        var zip = new MemoryStream();
+        using (var z = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            foreach (var (item, width, height) in new[] { ("330020425", 450, 360), ("420020411", 45, 45) })
+                using (var s = z.CreateEntry(item + ".png").Open()) s.Write(new Texture2D(width, height).EncodeToPNG());
+        AssetBundleCacheManager.Save("int_0000000000", new Hash128(), zip.ToArray());
+        Bundle("icon_0000", ("0000.spriteatlas", ""));
+        CloseHelp();
+        return HomeManager.Instance();
+    }
+
+    /// <summary>Waits for the help popup a first visit shows, lets it open and closes it.</summary>
+    static void CloseHelp()
+    {
+        Assert.True(TestHost.Until(() => Object.FindObjectOfType<PopupHowToPlayController>() != null, 300));
+        TestHost.Frames(15);
+        var help = Object.FindObjectOfType<PopupHowToPlayController>();
+        Click(help.m_closeButton);
+        Assert.True(TestHost.Until(() => help == null && !HomeManager.Instance().isClick, 120));
+    }
+
+    /// <summary>Taps a button and waits until the page it opens stands and its change has ended (closing the help of a first visit).</summary>
+    static T Open<T>(Component button, bool help = false) where T : Component
+    {
+        var before = Object.FindObjectOfType<T>();
+        Click(button);
+        if (help) CloseHelp();
+        Assert.True(TestHost.Until(() => Object.FindObjectOfType<T>() is T page && page != before, 400));
+        TestHost.Frames(2);
+        var home = HomeManager.Instance();
+        Assert.True(TestHost.Until(() => !FadeManager.IsFade() && !home.isClick && !home.isFadeInWait && EventSystem.current.enabled, 400));
+        TestHost.Frames(2);
+        return Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>Runs the steps with the engine's log captured; the log goes to the test output even when a step fails.</summary>
+    string Run(Action steps)
+    {
+        var log = new System.IO.StringWriter();
+        var stdout = Console.Out;
+        Console.SetOut(log);
+        try { steps(); }
+        finally { Console.SetOut(stdout); output.WriteLine(log.ToString()); }
+        return log.ToString();
+    }
+
+    static string Text(Component c) => c.GetComponent<Text>().text;
+
+    /// <summary>The message of the small popup once it has opened: its normal text, or its error text.</summary>
+    static string PopupMessage()
+    {
+        Assert.True(TestHost.Until(() => Object.FindObjectOfType<PopupS_Controller>() != null, 120));
+        TestHost.Frames(12);
+        var popup = Object.FindObjectOfType<PopupS_Controller>();
+        var normal = popup.m_explain1Text.GetComponent<Text>().text;
+        return normal != "" ? normal : popup.m_attention2Text.GetComponent<Text>().text;
+    }
+
+    /// <summary>Taps the small popup's OK and waits until it has closed.</summary>
+    static void ClosePopup()
+    {
+        var popup = Object.FindObjectOfType<PopupS_Controller>();
+        Tap(popup.m_buttonOK);
+        Assert.True(TestHost.Until(() => popup == null, 60));
+    }
+
+    static void Tap(UguiInfoComponent button) => Click(button.GetComponent<LayoutUGUIButton>());
+
+    static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
+
+    static int Number(Component view, string child) => view.transform.Find(child).GetComponent<LayoutUGUINumber>().Number;
+
+    [Fact]
+    public void GuildPagesShowTheServersListsAndJoinByCode()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, Shop),
+            "/api/guild/list" => (200, "[0,[[5,\"Owls\",8,\"Ann\",0]]]"),
+            "/api/guild/top" => (200, "[0,1,0,\"Owls\",\"Hoot\",8,1,1,1,[[31,\"Shop talk\",1700000000,0,0,[]]]]"),
+            "/api/guild/member" => (200, "[0,1,0,1,1,1,2,30,[[42,4501,\"Ann\",12,1],[7,4500,\"Bob\",3,0]]]"),
+            "/api/guild/mission" => (200, "[0,[[9,\"Quests\",20,1700000000,1,[3,3],[1,0,0,1,100],\"tok\",0]]]"),
+            "/api/guild/mission_reward" => (200, "[0,[]]"),
+            "/api/guild/unapproved" => (200, "[0,[[40,\"New quest\",\"Bob\"]]]"),
+            "/api/guild/info" => (200, "[0,\"owls-master\"]"),
+            "/api/guild/official" => (200, "[0,[[1,\"Learners\",\"Staff\",0]]]"),
+            "/api/guild/join" => (200, "[0,6]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = Run(() =>
+        {
+            var home = StartHome();
+            var footer = Object.FindObjectOfType<HomeButtonController>();
+            var bg = Object.FindObjectOfType<CommonBgController>();
+            var guilds = Open<GuildSelectController>(footer.m_guildButton, help: true);
+            var row = Assert.Single(Object.FindObjectsOfType<GuildNameListController>());
+            Assert.Equal(("Owls", "Ann", 8), (Text(row, "txt_guild_name (TextView)"), Text(row, "txt_master_name (TextView)"), Number(row, "num_rank (AbsoluteLayout)")));
+
+            var top = Open<GuildTopController>(row.transform.Find("bt_guild (AbsoluteLayout)"));
+            Assert.Equal(5, PlayData.Instance.isGuildId);
+            Assert.Equal("Hoot", Text(top, "guild_base (AbsoluteLayout)/txt_message (TextView)"));
+            Assert.Equal("Shop talk", Text(Assert.Single(Object.FindObjectsOfType<GuildQuestListController>()), "txt_quest_name (TextView)"));
+
+            var members = Open<GuildMemberController>(bg.m_guildMemberButton);
+            Assert.Equal(new[] { "Ann", "Bob" }, Object.FindObjectsOfType<GuildMemberListController>().Select(m => Text(m, "txt_name (TextView)")));
+            Assert.Equal(2, Number(members, "guild_base (AbsoluteLayout)/num_all (AbsoluteLayout)"));
+
+            var missions = Open<GuildMissionController>(bg.m_guildMissionButton);
+            var mission = Assert.Single(Object.FindObjectsOfType<GuildMissionListController>());
+            Assert.Equal("Quests", Text(mission, "txt_explain (TextView)"));
+            Click(mission.transform.Find("bt_get (AbsoluteLayout)"));
+            Assert.Equal("報酬を受け取りました。", PopupMessage());
+            ClosePopup();
+
+            Open<GuildUnconfirmedQuestController>(bg.m_unconfirmedQuestButton);
+            Assert.Equal("Bob", Text(Assert.Single(Object.FindObjectsOfType<GuildQuestListController>()), "txt_creater (TextView)"));
+            var info = Open<GuildInfoController>(bg.m_guildInfoButton);
+            Assert.Equal("owls-master", Text(info, "guild_base (AbsoluteLayout)/txt_login_id (TextView)"));
+
+            // Back to the guild top, then the list; the official guilds; joining by a code the server knows.
+            var back = bg.m_backButton;
+            Open<GuildTopController>(back);
+            guilds = Open<GuildSelectController>(back);
+            Open<OfficialGuildController>(guilds.transform.Find("guild_base (AbsoluteLayout)/bt_official (AbsoluteLayout)"));
+            Assert.Equal("Learners", Text(Assert.Single(Object.FindObjectsOfType<GuildNameListController>()), "txt_guild_name (TextView)"));
+            guilds = Open<GuildSelectController>(back);
+            var code = Open<GuildCodeController>(guilds.transform.Find("guild_base (AbsoluteLayout)/bt_code (AbsoluteLayout)"));
+            code.GetComponentInChildren<InputField>().text = "OWL-123";
+            Click(code.transform.Find("guild_base (AbsoluteLayout)/bt_send (AbsoluteLayout)"));
+            Assert.Equal("ギルドに参加しました。", PopupMessage());
+            Open<GuildTopController>(Object.FindObjectOfType<PopupS_Controller>().m_buttonOK);
+            Assert.Equal(6, PlayData.Instance.isGuildId);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void FriendsMissionsAndPresentsShowTheServersListsAndTakeTheirActions()
+    {
+        int presentLists = 0;
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, Shop),
+            "/api/friend/list" => (200, "[0,1,1,1,50,[[7,4502,\"Ann\",12]],[[\"e9\",1203,\"Bob\",3]],[[5,\"Ann\",\"Cleared\",1700000000,2,4]],\"U-1\"]"),
+            "/api/friend/input" => (200, "[-30002,\"No such code\"]"),
+            "/api/mission/list" => (200, "[0,[[1,11,\"Login\",0,1,[1,1],[1,0,0,1,50],\"tok\"]],[[21,\"Quests\",0,[2,10],[1,0,0,1,500]]]]"),
+            "/api/mission/m_reward" => (200, "[0,[12,3,5,0,30,100,[0,1234617,50,0]]]"),
+            "/api/pbox/list" => (200, presentLists++ == 0 ? "[0,1,1,[[77,1,0,0,1,500,\"Welcome\"]]]" : "[0,0,0,[]]"),
+            "/api/pbox/get" => (200, "[0,[1,500],0,[12,3,5,0,30,100,[0,1235067,50,0]]]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = Run(() =>
+        {
+            StartHome();
+            var footer = Object.FindObjectOfType<HomeButtonController>();
+            var friends = Open<FriendButtonControl>(footer.m_friendButton, help: true);
+            // Friends and the picked-up users are cells of one kind; the activity has its own.
+            Assert.Equal(new[] { "Ann", "Bob" }, Object.FindObjectsOfType<FriendDataCell>().Select(c => Text(c, "txt_name (TextView)")));
+            Assert.Equal("Cleared", Text(Assert.Single(Object.FindObjectsOfType<FriendActivityDataCell>()), "txt_activity (TextView)"));
+            Assert.Equal("U-1", friends.m_userCode.text);
+            // A code the server does not know: no request to register follows.
+            Click(friends.m_requestTab);
+            friends.m_otherUserCode.text = "ZZZ";
+            Click(friends.m_searchButton);
+            Assert.True(TestHost.Until(() => server.Requests.Any(q => q.Path == "/api/friend/input"), 60));
+            TestHost.Frames(20);
+            Assert.Null(Object.FindObjectOfType<PopupS_Controller>());
+            Assert.Equal("No such code", HomeManager.Instance().isFriendApiData.errorMessage);
+
+            Open<MissionButtonControl>(footer.m_missionButton);
+            Assert.Equal(new[] { "Login" }, Object.FindObjectsOfType<MissionCell>().Where(c => c.gameObject.activeInHierarchy).Select(c => Text(c, "txt_explain (TextView)")));
+            Tap(Object.FindObjectOfType<MissionCell>().transform.Find("bt_get (AbsoluteLayout)").GetComponent<UguiInfoComponent>());
+            Assert.Equal("報酬を受け取りました。", PopupMessage());
+            ClosePopup();
+
+            var presents = Open<PresentBoxButtonControl>(footer.m_presentButton);
+            var present = Assert.Single(Object.FindObjectsOfType<PresentCell>());
+            Assert.Equal(("Welcome", "マテリアル×500"), (Text(present, "txt_title (TextView)"), Text(present, "txt_B_item_name (TextView)")));
+            Click(present.transform.Find("bt_receive (AbsoluteLayout)"));
+            Assert.Equal("マテリアル × 500\nを受け取りました。", PopupMessage());
+            Assert.Empty(Object.FindObjectsOfType<PresentCell>());
+        });
+        Assert.Equal(new[] { "[\"ZZZ\"]" }, server.Requests.Where(q => q.Path == "/api/friend/input").Select(q => q.Body));
+        Assert.Equal("[1,11,\"tok\"]", server.Requests.Single(q => q.Path == "/api/mission/m_reward").Body);
+        Assert.Equal("[77,1]", server.Requests.Single(q => q.Path == "/api/pbox/get").Body);
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void InventoryShowsTheOwnedPiecesAndItems()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, Shop),
+            // two chairs, new since the last visit; four battery chargers; no icons
+            "/api/inventory/list" => (200, "[0,[[9,120010001,2,1]],[[9,120010001,2,1]],[[3,10010,4]],[]]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = Run(() =>
+        {
+            StartHome();
+            var inventory = Open<InventoryTabButtonControl>(Object.FindObjectOfType<HomeButtonController>().m_itemButton.transform.GetChild(0));
+            // The interior tab opens on the new pieces.
+            var pieces = Object.FindObjectsOfType<ReuseInteriorCellController>().Where(c => c.gameObject.activeInHierarchy);
+            Assert.Equal(new[] { "2" }, pieces.Select(c => Text(c, "txt_num")));
+
+            Click(inventory.transform.Find("inventory_base (AbsoluteLayout)/bt_tab_item (AbsoluteLayout)"));
+            Assert.True(TestHost.Until(() => Object.FindObjectOfType<InventoryDataCell>() != null, 60));
+            var item = Assert.Single(Object.FindObjectsOfType<InventoryDataCell>());
+            Assert.Equal(("バッテリー充電器", "4"), (Text(item, "txt_name (TextView)"), Text(item, "txt_num (TextView)")));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+}
