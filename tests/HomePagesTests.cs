@@ -266,4 +266,53 @@ public class HomePagesTests : IDisposable
         });
         Assert.DoesNotContain("[Exception]", log);
     }
+
+    [Fact]
+    public void RecordsShowTheGradesHistoryCollectionAndStudyChart()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, Shop),
+            // evaluations 2, 3, 1 and judgement 3; play and clear counts of quest, story, mini lesson, speech training, say it, role play, special
+            "/api/record/grade" => (200, "[0,2,3,1,3,10,8,20,18,30,28,40,38,50,48,60,58,70,68]"),
+            "/api/record/history" => (200, "[0,\"2024/05/01\",[[1,\"Greetings\",1,2,3,4,0,2,\"\",1700000000]]]"),
+            "/api/inventory/collection" => (200, "[0,[[1,120010001,1],[2,120020001,0]]]"),
+            "/api/studymap/major" => (200, "[0,400,1000,500,0,100]"),
+            "/api/studymap/medium" => (200, "[0,[[1,1,500,2],[1,2,0,1]]]"),
+            "/api/studymap/small" => (200, "[0,[[1,\"Greetings\",10,4]]]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = Run(() =>
+        {
+            StartHome();
+            var footer = Object.FindObjectOfType<HomeButtonController>();
+            Open<RecordController>(footer.m_recordButton);
+            // A row for each kind of study, in the order the grades list them (special moved last), then the history button.
+            var rows = Object.FindObjectsOfType<RecordListController>();
+            Assert.Equal(new[] { 10, 20, 30, 40, 50, 60, 70 }, rows.Select(c => Number(c, "num_play (AbsoluteLayout)")));
+            Assert.Equal(new[] { 8, 18, 28, 38, 48, 58, 68 }, rows.Select(c => Number(c, "num_clear (AbsoluteLayout)")));
+
+            var history = Open<HistoryController>(Object.FindObjectOfType<RecordListButtonController>().transform.Find("tbl_list (AbsoluteLayout)/bt_history (AbsoluteLayout)"));
+            Assert.Equal("2024/05/01", Text(history, "history_base (AbsoluteLayout)/txt_date (TextView)"));
+            Assert.Equal("Greetings", Text(Assert.Single(Object.FindObjectsOfType<HistoryListController>()), "txt_explain (TextView)"));
+
+            // The collection: the piece the user has is shown, the other one is hidden.
+            Open<CollectionController>(footer.m_designBookButton);
+            var cells = Object.FindObjectsOfType<CollectionCellController>().Where(c => c.gameObject.activeInHierarchy).ToArray();
+            Assert.Equal(new[] { true, false }, cells.Select(c => c.m_thumbnail.enabled));
+
+            // The study chart greys each kind above its clear rate; quest leads to its medium list, then to a small one.
+            var chart = Open<StudyChartController>(footer.m_studyChartButton);
+            float Cleared(UguiInfoComponent kind) => kind.GetComponentInChildren<Mask>().GetComponent<RectTransform>().offsetMin.y;
+            Assert.Equal((200f, 100f, 0f), (Cleared(chart.m_questButton), Cleared(chart.m_storyButton), Cleared(chart.m_trainingButton)));
+            Open<StudyChartMediumCell>(chart.m_questButton);
+            var medium = Object.FindObjectsOfType<StudyChartMediumCell>();
+            Assert.Equal(2, medium.Length);
+            var small = Open<StudyChartSmallCell>(medium[0].transform.Find("bt_medium (AbsoluteLayout)"));
+            Assert.Equal(("Greetings", "4/10"), (Text(small, "txt_name (TextView)"), Text(small, "txt_progress (TextView)")));
+        });
+        Assert.Equal(new[] { "{\"contents_id\":1}", "{\"contents_id\":1,\"sub_contents_id\":1}" },
+            server.Requests.Where(q => q.Path is "/api/studymap/medium" or "/api/studymap/small").Select(q => q.Body));
+        Assert.DoesNotContain("[Exception]", log);
+    }
 }

@@ -23,6 +23,7 @@ namespace Project.Common
         private int m_topIndex = -1;
         private List<object> m_itemDatas = new List<object>();
         private List<RectTransform> m_items = new List<RectTransform>();
+        private bool m_isRefresh;
 
         /// <summary>
         /// 対象のスクロールとセルのプレハブ（IScrollItem を持つ）を設定する
@@ -68,10 +69,23 @@ namespace Project.Common
             {
                 GameObject obj = Instantiate(m_itemPrefab, content, false);
                 m_items.Add(obj.GetComponent<RectTransform>());
+                m_isRefresh = true;
             }
 
             content.sizeDelta = new Vector2(content.sizeDelta.x, m_itemSize * m_itemDatas.Count);
             UpdateItems(true);
+        }
+
+        /// <summary>
+        /// 作ったばかりのセルは Start 前の中身の更新を受け付けないことがある（CollectionCellController）ので、次のフレームで入れ直す
+        /// </summary>
+        private void Update()
+        {
+            if (m_isRefresh)
+            {
+                m_isRefresh = false;
+                UpdateItems(true);
+            }
         }
 
         /// <summary>
