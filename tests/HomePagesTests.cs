@@ -315,4 +315,49 @@ public class HomePagesTests : IDisposable
             server.Requests.Where(q => q.Path is "/api/studymap/medium" or "/api/studymap/small").Select(q => q.Body));
         Assert.DoesNotContain("[Exception]", log);
     }
+
+    [Fact]
+    public void AGroupUserSetsTheHandoverPasswordFromTheMenuAndARefusedOneShowsItsError()
+    {
+        // A group user signed in (not a school's): StudyHome is their home, and its menu has the handover password.
+        var play = PlayData.Instance;
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
+        (play.UserCode, play.affiliationName, play.isOrganization, play.IsSolvitraFlag) = ("U-7", "Class 1", true, false);
+        int sent = 0;
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/material/unit_list" => (200, "[0,0,0,5,[]]"),
+            "/api/account/change_password" => (200, sent++ == 0 ? "[0]" : "[-20010,\"Use another password\"]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = Run(() =>
+        {
+            Player.Start("StudyHome");
+            UserDataSave.Instance.Initialization();   // as Title does before the sign-in
+            Project.StudyHome.StudyHomeController home = null;
+            bool Shows(Project.StudyHome.StudyHomeController.Status page) => home.isStatus == page && !FadeManager.IsFade();
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
+                && (home = Object.FindObjectOfType<Project.StudyHome.StudyHomeController>()) != null && Shows(Project.StudyHome.StudyHomeController.Status.STUDY), 300));
+            Click(home.optionButton.transform.GetChild(0));
+            Assert.True(TestHost.Until(() => Shows(Project.StudyHome.StudyHomeController.Status.MENU), 300));
+            TestHost.Frames(2);
+            var handover = Object.FindObjectsOfType<Button>().Single(b => b.name == "bt_handover_password" && b.gameObject.activeInHierarchy);
+            Click(handover);
+            Assert.True(TestHost.Until(() => Shows(Project.StudyHome.StudyHomeController.Status.HandOverPassword), 300));
+            var page = Object.FindObjectOfType<HandOverPasswordSettingController>();
+            Assert.Equal("U-7", Text(page, "txt_id"));
+
+            var password = page.GetComponentInChildren<InputField>();
+            password.text = "pass1234";
+            Click(page.transform.Find("bt_save"));
+            Assert.Equal("パスワードを登録しました。", PopupMessage());
+            ClosePopup();
+            password.text = "pass5678";
+            Click(page.transform.Find("bt_save"));
+            Assert.Equal("Use another password", PopupMessage());
+        });
+        Assert.Equal(new[] { "[\"pass1234\"]", "[\"pass5678\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_password").Select(r => r.Body));
+        Assert.Equal("pass1234", play.SaveAccountPW);
+        Assert.DoesNotContain("[Exception]", log);
+    }
 }
