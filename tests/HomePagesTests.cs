@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 using static Scenes;
 using Object = UnityEngine.Object;
 
@@ -18,13 +17,11 @@ using Object = UnityEngine.Object;
 public class HomePagesTests : IDisposable
 {
     const string ApiHost = "api.learning-service.example";
-    readonly ITestOutputHelper output;
     readonly string dataPath = Settings.DataPath;
 
     /// <summary>A fresh device: no saved preferences, so each first visit shows its help.</summary>
-    public HomePagesTests(ITestOutputHelper output)
+    public HomePagesTests()
     {
-        this.output = output;
         Settings.DataPath = Directory.CreateTempSubdirectory("homepages").FullName;
         TestHost.Start();
     }
@@ -39,7 +36,7 @@ public class HomePagesTests : IDisposable
     const string Shop = "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,1,[12,3,5,0,30,100,[0,1234567,50,0]]]";
 
     /// <summary>Starts Home as the scene file holds it (HomeManager on the canvas beside InitializeUI) and closes the first help.</summary>
-    static HomeManager StartHome()
+    static void StartHome()
     {
         Player.Start("Home");
         Assert.True(TestHost.Until(() => Stands<HomeManager>(home =>
@@ -61,7 +58,6 @@ public class HomePagesTests : IDisposable
         AssetBundleCacheManager.Save("int_0000000000", new Hash128(), zip.ToArray());
         Bundle("icon_0000", ("0000.spriteatlas", ""));
         CloseHelp();
-        return HomeManager.Instance();
     }
 
     /// <summary>Waits for the help popup a first visit shows, lets it open and closes it.</summary>
@@ -88,19 +84,6 @@ public class HomePagesTests : IDisposable
         return Object.FindObjectOfType<T>();
     }
 
-    /// <summary>Runs the steps with the engine's log captured; the log goes to the test output even when a step fails.</summary>
-    string Run(Action steps)
-    {
-        var log = new System.IO.StringWriter();
-        var stdout = Console.Out;
-        Console.SetOut(log);
-        try { steps(); }
-        finally { Console.SetOut(stdout); output.WriteLine(log.ToString()); }
-        return log.ToString();
-    }
-
-    static string Text(Component c) => c.GetComponent<Text>().text;
-
     /// <summary>The message of the small popup once it has opened: its normal text, or its error text.</summary>
     static string PopupMessage()
     {
@@ -126,7 +109,7 @@ public class HomePagesTests : IDisposable
     static int Number(Component view, string child) => view.transform.Find(child).GetComponent<LayoutUGUINumber>().Number;
 
     [Fact]
-    public void GuildPagesShowTheServersListsAndJoinByCode()
+    public void GuildPagesShowTheServersListsJoinByCodeAndCreateAGuild()
     {
         using var server = new LocalServer(r => r.Path switch
         {
@@ -140,11 +123,12 @@ public class HomePagesTests : IDisposable
             "/api/guild/info" => (200, "[0,\"owls-master\"]"),
             "/api/guild/official" => (200, "[0,[[1,\"Learners\",\"Staff\",0]]]"),
             "/api/guild/join" => (200, "[0,6]"),
+            "/api/guild/create" => (200, "[0,\"owlets-master\",\"tmp-1\"]"),
             _ => (404, ""),
         }).Map(ApiHost);
-        string log = Run(() =>
+        string log = TestHost.Log(() =>
         {
-            var home = StartHome();
+            StartHome();
             var footer = Object.FindObjectOfType<HomeButtonController>();
             var bg = Object.FindObjectOfType<CommonBgController>();
             var guilds = Open<GuildSelectController>(footer.m_guildButton, help: true);
@@ -160,7 +144,7 @@ public class HomePagesTests : IDisposable
             Assert.Equal(new[] { "Ann", "Bob" }, Object.FindObjectsOfType<GuildMemberListController>().Select(m => Text(m, "txt_name (TextView)")));
             Assert.Equal(2, Number(members, "guild_base (AbsoluteLayout)/num_all (AbsoluteLayout)"));
 
-            var missions = Open<GuildMissionController>(bg.m_guildMissionButton);
+            Open<GuildMissionController>(bg.m_guildMissionButton);
             var mission = Assert.Single(Object.FindObjectsOfType<GuildMissionListController>());
             Assert.Equal("Quests", Text(mission, "txt_explain (TextView)"));
             Click(mission.transform.Find("bt_get (AbsoluteLayout)"));
@@ -185,6 +169,18 @@ public class HomePagesTests : IDisposable
             Assert.Equal("ギルドに参加しました。", PopupMessage());
             Open<GuildTopController>(Object.FindObjectOfType<PopupS_Controller>().m_buttonOK);
             Assert.Equal(6, PlayData.Instance.isGuildId);
+
+            // A new guild: asked first, created, then its master's sign-in is shown.
+            guilds = Open<GuildSelectController>(back);
+            var create = Open<GuildCreateController>(guilds.transform.Find("guild_base (AbsoluteLayout)/bt_create (AbsoluteLayout)"));
+            create.GetComponentInChildren<InputField>().text = "Owlets";
+            Click(create.transform.Find("guild_base (AbsoluteLayout)/bt_create (AbsoluteLayout)"));
+            PopupMessage();
+            Tap(Object.FindObjectOfType<PopupS_Controller>().m_buttonOK);
+            Assert.True(TestHost.Until(() => server.Requests.Any(q => q.Path == "/api/guild/create"), 60));
+            Assert.Equal("「Owlets」\nを作成しました。", PopupMessage());
+            info = Open<GuildInfoController>(Object.FindObjectOfType<PopupS_Controller>().m_buttonOK);
+            Assert.Equal(("owlets-master", "tmp-1"), (Text(info, "guild_base (AbsoluteLayout)/txt_login_id (TextView)"), Text(info, "guild_base (AbsoluteLayout)/pass (AbsoluteLayout)/txt_pass (TextView)")));
         });
         Assert.DoesNotContain("[Exception]", log);
     }
@@ -204,7 +200,7 @@ public class HomePagesTests : IDisposable
             "/api/pbox/get" => (200, "[0,[1,500],0,[12,3,5,0,30,100,[0,1235067,50,0]]]"),
             _ => (404, ""),
         }).Map(ApiHost);
-        string log = Run(() =>
+        string log = TestHost.Log(() =>
         {
             StartHome();
             var footer = Object.FindObjectOfType<HomeButtonController>();
@@ -224,11 +220,11 @@ public class HomePagesTests : IDisposable
 
             Open<MissionButtonControl>(footer.m_missionButton);
             Assert.Equal(new[] { "Login" }, Object.FindObjectsOfType<MissionCell>().Where(c => c.gameObject.activeInHierarchy).Select(c => Text(c, "txt_explain (TextView)")));
-            Tap(Object.FindObjectOfType<MissionCell>().transform.Find("bt_get (AbsoluteLayout)").GetComponent<UguiInfoComponent>());
+            Click(Object.FindObjectOfType<MissionCell>().transform.Find("bt_get (AbsoluteLayout)"));
             Assert.Equal("報酬を受け取りました。", PopupMessage());
             ClosePopup();
 
-            var presents = Open<PresentBoxButtonControl>(footer.m_presentButton);
+            Open<PresentBoxButtonControl>(footer.m_presentButton);
             var present = Assert.Single(Object.FindObjectsOfType<PresentCell>());
             Assert.Equal(("Welcome", "マテリアル×500"), (Text(present, "txt_title (TextView)"), Text(present, "txt_B_item_name (TextView)")));
             Click(present.transform.Find("bt_receive (AbsoluteLayout)"));
@@ -251,7 +247,7 @@ public class HomePagesTests : IDisposable
             "/api/inventory/list" => (200, "[0,[[9,120010001,2,1]],[[9,120010001,2,1]],[[3,10010,4]],[]]"),
             _ => (404, ""),
         }).Map(ApiHost);
-        string log = Run(() =>
+        string log = TestHost.Log(() =>
         {
             StartHome();
             var inventory = Open<InventoryTabButtonControl>(Object.FindObjectOfType<HomeButtonController>().m_itemButton.transform.GetChild(0));
@@ -282,7 +278,7 @@ public class HomePagesTests : IDisposable
             "/api/studymap/small" => (200, "[0,[[1,\"Greetings\",10,4]]]"),
             _ => (404, ""),
         }).Map(ApiHost);
-        string log = Run(() =>
+        string log = TestHost.Log(() =>
         {
             StartHome();
             var footer = Object.FindObjectOfType<HomeButtonController>();
@@ -330,7 +326,7 @@ public class HomePagesTests : IDisposable
             "/api/account/change_password" => (200, sent++ == 0 ? "[0]" : "[-20010,\"Use another password\"]"),
             _ => (404, ""),
         }).Map(ApiHost);
-        string log = Run(() =>
+        string log = TestHost.Log(() =>
         {
             Player.Start("StudyHome");
             UserDataSave.Instance.Initialization();   // as Title does before the sign-in
