@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Project.Common;
@@ -14,22 +13,9 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>The debug scenes from their start components, and a debug view that a switch shows.</summary>
-public class DebugSceneTests : IDisposable
+/// <remarks>The debug screens change saved settings: each test runs on a fresh device.</remarks>
+public class DebugSceneTests : FreshDevice
 {
-    readonly string dataPath = Settings.DataPath;
-
-    public DebugSceneTests()
-    {
-        // The debug screens change saved settings: each test runs on a fresh device.
-        Settings.DataPath = Directory.CreateTempSubdirectory("debug").FullName;
-        TestHost.Start();
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(Settings.DataPath, true);
-        Settings.DataPath = dataPath;
-    }
 
     /// <summary>The scene's screen (Prefabs/&lt;scene&gt;/Screen) under Main; each field of the start component points at the child of its name.</summary>
     static void Screen(Component start, string scene)

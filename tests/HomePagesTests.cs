@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using Project.Common;
 using Project.Home;
@@ -14,49 +12,18 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>Home's guild, friend, mission, present, inventory, record and handover pages through the shipped views.</summary>
-public class HomePagesTests : IDisposable
+/// <remarks>A fresh device: no saved preferences, so each first visit shows its help.</remarks>
+public class HomePagesTests : FreshDevice
 {
     const string ApiHost = "api.learning-service.example";
-    readonly string dataPath = Settings.DataPath;
-
-    /// <summary>A fresh device: no saved preferences, so each first visit shows its help.</summary>
-    public HomePagesTests()
-    {
-        Settings.DataPath = Directory.CreateTempSubdirectory("homepages").FullName;
-        TestHost.Start();
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(Settings.DataPath, true);
-        Settings.DataPath = dataPath;
-    }
 
     /// <summary>The server's reply to /api/home/shop: shop 1, no notices or bonuses.</summary>
     const string Shop = "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,1,[12,3,5,0,30,100,[0,1234567,50,0]]]";
 
-    /// <summary>Starts Home as the scene file holds it (HomeManager on the canvas beside InitializeUI) and closes the first help.</summary>
+    /// <summary>Starts Home as the scene file holds it, with the downloaded interior, and closes the first help.</summary>
     static void StartHome()
     {
-        Player.Start("Home");
-        Assert.True(TestHost.Until(() => Stands<HomeManager>(home =>
-        {
-            home.name = "uGuiCanvas";
-            home.gameObject.AddComponent<Canvas>();
-            home.gameObject.AddComponent<InitializeUI>();
-            new GameObject("Main Camera").AddComponent<Camera>();
-        }), 10));
-        // The downloaded interior master (the default wall and floor, a chair), its art and the icons.
-        Bundle("commontext_project", ("InteriorMaster", string.Join("\n", "id", "header", "header",
-            "330020425,0000,0,wall,wall,1,1,1,3,330,1,0,0,0,,0,12,8,12,8,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0",
-            "420020411,0000,0,floor,floor,1,1,1,4,420,1,0,0,0,,0,12,13,12,13,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0",
-            "120010001,0000,0,chair,chair,1,1,1,1,120,1,1,0,0,,0,2,2,2,1,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0,0")));
-        var zip = new MemoryStream();
-        using (var z = new ZipArchive(zip, ZipArchiveMode.Create, true))
-            foreach (var (item, width, height) in new[] { ("330020425", 450, 360), ("420020411", 45, 45) })
-                using (var s = z.CreateEntry(item + ".png").Open()) s.Write(new Texture2D(width, height).EncodeToPNG());
-        AssetBundleCacheManager.Save("int_0000000000", new Hash128(), zip.ToArray());
-        Bundle("icon_0000", ("0000.spriteatlas", ""));
+        HomeTests.Enter();
         CloseHelp();
     }
 

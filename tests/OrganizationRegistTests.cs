@@ -13,23 +13,15 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>Organization registration by the camera's code, its confirmation and class list, a teaching material by code, the content download.</summary>
-public class OrganizationRegistTests : IDisposable
+public class OrganizationRegistTests : FreshDevice
 {
     const string Api = "api.learning-service.example";
-    readonly string cachePath = Settings.CachePath;
 
-    public OrganizationRegistTests()
-    {
-        Settings.CachePath = Directory.CreateTempSubdirectory("org").FullName;
-        TestHost.Start();
-    }
-
-    public void Dispose()
+    public override void Dispose()
     {
         Settings.WebCamImage = null;
         PlayData.Instance.IsPaidAccount = false;
-        Directory.Delete(Settings.CachePath, true);
-        Settings.CachePath = cachePath;
+        base.Dispose();
     }
 
     /// <summary>Runs frames (paced for the code reader's worker) while each scene gets its canvas, until the condition holds.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text;
 using Project.Common;
@@ -13,23 +12,16 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>The scenario scenes (story, quest, special, guild quest, mini lesson, role play), study home and communication, each from its start component.</summary>
-public class ScenarioTests : IDisposable
+public class ScenarioTests : FreshDevice
 {
     const string ApiHost = "api.learning-service.example"; // the Production server, the default connection type
-    readonly string dataPath = Settings.DataPath;
 
-    public ScenarioTests()
-    {
-        Settings.DataPath = Directory.CreateTempSubdirectory("scenario").FullName;
-        Settings.JuliusHeard = null;
-        TestHost.Start();
-    }
+    public ScenarioTests() => Settings.JuliusHeard = null;
 
-    public void Dispose()
+    public override void Dispose()
     {
         Settings.JuliusHeard = null;
-        Directory.Delete(Settings.DataPath, true);
-        Settings.DataPath = dataPath;
+        base.Dispose();
     }
 
     /// <summary>The scenario scenes' manager sits on the scene's canvas (it puts its views under its own Main, and the main view finds

@@ -10,25 +10,8 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>The Solvitra popups (src/Resources/Prefabs/UI) on the game's paths from Title.</summary>
-public class SolvitraPopupTests : IDisposable
+public class SolvitraPopupTests : FreshDevice
 {
-    readonly string dataPath = Settings.DataPath, cachePath = Settings.CachePath;
-
-    public SolvitraPopupTests()
-    {
-        // A fresh device: no saved preferences, an empty cache.
-        Settings.DataPath = Directory.CreateTempSubdirectory("popups").FullName;
-        Settings.CachePath = Directory.CreateTempSubdirectory("popups-cache").FullName;
-        TestHost.Start();
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(Settings.DataPath, true);
-        Directory.Delete(Settings.CachePath, true);
-        Settings.DataPath = dataPath;
-        Settings.CachePath = cachePath;
-    }
 
     /// <summary>Title with its title screen, as its scene file holds it.</summary>
     static Transform Title()

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Project.Common;
 using StubHost;
 using UnityEngine;
@@ -9,22 +8,8 @@ using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>The program's start: Boot, the scene change with its transition, Title's first screen.</summary>
-public class StartTests : IDisposable
+public class StartTests : FreshDevice
 {
-    readonly string dataPath = Settings.DataPath;
-
-    public StartTests()
-    {
-        // A fresh device: no saved preferences.
-        Settings.DataPath = Directory.CreateTempSubdirectory("start").FullName;
-        TestHost.Start();
-    }
-
-    public void Dispose()
-    {
-        Directory.Delete(Settings.DataPath, true);
-        Settings.DataPath = dataPath;
-    }
 
     /// <summary>Title's scene file holds the title prefab that TitleStart creates.</summary>
     static bool TitleSceneStands() => Stands<Project.Title.TitleStart>(start => Set(start, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));

@@ -15,10 +15,9 @@ using Object = UnityEngine.Object;
 
 /// <summary>Title and sign-in: the general and organization starts, the saved account's login, account management,
 /// the login screens, the study portal, the purchase check and support, each from its scene's start component.</summary>
-public class TitleTests : IDisposable
+public class TitleTests : FreshDevice
 {
     const string Api = "api.learning-service.example";
-    readonly string dataPath = Settings.DataPath, cachePath = Settings.CachePath;
     readonly LocalServer server;
     /// <summary>The server's answer by API path ("[0]" where none is set); the asset list holds these terms versions.</summary>
     readonly Dictionary<string, string> replies = new();
@@ -26,10 +25,6 @@ public class TitleTests : IDisposable
 
     public TitleTests()
     {
-        // A fresh device: no saved preferences, an empty cache.
-        Settings.DataPath = Directory.CreateTempSubdirectory("title").FullName;
-        Settings.CachePath = Directory.CreateTempSubdirectory("title-cache").FullName;
-        TestHost.Start();
         server = new LocalServer(r =>
         {
             string path = r.Path.Split('?')[0];
@@ -39,13 +34,10 @@ public class TitleTests : IDisposable
         }).Map(Api);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         server.Dispose();
-        Directory.Delete(Settings.DataPath, true);
-        Directory.Delete(Settings.CachePath, true);
-        Settings.DataPath = dataPath;
-        Settings.CachePath = cachePath;
+        base.Dispose();
     }
 
     /// <summary>An asset bundle in the stand-in's form: a zip of the assets.</summary>
