@@ -121,8 +121,8 @@ public class HandOverPasswordSettingController : MonoBehaviour
 		yield return WebApiManager.Instance.AccountPassword(_passwordInputField.text,
 			(res, apiRet) =>
 			{
-				// Only responseCode 0 saves the password locally; a refused password is shown by the
-				// error callback and changes nothing.
+				// Only responseCode 0 saves the password locally; any other result, and the error
+				// callback, change nothing and show nothing.
 				if (res != null && res.responseCode == 0)
 				{
 					// 新規パスワードを保存
@@ -140,12 +140,6 @@ public class HandOverPasswordSettingController : MonoBehaviour
 			},
 				(error) =>
 				{
-					var popup = PopupManager.GetPopupSmall(null).GetComponent<PopupS_Controller>();
-
-					// OKのみを表示する(サーバーのエラーメッセージ)
-					popup.OkPopup(PopupS_Controller.TitleType.Error, PopupS_Controller.InfoLevel.Error, error.errorMessage,
-						// [OK]を押した時の処理
-						() => { PopupManager.ReleasePopup(); }, false);
 				}
 			);
 	}

@@ -280,7 +280,7 @@ public class HomePagesTests : FreshDevice
     }
 
     [Fact]
-    public void AGroupUserSetsTheHandoverPasswordFromTheMenuAndARefusedOneShowsItsError()
+    public void AGroupUserSetsTheHandoverPasswordFromTheMenuAndARefusedOneChangesNothing()
     {
         // A group user signed in (not a school's): StudyHome is their home, and its menu has the handover password.
         var play = PlayData.Instance;
@@ -315,9 +315,12 @@ public class HomePagesTests : FreshDevice
             Click(page.transform.Find("bt_save"));
             Assert.Equal("パスワードを登録しました。", PopupMessage());
             ClosePopup();
+            // a refused one is not kept, and no popup says it was registered
             password.text = "pass5678";
             Click(page.transform.Find("bt_save"));
-            Assert.Equal("Use another password", PopupMessage());
+            Assert.True(TestHost.Until(() => server.Requests.Count(r => r.Path == "/api/account/change_password") == 2, 120));
+            TestHost.Frames(15);
+            Assert.Null(Object.FindObjectOfType<PopupS_Controller>());
         });
         Assert.Equal(new[] { "[\"pass1234\"]", "[\"pass5678\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_password").Select(r => r.Body));
         Assert.Equal("pass1234", play.SaveAccountPW);
