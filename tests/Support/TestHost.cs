@@ -49,7 +49,7 @@ public sealed class LocalServer : IDisposable
 {
     public sealed class Request { public string Method, Path, Body; public Dictionary<string, string> Headers = new Dictionary<string, string>(); }
 
-    readonly HttpListener listener = new HttpListener();
+    HttpListener listener;
     readonly Func<Request, (int status, byte[] body)> handler;
     public readonly List<Request> Requests = new List<Request>();
     public int Port { get; }
@@ -63,8 +63,9 @@ public sealed class LocalServer : IDisposable
         this.handler = handler;
         for (int attempt = 0; ; attempt++)
         {
+            // a listener whose start failed (the port was taken) is closed: each try takes a new one
             Port = new Random().Next(20000, 60000);
-            listener.Prefixes.Clear();
+            listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
             try { listener.Start(); break; }
             catch (HttpListenerException) when (attempt < 20) { }
