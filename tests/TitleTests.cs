@@ -77,12 +77,12 @@ public class TitleTests : FreshDevice
 
     static void Frames(int n) => Until(() => false, n);
 
-    /// <summary>Starts the scene and waits until it takes taps: settled, and no fade running (a fade left by an earlier
-    /// test is ended by the title's start).</summary>
+    /// <summary>Starts the scene and waits until it takes taps. The fade's state is static: a fade left by an earlier test
+    /// runs on until the title's start ends it, and a tap before that is dropped.</summary>
     static Transform Start(string scene)
     {
         Player.Start(scene);
-        Assert.True(Until(() => Settled(scene) && !FadeManager.IsFade(), 300));
+        Assert.True(Until(() => Settled(scene) && !(scene == "Title" && FadeManager.IsFade()), 300));
         Frames(2);
         return GameObject.Find("uGuiCanvas/Main").transform.GetChild(0);
     }
