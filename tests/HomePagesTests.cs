@@ -20,29 +20,12 @@ public class HomePagesTests : FreshDevice
     /// <summary>The server's reply to /api/home/shop: shop 1, no notices or bonuses.</summary>
     const string Shop = "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,1,[12,3,5,0,30,100,[0,1234567,50,0]]]";
 
-    /// <summary>Starts Home as the scene file holds it, with the downloaded interior, and closes the first help.</summary>
-    static void StartHome()
-    {
-        HomeTests.Enter();
-        CloseHelp();
-    }
-
-    /// <summary>Waits for the help popup a first visit shows, lets it open and closes it.</summary>
-    static void CloseHelp()
-    {
-        Assert.True(TestHost.Until(() => Object.FindObjectOfType<PopupHowToPlayController>() != null, 300));
-        TestHost.Frames(15);
-        var help = Object.FindObjectOfType<PopupHowToPlayController>();
-        Click(help.m_closeButton);
-        Assert.True(TestHost.Until(() => help == null && !HomeManager.Instance().isClick, 120));
-    }
-
     /// <summary>Taps a button and waits until the page it opens stands and its change has ended (closing the help of a first visit).</summary>
     static T Open<T>(Component button, bool help = false) where T : Component
     {
         var before = Object.FindObjectOfType<T>();
         Click(button);
-        if (help) CloseHelp();
+        if (help) HomeTests.CloseHelp();
         Assert.True(TestHost.Until(() => Object.FindObjectOfType<T>() is T page && page != before, 400));
         TestHost.Frames(2);
         var home = HomeManager.Instance();
@@ -95,7 +78,7 @@ public class HomePagesTests : FreshDevice
         }).Map(ApiHost);
         string log = TestHost.Log(() =>
         {
-            StartHome();
+            HomeTests.StartHome();
             var footer = Object.FindObjectOfType<HomeButtonController>();
             var bg = Object.FindObjectOfType<CommonBgController>();
             var guilds = Open<GuildSelectController>(footer.m_guildButton, help: true);
@@ -169,7 +152,7 @@ public class HomePagesTests : FreshDevice
         }).Map(ApiHost);
         string log = TestHost.Log(() =>
         {
-            StartHome();
+            HomeTests.StartHome();
             var footer = Object.FindObjectOfType<HomeButtonController>();
             var friends = Open<FriendButtonControl>(footer.m_friendButton, help: true);
             // Friends and the picked-up users are cells of one kind; the activity has its own.
@@ -216,7 +199,7 @@ public class HomePagesTests : FreshDevice
         }).Map(ApiHost);
         string log = TestHost.Log(() =>
         {
-            StartHome();
+            HomeTests.StartHome();
             var inventory = Open<InventoryTabButtonControl>(Object.FindObjectOfType<HomeButtonController>().m_itemButton.transform.GetChild(0));
             // The interior tab opens on the new pieces.
             var pieces = Object.FindObjectsOfType<ReuseInteriorCellController>().Where(c => c.gameObject.activeInHierarchy);
@@ -247,7 +230,7 @@ public class HomePagesTests : FreshDevice
         }).Map(ApiHost);
         string log = TestHost.Log(() =>
         {
-            StartHome();
+            HomeTests.StartHome();
             var footer = Object.FindObjectOfType<HomeButtonController>();
             Open<RecordController>(footer.m_recordButton);
             // A row for each kind of study, in the order the grades list them (special moved last), then the history button.

@@ -45,9 +45,6 @@ public class MiniGameTests : IDisposable
         _ => (200, "[0]"),
     };
 
-    /// <summary>The common text bundle: no Live2D characters, an empty font table.</summary>
-    internal static void CommonBundle() => Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""));
-
     /// <summary>A lightning (vocabulary) pack of two cards, apple and banana, 3 s a question; each question is its text and its right card (1, 2).</summary>
     internal static void LightningPack(int id, bool organization, params (string text, int card)[] questions)
     {
@@ -280,18 +277,6 @@ public class MiniGameTests : IDisposable
         Assert.Equal(("1", "2"), (Text(result, "_answerText"), Text(result, "_answerTotalText")));
     }
 
-    /// <summary>A downloaded asset bundle of images (PNG), as Scenes.Bundle caches one of texts.</summary>
-    static void ImageBundle(string name, params (string path, Texture2D image)[] files)
-    {
-        Bundle(name);
-        var data = new MemoryStream();
-        using (var zip = new ZipArchive(data, ZipArchiveMode.Create, true))
-            foreach (var (path, image) in files)
-                using (var w = zip.CreateEntry(path + ".png").Open()) w.Write(image.EncodeToPNG());
-        var hash = new Hash128().ToString();
-        File.WriteAllBytes(AssetBundleCacheManager.GetPath(name + "_" + hash), [.. Encoding.UTF8.GetBytes(hash), .. data.ToArray()]);
-    }
-
     /// <summary>The WriteWordsGame scene's objects (its start component is the controller): the shipped screen's parts under the
     /// scene's root, each field of the controller pointing at the part of its name; the root's layout runtime, texture pack and voice.</summary>
     static void WriteWordsScene(Project.WriteWordsGame.WriteWordButtonController game)
@@ -328,7 +313,7 @@ public class MiniGameTests : IDisposable
         var sample = new Texture2D(600, 600);
         sample.SetPixels32(Enumerable.Range(0, 600 * 600).Select(i => i % 600 is >= 270 and < 330 && i / 600 is >= 100 and < 500
             ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 0)).ToArray());
-        ImageBundle("lwcmn_judgedata", ("small_l", sample));
+        Bundle("lwcmn_judgedata", ("small_l.png", sample.EncodeToPNG()));
         // two words of one letter; no model writing
         Bundle("org_9_721", ("writewords_param.csv", "0,0,0,0"), ("writewords_question.csv", "1,l,エル,l,,Write l.\n2,l,エル,l,,Write l."));
         var play = Selected(721, true, PlayData.MiniGameType.Non, WebApiManager.OrganizationLessonListResponse.ContentCase.WRITEWORDS);

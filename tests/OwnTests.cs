@@ -22,27 +22,6 @@ public class OwnTests
         return go.AddComponent<T>();
     }
 
-    /// <summary>The common text bundle: no Live2D characters, an empty font table.</summary>
-    static void CommonBundle() => Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""));
-
-    /// <summary>The speech engine's settings bundle; its own grammar takes no sentence of the tests.</summary>
-    internal static void JuliusBundle()
-    {
-        string levels = JuliusManager.RECOGNITION_VOICE_LEVEL_DEFAULT;
-        Bundle("ju_0", ("Android", ""), ("Common", ""), ("RNNoise", ""), ("tailmargin_default", "400"), ("tailmargin_short", "600"),
-            ("tailmargin_long", "1500"), ("tailmargin_multiple_choice_mode", "short"), ("manualmode_stop_delay", "300"),
-            ("rejectlong_auto", "8000"), ("rejectlong_manual", "20000"), ("voicelevel_android", levels),
-            ("config_endz_mono16_train5.bytes", "c"), ("bin_mix_hmmdefs_mono16_train5.bytes", "h"),
-            ("mix_dict_dict.txt", "0 [ZZZ] z"), ("mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1"));
-    }
-
-    /// <summary>The "touch to start" screen as a plain object (its view is not in src/Resources); Clear is the touch.</summary>
-    sealed class TouchToStart : ResourceAccessor
-    {
-        public const string Key = "root_touch_to_start_layout_root";
-        public static void Show() => m_prefabsDict[Key] = new GameObject(Key);
-    }
-
     static LayoutUGUIButton Button(GameObject parent, string name) => Child<LayoutUGUIButton>(parent, name);
 
     /// <summary>A Say It pack of what's-this questions, one a dictionary with its grammar, and Say It started from its scene with the

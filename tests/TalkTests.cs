@@ -34,7 +34,7 @@ public class TalkTests : IDisposable
     /// speech keys and voices), the teacher's Live2D model, and the lesson's own.</summary>
     static void Bundles(params (string name, (string path, string text)[] files)[] lesson)
     {
-        OwnTests.JuliusBundle();
+        JuliusBundle();
         string aes = "{\"key\":\"" + Key + "\",\"iv\":\"" + Iv + "\"}";
         Bundle("commontext_project", ("ChearToNumber", "Emmy,emmy\nEmmyTeacher,emmy"), ("azuretts_key_aes", aes), ("azure_chatgpt_key_aes", aes),
             ("azure_transcription_key_aes", aes), ("azuretts_rate", ""),
