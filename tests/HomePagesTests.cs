@@ -21,7 +21,7 @@ public class HomePagesTests : FreshDevice
     const string Shop = "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,1,[12,3,5,0,30,100,[0,1234567,50,0]]]";
 
     /// <summary>Taps a button and waits until the page it opens stands and its change has ended (closing the help of a first visit).</summary>
-    static T Open<T>(Component button, bool help = false) where T : Component
+    internal static T Open<T>(Component button, bool help = false) where T : Component
     {
         var before = Object.FindObjectOfType<T>();
         Click(button);
@@ -35,7 +35,7 @@ public class HomePagesTests : FreshDevice
     }
 
     /// <summary>The message of the small popup once it has opened: its normal text, or its error text.</summary>
-    static string PopupMessage()
+    internal static string PopupMessage()
     {
         Assert.True(TestHost.Until(() => Object.FindObjectOfType<PopupS_Controller>() != null, 120));
         TestHost.Frames(12);
@@ -45,18 +45,18 @@ public class HomePagesTests : FreshDevice
     }
 
     /// <summary>Taps the small popup's OK and waits until it has closed.</summary>
-    static void ClosePopup()
+    internal static void ClosePopup()
     {
         var popup = Object.FindObjectOfType<PopupS_Controller>();
         Tap(popup.m_buttonOK);
         Assert.True(TestHost.Until(() => popup == null, 60));
     }
 
-    static void Tap(UguiInfoComponent button) => Click(button.GetComponent<LayoutUGUIButton>());
+    internal static void Tap(UguiInfoComponent button) => Click(button.GetComponent<LayoutUGUIButton>());
 
-    static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
+    internal static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
 
-    static int Number(Component view, string child) => view.transform.Find(child).GetComponent<LayoutUGUINumber>().Number;
+    internal static int Number(Component view, string child) => view.transform.Find(child).GetComponent<LayoutUGUINumber>().Number;
 
     [Fact]
     public void GuildPagesShowTheServersListsJoinByCodeAndCreateAGuild()
