@@ -3,8 +3,10 @@ using Project.Common;
 using Project.Home;
 using ToolSystem.Gfx;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static HomePagesTests;
+using static Scenes;
 using Object = UnityEngine.Object;
 
 /// <summary>Home's study selection for a general user: the Study page and the pages it opens, through the shipped views.</summary>
@@ -44,5 +46,48 @@ public class HomeStudyTests : FreshDevice
             Assert.Equal(HomeManager.PageType.MiniGame, HomeManager.Instance().GetNowPage());
         });
         Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void AStoryIsPickedFromTheCharactersEpisodesAndScenesAndStarts()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop()),
+            // Ralph is locked
+            "/api/story/char_list" => (200, "[0,[[1,0],[2,1],[3,0],[4,0],[5,0]]]"),
+            "/api/story/episode_list" => (200, "[0,[[12,\"出会い\",\"The meeting\",2],[11,\"はじまり\",\"The start\",1]]]"),
+            // two scenes: the first open, one battery, level 1, not cleared; the second not yet unlocked
+            "/api/story/scene_list" => (200, "[0,[[0,301,\"At the cafe\",1,1,0,\"Cafe\",\"Order a drink\",0,0,0,0,[]],"
+                + "[0,302,\"At the park\",1,1,1,\"Park\",\"Take a walk\",0,0,0,0,[]]]]"),
+            "/api/story/start" => (200, "[0,0]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            var story = Open<StorySelectController>(Study().m_storyButton.GetComponent<LayoutUGUIButton>());
+            Assert.NotNull(story.m_ralphButton.GetComponentInChildren<CommonPartsController>());
+            Click(story.m_ralphButton);
+            Assert.Equal("まだプレイできません。", PopupMessage());
+            ClosePopup();
+
+            // Alicia's episodes, in their order
+            Open<EpisodeSelectController>(story.m_aliciaButton);
+            Assert.True(TestHost.Until(() => Object.FindObjectOfType<EpisodeSelectController>().isReady, 60));
+            var episodes = Object.FindObjectsOfType<MiddleSelectController>();
+            Assert.Equal(new[] { "The start", "The meeting" }, episodes.Select(e => Text(e, "txt_title (TextView)")));
+            Open<CommonSelectSmallItemController>(episodes[0].transform.Find("bt_cell (AbsoluteLayout)"));
+            Assert.Equal(11, PlayData.Instance.SelectedMiddleItemId);
+            var scenes = Object.FindObjectsOfType<SmallSelectController>();
+            Assert.Equal(new[] { "At the cafe", "At the park" }, scenes.Select(s => Text(s, "txt_scenario_name (TextView)")));
+
+            Click(scenes[0].transform.Find("bt_cell (AbsoluteLayout)"));
+            var detail = HomeTests.Shown<PopupQuestDetail>();
+            Click(detail.m_okButton);
+            Assert.True(TestHost.Until(() => SceneManager.GetActiveScene().name == "Story", 300));
+        });
+        Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'Story' loaded")));
+        Assert.Equal("{\"story_id\":301}", server.Requests.Single(r => r.Path == "/api/story/start").Body);
     }
 }
