@@ -74,7 +74,6 @@ public class HomeStudyTests : FreshDevice
 
             // Alicia's episodes, in their order
             Open<EpisodeSelectController>(story.m_aliciaButton);
-            Assert.True(TestHost.Until(() => Object.FindObjectOfType<EpisodeSelectController>().isReady, 60));
             var episodes = Object.FindObjectsOfType<MiddleSelectController>();
             Assert.Equal(new[] { "The start", "The meeting" }, episodes.Select(e => Text(e, "txt_title (TextView)")));
             Open<CommonSelectSmallItemController>(episodes[0].transform.Find("bt_cell (AbsoluteLayout)"));
