@@ -188,6 +188,65 @@ public class HomePagesTests : FreshDevice
     }
 
     [Fact]
+    public void MyCharaShowsTheNameOfATappedPiece()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop("V1,0,330020425,420020411,120010001,2,3,1")),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        ViewModeButtonControl view = null;
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            view = Open<ViewModeButtonControl>(Object.FindObjectOfType<HomeButtonController>().m_viewButton);
+            Assert.False(view.transform.Find("name").gameObject.activeSelf);
+            // The user taps the chair standing on cell (2, 3).
+            var room = ShopEditManager.Instance.isInteriorController.isInteriorView.isSelf;
+            var at = room.TransformPoint(new Vector3(2.5f * InteriorView.cellSize, 3.5f * InteriorView.cellSize));
+            room.GetComponent<InteriorEvent>().OnPointerClick(new PointerEventData(EventSystem.current) { position = at, pressPosition = at });
+            TestHost.Frames(2);
+        });
+        Assert.Equal(HomeManager.PageType.View, HomeManager.Instance().GetNowPage());
+        Assert.True(view.transform.Find("name").gameObject.activeSelf);
+        Assert.Equal(("chair", "chair"), (Text(view, "name/txt_name_jp"), Text(view, "name/txt_name_en")));
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void AFriendsShopOpensFromTheFriendListThroughTheStoreSelect()
+    {
+        const string Room = "V1,0,330020425,420020411,120010001,4,4,1";
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, Shop),
+            "/api/friend/list" => (200, "[0,1,1,1,50,[[7,4502,\"Ann\",12]],[],[],\"U-1\"]"),
+            "/api/home/shoplist" => (200, "[0,[[1,\"Ann's shop\"],[2,\"Annex\"]]]"),
+            "/api/home/viewmode" => (200, $"[0,2,\"Annex\",0,\"{Room}\"]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        HomeManager home = null;
+        string log = TestHost.Log(() =>
+        {
+            home = HomeTests.StartHome();
+            Open<FriendButtonControl>(Object.FindObjectOfType<HomeButtonController>().m_friendButton, help: true);
+            Click(Assert.Single(Object.FindObjectsOfType<FriendDataCell>()).transform.Find("bt_store (AbsoluteLayout)"));
+            PopupStoreSelect stores = null;
+            Assert.True(TestHost.Until(() => (stores = Object.FindObjectOfType<PopupStoreSelect>()) != null && stores.m_explainText.text != "", 120));
+            TestHost.Frames(12);
+            Tap(stores.m_storeButtonList[1]);
+            Assert.Equal("【Annex】\nに移動しますか？", stores.m_storeNameText.text);
+            Open<ViewModeButtonControl>(stores.m_okButton);
+        });
+        Assert.Equal(HomeManager.PageType.FriendView, home.GetNowPage());
+        Assert.Null(Object.FindObjectOfType<PopupStoreSelect>());
+        Assert.Equal(("Annex", Room), (home.isHomeApiControer.shopName, home.isHomeApiControer.isInteriorData));
+        Assert.Equal(new[] { "/api/home/shoplist [7]", "/api/home/viewmode [7,2]" },
+            server.Requests.Where(q => q.Path is "/api/home/shoplist" or "/api/home/viewmode").Select(q => q.Path + " " + q.Body));
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
     public void InventoryShowsTheOwnedPiecesAndItems()
     {
         using var server = new LocalServer(r => r.Path switch

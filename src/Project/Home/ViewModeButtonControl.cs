@@ -1,12 +1,13 @@
+using Project.Common;
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace Project.Home
 {
     /// <summary>
-    /// 閲覧モードのボタン部: 選んだインテリアの名前（日本語・英語）を出す。空なら名前欄を閉じる
+    /// 閲覧モードのページ: 選んだインテリアの名前（日本語・英語）を出す。空なら名前欄を閉じる
     /// </summary>
-    public class ViewModeButtonControl : MonoBehaviour
+    public class ViewModeButtonControl : PrefabObjectBase
     {
         [SerializeField]
         GameObject m_namePanel = null;
@@ -14,6 +15,11 @@ namespace Project.Home
         Text m_nameJpText = null;
         [SerializeField]
         Text m_nameEnText = null;
+
+        void Start()
+        {
+            isReady = true;
+        }
 
         public void SetInteriorName(string nameJp, string nameEn)
         {
