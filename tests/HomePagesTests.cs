@@ -322,16 +322,16 @@ public class HomePagesTests : FreshDevice
     }
 
     [Fact]
-    public void AGroupUserSetsTheHandoverPasswordFromTheMenuAndARefusedOneChangesNothing()
+    public void AGroupUserSeesTheUnitsAndSetsTheHandoverPasswordFromTheMenuAndARefusedOneChangesNothing()
     {
-        // A group user signed in (not a school's): StudyHome is their home, and its menu has the handover password.
+        // A group user signed in (not a school's): StudyHome is their home, listing the class's units, and its menu has the handover password.
         var play = PlayData.Instance;
         play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
         (play.UserCode, play.affiliationName, play.isOrganization, play.IsSolvitraFlag) = ("U-7", "Class 1", true, false);
         int sent = 0;
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/material/unit_list" => (200, "[0,0,0,5,[]]"),
+            "/api/material/unit_list" => (200, "[0,0,0,5,[[31,\"Unit 1\",\"Greetings\"],[32,\"Unit 2\",\"Shopping\"]]]"),
             "/api/account/change_password" => (200, sent++ == 0 ? "[0]" : "[-20010,\"Use another password\"]"),
             _ => (404, ""),
         }).Map(ApiHost);
@@ -343,6 +343,8 @@ public class HomePagesTests : FreshDevice
             bool Shows(Project.StudyHome.StudyHomeController.Status page) => home.isStatus == page && !FadeManager.IsFade();
             Assert.True(TestHost.Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
                 && (home = Object.FindObjectOfType<Project.StudyHome.StudyHomeController>()) != null && Shows(Project.StudyHome.StudyHomeController.Status.STUDY), 300));
+            Assert.Equal(new[] { "Unit 1", "Unit 2" }, home.scrollContent.GetComponentsInChildren<StudyHome_L_CellButtonController>()
+                .Select(u => Text(u, "bt_unit (AbsoluteLayout)/txt_unit (TextView)")));
             Click(home.optionButton.transform.GetChild(0));
             Assert.True(TestHost.Until(() => Shows(Project.StudyHome.StudyHomeController.Status.MENU), 300));
             TestHost.Frames(2);
