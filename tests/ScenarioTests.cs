@@ -202,6 +202,46 @@ public class ScenarioTests : FreshDevice
         Assert.DoesNotContain("[Exception]", log);
     }
 
+    // A lesson of one vocabulary content (case, id, mode, stage, title, status, counts, medals, talk mode, extra, new, characters),
+    // played once: its medal history (content, stages, best score and its stage).
+    const string VocabularyLesson = "[0,[\"Unit 3\"],0,[[1,11,\"Greetings\",1,1,[[716,501,0,1,\"Fruits\",0,3,1,[1,0,0],0,0,false,[]]],[[501,\"1\",1,1]]]]]";
+
+    [Fact]
+    public void AStudentsLessonCardShowsItsContentsAndAContentOpensItsPortal()
+    {
+        Student();
+        using var server = new LocalServer(r => (200, r.Path switch
+        {
+            "/api/material/lesson_list" => VocabularyLesson,
+            "/api/material/user_info" => UserInfo,
+            _ => "[0,[]]",
+        })).Map(ApiHost);
+        StudyHomeLessonListContent content = null;
+        string log = TestHost.Log(() =>
+        {
+            StubHost.Player.Start("StudyHome");
+            GameObject home = null;
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
+                && (home = GameObject.Find("uGuiCanvas/Main/root_solvitra_home_layout_root(Clone)")) != null
+                && home.GetComponentInChildren<StudyHomeLessonTopContent>() != null && !FadeManager.IsFade(), 300));
+            Click(home.GetComponentInChildren<StudyHomeLessonTopContent>().GetComponent<Button>());
+            var list = home.transform.Find("lesson/list").GetComponent<SutdyHomeLessonListController>();
+            // The list settles, then the fade's cover goes.
+            Assert.True(TestHost.Until(() => list.GetComponentInChildren<StudyHomeLessonListContent>() != null && !list.Init
+                && GameObject.Find("uGuiCanvas/solvitra_loading_fade(Clone)") == null, 300));
+            Assert.Equal("Greetings", Shown(list.gameObject, "title"));
+            // The content's card: its number, title and the stage of its medal.
+            content = Assert.Single(list.GetComponentsInChildren<StudyHomeLessonListContent>());
+            Assert.Equal(("01", "Fruits", "LEARN"), (Shown(content.gameObject, "number"), Shown(content.gameObject, "title"), Shown(content.gameObject, "lpt/1/text")));
+            Click(content.GetComponent<Button>());
+            TestHost.Until(() => SceneManager.GetActiveScene().name == "PortalModal", 300);
+        });
+        Assert.Equal("PortalModal", SceneManager.GetActiveScene().name);
+        Assert.Equal((501, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING), (PlayData.Instance.PlayGameInfo.smallItem.id, PlayData.Instance.PlayGameInfo.isOrgCase));
+        // The portal's own start is not this job's.
+        Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'PortalModal' requested")));
+    }
+
     // The login's reply: user, session, no new version, the school and class, the class list (name, id, material, font), the user's code,
     // the device, the material, flags, the API key, nothing to continue, the materials (name, id, flags, units, next class), no notices.
     const string LoginUnits = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,[[\"Class 1\",5,7,0]],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
