@@ -11,7 +11,7 @@ using Xunit;
 using static Scenes;
 using Object = UnityEngine.Object;
 
-/// <summary>Home's guild, friend, mission, present, inventory, record and handover pages through the shipped views.</summary>
+/// <summary>Home's guild, friend, mission, present, inventory, record, view and handover pages through the shipped views.</summary>
 /// <remarks>A fresh device: no saved preferences, so each first visit shows its help.</remarks>
 public class HomePagesTests : FreshDevice
 {
