@@ -42,6 +42,7 @@ public class MiniGameTests : IDisposable
         "/api/minigame/end2" => (200, $"[0,\"Unit 1\",{questions},{right},50,1500,0,0,1,0,null,[],10,0,[],[1,5,5,0,10,100,[0,1,2,3]]]"),
         "/api/organization/gameend" => (200, $"[0,3,\"Unit 1\",{right},0,3]"),
         "/api/organization/gameend2" => (200, $"[0,3,\"Unit 1\",{questions},{right},50,1500,0,0,0,3]"),
+        "/api/minigame/pack_list" => (200, "[0,[]]"),
         _ => (200, "[0]"),
     };
 
@@ -114,6 +115,49 @@ public class MiniGameTests : IDisposable
         Assert.Equal(("その調子です！\nさらなるレベルアップを目指しましょう！", "1", "2"), (Text(result, "_evaluationText"), Text(result, "_answerText"), Text(result, "_answerTotalText")));
         // the vocabulary page lists the answers
         Assert.Equal(new[] { "apple", "banana" }, result.transform.Find("vocabulary/scroll/content").GetComponentsInChildren<VocabularySolvitraResultPanel>(true).Select(p => Text(p, "ans")));
+    }
+
+    [Fact]
+    public void LightningGameJudgesARightAWrongAndALateAnswerAndItsResultListsThemAndLeaves()
+    {
+        string log = TestHost.Log(() =>
+        {
+            TestHost.Start();
+            Player.Start("LightningGame");
+            CommonBundle();
+            LightningPack(801, false, ("りんご", 1), ("バナナ", 2), ("あかいりんご", 1));
+            var play = Selected(801, false, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING);
+            // the level, pattern and pack chosen on Home's mini-game list
+            (play.PlayGameInfo.isLitningLevel, play.PlayGameInfo.isLitningPattern, play.PlayGameInfo.isLitningPack) = (new MiniGameLevelInfo { id = 1, level = 1 }, new MiniGamePatternInfo { id = 2 }, new MiniGamePackInfo { id = 801 });
+            using var server = new LocalServer(Replies(3, 1)).Map(ApiHost);
+            Project.LightningGame.LightningGameButtonController game = null;
+            Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefab", View("Prefabs/LightningGame/miniGamePrefab")); })
+                && (game = Object.FindObjectOfType<Project.LightningGame.LightningGameButtonController>()) != null));
+            Assert.True(TouchToStart());
+            var number = game.transform.Find("questionNumber").GetComponent<Text>();
+            var cards = game.transform.Find("answer").GetComponentsInChildren<Project.LightningGame.LightningCarutaData>(true);
+            // the first question shown is answered right, the second wrong, the third not at all (its time runs out)
+            for (int n = 1; n <= 2; n++)
+            {
+                Assert.True(TestHost.Until(() => number.text == n + "/3" && cards.Any(c => c.isEnable)));
+                var right = game.transform.Find("question").GetComponent<Text>().text.EndsWith("りんご") ? "apple" : "banana";
+                Click(cards.First(c => c.isEnable && (c.isText.text == right) == (n == 1)).isButton);
+            }
+            Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end2"), 600));
+            Assert.Equal(new[] { true, false, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
+
+            var result = Result<Project.Result.MiniGameLightningResultController>("Result");
+            Assert.True(TestHost.Until(() => result.transform.Find("skipFilter") == null, 900));   // the score is shown
+            Click(result.m_nextButton);   // the rewards
+            Assert.True(TestHost.Until(() => Number(result.m_expCount) == 10, 600));
+            TestHost.Frames(120);
+            Click(result.m_nextButton);   // the answers
+            var help = HomeTests.Shown<PopupHowToPlayController>();
+            Click(help.m_closeButton);
+            Assert.Equal(3, result.scrollContent.childCount);
+            Leaves(result.m_listTopButton);
+        });
+        Assert.DoesNotContain("[Exception]", log);
     }
 
     /// <summary>Drags the ball into the pipe as a user does: the mouse held over the ball, moved, released over the pipe.</summary>
@@ -387,6 +431,64 @@ public class MiniGameTests : IDisposable
         });
         Assert.Equal("正解数：1/2", Text(oppt, "opptAnswer"));
         Assert.Equal(2, oppt.transform.Find("m_scrollRect/content").childCount);
+    }
+
+    /// <summary>Taps the result's button that leaves: the scene given loads (its own start is another job's).</summary>
+    static void Leaves(Component button, string scene = "Home")
+    {
+        Click(button);
+        Assert.True(TestHost.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene, 600));
+    }
+
+    static int Number(Component view) => view.GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number;
+
+    [Fact]
+    public void ResultScenesGoThroughNextToTheirRewardsOrAnswersAndLeave()
+    {
+        string log = TestHost.Log(() =>
+        {
+            // a quest: Next shows its reward, then back to the quest list
+            var quest = Shown<Project.Result.GeneralResultController>("Result", play =>
+            {
+                play.PlayGameInfo.category = PlayData.Category.Quest;
+                play.StudyEnd = new StudyEnd { middleItemName = "At the shop", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2,
+                    getExp = 20, reward = new Reward { itemType = 1, pointType = 1, pointNum = 100 } };
+            });
+            TestHost.Frames(150);
+            Click(quest.m_nextButton);
+            Assert.True(TestHost.Until(() => Number(quest.m_rewardCount) == 100 && Number(quest.m_expCount) == 20, 300));
+            TestHost.Frames(150);
+            Leaves(quest.m_questTopButton);
+
+            // a guild quest
+            var guild = Shown<Project.Result.GuildResultController>("Result", play =>
+            {
+                play.isPlayGuildQuest = true;
+                play.GuildQuestEnd = new GuildQuestEnd { questName = "Team talk", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2,
+                    reward = new Reward { itemType = 1, pointType = 1, pointNum = 30 } };
+            });
+            Assert.True(TestHost.Until(() => guild.m_nextButton.View.enabled, 300));
+            Click(guild.m_nextButton);
+            Assert.True(TestHost.Until(() => Number(guild.m_rewardCount) == 30, 300));
+            TestHost.Frames(60);
+            Leaves(guild.m_guildTopButton);
+
+            // an organization's lightning game: Next lists the answers, each with its model voice
+            var org = Shown<Project.Result.GeneralResultControllerORG>("ResultORG", play =>
+            {
+                play.isOrganization = true;
+                play.PlayGameInfo.isOrgCase = WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING;
+                play.StudyEnd = new StudyEnd { middleItemName = "Fruit", questionsNum = 2, correctNum = 1, judgement = 2 };
+                play.GameResult.orgPlayError.AddRange(new[] {
+                    new OrgPlayError { isNo = 1, crrect = true, isString = "りんご", answerEn = "apple", VoiceText = "apple", time = 1, realTime = 1 },
+                    new OrgPlayError { isNo = 2, crrect = false, isString = "バナナ", answerEn = "banana", VoiceText = "banana", time = 3, realTime = 3 } });
+            });
+            TestHost.Frames(150);
+            Click(org.m_nextButton);
+            Assert.True(TestHost.Until(() => org.scrollContent.GetComponentsInChildren<ToolSystem.Gfx.LayoutUGUIButton>().Length == 2, 300));
+            Leaves(org.m_trainingTopButton, "StudyHome");   // an organization user's home
+        });
+        Assert.DoesNotContain("[Exception]", log);
     }
 
     static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
