@@ -696,6 +696,7 @@ public class Solvitra_PopupSupportStart : Solvitra_PopupController
 
     void OnSuccess(WebApiManager.AccountDeleteResponse response, WebApiManager.ApiConnection apiconnect)
     {
+        if (response == null) return;
         Success();
     }
 

@@ -438,6 +438,7 @@ namespace Project.Common
             {
                 yield return AccountConfirm("", accountId, pw, appVer, (res,api) => 
                 {
+                    if (res == null) return;
                     PlayData.Instance.isAccountConfirmDedicatedTerminal = res.accountType == ((int)AccountType.DedicatedTerminal);
                     PlayData.Instance.saveForLater_ID = accountId;
                     PlayData.Instance.saveForLater_PW = pw;

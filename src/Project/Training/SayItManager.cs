@@ -623,6 +623,7 @@ namespace Project.Training
         /// </summary>
         public void EnabeleDictAndStartJulius(int questionNo, bool withAudioOutput = false)
         {
+            isSpeak = false;
             SetJuliusDictIndex(questionNo);
             JuliusManager.Instance.EnableDictionary(JuliusManager.Instance.GetLoadDictionarys[m_juliusIndex]);
             ReStartJulius(withAudioOutput);
