@@ -261,9 +261,9 @@ public class TitleTests : FreshDevice
     static void Type(Transform screen, string field, string text) => screen.Find(field).GetComponent<InputField>().text = text;
 
     [Fact]
-    public void IdLoginRefusesAnEmptyFieldThenConfirmsTheAccountAndSignsIn()
+    public void IdLoginRefusesAnEmptyFieldAndAWrongPasswordThenConfirmsTheAccountAndSignsIn()
     {
-        replies["/api/account/confirm"] = "[0,\"North School\",0,4]";   // a dedicated terminal's account, not yet in a school
+        replies["/api/account/confirm"] = "[-30002,\"Wrong password.\"]";   // at first
         replies["/api/account/login"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal);
         string log = TestHost.Log(() =>
         {
@@ -272,10 +272,17 @@ public class TitleTests : FreshDevice
             var screen = Screen("_inputLogin");
             Assert.False(Screen("_inputLoginGeneral").gameObject.activeSelf);
             Assert.Equal(("ID・パスワードでログイン", "ログイン"), (Text(screen, "titleBar"), Text(screen, "login/name")));
-            Type(screen, "panel/id", "T0002");
+            Type(screen, "id", "T0002");
             Refused(screen, "errorMessage");   // no password
+            Assert.True(screen.Find("id").gameObject.activeInHierarchy && screen.Find("pw").gameObject.activeInHierarchy);   // left to correct
 
-            Type(screen, "panel/pw", "pass1234");
+            // The server refuses the password: the login ends there and takes a tap again.
+            Type(screen, "pw", "wrong");
+            Tap(screen, "login");
+            Assert.True(Until(() => Sent("/api/account/confirm").Count == 1));
+            Frames(5);
+            replies["/api/account/confirm"] = "[0,\"North School\",0,4]";   // a dedicated terminal's account, not yet in a school
+            Type(screen, "pw", "pass1234");
             Tap(screen, "login");
             // The school's sign-in ends with its completion popup; its OK goes on.
             Assert.True(Shown("solvitra_group_login_comp_popup"));
@@ -284,8 +291,8 @@ public class TitleTests : FreshDevice
             Assert.True(Until(() => Settled("PlayUseOrganizationNo")));
         });
         Assert.DoesNotContain("[Exception]", log);
-        foreach (var asked in new[] { "/api/account/confirm", "/api/account/login" })
-            Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent(asked).Single().Body);
+        Assert.Equal(new[] { "wrong", "pass1234" }, Sent("/api/account/confirm").Select(r => Newtonsoft.Json.Linq.JArray.Parse(r.Body)[2].ToString()));
+        Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent("/api/account/login").Single().Body);
         Assert.Equal(("U7", "North School", PlayData.LoginAccountType.DedicatedTerminal.ToString()),
             (PlayData.Instance.UserCode, PlayData.Instance.MailOrganizationName, PlayData.Instance.IsLoginAccountType));
     }
