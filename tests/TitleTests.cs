@@ -399,25 +399,28 @@ public class TitleTests : FreshDevice
         Assert.Contains(Uri.EscapeDataString("ユーザーコード：U7"), mail);
     }
 
-    [Fact]
-    public void SupportDeletesAGeneralAccountAfterAsking()
+    [Theory]
+    [InlineData("[0]", "アカウントを削除しました", "")]
+    [InlineData("[-30001,\"Refused.\"]", "アカウントの削除に失敗しました", "U7")]   // the server keeps the account, and so does the game
+    public void SupportDeletesAGeneralAccountAfterAsking(string reply, string said, string userCode)
     {
+        replies["/api/account/delete"] = reply;
         string log = TestHost.Log(() =>
         {
-            PlayData.Instance.UserCode = "U7";
+            PlayData.Instance.UserCode = "U7"; PlayData.Instance.LoginStatus = true;
             Tap(Start("Title"), "support");
             Assert.True(Shown("solvitra_home_support"));
             Tap("solvitra_home_support", "accountDelete");
             Assert.Equal(Resources.Load<TextAsset>("ContractCancel/ContractCancel_General").text, Text(Popup("solvitra_home_okcancel_small2").transform, "body"));
             Tap("solvitra_home_okcancel_small2", "ok");
             Assert.True(Shown("solvitra_home_ok_small"));
-            Assert.Equal("アカウントを削除しました", Text(Popup("solvitra_home_ok_small").transform, "body"));
+            Assert.Equal(said, Text(Popup("solvitra_home_ok_small").transform, "body"));
             Tap("solvitra_home_ok_small", "ok");
             Assert.True(Until(() => SceneManager.GetActiveScene().name == "Boot"));   // it starts over
         });
         Assert.DoesNotContain("[Exception]", log);
         Assert.Single(Sent("/api/account/delete"));
-        Assert.Equal(("", false), (PlayData.Instance.UserCode, PlayData.Instance.LoginStatus));
+        Assert.Equal((userCode, userCode != ""), (PlayData.Instance.UserCode, PlayData.Instance.LoginStatus));
     }
 
     [Fact]
