@@ -225,6 +225,34 @@ public class OrganizationRegistTests : FreshDevice
         Assert.Equal(12, play.CurrentAffiliationID);
     }
 
+    /// <summary>A school's login that asks for the student code: the list asks for it, sends it, and its completion popup's OK releases both.</summary>
+    [Fact]
+    public void ASchoolsListAsksForTheStudentCodeSendsItAndClosesItsCompletionPopup()
+    {
+        using var server = new LocalServer(r => (200, r.Path == "/api/material/list" ? "[0,[]]" : "[0]")).Map(Api);
+        var play = PlayData.Instance;
+        play.IsSolvitraFlag = play.IsForcedInput = true;
+        play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse { isStudentCodeInput = true,
+            affiliationList = new() { new() { id = 11, affiliationName = "Class A" } } };
+        Solvitra_StudentCodeChangeController input = null;
+        string log = TestHost.Log(() =>
+        {
+            Player.Start("OrganizationRegistList");
+            Assert.True(Until(() => (input = Object.FindObjectOfType<Solvitra_StudentCodeChangeController>()) != null));
+            input.transform.Find("studentCode/input").GetComponent<InputField>().text = "S123";
+            Tap<Solvitra_StudentCodeChangeController>("m_okButton");
+            GameObject done = null;
+            Assert.True(Until(() => (done = GameObject.Find("solvitra_group_login_comp_popup(Clone)")) != null));
+            Assert.True(done.transform.Find("regist_comp_pop/codeGroup").gameObject.activeSelf);
+            Click(done.transform.Find("bt_ok").GetComponent<Button>());
+            Assert.True(Until(() => done == null && input == null));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal("[\"S123\"]", Assert.Single(server.Requests, r => r.Path == "/api/account/change_addcode").Body);
+        Assert.False(play.IsForcedInput);
+    }
+
     const string Hash = "0123456789abcdef0123456789abcdef";
 
     /// <summary>The server of a class user's download: it answers the asset list with the status; the list names the class's
