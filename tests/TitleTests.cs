@@ -322,12 +322,12 @@ public class TitleTests : FreshDevice
     }
 
     [Theory]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null)]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5")]
-    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text)
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null, null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問", "SentenceGame")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン", null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン", null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5", null)]
+    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text, string game)
     {
         // Lesson 5 of teaching material 2, with Ann to talk to, and its downloaded data: the sentence game's level and one
         // question, the AI talk's prompt, the practice's script, the characters' numbers.
@@ -350,6 +350,18 @@ public class TitleTests : FreshDevice
         Assert.Null(Popup("solvitra_error_small_popup"));
         Assert.Contains(shown.GetComponents<MonoBehaviour>(), c => c.GetType() == popup);
         if (child != null) Assert.Equal(text, Text(shown, child));
+        if (game == null) return;
+
+        // Its start starts the lesson on the server, then the game.
+        replies["/api/organization/start"] = "[0,0,[],0,1]";
+        log = TestHost.Log(() =>
+        {
+            Tap(shown, "ok");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == game));
+        });
+        Assert.DoesNotContain("[Exception]", Before(log, game));
+        Assert.Equal($"[{(int)mode},5,0,2]", Sent("/api/organization/start").Single().Body);
+        Assert.True(PlayData.Instance.isVoiceRecognitionSwitchingEnabled);
     }
 
     [Fact]
