@@ -165,13 +165,13 @@ public class TalkTests : IDisposable
         Assert.Contains("I like apples.", Assert.Single(game.Requests, r => r.Path == "/api/organization/chatgpt_end").Body);
     }
 
-    /// <summary>A speaking training quest of one sentence ("I like apples.") and its grammar, at the bundle path dir.</summary>
-    static (string, string)[] Sentence(string dir) => new[] {
-        (dir + "data.csv", "1,,りんごが好きです。,I like apples.,I like apples.,I like apples"),
-        (dir + "mix_dict_dict.txt", "0 [] silB\n1 [] silE\n2 [I] AY\n3 [like] L AY K\n4 [apples] ae p ax l z\n"),
+    /// <summary>A speaking training sentence ("I like apples." or another fruit) and its grammar, at the bundle path dir.</summary>
+    static (string, string)[] Sentence(string dir, string fruit = "apples", string phonemes = "ae p ax l z") => new[] {
+        (dir + "data.csv", $"1,,{fruit}が好きです。,I like {fruit}.,I like {fruit}.,I like {fruit}"),
+        (dir + "mix_dict_dict.txt", $"0 [] silB\n1 [] silE\n2 [I] AY\n3 [like] L AY K\n4 [{fruit}] {phonemes}\n"),
         (dir + "mix_dict_dfa.txt", "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n") };
 
-    /// <summary>Plays the speaking training from its start component: the sentence heard, judged, then next; the end request.</summary>
+    /// <summary>Plays the speaking training from its start component: each sentence heard, judged, then next; the end request.</summary>
     static LocalServer.Request SpeakingTraining<TStart>(string scene, string end, string reply, string result) where TStart : Component
     {
         using var game = GameServer(end, reply);
@@ -182,9 +182,7 @@ public class TalkTests : IDisposable
         var next = screen.transform.Find("next").GetComponent<LayoutUGUIButton>();
         // The sentence is up and recording; next is offered once it was judged.
         Assert.True(TestHost.Until(() => screen.isRecording));
-        Assert.True(SpeechTests.Paced(() => next.IsValidTouch));
-        Click(next);
-        Assert.True(Loaded(result));
+        Assert.True(SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return SceneManager.GetActiveScene().name == result; }, 3000));
         return Assert.Single(game.Requests, r => r.Path == end);
     }
 
@@ -206,9 +204,11 @@ public class TalkTests : IDisposable
     }
 
     [Fact]
-    public void OrganizationSpeakingTrainingRecordsAMissAndSendsTheLessonEnd()
+    public void OrganizationSpeakingTrainingJudgesEachSentenceAndSendsTheLessonEnd()
     {
-        Bundles(("org_9_302", Sentence("Assets/Project/Data/AssetBundle/Organization/9/302/1/")));
+        // Two sentences; the learner says the first one for both.
+        const string dir = "Assets/Project/Data/AssetBundle/Organization/9/302/";
+        Bundles(("org_9_302", Sentence(dir + "1/").Concat(Sentence(dir + "2/", "bananas", "b ax n ae n ax z")).ToArray()));
         var play = PlayData.Instance;
         play.isOrganization = true;
         play.isTeachingMaterialsID = 9;
@@ -216,11 +216,11 @@ public class TalkTests : IDisposable
         play.SelectedSpeachTrainingType = PlayData.SpeachTrainingType.Check;
         play.PlayGameInfo.smallItem.id = 302;
         Voice();
-        Settings.JuliusHeard = "I like bananas";
 
         var end = SpeakingTraining<SpeachTrainingStartORG>("SpeachTrainingORG", "/api/organization/end", "[0,1,\"m\",0,0,1,1,1,1,1,1,1]", "ResultORG");
-        Assert.Equal(new[] { 0 }, Assert.Single(PlayData.Instance.GameResult.answerList));
-        Assert.Equal("I like apples.", Assert.Single(PlayData.Instance.GameResult.orgPlayError).answerEn);
-        Assert.Contains("I like apples.", end.Body);
+        Assert.Equal(new[] { 1, 0 }, PlayData.Instance.GameResult.answerList.Select(a => a.Single()));
+        Assert.Equal("I like bananas.", Assert.Single(PlayData.Instance.GameResult.orgPlayError).answerEn);
+        var answers = Newtonsoft.Json.Linq.JArray.Parse(end.Body).SelectTokens("$..correctIncorrectFlag").Select(f => (int)f);
+        Assert.Equal(new[] { 1, 0 }, answers);
     }
 }
