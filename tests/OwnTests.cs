@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Scenes;
 
-/// <summary>The jobs of the game's own classes that issue 7 filled: Say It, the lightning game, result comments, input and list helpers.</summary>
+/// <summary>The jobs of the game's own classes that issue 7 filled: the lightning game, result comments, input and list helpers (Say It: TalkTests).</summary>
 public class OwnTests
 {
     static T Child<T>(GameObject parent, string name) where T : Component
@@ -23,78 +23,6 @@ public class OwnTests
     }
 
     static LayoutUGUIButton Button(GameObject parent, string name) => Child<LayoutUGUIButton>(parent, name);
-
-    /// <summary>A Say It pack of what's-this questions, one a dictionary with its grammar, and Say It started from its scene with the
-    /// shipped screen, "touch to start" tapped; the screen.</summary>
-    static SayItManager SayIt(int pack, PlayData.SayItMode mode, params string[] answers)
-    {
-        TestHost.Start();
-        JuliusBundle();
-        CommonBundle();
-        var files = new List<(string, string)>();
-        var play = PlayData.Instance;
-        play.PlayGameInfo.questionInfo.questionList = new List<Question>();
-        for (int i = 1; i <= answers.Length; i++)
-        {
-            string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/{i}/", word = answers[i - 1];
-            files.AddRange(new[] { (dir + "sayit.csv", $"5,,{word}の絵,{word},{word},{word}"), (dir + "mix_dict_dict.txt", $"0 [{word.ToUpper()}] {word}"),
-                (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1") });
-            play.PlayGameInfo.questionInfo.questionList.Add(new Question { questionText = "What's this?", dictionaryId = i });
-        }
-        Bundle("sayit_" + pack, files.ToArray());
-        play.isOrganization = false;
-        play.SelectedTrainingType = PlayData.TrainingType.SayIt;
-        play.SelectedSayItType = PlayData.SayItType.WhatsThis;
-        play.SelectedSayItMode = mode;
-        play.PlayGameInfo.smallItem.id = pack;
-        Player.Start("SayIt");
-        Assert.True(TestHost.Until(() => Stands<SayItStart>(s => new GameObject("Main").transform.SetParent(s.transform, false))));
-        TalkTests.Touch();
-        return UnityEngine.Object.FindObjectOfType<SayItManager>();
-    }
-
-    [Fact]
-    public void SayItJudgesTheHeardAnswersAndSendsTheResult()
-    {
-        using var server = new LocalServer(r => (200, r.Path == "/api/sayit/end" ? "[0,1,\"s\",1,2,1,1,1,1,[],0,0,[],[1,1,1,0,0,1,[0,0,0,0]]]" : "[0]"))
-            .Map("api.learning-service.example");
-        Settings.JuliusHeard = "apple";
-        try
-        {
-            var next = SayIt(701, PlayData.SayItMode.Check, "apple", "orange").transform.Find("next").GetComponent<LayoutUGUIButton>();
-            // Taps on next until the game moves on (one while an answer is being judged is not taken).
-            bool Next(Func<bool> movedOn) => SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return movedOn(); }, 900);
-            // Next counts only once the answer was judged; then the second question hears a word that is not its answer.
-            Click(next);
-            Assert.True(SpeechTests.Paced(() => next.IsValidTouch, 600));
-            Settings.JuliusHeard = "banana";
-            Assert.True(Next(() => PlayData.Instance.GameResult.answerList.Count == 1));
-            Assert.True(Next(() => SceneManager.GetActiveScene().name == "Result"));
-        }
-        finally { Settings.JuliusHeard = null; }
-        var result = PlayData.Instance.GameResult;
-        Assert.Equal(new[] { (1, "apple"), (0, DefineText.ANSWER_TEXT_UNRECOGNIZABLE) }, result.orgPlayRecord2.ConvertAll(r => (r.correctIncorrectFlag, r.answerText)));
-        Assert.Equal("orange", Assert.Single(result.orgPlayError).answerEn);
-        Assert.StartsWith("[701,2,[[1],[0]],", Assert.Single(server.Requests, r => r.Path == "/api/sayit/end").Body);
-    }
-
-    [Fact]
-    public void SayItQuizRunsOutOfTimeOnAnAnswerItCannotTake()
-    {
-        Settings.JuliusHeard = "banana";
-        try
-        {
-            SayIt(702, PlayData.SayItMode.Quiz, "apple");
-            float touched = UnityEngine.Time.time;
-            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
-            // the quiz's 10 s limit, counted from the question
-            Assert.InRange(UnityEngine.Time.time - touched, 10f, 12f);
-        }
-        finally { Settings.JuliusHeard = null; JuliusManager.Instance.Clear(); }
-        var record = PlayData.Instance.GameResult.orgPlayRecord2[0];
-        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0][0], record.correctIncorrectFlag, record.answerText));
-        Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
-    }
 
     /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start".</summary>
     static (LocalServer server, Project.LightningGame.LightningGameButtonController game) LightningGame(int id, bool organization)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -14,7 +15,7 @@ using Xunit;
 using static Scenes;
 using Object = UnityEngine.Object;
 
-/// <summary>The talk jobs from their start components: AI conversation (both) and speaking training (both).</summary>
+/// <summary>The talk jobs from their start components: AI conversation (both), speaking training (both) and Say It.</summary>
 public class TalkTests : IDisposable
 {
     const string ApiHost = "api.learning-service.example";
@@ -176,13 +177,17 @@ public class TalkTests : IDisposable
     {
         using var game = GameServer(end, reply);
         PlayData.Instance.IsPaidAccount = false;   // no speech service: the model voice is the quest's own or none
-        Scene<TStart>(scene);
-        Touch();
-        var screen = Object.FindObjectOfType<SayItManager>();
-        var next = screen.transform.Find("next").GetComponent<LayoutUGUIButton>();
-        // The sentence is up and recording; next is offered once it was judged.
-        Assert.True(TestHost.Until(() => screen.isRecording));
-        Assert.True(SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return SceneManager.GetActiveScene().name == result; }, 3000));
+        string log = TestHost.Log(() =>
+        {
+            Scene<TStart>(scene);
+            Touch();
+            var screen = Object.FindObjectOfType<SayItManager>();
+            var next = screen.transform.Find("next").GetComponent<LayoutUGUIButton>();
+            // The sentence is up and recording; next is offered once it was judged.
+            Assert.True(TestHost.Until(() => screen.isRecording));
+            Assert.True(SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return SceneManager.GetActiveScene().name == result; }, 3000));
+        });
+        Assert.DoesNotContain("[Exception]", log);
         return Assert.Single(game.Requests, r => r.Path == end);
     }
 
@@ -222,5 +227,74 @@ public class TalkTests : IDisposable
         Assert.Equal("I like bananas.", Assert.Single(PlayData.Instance.GameResult.orgPlayError).answerEn);
         var answers = Newtonsoft.Json.Linq.JArray.Parse(end.Body).SelectTokens("$..correctIncorrectFlag").Select(f => (int)f);
         Assert.Equal(new[] { 1, 0 }, answers);
+    }
+
+    /// <summary>A Say It pack of what's-this questions, one a dictionary with its grammar, and Say It started from its scene with the
+    /// shipped screen, "touch to start" tapped; the screen.</summary>
+    static SayItManager SayIt(int pack, PlayData.SayItMode mode, params string[] answers)
+    {
+        JuliusBundle();
+        CommonBundle();
+        var files = new List<(string, string)>();
+        var play = PlayData.Instance;
+        play.PlayGameInfo.questionInfo.questionList = new List<Question>();
+        for (int i = 1; i <= answers.Length; i++)
+        {
+            string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/{i}/", word = answers[i - 1];
+            files.AddRange(new[] { (dir + "sayit.csv", $"5,,{word}の絵,{word},{word},{word}"), (dir + "mix_dict_dict.txt", $"0 [{word.ToUpper()}] {word}"),
+                (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1") });
+            play.PlayGameInfo.questionInfo.questionList.Add(new Question { questionText = "What's this?", dictionaryId = i });
+        }
+        Bundle("sayit_" + pack, files.ToArray());
+        play.isOrganization = false;
+        play.SelectedTrainingType = PlayData.TrainingType.SayIt;
+        play.SelectedSayItType = PlayData.SayItType.WhatsThis;
+        play.SelectedSayItMode = mode;
+        play.PlayGameInfo.smallItem.id = pack;
+        Scene<SayItStart>("SayIt");
+        Touch();
+        return Object.FindObjectOfType<SayItManager>();
+    }
+
+    [Fact]
+    public void SayItJudgesEachHeardAnswerAndSendsTheResult()
+    {
+        using var game = GameServer("/api/sayit/end", "[0,1,\"s\",1,2,1,1,1,1,[],0,0,[],[1,1,1,0,0,1,[0,0,0,0]]]");
+        Settings.JuliusHeard = "banana";   // not the first answer
+        string log = TestHost.Log(() =>
+        {
+            var next = SayIt(701, PlayData.SayItMode.Check, "apple", "orange").transform.Find("next").GetComponent<LayoutUGUIButton>();
+            // Taps on next until the game moves on (one while an answer is being judged is not taken).
+            bool Next(Func<bool> movedOn) => SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return movedOn(); }, 900);
+            // Next counts only once the answer was judged; then the second question hears its answer.
+            Click(next);
+            Assert.True(SpeechTests.Paced(() => next.IsValidTouch, 600));
+            Settings.JuliusHeard = "orange";
+            Assert.True(Next(() => PlayData.Instance.GameResult.answerList.Count == 1));
+            Assert.True(Next(() => SceneManager.GetActiveScene().name == "Result"));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        var result = PlayData.Instance.GameResult;
+        Assert.Equal(new[] { (0, DefineText.ANSWER_TEXT_UNRECOGNIZABLE), (1, "orange") }, result.orgPlayRecord2.ConvertAll(r => (r.correctIncorrectFlag, r.answerText)));
+        Assert.Equal("apple", Assert.Single(result.orgPlayError).answerEn);
+        Assert.StartsWith("[701,2,[[0],[1]],", Assert.Single(game.Requests, r => r.Path == "/api/sayit/end").Body);
+    }
+
+    [Fact]
+    public void SayItQuizRunsOutOfTimeOnAnAnswerItCannotTake()
+    {
+        Settings.JuliusHeard = "banana";
+        try
+        {
+            SayIt(702, PlayData.SayItMode.Quiz, "apple");
+            float touched = Time.time;
+            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
+            // the quiz's 10 s limit, counted from the question
+            Assert.InRange(Time.time - touched, 10f, 12f);
+        }
+        finally { JuliusManager.Instance.Clear(); }
+        var record = PlayData.Instance.GameResult.orgPlayRecord2[0];
+        Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0][0], record.correctIncorrectFlag, record.answerText));
+        Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
     }
 }
