@@ -261,9 +261,9 @@ public class TitleTests : FreshDevice
     static void Type(Transform screen, string field, string text) => screen.Find(field).GetComponent<InputField>().text = text;
 
     [Fact]
-    public void IdLoginRefusesAnEmptyFieldThenConfirmsTheAccountAndSignsIn()
+    public void IdLoginRefusesAnEmptyFieldAndAWrongPasswordThenConfirmsTheAccountAndSignsIn()
     {
-        replies["/api/account/confirm"] = "[0,\"North School\",0,4]";   // a dedicated terminal's account, not yet in a school
+        replies["/api/account/confirm"] = "[-30002,\"Wrong password.\"]";   // at first
         replies["/api/account/login"] = LoginReply(PlayData.LoginAccountType.DedicatedTerminal);
         string log = TestHost.Log(() =>
         {
@@ -272,10 +272,17 @@ public class TitleTests : FreshDevice
             var screen = Screen("_inputLogin");
             Assert.False(Screen("_inputLoginGeneral").gameObject.activeSelf);
             Assert.Equal(("ID・パスワードでログイン", "ログイン"), (Text(screen, "titleBar"), Text(screen, "login/name")));
-            Type(screen, "panel/id", "T0002");
+            Type(screen, "id", "T0002");
             Refused(screen, "errorMessage");   // no password
+            Assert.True(screen.Find("id").gameObject.activeInHierarchy && screen.Find("pw").gameObject.activeInHierarchy);   // left to correct
 
-            Type(screen, "panel/pw", "pass1234");
+            // The server refuses the password: the login ends there and takes a tap again.
+            Type(screen, "pw", "wrong");
+            Tap(screen, "login");
+            Assert.True(Until(() => Sent("/api/account/confirm").Count == 1));
+            Frames(5);
+            replies["/api/account/confirm"] = "[0,\"North School\",0,4]";   // a dedicated terminal's account, not yet in a school
+            Type(screen, "pw", "pass1234");
             Tap(screen, "login");
             // The school's sign-in ends with its completion popup; its OK goes on.
             Assert.True(Shown("solvitra_group_login_comp_popup"));
@@ -284,8 +291,8 @@ public class TitleTests : FreshDevice
             Assert.True(Until(() => Settled("PlayUseOrganizationNo")));
         });
         Assert.DoesNotContain("[Exception]", log);
-        foreach (var asked in new[] { "/api/account/confirm", "/api/account/login" })
-            Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent(asked).Single().Body);
+        Assert.Equal(new[] { "wrong", "pass1234" }, Sent("/api/account/confirm").Select(r => Newtonsoft.Json.Linq.JArray.Parse(r.Body)[2].ToString()));
+        Assert.StartsWith("[\"\",\"T0002\",\"pass1234\",", Sent("/api/account/login").Single().Body);
         Assert.Equal(("U7", "North School", PlayData.LoginAccountType.DedicatedTerminal.ToString()),
             (PlayData.Instance.UserCode, PlayData.Instance.MailOrganizationName, PlayData.Instance.IsLoginAccountType));
     }
@@ -315,12 +322,12 @@ public class TitleTests : FreshDevice
     }
 
     [Theory]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null)]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン")]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5")]
-    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text)
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null, null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問", "SentenceGame")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン", null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン", null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.ROLEPLAYING, typeof(GeneralModalController), "content", "Lesson 5", null)]
+    public void PortalOpensThePopupOfTheLessonsMode(WebApiManager.OrganizationLessonListResponse.ContentCase mode, Type popup, string child, string text, string game)
     {
         // Lesson 5 of teaching material 2, with Ann to talk to, and its downloaded data: the sentence game's level and one
         // question, the AI talk's prompt, the practice's script, the characters' numbers.
@@ -343,6 +350,18 @@ public class TitleTests : FreshDevice
         Assert.Null(Popup("solvitra_error_small_popup"));
         Assert.Contains(shown.GetComponents<MonoBehaviour>(), c => c.GetType() == popup);
         if (child != null) Assert.Equal(text, Text(shown, child));
+        if (game == null) return;
+
+        // Its start starts the lesson on the server, then the game.
+        replies["/api/organization/start"] = "[0,0,[],0,1]";
+        log = TestHost.Log(() =>
+        {
+            Tap(shown, "ok");
+            Assert.True(Until(() => SceneManager.GetActiveScene().name == game));
+        });
+        Assert.DoesNotContain("[Exception]", Before(log, game));
+        Assert.Equal($"[{(int)mode},5,0,2]", Sent("/api/organization/start").Single().Body);
+        Assert.True(PlayData.Instance.isVoiceRecognitionSwitchingEnabled);
     }
 
     [Fact]
@@ -392,25 +411,28 @@ public class TitleTests : FreshDevice
         Assert.Contains(Uri.EscapeDataString("ユーザーコード：U7"), mail);
     }
 
-    [Fact]
-    public void SupportDeletesAGeneralAccountAfterAsking()
+    [Theory]
+    [InlineData("[0]", "アカウントを削除しました", "")]
+    [InlineData("[-30001,\"Refused.\"]", "アカウントの削除に失敗しました", "U7")]   // the server keeps the account, and so does the game
+    public void SupportDeletesAGeneralAccountAfterAsking(string reply, string said, string userCode)
     {
+        replies["/api/account/delete"] = reply;
         string log = TestHost.Log(() =>
         {
-            PlayData.Instance.UserCode = "U7";
+            PlayData.Instance.UserCode = "U7"; PlayData.Instance.LoginStatus = true;
             Tap(Start("Title"), "support");
             Assert.True(Shown("solvitra_home_support"));
             Tap("solvitra_home_support", "accountDelete");
             Assert.Equal(Resources.Load<TextAsset>("ContractCancel/ContractCancel_General").text, Text(Popup("solvitra_home_okcancel_small2").transform, "body"));
             Tap("solvitra_home_okcancel_small2", "ok");
             Assert.True(Shown("solvitra_home_ok_small"));
-            Assert.Equal("アカウントを削除しました", Text(Popup("solvitra_home_ok_small").transform, "body"));
+            Assert.Equal(said, Text(Popup("solvitra_home_ok_small").transform, "body"));
             Tap("solvitra_home_ok_small", "ok");
             Assert.True(Until(() => SceneManager.GetActiveScene().name == "Boot"));   // it starts over
         });
         Assert.DoesNotContain("[Exception]", log);
         Assert.Single(Sent("/api/account/delete"));
-        Assert.Equal(("", false), (PlayData.Instance.UserCode, PlayData.Instance.LoginStatus));
+        Assert.Equal((userCode, userCode != ""), (PlayData.Instance.UserCode, PlayData.Instance.LoginStatus));
     }
 
     [Fact]
