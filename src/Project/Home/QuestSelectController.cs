@@ -17,13 +17,13 @@ namespace Project.Home
         /// World-space rect of the scroll viewport, captured once in Start and used for every
         /// visibility check.
         /// </summary>
-        private Rect m_viewAreaRect;
+        protected Rect m_viewAreaRect;
 
         [SerializeField] private UguiInfoComponent m_genreIllust;
-        [SerializeField] private ScrollRectEx m_scrollArea;
-        [SerializeField] private GameObject m_middleItemPrefab;
+        [SerializeField] protected ScrollRectEx m_scrollArea;
+        [SerializeField] protected GameObject m_middleItemPrefab;
 
-        private void Start()
+        protected void Start()
         {
             // Vertical-only list; the layout group and size fitter are added here at runtime, not
             // in the prefab.
