@@ -14,7 +14,7 @@ public class HomeStudyTests : FreshDevice
     const string ApiHost = "api.learning-service.example";
 
     /// <summary>Opens the Study page from the footer, closing its first help.</summary>
-    static StudySelectController Study() =>
+    internal static StudySelectController Study() =>
         Open<StudySelectController>(Object.FindObjectOfType<HomeButtonController>().m_studyButton.transform.GetChild(0), help: true);
 
     [Fact]
