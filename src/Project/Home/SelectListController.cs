@@ -133,7 +133,6 @@ namespace Project.Home
             {
                 m_scrollArea.onValueChanged.AddListener(ScrollArea_OnValueChanged);
             }
-            m_scrollArea.verticalNormalizedPosition = 1.0f;
             isReady = true;
         }
 
