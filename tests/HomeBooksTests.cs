@@ -1,0 +1,66 @@
+using System.Linq;
+using System.Reflection;
+using Project.Common;
+using Project.Home;
+using StubHost;
+using ToolSystem.Gfx;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static HomePagesTests;
+using static Scenes;
+using Object = UnityEngine.Object;
+
+/// <summary>Home's sub-menu books, the map and the menu's contact, terms and license pages through the shipped views.</summary>
+public class HomeBooksTests : FreshDevice
+{
+    const string ApiHost = "api.learning-service.example";
+
+    /// <summary>The rows a book's list shows, top first: a label row's text or a word or sentence row's English.</summary>
+    static string[] Rows(ScrollRectEx list, string label, string row) =>
+        list.content.Cast<Transform>().Where(r => r.gameObject.activeSelf)
+            .OrderByDescending(r => ((RectTransform)r).anchoredPosition.y)
+            .Select(r => r.Find(label).gameObject.activeSelf ? r.Find(label).GetComponentInChildren<Text>(true).text : r.Find(row).GetComponent<Text>().text)
+            .ToArray();
+
+    [Fact]
+    public void TheSentenceBookListsItsSentencesNarrowsThemByASearchAndOpensADetail()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop()),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            // the sentence master is read once a run; this test reads its own
+            typeof(SentenceManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Bundle("commontext_project", ("ms_sentence", "id\nid\nid\n\"1\",\"1\",\"Can I help you?\",\"お手伝いしましょうか？\",\"s0001.mp3\"\n"
+                + "\"2\",\"3\",\"I am sorry.\",\"ごめんなさい。\",\"s0002.mp3\""));
+            var book = Open<SentenceBookController>(Object.FindObjectOfType<HomeButtonController>().m_sentenceBookButton);
+            string[] Shown() => Rows(book.m_scrollRect, "BookLabel", "SentenceNode/Fitter/NodeArea/txt_EN");
+            Assert.Equal(new[] { "伝える", "Can I help you?", "あやまる", "I am sorry." }, Shown());
+
+            book.m_serachInputField.text = "i am";
+            book.m_serachInputField.onEndEdit.Invoke(book.m_serachInputField.text);
+            TestHost.Frames(10);
+            Assert.Equal(new[] { "あやまる", "I am sorry." }, Shown());
+
+            // The row's detail opens with its Japanese.
+            var row = book.m_scrollRect.content.GetComponentsInChildren<SentenceNodeManager>().Single(n => n.transform.Find("SentenceNode").gameObject.activeSelf);
+            Click(row.transform.Find("SentenceNode/Fitter/btn_Detail"));
+            Assert.Equal("ごめんなさい。", Text(row, "SentenceNode/Fitter/NodeArea/NodeDetail/txt_JP"));
+
+            // A scene picked in the popup lists its sentences.
+            Click(book.m_sceneChoiceButton);
+            TestHost.Frames(5);
+            var popup = Object.FindObjectOfType<SentenceBookButtonController>();
+            Click(popup.GetComponentsInChildren<SentenceBookButtonCell>()[0].transform.Find("bt_sentence_l (AbsoluteLayout)"));
+            Assert.True(TestHost.Until(() => popup == null, 60));
+            TestHost.Frames(5);
+            Assert.Equal(new[] { "伝える", "Can I help you?" }, Shown());
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+}
