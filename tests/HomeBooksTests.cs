@@ -39,13 +39,13 @@ public class HomeBooksTests : FreshDevice
             Bundle("commontext_project", ("ms_sentence", "id\nid\nid\n\"1\",\"1\",\"Can I help you?\",\"お手伝いしましょうか？\",\"s0001.mp3\"\n"
                 + "\"2\",\"3\",\"I am sorry.\",\"ごめんなさい。\",\"s0002.mp3\""));
             var book = Open<SentenceBookController>(Object.FindObjectOfType<HomeButtonController>().m_sentenceBookButton);
-            string[] Shown() => Rows(book.m_scrollRect, "BookLabel", "SentenceNode/Fitter/NodeArea/txt_EN");
-            Assert.Equal(new[] { "伝える", "Can I help you?", "あやまる", "I am sorry." }, Shown());
+            string[] Listed() => Rows(book.m_scrollRect, "BookLabel", "SentenceNode/Fitter/NodeArea/txt_EN");
+            Assert.Equal(new[] { "伝える", "Can I help you?", "あやまる", "I am sorry." }, Listed());
 
             book.m_serachInputField.text = "i am";
             book.m_serachInputField.onEndEdit.Invoke(book.m_serachInputField.text);
             TestHost.Frames(10);
-            Assert.Equal(new[] { "あやまる", "I am sorry." }, Shown());
+            Assert.Equal(new[] { "あやまる", "I am sorry." }, Listed());
 
             // The row's detail opens with its Japanese.
             var row = book.m_scrollRect.content.GetComponentsInChildren<SentenceNodeManager>().Single(n => n.transform.Find("SentenceNode").gameObject.activeSelf);
@@ -59,7 +59,48 @@ public class HomeBooksTests : FreshDevice
             Click(popup.GetComponentsInChildren<SentenceBookButtonCell>()[0].transform.Find("bt_sentence_l (AbsoluteLayout)"));
             Assert.True(TestHost.Until(() => popup == null, 60));
             TestHost.Frames(5);
-            Assert.Equal(new[] { "伝える", "Can I help you?" }, Shown());
+            Assert.Equal(new[] { "伝える", "Can I help you?" }, Listed());
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void TheVocabularyBookListsWordsUnderTheirLettersJumpsToALetterNarrowsByASearchAndPlaysAWord()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop()),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            Bundle("commontext_project", ("ms_words", "id\nid\nid\n\"1\",\"apple\",\"りんご\",\"w0001\"\n\"2\",\"ant\",\"あり\",\"w0002\"\n\"3\",\"bird\",\"とり\",\"w0003\""));
+            Bundle("vocabularybook_a", ("w0001.wav", SpeechTests.Wave(new short[16000], 16000)));
+            var book = Open<VocabularyBookController>(Object.FindObjectOfType<HomeButtonController>().m_vocabularyBookButton);
+            string[] Listed() => Rows(book.m_scrollRect, "BookLabel", "WordNode/txt_EN");
+            Assert.Equal(new[] { "A", "apple", "ant", "B", "bird" }, Listed());
+
+            // The letter popup, moved one letter right: B.
+            Click(book.m_choiceButton);
+            var letters = HomeTests.Shown<PopupS_Controller>();
+            Tap(letters.m_buttonRightScroll);
+            Tap(letters.m_buttonOK);
+            Assert.True(TestHost.Until(() => letters == null, 60));
+            TestHost.Frames(5);
+            Assert.Equal(new[] { "B", "bird" }, Listed());
+
+            book.m_searchInputField.text = "ap";
+            book.m_searchInputField.onEndEdit.Invoke(book.m_searchInputField.text);
+            TestHost.Frames(5);
+            Assert.Equal(new[] { "A", "apple" }, Listed());
+
+            var apple = book.m_scrollRect.content.GetComponentsInChildren<VocabularyNodeManager>().Single(n => n.transform.Find("WordNode").gameObject.activeSelf);
+            Assert.False(apple.transform.Find("WordNode/btn_Favorite").gameObject.activeSelf);
+            Click(apple.transform.Find("WordNode/btn_Voice"));
+            var voice = book.GetComponent<AudioSource>();
+            Assert.True(voice.isPlaying);
+            Assert.Equal("w0001", voice.clip.name);
         });
         Assert.DoesNotContain("[Exception]", log);
     }

@@ -12,6 +12,10 @@ namespace Project.Home
             /// </summary>
             lavel = 0,
             SayItOff,
+            /// <summary>
+            /// A word of the vocabulary book: its voice plays, it has no favourite.
+            /// </summary>
+            Normal,
         }
 
         public Status isStatus;
