@@ -104,4 +104,66 @@ public class HomeBooksTests : FreshDevice
         });
         Assert.DoesNotContain("[Exception]", log);
     }
+
+    [Fact]
+    public void TheMapShowsTheStoresAndItsGuildLeadsToTheGuildPage()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            // shop 1 of the two the user owns
+            "/api/home/shop" => (200, "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,2,[12,3,5,0,30,100,[0,1234567,50,0]]]"),
+            "/api/home/shoplist" => (200, "[0,[[1,\"Shop\"],[2,\"Annex\"]]]"),
+            "/api/guild/list" => (200, "[0,[[5,\"Owls\",8,\"Ann\",0]]]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            var map = Open<MapButtonController>(Object.FindObjectOfType<HomeButtonController>().m_mapButton);
+            (string, string) Footer() => (Text(map, "map_footer_set (AbsoluteLayout)/txt_store_name (TextView)"), Text(map, "map_footer_set (AbsoluteLayout)/txt_explain (TextView)"));
+            Assert.Equal(("Shop", "どの店舗へ移動しますか？"), Footer());
+            Click(map.transform.Find("store02 (AbsoluteLayout)/bt_store (AbsoluteLayout)"));
+            Assert.Equal(("Annex", "この店舗を「HOME」で表示する。"), Footer());
+
+            Click(map.transform.Find("bt_guild (AbsoluteLayout)"));
+            Assert.Equal(("ギルド", "ここに移動しますか？"), Footer());
+            Open<GuildSelectController>(map.transform.Find("map_footer_set (AbsoluteLayout)/bt_ok (AbsoluteLayout)"));
+            Assert.Equal("Owls", Text(Assert.Single(Object.FindObjectsOfType<GuildNameListController>()), "txt_guild_name (TextView)"));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void ContactOpensItsMailAndTermsAndLicenseShowTheirTexts()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop()),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            // as the download of the bundle list does when the list brings no terms
+            DataManager.Instance.SetTermsStrings(DataManager.Instance.GetTerms());
+            Bundle("commontext_project", ("CopyRight", "CEFR notice. "), ("Julius", "Julius licence. "), ("TOEIC", "TOEIC notice."));
+            var menu = Object.FindObjectOfType<HomeButtonController>().m_optionButton.transform.GetChild(0);
+            var back = Object.FindObjectOfType<CommonBgController>().m_backButton;
+            LayoutUGUIButton Cell(int i) => Object.FindObjectsOfType<MenuCellButtonController>()[i].GetComponentInChildren<LayoutUGUIButton>();
+
+            Open<MenuButtonController>(menu);
+            var contact = Open<ContactController>(Cell(3));
+            Click(contact.transform.Find("bt_contact (AbsoluteLayout)"));
+
+            Open<MenuButtonController>(back);
+            var terms = Open<CommonTextController>(Cell(5));
+            Assert.Equal("Terms of use: the text of the app's terms of use goes here.", terms.m_scrollRect.content.GetComponentInChildren<Text>().text.Trim());
+
+            Open<MenuButtonController>(back);
+            var license = Open<CommonTextController>(Cell(7));
+            Assert.Equal("CEFR notice. Julius licence. TOEIC notice.", license.m_scrollRect.content.GetComponentInChildren<Text>().text);
+        });
+        Assert.Contains("Application.OpenURL: mailto:support@studyapp.example?subject=", log);
+        Assert.DoesNotContain("[Exception]", log);
+    }
 }
