@@ -16,6 +16,13 @@ public class HomeBooksTests : FreshDevice
 {
     const string ApiHost = "api.learning-service.example";
 
+    /// <summary>The study selection (the Say It kind) is static play data: forgotten after each test.</summary>
+    public override void Dispose()
+    {
+        PlayData.Instance?.ClearStudySelectedInfo();
+        base.Dispose();
+    }
+
     /// <summary>The rows a book's list shows, top first: a label row's text or a word or sentence row's English.</summary>
     static string[] Rows(ScrollRectEx list, string label, string row) =>
         list.content.Cast<Transform>().Where(r => r.gameObject.activeSelf)
@@ -102,6 +109,39 @@ public class HomeBooksTests : FreshDevice
             Assert.True(voice.isPlaying);
             Assert.Equal("w0001", voice.clip.name);
         });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void TheSayItWordBookMarksTheSavedWordsAndAFavouriteTapSavesAWord()
+    {
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop()),
+            "/api/sayit/wordlist" => (200, "[0,[[2]]]"),
+            "/api/sayit/wordadd" => (200, "[0]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        string log = TestHost.Log(() =>
+        {
+            HomeTests.StartHome();
+            Bundle("commontext_project", ("ms_sayitpack_lineup", "id\nid\nid\n\"1\",\"5\",\"apple\",\"りんご\",\"0\",\"0\"\n\"2\",\"5\",\"bird\",\"とり\",\"0\",\"0\""));
+            // The Say It pack list of the word kind shows the menu's original pack button.
+            PlayData.Instance.SelectedSayItType = PlayData.SayItType.TranslateWords;
+            var book = Open<SayItBookController>(Object.FindObjectOfType<CommonBgController>().m_sayItOriginalPackButton);
+            var list = book.transform.Find("oth_sayit_book_scr (AbsoluteLayout)/scroll_area (ScrollView)").GetComponent<ScrollRectEx>();
+            Assert.Equal(new[] { "A", "apple", "B", "bird" }, Rows(list, "BookLabel", "WordNode/txt_EN"));
+            var words = list.content.GetComponentsInChildren<VocabularyNodeManager>().Where(n => n.transform.Find("WordNode").gameObject.activeSelf)
+                .OrderBy(n => Text(n, "WordNode/txt_EN")).ToArray();
+            bool Saved(VocabularyNodeManager word) => word.transform.Find("WordNode/btn_Favorite/img_btn01").gameObject.activeSelf;
+            Assert.Equal((false, true), (Saved(words[0]), Saved(words[1])));
+            Assert.Equal(1, Number(book, "oth_sayit_book_scr (AbsoluteLayout)/num_l_left_1 (AbsoluteLayout)"));
+
+            Click(words[0].transform.Find("WordNode/btn_Favorite"));
+            Assert.True(TestHost.Until(() => Saved(words[0]), 60));
+            Assert.Equal(2, Number(book, "oth_sayit_book_scr (AbsoluteLayout)/num_l_left_1 (AbsoluteLayout)"));
+        });
+        Assert.Equal("[1]", server.Requests.Single(q => q.Path == "/api/sayit/wordadd").Body);
         Assert.DoesNotContain("[Exception]", log);
     }
 
