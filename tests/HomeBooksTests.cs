@@ -16,12 +16,15 @@ public class HomeBooksTests : FreshDevice
 {
     const string ApiHost = "api.learning-service.example";
 
-    /// <summary>The study selection (the Say It kind) is static play data: forgotten after each test.</summary>
+    /// <summary>The study selection (the Say It kind) and the sentence master (read once a run) are static: forgotten after each test.</summary>
     public override void Dispose()
     {
         PlayData.Instance?.ClearStudySelectedInfo();
+        ForgetSentences();
         base.Dispose();
     }
+
+    static void ForgetSentences() => typeof(SentenceManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     /// <summary>The rows a book's list shows, top first: a label row's text or a word or sentence row's English.</summary>
     static string[] Rows(ScrollRectEx list, string label, string row) =>
@@ -41,8 +44,7 @@ public class HomeBooksTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             HomeTests.StartHome();
-            // the sentence master is read once a run; this test reads its own
-            typeof(SentenceManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetSentences();
             Bundle("commontext_project", ("ms_sentence", "id\nid\nid\n\"1\",\"1\",\"Can I help you?\",\"お手伝いしましょうか？\",\"s0001.mp3\"\n"
                 + "\"2\",\"3\",\"I am sorry.\",\"ごめんなさい。\",\"s0002.mp3\""));
             var book = Open<SentenceBookController>(Object.FindObjectOfType<HomeButtonController>().m_sentenceBookButton);
