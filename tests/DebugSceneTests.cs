@@ -41,7 +41,11 @@ public class DebugSceneTests : FreshDevice
             Assert.True(TestHost.Until(() => Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle"))) && Settled("Title") && GameObject.Find("uGuiCanvas/Filter/LetterBox/Debug") != null, 300));
             PlayData.Instance.LoginId = "L-42";
             Click(GameObject.Find("uGuiCanvas/Filter/LetterBox/Debug").GetComponent<Button>());
-            Assert.True(TestHost.Until(() => Stands<DebugMenuTitleStart>(s => s.isCanvas = GameObject.Find("uGuiCanvas/Main").transform.parent.GetComponent<Canvas>()) && Settled("DebugMenuTitle"), 300));
+            Assert.True(TestHost.Until(() => Stands<DebugMenuTitleStart>(s =>
+            {
+                s.isCanvas = GameObject.Find("uGuiCanvas/Main").transform.parent.GetComponent<Canvas>();
+                Set(s, "m_objPurchaseSupportDialogs", Enumerable.Range(0, 10).Select(i => View($"Prefabs/DebugMenuTitle/m_objPurchaseSupportDialogs/{i}")).ToList());
+            }) && Settled("DebugMenuTitle"), 300));
             TestHost.Frames(2);
 
             Assert.Equal("L-42", Object.FindObjectOfType<InputField>().text);
@@ -50,6 +54,16 @@ public class DebugSceneTests : FreshDevice
             Assert.Equal("契約中(Android)", dialogs.captionText.text);
             Click(Named("dbgSkipVoice"));
             Assert.True(PlayData.Instance.isDebugEnableTouchToSkipVoice);
+
+            // A purchase-support dialog forced open: the unpaid one, with its text; OK closes it.
+            dialogs.value = 8;
+            Click(Named("PurchaseDialogOpen"));
+            TestHost.Frames(15);
+            var unpaid = Object.FindObjectOfType<Project.Title.PurchaseNoContract>();
+            Assert.False(PlayData.Instance.isIAP);
+            Assert.Equal(Resources.Load<TextAsset>("PurchaseCheck/NoContractDialogText").text, unpaid.m_explain1Text.text);
+            Click(unpaid.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Assert.True(TestHost.Until(() => unpaid == null, 30));
 
             Click(Named("reboot"));
             Assert.True(TestHost.Until(() => SceneManager.GetActiveScene().name == "Boot", 300));
