@@ -90,7 +90,7 @@ public class AzureSpeechServiceManager : MonoBehaviour
     //-------Debug-------//
 
     // Initialization will only happen once per app launch
-    private static void Init()
+    internal static void Init()
     {
         if (isInit)
         {

@@ -122,6 +122,9 @@ public class DebugAzureTTS : MonoBehaviour
     {
         _audioSource = gameObject.AddComponent<AudioSource>();
         _dialog.gameObject.SetActive(false);
+        // The synthesis below needs the speech service and the characters' voices, which otherwise only a lesson sets up.
+        AzureSpeechServiceManager.SetSetting();
+        AzureSpeechServiceManager.Init();
 
         // Options are appended, so the dropdown's index 0 lines up with _charaOptionDatas[0] only
         // if the scene dropdown starts empty.

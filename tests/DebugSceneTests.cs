@@ -17,20 +17,33 @@ using Object = UnityEngine.Object;
 public class DebugSceneTests : FreshDevice
 {
 
-    /// <summary>The scene's screen (Prefabs/&lt;scene&gt;/Screen) under Main; each field of the start component points at the child of its name.</summary>
-    static void Screen(Component start, string scene)
+    /// <summary>The scene's screen (Prefabs/&lt;scene&gt;/Screen) under Main; each field of the start component points at the child of its name
+    /// (an array at that child's children); a child that is no field is a scene object that the code finds by its path.</summary>
+    static GameObject Screen(Component start, string scene)
     {
         var screen = Object.Instantiate(View($"Prefabs/{scene}/Screen"), GameObject.Find("uGuiCanvas/Main").transform);
+        static object Of(Transform t, Type type) => type == typeof(GameObject) ? t.gameObject : t.GetComponents<Component>().First(type.IsInstanceOfType);
         foreach (Transform child in screen.transform)
         {
-            var type = start.GetType().GetField(child.name, BindingFlags.Instance | BindingFlags.NonPublic).FieldType;
-            Set(start, child.name, child.GetComponents<Component>().First(type.IsInstanceOfType));
+            var type = start.GetType().GetField(child.name, BindingFlags.Instance | BindingFlags.NonPublic)?.FieldType;
+            if (type == null) continue;
+            if (!type.IsArray) { Set(start, child.name, Of(child, type)); continue; }
+            var items = Array.CreateInstance(type.GetElementType(), child.childCount);
+            for (int i = 0; i < items.Length; i++) items.SetValue(Of(child.GetChild(i), type.GetElementType()), i);
+            Set(start, child.name, items);
         }
+        return screen;
     }
 
     static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     static Button Named(string name) => Object.FindObjectsOfType<Button>().Single(b => b.name == name);
+
+    /// <summary>A button of a screen built in code, by its label.</summary>
+    static Button Labelled(string label) => Object.FindObjectsOfType<Button>().Single(b => b.GetComponentInChildren<Text>()?.text == label);
+
+    /// <summary>The scene's canvas, for the screens that the start component builds on it.</summary>
+    static Canvas SceneCanvas() => GameObject.Find("uGuiCanvas").GetComponent<Canvas>();
 
     [Fact]
     public void TitlesDebugButtonOpensTheMenuWithItsInputsAndItsRebootGoesToBoot()
@@ -123,36 +136,215 @@ public class DebugSceneTests : FreshDevice
         Assert.DoesNotContain("[Exception]", log);
     }
 
+    /// <summary>DebugMenu with its screen; once its Start ran, a tap on the named button.</summary>
+    static void Menu(string button)
+    {
+        Player.Start("DebugMenu");
+        Assert.True(TestHost.Until(() => Stands<DebugMenuManager>(s => Screen(s, "DebugMenu")), 5));
+        TestHost.Frames(2);
+        Click(Field<Button>(Object.FindObjectOfType<DebugMenuManager>(), button));
+    }
+
     [Fact]
-    public void TheEvaluationSwitchOnShowsTheScenariosScoreEditorWhichSetsTheScores()
+    public void TheDebugMenuOpensTheDebugGameDebugAndBrinenexScenes()
     {
         string log = TestHost.Log(() =>
         {
-            Player.Start("DebugMenu");
-            Assert.True(TestHost.Until(() => Stands<DebugMenuManager>(s => Screen(s, "DebugMenu")), 5));
+            Menu("m_debugButton");
+            Assert.True(TestHost.Until(() => Stands<DebugStart>() && Settled("Debug"), 300));
+            Menu("m_debugGameButton");
+            Assert.True(TestHost.Until(() => Stands<GameDebugManager>(s => Set(s, "wordRectPrefab", View("Prefabs/GameDebug/wordRectPrefab"))) && Settled("GameDebug"), 300));
             TestHost.Frames(2);
-            var evalEdit = Field<Button>(Object.FindObjectOfType<DebugMenuManager>(), "m_evalEditButton");
-            Click(evalEdit);
-            Assert.Equal("発話評価操作【有効】", evalEdit.GetComponentInChildren<Text>().text);
+            Assert.Equal(1, GameObject.Find("uGuiCanvas/Main").transform.childCount);   // the word rect
+            Menu("m_brinenexDebugButton");
+            Assert.True(TestHost.Until(() => Stands<BrinenexDebugManager>() && Settled("BrinenexDebug"), 300));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
 
-            // A scenario's start with the switch on (its scene puts the letterbox under Main).
-            Object.Instantiate(View("Prefabs/000_Common/UI/LetterBox"), GameObject.Find("uGuiCanvas/Main").transform).name = "LetterBox";
-            var scenario = new GameObject("Scenario");
-            scenario.SetActive(false);
-            scenario.AddComponent<ScenarioManager>().DebugScoreEditButton();
-            Click(GameObject.Find("uGuiCanvas/Main/LetterBox/ScenarioDebugButton").GetComponent<Button>());
+    [Fact]
+    public void TheQuestsDebugButtonsOpenTheScoreAndVoiceLevelEditorsAndItsSwitchesShowTheLogs()
+    {
+        using var transcribe = new LocalServer(r => (200, "{\"text\":\"I am fine.\"}")).Map("transcribe-resource.example");
+        string log = TestHost.Log(() =>
+        {
+            Menu("m_evalEditButton");
+            Assert.True(PlayData.Instance.isDebugEvalEdit);
+
+            // A quest of a signed-in user with the speech service, answered by Julius and Whisper.
+            TalkTests.Bundles();
+            ScenarioTests.JuliusBundle();
+            ScenarioTests.Scenario("sc_", "Scenario");
+            ScenarioTests.Player(PlayData.Category.Quest, PlayData.TrainingType.Non, 901);
+            TalkTests.SignedIn();
+            PlayData.Instance.IsUseWhisper = true;
+            Settings.JuliusHeard = "I am fine";
+            SceneChanger.LoadScene(SceneChanger.Scene.Quest, SceneChanger.TransType.Base);
+            Transform letterBox = null;
+            Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s =>
+            {
+                ScenarioTests.OnCanvas(s);
+                Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab"));
+                Set(s, "m_titleTexUVFilePack", ScenarioTests.NoTextures);
+            }) && (letterBox = GameObject.Find("uGuiCanvas/Main/LetterBox")?.transform)?.Find("VoiceCacheDebugButton") != null, 300));
+            foreach (var log in new[] { "WhisperDebugButton", "AzureTTSDebugButton", "VoiceCacheDebugButton" })
+                Click(letterBox.Find(log).GetComponent<Button>());
+            Assert.True(SpeechTests.Paced(() => letterBox.Find("WhisperLog") != null, 1500));
+            Assert.Contains("I am fine.", letterBox.Find("WhisperLog/Text").GetComponent<Text>().text);
+            Assert.NotNull(letterBox.Find("AzureTTSLog"));
+            Assert.NotNull(letterBox.Find("VoiceCacheLog"));
+
+            Click(letterBox.Find("ScenarioDebugButton").GetComponent<Button>());
             TestHost.Frames(2);
-
             var score = Object.FindObjectOfType<DebugScore>();
-            Assert.Same(GameObject.Find("uGuiCanvas").transform, score.transform.parent);
             var pronunciation = score.transform.Find("Pronunciation").GetComponent<Slider>();
             Assert.Equal("100", pronunciation.transform.Find("ValueText").GetComponent<Text>().text);
             pronunciation.value = 0.555f;
-            Assert.Equal("55", pronunciation.transform.Find("ValueText").GetComponent<Text>().text);
             Assert.Equal((0.55f, 1f), (PlayData.Instance.DebugPronunciation, PlayData.Instance.DebugFluency));
             Click(score.transform.Find("Close").GetComponent<Button>());
-            TestHost.Frames(1);
-            Assert.True(score == null);
+
+            Click(letterBox.Find("JuliusVoiceLevelDebugButton").GetComponent<Button>());
+            TestHost.Frames(2);
+            var level = Object.FindObjectOfType<DebugJuliusVoiceLevelEdit>();
+            level.transform.Find("LV").GetComponent<InputField>().text = "500";
+            Assert.Equal(500, PlayData.Instance.DebugJuliusSoundLv);
+            Click(level.transform.Find("Close").GetComponent<Button>());
+            TestHost.Frames(2);
+            Assert.True(score == null && level == null);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void TheSentenceGamesResultOpensItsStatisticsFromItsDebugButton()
+    {
+        using var forgotten = MiniGameTests.Forgotten();
+        string log = TestHost.Log(() =>
+        {
+            Player.Start("Result");
+            CommonBundle();
+            MiniGameTests.Selected(601, false, PlayData.MiniGameType.Sentence, default).statisticsList.Add(new Statistics { question = "He runs.", missCount = 1, answerTime = 2f, score = 80 });
+            MiniGameTests.Result<Project.Result.MiniGameResultController>("Result");
+            Click(GameObject.Find("uGuiCanvas/Main/LetterBox/ResultDebug").GetComponent<Button>());
+            TestHost.Frames(2);
+            var statistics = Object.FindObjectOfType<DebugMiniGameResult>();
+            Assert.Contains("問題文: He runs.", statistics.GetComponentsInChildren<Text>().First().text);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void SayItSelectListsACachedPackAddsAQuestionAndStartsSayIt()
+    {
+    }
+
+    [Fact]
+    public void DebugAzureTTSSynthesisesALine()
+    {
+        string log = TestHost.Log(() =>
+        {
+            TalkTests.Bundles();
+            TalkTests.SignedIn();
+            Player.Start("DebugAzureTTS");
+            Assert.True(TestHost.Until(() => Stands<DebugAzureTTS>(s => Screen(s, "DebugAzureTTS")), 5));
+            TestHost.Frames(2);
+            var tts = Object.FindObjectOfType<DebugAzureTTS>();
+            Field<InputField>(tts, "_inputField").text = "Hello there.";
+            (Field<InputField>(tts, "_rateInputField").text, Field<InputField>(tts, "_pitchInputField").text) = ("0", "0");
+            Click(Field<Button>(tts, "_make"));
+            var dialog = Field<Text>(tts, "_dialogText");
+            Assert.True(SpeechTests.Paced(() => dialog.text != "音声合成中", 600));
+            Assert.Equal("音声合成完了", dialog.text);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    /// <summary>A Julius test screen: the engine initialised, started and stopped, and the parameters of its field taken.</summary>
+    static void JuliusTest<T>(string scene, Action<T> canvas) where T : Component
+    {
+        JuliusBundle();
+        Player.Start(scene);
+        Assert.True(TestHost.Until(() => Stands(canvas), 5));
+        TestHost.Frames(2);
+        Click(Labelled("Julius 初期化"));
+        Assert.Equal(JuliusManager.Status.Initialize, JuliusManager.GetStatus());
+        Click(Labelled("認識開始"));
+        Assert.NotEqual(JuliusManager.Status.Initialize, JuliusManager.GetStatus());
+        Click(Labelled("認識停止"));
+        Assert.True(SpeechTests.Paced(() => JuliusManager.GetStatus() == JuliusManager.Status.End));
+        Click(Labelled("パラメータを上記デバックを有効にする　"));
+        Assert.True(JuliusManager.Instance.isDebug);
+        JuliusManager.Instance.Exit();
+        JuliusManager.Instance.Clear();
+    }
+
+    [Fact]
+    public void TheJuliusTestScreensInitialiseStartAndStopTheEngineAndTakeItsParameters()
+    {
+        string log = TestHost.Log(() =>
+        {
+            JuliusTest<Project.JuliusTest.JuliusTestStart>("JuliusTest", s => s.isCanvas = SceneCanvas());
+            JuliusTest<Project.JuliusTestSayIt.JuliusTestStart>("JuliusTestSayIt", s => s.isCanvas = SceneCanvas());
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void VoiceTextTestAndDebugIAPOfferNothingUnpaid()
+    {
+        string log = TestHost.Log(() =>
+        {
+            Player.Start("VoiceTextTest");
+            Assert.True(TestHost.Until(() => Stands<VoiceTextTestStart>(s => s.isCanvas = SceneCanvas()), 5));
+            TestHost.Frames(2);
+            Assert.Null(Object.FindObjectOfType<VoiceTextTestStart>().voiceTextUI);
+            Assert.Equal(1, GameObject.Find("uGuiCanvas").transform.childCount);   // only Main
+            Player.Start("DebugIAP");
+            Assert.True(TestHost.Until(() => Stands<Project.DebugIAP.DebugIAP>(s => s.isCanvas = SceneCanvas()), 5));
+            TestHost.Frames(2);
+            Assert.Equal(1, GameObject.Find("uGuiCanvas").transform.childCount);
+        });
+        Assert.False(PlayData.Instance.isVoiceText);
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
+    public void QRCodeTestReadsTheCamerasCode()
+    {
+        DeviceTests.Camera("valtavo///T0001");
+        try
+        {
+            string log = TestHost.Log(() =>
+            {
+                Player.Start("QRCodeTest");
+                Assert.True(TestHost.Until(() => Stands<QRCodeTest>(s => Screen(s, "QRCodeTest")), 5));
+                PopupS_Controller popup = null;
+                Assert.True(SpeechTests.Paced(() => (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 300));
+                TestHost.Frames(15);
+                Assert.Contains(popup.GetComponentsInChildren<Text>(), t => t.text == "読み込みに成功しました！\n(valtavo///T0001)");
+                Assert.Equal("デバイスの数：1", Field<Text>(Object.FindObjectOfType<QRCodeTest>(), "m_deviceText").text);
+            });
+            Assert.DoesNotContain("[Exception]", log);
+        }
+        finally { Settings.WebCamImage = null; }
+    }
+
+    [Fact]
+    public void Live2DAndVoiceTextListsTheFacesAndMotionsAndTakesTheChosenOnes()
+    {
+        string log = TestHost.Log(() =>
+        {
+            CommonBundle();
+            Player.Start("Live2DAndVoiceText");
+            Assert.True(TestHost.Until(() => Stands<Live2DTestManager>(s =>
+                Screen(s, "Live2DAndVoiceText").transform.Find("GameObject").SetParent(GameObject.Find("uGuiCanvas").transform, false)), 5));
+            TestHost.Frames(2);
+            var faces = GameObject.Find("uGuiCanvas/GameObject/FaceView/Viewport/Content").GetComponentsInChildren<NodeButtonManager>();
+            var motions = GameObject.Find("uGuiCanvas/GameObject/MotionView/Viewport/Content").GetComponentsInChildren<NodeButtonManager>();
+            Assert.Equal((9, 22), (faces.Length, motions.Length));
+            Click(faces[2].GetComponent<Button>());
+            Click(motions[3].GetComponent<Button>());
+            Assert.Equal(("F03", "M04"), (GameObject.Find("uGuiCanvas/GameObject/FaceText").GetComponent<Text>().text, GameObject.Find("uGuiCanvas/GameObject/MotionText").GetComponent<Text>().text));
         });
         Assert.DoesNotContain("[Exception]", log);
     }

@@ -26,7 +26,7 @@ public class ScenarioTests : FreshDevice
 
     /// <summary>The scenario scenes' manager sits on the scene's canvas (it puts its views under its own Main, and the main view finds
     /// it at its root); Main holds the LetterBox that the debug build's buttons go on.</summary>
-    static void OnCanvas(Component manager)
+    internal static void OnCanvas(Component manager)
     {
         var canvas = GameObject.Find("uGuiCanvas");
         var main = canvas.transform.Find("Main");
@@ -37,10 +37,10 @@ public class ScenarioTests : FreshDevice
         Object.Instantiate(View("Prefabs/000_Common/UI/LetterBox"), main, false).name = "LetterBox";
     }
 
-    static readonly TexUVFilePack NoTextures = Resources.Load<TexUVFilePack>("Prefabs/000_Common/UI/NoTextures");
+    internal static readonly TexUVFilePack NoTextures = Resources.Load<TexUVFilePack>("Prefabs/000_Common/UI/NoTextures");
 
     /// <summary>The speech engine's bundle (parameters, models, its own grammar).</summary>
-    static void JuliusBundle()
+    internal static void JuliusBundle()
     {
         Bundle("ju_0", ("Android", ""), ("Common", ""), ("RNNoise", ""), ("tailmargin_default", "300"), ("tailmargin_short", "300"),
             ("tailmargin_long", "600"), ("tailmargin_multiple_choice_mode", "short"), ("manualmode_stop_delay", "300"),
@@ -59,7 +59,7 @@ public class ScenarioTests : FreshDevice
     const string Dfa = "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n";
 
     /// <summary>The script in the bundle of its kind (a guild quest's comes from the server, in the play data).</summary>
-    static void Scenario(string bundle, string folder)
+    internal static void Scenario(string bundle, string folder)
     {
         if (bundle == null)
         {
@@ -72,7 +72,7 @@ public class ScenarioTests : FreshDevice
     }
 
     /// <summary>A signed-in, returning user who answers by Julius alone and has seen the speaking help.</summary>
-    static void Player(PlayData.Category category, PlayData.TrainingType training, int id)
+    internal static void Player(PlayData.Category category, PlayData.TrainingType training, int id)
     {
         var play = PlayData.Instance;
         play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();

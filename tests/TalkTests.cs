@@ -32,7 +32,7 @@ public class TalkTests : IDisposable
 
     /// <summary>The server's bundles as a finished download leaves them: the speech engine's files, the common texts (characters,
     /// speech keys and voices), the teacher's Live2D model, and the lesson's own.</summary>
-    static void Bundles(params (string name, (string path, string text)[] files)[] lesson)
+    internal static void Bundles(params (string name, (string path, string text)[] files)[] lesson)
     {
         JuliusBundle();
         string aes = "{\"key\":\"" + Key + "\",\"iv\":\"" + Iv + "\"}";
@@ -48,7 +48,7 @@ public class TalkTests : IDisposable
     }
 
     /// <summary>Signed in to an account with the speech service: its AI keys sealed with the common texts' AES pair.</summary>
-    static void SignedIn()
+    internal static void SignedIn()
     {
         using var aes = Aes.Create();
         var plain = Encoding.UTF8.GetBytes("sk-test");
