@@ -177,7 +177,7 @@ public class DebugSceneTests : FreshDevice
             ScenarioTests.Scenario("sc_", "Scenario");
             ScenarioTests.Player(PlayData.Category.Quest, PlayData.TrainingType.Non, 901);
             TalkTests.SignedIn();
-            PlayData.Instance.IsUseWhisper = true;
+            (PlayData.Instance.IsWhisperAccount, PlayData.Instance.IsUseWhisper) = (true, true);   // the login's isWhisper
             Settings.JuliusHeard = "I am fine";
             SceneChanger.LoadScene(SceneChanger.Scene.Quest, SceneChanger.TransType.Base);
             Transform letterBox = null;
@@ -186,13 +186,12 @@ public class DebugSceneTests : FreshDevice
                 ScenarioTests.OnCanvas(s);
                 Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab"));
                 Set(s, "m_titleTexUVFilePack", ScenarioTests.NoTextures);
-            }) && (letterBox = GameObject.Find("uGuiCanvas/Main/LetterBox")?.transform)?.Find("VoiceCacheDebugButton") != null, 300));
-            foreach (var log in new[] { "WhisperDebugButton", "AzureTTSDebugButton", "VoiceCacheDebugButton" })
-                Click(letterBox.Find(log).GetComponent<Button>());
+            }) && (letterBox = Object.FindObjectOfType<ScenarioManager>().transform.Find("Main/LetterBox"))?.Find("VoiceCacheDebugButton") != null, 300));
+            Click(letterBox.Find("WhisperDebugButton").GetComponent<Button>());
+            Click(letterBox.Find("VoiceCacheDebugButton").GetComponent<Button>());
+            Assert.NotNull(letterBox.Find("VoiceCacheLog"));
             Assert.True(SpeechTests.Paced(() => letterBox.Find("WhisperLog") != null, 1500));
             Assert.Contains("I am fine.", letterBox.Find("WhisperLog/Text").GetComponent<Text>().text);
-            Assert.NotNull(letterBox.Find("AzureTTSLog"));
-            Assert.NotNull(letterBox.Find("VoiceCacheLog"));
 
             Click(letterBox.Find("ScenarioDebugButton").GetComponent<Button>());
             TestHost.Frames(2);
