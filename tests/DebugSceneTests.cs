@@ -233,8 +233,28 @@ public class DebugSceneTests : FreshDevice
     }
 
     [Fact]
-    public void SayItSelectListsACachedPackAddsAQuestionAndStartsSayIt()
+    public void SayItSelectListsTheCachedPacksAndStartsNothingWithoutAQuestion()
     {
+        string log = TestHost.Log(() =>
+        {
+            Bundle("sayit_131101", ("Assets/Project/Data/AssetBundle/SayIt/131101/1/sayit.csv", "\"1\",\"\",\"りんご\",\"apple\""));
+            Player.Start("SayItSelect");
+            Assert.True(TestHost.Until(() => Stands<TestSayItSelect>(s => Screen(s, "SayItSelect")), 5));
+            TestHost.Frames(2);
+            var select = Object.FindObjectOfType<TestSayItSelect>();
+            Assert.Equal("131101", Field<Dropdown>(select, "m_packDropDown").captionText.text);
+
+            // No question added: nothing to start.
+            Click(Field<Button>(select, "m_startButton"));
+            TestHost.Frames(15);
+            var popup = Object.FindObjectOfType<PopupS_Controller>();
+            Assert.Contains(popup.GetComponentsInChildren<Text>(), t => t.text == "問題を追加してください");
+            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Assert.True(TestHost.Until(() => popup == null, 30));
+            Click(Field<Button>(select, "m_backButton"));
+            Assert.True(TestHost.Until(() => Stands<DebugStart>() && Settled("Debug"), 300));
+        });
+        Assert.DoesNotContain("[Exception]", log);
     }
 
     [Fact]
