@@ -12,10 +12,15 @@ using Xunit;
 using static Scenes;
 using Object = UnityEngine.Object;
 
-/// <summary>The debug scenes from their start components, and a debug view that a switch shows.</summary>
+/// <summary>The debug scenes from their start components, and the debug overlays that their scenes' buttons and switches open.</summary>
 /// <remarks>The debug screens change saved settings: each test runs on a fresh device.</remarks>
 public class DebugSceneTests : FreshDevice
 {
+    public override void Dispose()
+    {
+        Settings.JuliusHeard = null;
+        base.Dispose();
+    }
 
     /// <summary>The scene's screen (Prefabs/&lt;scene&gt;/Screen) under Main; each field of the start component points at the child of its name
     /// (an array at that child's children); a child that is no field is a scene object that the code finds by its path.</summary>
