@@ -168,58 +168,6 @@ public class DebugSceneTests : FreshDevice
     }
 
     [Fact]
-    public void TheQuestsDebugButtonsOpenTheScoreAndVoiceLevelEditorsAndItsSwitchesShowTheLogs()
-    {
-        using var transcribe = new LocalServer(r => (200, "{\"text\":\"I am fine.\"}")).Map("transcribe-resource.example");
-        string log = TestHost.Log(() =>
-        {
-            Menu("m_evalEditButton");
-            Assert.True(PlayData.Instance.isDebugEvalEdit);
-
-            // A quest of a signed-in user with the speech service, answered by Julius and Whisper.
-            TalkTests.Bundles();
-            ScenarioTests.JuliusBundle();
-            ScenarioTests.Scenario("sc_", "Scenario");
-            ScenarioTests.Player(PlayData.Category.Quest, PlayData.TrainingType.Non, 901);
-            TalkTests.SignedIn();
-            (PlayData.Instance.IsWhisperAccount, PlayData.Instance.IsUseWhisper) = (true, true);   // the login's isWhisper
-            Settings.JuliusHeard = "I am fine";
-            SceneChanger.LoadScene(SceneChanger.Scene.Quest, SceneChanger.TransType.Base);
-            Transform letterBox = null;
-            Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s =>
-            {
-                ScenarioTests.OnCanvas(s);
-                Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab"));
-                Set(s, "m_titleTexUVFilePack", ScenarioTests.NoTextures);
-            }) && (letterBox = Object.FindObjectOfType<ScenarioManager>().transform.Find("Main/LetterBox"))?.Find("VoiceCacheDebugButton") != null, 300));
-            Click(letterBox.Find("WhisperDebugButton").GetComponent<Button>());
-            Click(letterBox.Find("VoiceCacheDebugButton").GetComponent<Button>());
-            Assert.NotNull(letterBox.Find("VoiceCacheLog"));
-            Assert.True(SpeechTests.Paced(() => letterBox.Find("WhisperLog") != null, 1500));
-            Assert.Contains("I am fine.", letterBox.Find("WhisperLog/Text").GetComponent<Text>().text);
-
-            Click(letterBox.Find("ScenarioDebugButton").GetComponent<Button>());
-            TestHost.Frames(2);
-            var score = Object.FindObjectOfType<DebugScore>();
-            var pronunciation = score.transform.Find("Pronunciation").GetComponent<Slider>();
-            Assert.Equal("100", pronunciation.transform.Find("ValueText").GetComponent<Text>().text);
-            pronunciation.value = 0.555f;
-            Assert.Equal((0.55f, 1f), (PlayData.Instance.DebugPronunciation, PlayData.Instance.DebugFluency));
-            Click(score.transform.Find("Close").GetComponent<Button>());
-
-            Click(letterBox.Find("JuliusVoiceLevelDebugButton").GetComponent<Button>());
-            TestHost.Frames(2);
-            var level = Object.FindObjectOfType<DebugJuliusVoiceLevelEdit>();
-            level.transform.Find("LV").GetComponent<InputField>().text = "500";
-            Assert.Equal(500, PlayData.Instance.DebugJuliusSoundLv);
-            Click(level.transform.Find("Close").GetComponent<Button>());
-            TestHost.Frames(2);
-            Assert.True(score == null && level == null);
-        });
-        Assert.DoesNotContain("[Exception]", log);
-    }
-
-    [Fact]
     public void TheSentenceGamesResultOpensItsStatisticsFromItsDebugButton()
     {
         using var forgotten = MiniGameTests.Forgotten();
@@ -258,27 +206,6 @@ public class DebugSceneTests : FreshDevice
             Assert.True(TestHost.Until(() => popup == null, 30));
             Click(Field<Button>(select, "m_backButton"));
             Assert.True(TestHost.Until(() => Stands<DebugStart>() && Settled("Debug"), 300));
-        });
-        Assert.DoesNotContain("[Exception]", log);
-    }
-
-    [Fact]
-    public void DebugAzureTTSSynthesisesALine()
-    {
-        string log = TestHost.Log(() =>
-        {
-            TalkTests.Bundles();
-            TalkTests.SignedIn();
-            Player.Start("DebugAzureTTS");
-            Assert.True(TestHost.Until(() => Stands<DebugAzureTTS>(s => Screen(s, "DebugAzureTTS")), 5));
-            TestHost.Frames(2);
-            var tts = Object.FindObjectOfType<DebugAzureTTS>();
-            Field<InputField>(tts, "_inputField").text = "Hello there.";
-            (Field<InputField>(tts, "_rateInputField").text, Field<InputField>(tts, "_pitchInputField").text) = ("0", "0");
-            Click(Field<Button>(tts, "_make"));
-            var dialog = Field<Text>(tts, "_dialogText");
-            Assert.True(SpeechTests.Paced(() => dialog.text != "音声合成中", 600));
-            Assert.Equal("音声合成完了", dialog.text);
         });
         Assert.DoesNotContain("[Exception]", log);
     }
@@ -371,5 +298,92 @@ public class DebugSceneTests : FreshDevice
             Assert.Equal(("F03", "M04"), (GameObject.Find("uGuiCanvas/GameObject/FaceText").GetComponent<Text>().text, GameObject.Find("uGuiCanvas/GameObject/MotionText").GetComponent<Text>().text));
         });
         Assert.DoesNotContain("[Exception]", log);
+    }
+
+    /// <summary>The tools that use the speech service run on the shared device, as the talk tests do: the service keeps the cache
+    /// folder it first saw for the rest of the run.</summary>
+    public class WithTheSpeechService : IDisposable
+    {
+        public WithTheSpeechService() => TestHost.Start();
+
+        public void Dispose()
+        {
+            Settings.JuliusHeard = null;
+            PlayData.Instance.IsPaidAccount = false;
+        }
+
+        [Fact]
+        public void DebugAzureTTSSynthesisesALine()
+        {
+            string log = TestHost.Log(() =>
+            {
+                TalkTests.Bundles();
+                TalkTests.SignedIn();
+                Player.Start("DebugAzureTTS");
+                Assert.True(TestHost.Until(() => Stands<DebugAzureTTS>(s => Screen(s, "DebugAzureTTS")), 5));
+                TestHost.Frames(2);
+                var tts = Object.FindObjectOfType<DebugAzureTTS>();
+                Field<InputField>(tts, "_inputField").text = "Hello there.";
+                (Field<InputField>(tts, "_rateInputField").text, Field<InputField>(tts, "_pitchInputField").text) = ("0", "0");
+                Click(Field<Button>(tts, "_make"));
+                var dialog = Field<Text>(tts, "_dialogText");
+                Assert.True(SpeechTests.Paced(() => dialog.text != "音声合成中", 600));
+                Assert.Equal("音声合成完了", dialog.text);
+            });
+            Assert.DoesNotContain("[Exception]", log);
+        }
+
+        [Fact]
+        public void TheQuestsDebugButtonsOpenTheScoreAndVoiceLevelEditorsAndItsSwitchesShowTheLogs()
+        {
+            using var transcribe = new LocalServer(r => (200, "{\"text\":\"I am fine.\"}")).Map("transcribe-resource.example");
+            string log = TestHost.Log(() =>
+            {
+                Menu("m_evalEditButton");
+                Assert.True(PlayData.Instance.isDebugEvalEdit);
+
+                // A quest of a signed-in user with the speech service, answered by Julius and Whisper.
+                TalkTests.Bundles();
+                ScenarioTests.JuliusBundle();
+                ScenarioTests.Scenario("sc_", "Scenario", ScenarioTests.Script.Replace("\"Sentence;Ralph", "\"Char;Emmy;F01W01;In;;Center;0\",\"Sentence;Emmy"));
+                ScenarioTests.Player(PlayData.Category.Quest, PlayData.TrainingType.Non, 901);
+                TalkTests.SignedIn();
+                (PlayData.Instance.IsWhisperAccount, PlayData.Instance.IsUseWhisper) = (true, true);   // the login's isWhisper
+                Settings.JuliusHeard = "I am fine";
+                SceneChanger.LoadScene(SceneChanger.Scene.Quest, SceneChanger.TransType.Base);
+                Transform letterBox = null;
+                Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s =>
+                {
+                    ScenarioTests.OnCanvas(s);
+                    Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab"));
+                    Set(s, "m_titleTexUVFilePack", ScenarioTests.NoTextures);
+                }) && (letterBox = Object.FindObjectOfType<ScenarioManager>().transform.Find("Main/LetterBox"))?.Find("VoiceCacheDebugButton") != null, 300));
+                foreach (var name in new[] { "WhisperDebugButton", "AzureTTSDebugButton", "VoiceCacheDebugButton" })
+                    Click(letterBox.Find(name).GetComponent<Button>());
+                Assert.NotNull(letterBox.Find("VoiceCacheLog"));
+                Assert.True(SpeechTests.Paced(() => letterBox.Find("AzureTTSLog") != null, 600));   // Emmy's line, made by the speech service
+                Assert.True(SpeechTests.Paced(() => letterBox.Find("WhisperLog") != null, 1500));
+                Assert.Contains("I am fine.", letterBox.Find("WhisperLog/Text").GetComponent<Text>().text);
+
+                Click(letterBox.Find("ScenarioDebugButton").GetComponent<Button>());
+                TestHost.Frames(2);
+                var score = Object.FindObjectOfType<DebugScore>();
+                var pronunciation = score.transform.Find("Pronunciation").GetComponent<Slider>();
+                Assert.Equal("100", pronunciation.transform.Find("ValueText").GetComponent<Text>().text);
+                pronunciation.value = 0.555f;
+                Assert.Equal((0.55f, 1f), (PlayData.Instance.DebugPronunciation, PlayData.Instance.DebugFluency));
+                Click(score.transform.Find("Close").GetComponent<Button>());
+
+                Click(letterBox.Find("JuliusVoiceLevelDebugButton").GetComponent<Button>());
+                TestHost.Frames(2);
+                var level = Object.FindObjectOfType<DebugJuliusVoiceLevelEdit>();
+                level.transform.Find("LV").GetComponent<InputField>().text = "500";
+                Assert.Equal(500, PlayData.Instance.DebugJuliusSoundLv);
+                Click(level.transform.Find("Close").GetComponent<Button>());
+                TestHost.Frames(2);
+                Assert.True(score == null && level == null);
+            });
+            Assert.DoesNotContain("[Exception]", log);
+        }
     }
 }

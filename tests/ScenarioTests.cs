@@ -50,7 +50,7 @@ public class ScenarioTests : FreshDevice
     }
 
     // A script of a place title, Emmy's help, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
-    const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\",\"ScenarioList\":["
+    internal const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\",\"ScenarioList\":["
         + "\"Start\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
         + "\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
         + "\"Switch;Case;0;元気です;I am fine.;I am fine.;I AM FINE;fine;100;0\",\"Switch;Default;0;;;;;fine;0;0\","
@@ -59,7 +59,7 @@ public class ScenarioTests : FreshDevice
     const string Dfa = "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n";
 
     /// <summary>The script in the bundle of its kind (a guild quest's comes from the server, in the play data).</summary>
-    internal static void Scenario(string bundle, string folder)
+    internal static void Scenario(string bundle, string folder, string script = Script)
     {
         if (bundle == null)
         {
@@ -68,7 +68,7 @@ public class ScenarioTests : FreshDevice
             return;
         }
         string dict = $"Assets/Project/Data/AssetBundle/{folder}/S901/S901_Dict1/";
-        Bundle(bundle + "901", ("901", Script), (dict + "mix_dict_dict.txt", Dict), (dict + "mix_dict_dfa.txt", Dfa));
+        Bundle(bundle + "901", ("901", script), (dict + "mix_dict_dict.txt", Dict), (dict + "mix_dict_dfa.txt", Dfa));
     }
 
     /// <summary>A signed-in, returning user who answers by Julius alone and has seen the speaking help.</summary>
