@@ -16,12 +16,6 @@ using Object = UnityEngine.Object;
 /// <remarks>The debug screens change saved settings: each test runs on a fresh device.</remarks>
 public class DebugSceneTests : FreshDevice
 {
-    public override void Dispose()
-    {
-        Settings.JuliusHeard = null;
-        base.Dispose();
-    }
-
     /// <summary>The scene's screen (Prefabs/&lt;scene&gt;/Screen) under Main; each field of the start component points at the child of its name
     /// (an array at that child's children); a child that is no field is a scene object that the code finds by its path.</summary>
     static GameObject Screen(Component start, string scene)
