@@ -51,7 +51,9 @@ public class HomeBooksTests : FreshDevice
             string[] Listed() => Rows(book.m_scrollRect, "BookLabel", "SentenceNode/Fitter/NodeArea/txt_EN");
             Assert.Equal(new[] { "伝える", "Can I help you?", "あやまる", "I am sorry." }, Listed());
 
-            book.m_serachInputField.text = "i am";
+            // the search field drops emoji
+            book.m_serachInputField.text = "\U0001F600i am";
+            Assert.Equal("i am", book.m_serachInputField.text);
             book.m_serachInputField.onEndEdit.Invoke(book.m_serachInputField.text);
             TestHost.Frames(10);
             Assert.Equal(new[] { "あやまる", "I am sorry." }, Listed());

@@ -12,18 +12,9 @@ using UnityEngine.UI;
 using Xunit;
 using static Scenes;
 
-/// <summary>The jobs of the game's own classes that issue 7 filled: the lightning game, result comments, input and list helpers (Say It: TalkTests).</summary>
+/// <summary>The jobs of the game's own classes that issue 7 filled: the lightning game and result comments (Say It: TalkTests; the sentence book: HomeBooksTests).</summary>
 public class OwnTests
 {
-    static T Child<T>(GameObject parent, string name) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
-    }
-
-    static LayoutUGUIButton Button(GameObject parent, string name) => Child<LayoutUGUIButton>(parent, name);
-
     /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start".</summary>
     static (LocalServer server, Project.LightningGame.LightningGameButtonController game) LightningGame(int id, bool organization)
     {
@@ -118,83 +109,5 @@ public class OwnTests
         // (2 + 3 + 3 + 7 no grade) / 3 rounds to 3
         Assert.Equal("その調子です！\nさらなるレベルアップを目指しましょう！", GuildResultComment(2, 3, 3, 7));
         Assert.Equal("ナイストライ！\nどんどんチャレンジしていきましょう！", GuildResultComment(5, 5, 4, 6));
-    }
-
-    /// <summary>The object at a slash path below root, made as needed.</summary>
-    static GameObject Make(GameObject root, string path)
-    {
-        var at = root;
-        foreach (var name in path.Split('/'))
-        {
-            var t = at.transform.Find(name);
-            if (t == null) { t = new GameObject(name).transform; t.SetParent(at.transform, false); }
-            at = t.gameObject;
-        }
-        return at;
-    }
-
-    /// <summary>The phrase book screen (home's) over twelve sentences: eleven of the first category, one of the second.</summary>
-    static Project.Home.SentenceBookController SentenceBook()
-    {
-        TestHost.Start();
-        var sentences = new StringBuilder("h\nh\nh\n\"1\",\"1\",\"Can I help you?\",\"\",\"\"\n");
-        for (int i = 2; i < 12; i++) sentences.Append($"\"{i}\",\"1\",\"Go {i}.\",\"\",\"\"\n");
-        sentences.Append("\"12\",\"2\",\"Can you see it?\",\"\",\"\"");
-        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), ("ms_sentence", sentences.ToString()));
-        PlayData.Instance.isOrganization = false;
-        new GameObject("uGuiCanvas").AddComponent<Project.Home.HomeManager>();
-
-        var node = new GameObject("SentenceNode");
-        node.SetActive(false);
-        node.GetComponent<RectTransform>().sizeDelta = new Vector2(713, 96);
-        node.AddComponent<Project.Home.SentenceNodeManager>();
-        foreach (var text in new[] { "BookLabel/BackGround/TextAlphabet", "SentenceNode/Fitter/NodeArea/txt_EN", "SentenceNode/Fitter/NodeArea/NodeDetail/txt_JP" })
-            Make(node, text).AddComponent<Text>();
-        Make(node, "SentenceNode/Fitter/img_Icon");
-        foreach (var button in new[] { "btn_Detail", "btn_Favorite", "btn_VoiceText" })
-            Make(node, "SentenceNode/Fitter/" + button).AddComponent<Button>();
-
-        var root = new GameObject("root_sentence_book");
-        root.SetActive(false);
-        root.AddComponent<LayoutUGUIRuntime>();
-        var book = root.AddComponent<Project.Home.SentenceBookController>();
-        book.m_sceneChoiceButton = Button(root, "scene");
-        book.m_serachInputField = Child<InputField>(root, "search");
-        book.m_scrollArea = Child<UguiInfoComponent>(root, "scrollArea");
-        book.m_scrollRect = Child<ScrollRectEx>(root, "scroll");
-        book.m_scrollRect.content = Make(root, "scroll/Content").GetComponent<RectTransform>();
-        book.m_nodePrefab = node;
-        book.m_inputMasks = new GameObject[0];
-        root.SetActive(true);
-        TestHost.Frames(5);
-        return book;
-    }
-
-    static List<string> Rows(Project.Home.SentenceBookController book)
-    {
-        var rows = new List<(float y, string text)>();
-        foreach (Transform row in book.m_scrollRect.content)
-            if (row.gameObject.activeSelf)
-                rows.Add((((RectTransform)row).anchoredPosition.y, row.Find("BookLabel").gameObject.activeSelf
-                    ? row.Find("BookLabel/BackGround/TextAlphabet").GetComponent<Text>().text : row.Find("SentenceNode/Fitter/NodeArea/txt_EN").GetComponent<Text>().text));
-        rows.Sort((a, b) => b.y.CompareTo(a.y));
-        return rows.ConvertAll(r => r.text);
-    }
-
-    [Fact]
-    public void PhraseBookSearchDropsEmojiAndListsTheSentencesThatStartWithTheWord()
-    {
-        var book = SentenceBook();
-        // 14 rows on the list's 10 reused cells: the top ones first, the last ones once it is scrolled to the bottom
-        Assert.Equal(new[] { "伝える", "Can I help you?", "Go 2." }, Rows(book).GetRange(0, 3));
-        book.m_scrollRect.verticalNormalizedPosition = 0;
-        TestHost.Frames(2);
-        Assert.Equal(new[] { "説明する", "Can you see it?" }, Rows(book).GetRange(Rows(book).Count - 2, 2));
-
-        book.m_serachInputField.text = "\U0001F600can";
-        Assert.Equal("can", book.m_serachInputField.text);
-        book.m_serachInputField.onEndEdit.Invoke(book.m_serachInputField.text);
-        TestHost.Frames(20);
-        Assert.Equal(new[] { "伝える", "Can I help you?", "説明する", "Can you see it?" }, Rows(book));
     }
 }
