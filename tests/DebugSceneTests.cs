@@ -56,7 +56,10 @@ public class DebugSceneTests : FreshDevice
             Assert.True(TestHost.Until(() => Stands<DebugMenuTitleStart>(s =>
             {
                 s.isCanvas = GameObject.Find("uGuiCanvas/Main").transform.parent.GetComponent<Canvas>();
-                Set(s, "m_objPurchaseSupportDialogs", Enumerable.Range(0, 10).Select(i => View($"Prefabs/DebugMenuTitle/m_objPurchaseSupportDialogs/{i}")).ToList());
+                // one dialog a message, in the messages' order (the Android and iOS entries share one)
+                Set(s, "m_objPurchaseSupportDialogs", new[] { "PurchaseCheck", "NotExpireDialog", "PurchaseCheck", "NotExpireDialog", "PurchaseCancel", "PurchaseOrg",
+                    "SubscribedAccountErrorDialog", "SubscribedAccountErrorDialog", "PurchaseNoContract", "PurchaseNoContract" }
+                    .Select(d => View("Prefabs/DebugMenuTitle/m_objPurchaseSupportDialogs/" + d)).ToList());
             }) && Settled("DebugMenuTitle"), 300));
             TestHost.Frames(2);
 
