@@ -36,11 +36,7 @@ public class HomeBooksTests : FreshDevice
     [Fact]
     public void TheSentenceBookListsItsSentencesNarrowsThemByASearchAndOpensADetail()
     {
-        using var server = new LocalServer(r => r.Path switch
-        {
-            "/api/home/shop" => (200, HomeTests.Shop()),
-            _ => (404, ""),
-        }).Map(ApiHost);
+        using var server = HomeTests.Server();
         string log = TestHost.Log(() =>
         {
             HomeTests.StartHome();
@@ -78,11 +74,7 @@ public class HomeBooksTests : FreshDevice
     [Fact]
     public void TheVocabularyBookListsWordsUnderTheirLettersJumpsToALetterNarrowsByASearchAndPlaysAWord()
     {
-        using var server = new LocalServer(r => r.Path switch
-        {
-            "/api/home/shop" => (200, HomeTests.Shop()),
-            _ => (404, ""),
-        }).Map(ApiHost);
+        using var server = HomeTests.Server();
         string log = TestHost.Log(() =>
         {
             HomeTests.StartHome();
@@ -180,11 +172,7 @@ public class HomeBooksTests : FreshDevice
     [Fact]
     public void ContactOpensItsMailAndTermsAndLicenseShowTheirTexts()
     {
-        using var server = new LocalServer(r => r.Path switch
-        {
-            "/api/home/shop" => (200, HomeTests.Shop()),
-            _ => (404, ""),
-        }).Map(ApiHost);
+        using var server = HomeTests.Server();
         string log = TestHost.Log(() =>
         {
             HomeTests.StartHome();

@@ -22,11 +22,7 @@ public class HomeStudyTests : FreshDevice
     [Fact]
     public void StudyOpensTheQuestGenresSpecialTrainingAndMiniGamePages()
     {
-        using var server = new LocalServer(r => r.Path switch
-        {
-            "/api/home/shop" => (200, HomeTests.Shop()),
-            _ => (404, ""),
-        }).Map(ApiHost);
+        using var server = HomeTests.Server();
         string log = TestHost.Log(() =>
         {
             HomeTests.StartHome();
