@@ -4,7 +4,6 @@ using System.Reflection;
 using Project.Common;
 using Project.DebugScene;
 using StubHost;
-using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -50,7 +49,7 @@ public class DebugSceneTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             Player.Start("Title");
-            Assert.True(TestHost.Until(() => Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle"))) && Settled("Title") && GameObject.Find("uGuiCanvas/Filter/LetterBox/Debug") != null, 300));
+            Assert.True(TestHost.Until(() => StartTests.TitleSceneStands() && Settled("Title") && GameObject.Find("uGuiCanvas/Filter/LetterBox/Debug") != null, 300));
             PlayData.Instance.LoginId = "L-42";
             Click(GameObject.Find("uGuiCanvas/Filter/LetterBox/Debug").GetComponent<Button>());
             Assert.True(TestHost.Until(() => Stands<DebugMenuTitleStart>(s =>
@@ -77,7 +76,7 @@ public class DebugSceneTests : FreshDevice
             var unpaid = Object.FindObjectOfType<Project.Title.PurchaseNoContract>();
             Assert.False(PlayData.Instance.isIAP);
             Assert.Equal(Resources.Load<TextAsset>("PurchaseCheck/NoContractDialogText").text, unpaid.m_explain1Text.text);
-            Click(unpaid.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Tap(unpaid.m_buttonOK);
             Assert.True(TestHost.Until(() => unpaid == null, 30));
 
             Click(Named("reboot"));
@@ -132,7 +131,7 @@ public class DebugSceneTests : FreshDevice
             TestHost.Frames(15);
             var popup = Object.FindObjectOfType<PopupS_Controller>();
             Assert.Equal("404 Not Found.", popup.m_attention2Text.GetComponent<Text>().text);
-            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Tap(popup.m_buttonOK);
             Assert.True(TestHost.Until(() => popup == null, 30));
         });
         Assert.DoesNotContain("[Exception]", log);
@@ -199,7 +198,7 @@ public class DebugSceneTests : FreshDevice
             TestHost.Frames(15);
             var popup = Object.FindObjectOfType<PopupS_Controller>();
             Assert.Contains(popup.GetComponentsInChildren<Text>(), t => t.text == "問題を追加してください");
-            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Tap(popup.m_buttonOK);
             Assert.True(TestHost.Until(() => popup == null, 30));
             Click(Field<Button>(select, "m_backButton"));
             Assert.True(TestHost.Until(() => Stands<DebugStart>() && Settled("Debug"), 300));

@@ -17,9 +17,6 @@ public class HomePagesTests : FreshDevice
 {
     const string ApiHost = "api.learning-service.example";
 
-    /// <summary>The server's reply to /api/home/shop: shop 1, no notices or bonuses.</summary>
-    const string Shop = "[0,1,\"Shop\",0,\"\",[],[],\"\",[],\"\",0,0,1,[12,3,5,0,30,100,[0,1234567,50,0]]]";
-
     /// <summary>Taps a button and waits until the page it opens stands and its change has ended (closing the help of a first visit).</summary>
     internal static T Open<T>(Component button, bool help = false) where T : Component
     {
@@ -37,9 +34,7 @@ public class HomePagesTests : FreshDevice
     /// <summary>The message of the small popup once it has opened: its normal text, or its error text.</summary>
     internal static string PopupMessage()
     {
-        Assert.True(TestHost.Until(() => Object.FindObjectOfType<PopupS_Controller>() != null, 120));
-        TestHost.Frames(12);
-        var popup = Object.FindObjectOfType<PopupS_Controller>();
+        var popup = HomeTests.Shown<PopupS_Controller>();
         var normal = popup.m_explain1Text.GetComponent<Text>().text;
         return normal != "" ? normal : popup.m_attention2Text.GetComponent<Text>().text;
     }
@@ -52,8 +47,6 @@ public class HomePagesTests : FreshDevice
         Assert.True(TestHost.Until(() => popup == null, 60));
     }
 
-    internal static void Tap(UguiInfoComponent button) => Click(button.GetComponent<LayoutUGUIButton>());
-
     internal static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
 
     internal static int Number(Component view, string child) => view.transform.Find(child).GetComponent<LayoutUGUINumber>().Number;
@@ -63,7 +56,7 @@ public class HomePagesTests : FreshDevice
     {
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/home/shop" => (200, Shop),
+            "/api/home/shop" => (200, HomeTests.Shop()),
             "/api/guild/list" => (200, "[0,[[5,\"Owls\",8,\"Ann\",0]]]"),
             "/api/guild/top" => (200, "[0,1,0,\"Owls\",\"Hoot\",8,1,1,1,[[31,\"Shop talk\",1700000000,0,0,[]]]]"),
             "/api/guild/member" => (200, "[0,1,0,1,1,1,2,30,[[42,4501,\"Ann\",12,1],[7,4500,\"Bob\",3,0]]]"),
@@ -141,7 +134,7 @@ public class HomePagesTests : FreshDevice
         int presentLists = 0;
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/home/shop" => (200, Shop),
+            "/api/home/shop" => (200, HomeTests.Shop()),
             "/api/friend/list" => (200, "[0,1,1,1,50,[[7,4502,\"Ann\",12]],[[\"e9\",1203,\"Bob\",3]],[[5,\"Ann\",\"Cleared\",1700000000,2,4]],\"U-1\"]"),
             "/api/friend/input" => (200, "[-30002,\"No such code\"]"),
             "/api/mission/list" => (200, "[0,[[1,11,\"Login\",0,1,[1,1],[1,0,0,1,50],\"tok\"]],[[21,\"Quests\",0,[2,10],[1,0,0,1,500]]]]"),
@@ -219,7 +212,7 @@ public class HomePagesTests : FreshDevice
         const string Room = "V1,0,330020425,420020411,120010001,4,4,1";
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/home/shop" => (200, Shop),
+            "/api/home/shop" => (200, HomeTests.Shop()),
             "/api/friend/list" => (200, "[0,1,1,1,50,[[7,4502,\"Ann\",12]],[],[],\"U-1\"]"),
             "/api/home/shoplist" => (200, "[0,[[1,\"Ann's shop\"],[2,\"Annex\"]]]"),
             "/api/home/viewmode" => (200, $"[0,2,\"Annex\",0,\"{Room}\"]"),
@@ -251,7 +244,7 @@ public class HomePagesTests : FreshDevice
     {
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/home/shop" => (200, Shop),
+            "/api/home/shop" => (200, HomeTests.Shop()),
             // two chairs, new since the last visit; four battery chargers; no icons
             "/api/inventory/list" => (200, "[0,[[9,120010001,2,1]],[[9,120010001,2,1]],[[3,10010,4]],[]]"),
             _ => (404, ""),
@@ -277,7 +270,7 @@ public class HomePagesTests : FreshDevice
     {
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/home/shop" => (200, Shop),
+            "/api/home/shop" => (200, HomeTests.Shop()),
             // evaluations 2, 3, 1 and judgement 3; play and clear counts of quest, story, mini lesson, speech training, say it, role play, special
             "/api/record/grade" => (200, "[0,2,3,1,3,10,8,20,18,30,28,40,38,50,48,60,58,70,68]"),
             "/api/record/history" => (200, "[0,\"2024/05/01\",[[1,\"Greetings\",1,2,3,4,0,2,\"\",1700000000]]]"),

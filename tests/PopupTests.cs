@@ -20,8 +20,6 @@ public class PopupTests
 
     static string Text(UguiInfoComponent view) => view.GetComponent<Text>().text;
 
-    static void Tap(UguiInfoComponent button) => Click(button.GetComponent<LayoutUGUIButton>());
-
     [Fact]
     public void ErrorPopupShowsItsMessageAndOkAnswersAndClosesIt()
     {

@@ -143,7 +143,7 @@ public class ScenarioTests : FreshDevice
                 && (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
             TestHost.Frames(15);
             Assert.Equal("シナリオデータが見つかりませんでした。", popup.m_attention2Text.GetComponent<Text>().text);
-            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Tap(popup.m_buttonOK);
             TestHost.Until(() => SceneManager.GetActiveScene().name == "Home", 300);
         });
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
@@ -325,7 +325,7 @@ public class ScenarioTests : FreshDevice
             Assert.True(TestHost.Until(() => (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
             TestHost.Frames(15);
             Assert.Equal("No such command\n(-10000)", popup.m_attention2Text.GetComponent<Text>().text);
-            Click(popup.m_buttonOK.GetComponent<LayoutUGUIButton>());
+            Tap(popup.m_buttonOK);
             Assert.True(TestHost.Until(() => popup == null, 60));
 
             command.text = "addp 2 222";

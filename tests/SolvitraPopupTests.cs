@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Scenes;
-using Object = UnityEngine.Object;
 
 /// <summary>The Solvitra popups (src/Resources/Prefabs/UI) on the game's paths from Title.</summary>
 public class SolvitraPopupTests : FreshDevice
@@ -17,10 +16,7 @@ public class SolvitraPopupTests : FreshDevice
     static Transform Title()
     {
         Player.Start("Title");
-        Assert.True(TestHost.Until(() => Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")))
-            && Settled("Title") && Object.FindObjectOfType<Solvitra_TitleButtonController>() != null, 300));
-        TestHost.Frames(2);
-        return Object.FindObjectOfType<Solvitra_TitleButtonController>().transform;
+        return StartTests.WaitTitle().transform;
     }
 
     static GameObject Popup(string key) => GameObject.Find(key + "(Clone)");

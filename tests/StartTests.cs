@@ -12,10 +12,10 @@ public class StartTests : FreshDevice
 {
 
     /// <summary>Title's scene file holds the title prefab that TitleStart creates.</summary>
-    static bool TitleSceneStands() => Stands<Project.Title.TitleStart>(start => Set(start, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
+    internal static bool TitleSceneStands() => Stands<Project.Title.TitleStart>(start => Set(start, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
 
     /// <summary>Runs frames until Title stands with its title screen.</summary>
-    static Solvitra_TitleButtonController WaitTitle()
+    internal static Solvitra_TitleButtonController WaitTitle()
     {
         Assert.True(TestHost.Until(() => TitleSceneStands() && Settled("Title") && Object.FindObjectOfType<Solvitra_TitleButtonController>() != null, 300));
         TestHost.Frames(2);

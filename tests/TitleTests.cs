@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Project.Common;
@@ -29,7 +27,7 @@ public class TitleTests : FreshDevice
         {
             string path = r.Path.Split('?')[0];
             if (path == "/AssetBundle//219/List/Windows/lspack_0")
-                return (200, Zip(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
+                return (200, NetworkTests.Bundle(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
             return (200, Encoding.UTF8.GetBytes(replies.GetValueOrDefault(path, "[0]")));
         }).Map(Api);
     }
@@ -38,16 +36,6 @@ public class TitleTests : FreshDevice
     {
         server.Dispose();
         base.Dispose();
-    }
-
-    /// <summary>An asset bundle in the stand-in's form: a zip of the assets.</summary>
-    static byte[] Zip(params (string name, string text)[] assets)
-    {
-        var m = new MemoryStream();
-        using (var zip = new ZipArchive(m, ZipArchiveMode.Create, true))
-            foreach (var (name, text) in assets)
-                using (var w = new StreamWriter(zip.CreateEntry("Assets/Data/" + name).Open())) w.Write(text);
-        return m.ToArray();
     }
 
     /// <summary>An account login reply: user 7 "U7" of an organization, of the account type, with the terms version.</summary>
@@ -59,7 +47,7 @@ public class TitleTests : FreshDevice
     /// <summary>What each scene file holds, set up when its start component loads: the canvas, the views its fields point at.</summary>
     static void Scene()
     {
-        Stands<Project.Title.TitleStart>(s => Set(s, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
+        StartTests.TitleSceneStands();
         Stands<InputLogin>(s => { Place(s, "_inputLogin"); Place(s, "_inputLoginGeneral"); });
         Stands<AccountManagementStart>(s => Place(s, "_accountManagement"));
         Stands<PortalModalStart>(s =>
