@@ -75,18 +75,6 @@ public class TalkTests : IDisposable
         })));
     }
 
-    /// <summary>Taps "touch to start" until it is gone.</summary>
-    internal static void Touch()
-    {
-        Assert.True(TestHost.Until(() => Object.FindObjectOfType<TouchToStartController>() != null));
-        Assert.True(TestHost.Until(() =>
-        {
-            var touch = Object.FindObjectOfType<TouchToStartController>();
-            if (touch != null && !touch.IsPlaying()) Click(touch.transform.Find("PanelButton").GetComponent<Button>());
-            return touch == null;
-        }));
-    }
-
     static bool Loaded(string scene, int frames = 3000) => SpeechTests.Paced(() => SceneManager.GetActiveScene().name == scene, frames);
 
     /// <summary>The learner says "I like apples": a second of sound in the microphone, the sentence the speech engine hears.</summary>
@@ -180,7 +168,7 @@ public class TalkTests : IDisposable
         string log = TestHost.Log(() =>
         {
             Scene<TStart>(scene);
-            Touch();
+            Assert.True(MiniGameTests.TouchToStart());
             var screen = Object.FindObjectOfType<SayItManager>();
             var next = screen.transform.Find("next").GetComponent<LayoutUGUIButton>();
             // The sentence is up and recording; next is offered once it was judged.
@@ -252,7 +240,7 @@ public class TalkTests : IDisposable
         play.SelectedSayItMode = mode;
         play.PlayGameInfo.smallItem.id = pack;
         Scene<SayItStart>("SayIt");
-        Touch();
+        Assert.True(MiniGameTests.TouchToStart());
         return Object.FindObjectOfType<SayItManager>();
     }
 
