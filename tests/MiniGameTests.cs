@@ -330,7 +330,7 @@ public class MiniGameTests : IDisposable
             part.SetParent(game.transform, false);
         game.gameObject.AddComponent<ToolSystem.Gfx.LayoutUGUIRuntime>();
         game.gameObject.AddComponent<AudioSource>();
-        Set(game, "m_texUVFilePack", Resources.Load<ToolSystem.Gfx.TexUVFilePack>("Prefabs/000_Common/UI/NoTextures"));
+        Set(game, "m_texUVFilePack", ScenarioTests.NoTextures);
         foreach (var f in typeof(Project.WriteWordsGame.WriteWordButtonController).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             if (typeof(Object).IsAssignableFrom(f.FieldType) && game.transform.Find(f.Name) is Transform part)
                 f.SetValue(game, f.FieldType == typeof(GameObject) ? part.gameObject : part.GetComponents<Component>().FirstOrDefault(f.FieldType.IsInstanceOfType));

@@ -32,7 +32,7 @@ public class OrganizationRegistTests : FreshDevice
         {
             Set(s, "m_solvitra_prefabMainPanel", View("Prefabs/Download/m_solvitra_prefabMainPanel"));
             Set(s, "m_prefabMainPanel", View("Prefabs/Download/m_prefabMainPanel"));
-            Set(s, "m_texUVFilePack", Resources.Load<ToolSystem.Gfx.TexUVFilePack>("Prefabs/000_Common/UI/NoTextures"));
+            Set(s, "m_texUVFilePack", ScenarioTests.NoTextures);
         });
         return done();
     }, frames);

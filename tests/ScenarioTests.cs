@@ -27,15 +27,7 @@ public class ScenarioTests : FreshDevice
     /// <summary>The scenario scenes' manager sits on the scene's canvas (it puts its views under its own Main, and the main view finds
     /// it at its root); Main holds the LetterBox that the debug build's buttons go on.</summary>
     internal static void OnCanvas(Component manager)
-    {
-        var canvas = GameObject.Find("uGuiCanvas");
-        var main = canvas.transform.Find("Main");
-        main.SetParent(manager.transform, false);
-        Object.DestroyImmediate(canvas);
-        manager.name = "uGuiCanvas";
-        manager.gameObject.AddComponent<Canvas>();
-        Object.Instantiate(View("Prefabs/000_Common/UI/LetterBox"), main, false).name = "LetterBox";
-    }
+        => Object.Instantiate(View("Prefabs/000_Common/UI/LetterBox"), CanvasOn(manager), false).name = "LetterBox";
 
     internal static readonly TexUVFilePack NoTextures = Resources.Load<TexUVFilePack>("Prefabs/000_Common/UI/NoTextures");
 
