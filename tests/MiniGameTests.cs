@@ -117,45 +117,69 @@ public class MiniGameTests : IDisposable
         Assert.Equal(new[] { "apple", "banana" }, result.transform.Find("vocabulary/scroll/content").GetComponentsInChildren<VocabularySolvitraResultPanel>(true).Select(p => Text(p, "ans")));
     }
 
+    /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start";
+    /// the level, pattern and pack as Home's mini-game list leaves them.</summary>
+    internal static (LocalServer server, Project.LightningGame.LightningGameButtonController game) LightningGame(int id, bool organization)
+    {
+        TestHost.Start();
+        Player.Start("LightningGame");
+        CommonBundle();
+        LightningPack(id, organization, ("りんご", 1), ("バナナ", 2), ("りんご", 1), ("ぶどう", 2));
+        var play = Selected(id, organization, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING);
+        (play.PlayGameInfo.isLitningLevel, play.PlayGameInfo.isLitningPattern, play.PlayGameInfo.isLitningPack) = (new MiniGameLevelInfo { id = 1, level = 2 }, new MiniGamePatternInfo { id = 2 }, new MiniGamePackInfo { id = id });
+        play.MiniGameStart.levelMagnification = 100;
+        var server = new LocalServer(Replies(4, 2)).Map(ApiHost);
+        Project.LightningGame.LightningGameButtonController game = null;
+        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefab", View("Prefabs/LightningGame/miniGamePrefab")); })
+            && (game = Object.FindObjectOfType<Project.LightningGame.LightningGameButtonController>()) != null));
+        Assert.True(TouchToStart());
+        return (server, game);
+    }
+
+    /// <summary>Taps the card that shows text once the question is up.</summary>
+    internal static void Tap(Project.LightningGame.LightningGameButtonController game, string question, string text)
+    {
+        Text shown = game.transform.Find("question").GetComponent<Text>();
+        Assert.True(TestHost.Until(() => shown.text == question && Array.Exists(game.GetComponentsInChildren<Project.LightningGame.LightningCarutaData>(), c => c.isEnable)));
+        TestHost.Frames(3);
+        Array.Find(game.GetComponentsInChildren<Project.LightningGame.LightningCarutaData>(), c => c.isText.text == text).isButton.onClick.Invoke();
+    }
+
     [Fact]
-    public void LightningGameJudgesARightAWrongAndALateAnswerAndItsResultListsThemAndLeaves()
+    public void LightningGameScoresFastAnswersWithBonusAndComboAndItsResultListsThemAndLeaves()
     {
         string log = TestHost.Log(() =>
         {
-            TestHost.Start();
-            Player.Start("LightningGame");
-            CommonBundle();
-            LightningPack(801, false, ("りんご", 1), ("バナナ", 2), ("あかいりんご", 1));
-            var play = Selected(801, false, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING);
-            // the level, pattern and pack chosen on Home's mini-game list
-            (play.PlayGameInfo.isLitningLevel, play.PlayGameInfo.isLitningPattern, play.PlayGameInfo.isLitningPack) = (new MiniGameLevelInfo { id = 1, level = 1 }, new MiniGamePatternInfo { id = 2 }, new MiniGamePackInfo { id = 801 });
-            using var server = new LocalServer(Replies(3, 1)).Map(ApiHost);
-            Project.LightningGame.LightningGameButtonController game = null;
-            Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefab", View("Prefabs/LightningGame/miniGamePrefab")); })
-                && (game = Object.FindObjectOfType<Project.LightningGame.LightningGameButtonController>()) != null));
-            Assert.True(TouchToStart());
-            var number = game.transform.Find("questionNumber").GetComponent<Text>();
-            var cards = game.transform.Find("answer").GetComponentsInChildren<Project.LightningGame.LightningCarutaData>(true);
-            // the first question shown is answered right, the second wrong, the third not at all (its time runs out)
-            for (int n = 1; n <= 2; n++)
+            var (server, game) = LightningGame(801, false);
+            using (server)
             {
-                Assert.True(TestHost.Until(() => number.text == n + "/3" && cards.Any(c => c.isEnable)));
-                var right = game.transform.Find("question").GetComponent<Text>().text.EndsWith("りんご") ? "apple" : "banana";
-                Click(cards.First(c => c.isEnable && (c.isText.text == right) == (n == 1)).isButton);
-            }
-            Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end2"), 600));
-            Assert.Equal(new[] { true, false, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
+                // right, right, wrong; the fourth not at all (its time runs out)
+                Tap(game, "りんご", "apple");
+                Tap(game, "バナナ", "banana");
+                Tap(game, "りんご", "banana");
+                Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end2"), 300));
+                var rows = PlayData.Instance.GameResult.orgPlayError;
+                Assert.Equal(new[] { true, true, false, false }, rows.ConvertAll(r => r.crrect));
+                // base 100 raised by the time left (up to twice), bonus 2 (200 - 100) below 0.5 s, combo 200 times the streak before
+                int Base(float t) => (int)(100 * (1 + (3 - t) / 3) + 0.5f);
+                int total = Base(rows[0].time) + 100 + Base(rows[1].time) + 100 + 200;
+                var body = Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/minigame/end2").Body);
+                Assert.Equal(total, (int)body[4]);
+                Assert.Equal("[1,1,0,0] 3000", $"[{body[3][0][0]},{body[3][1][0]},{body[3][2][0]},{body[3][3][0]}] {body[3][3][1]}");
 
-            var result = Result<Project.Result.MiniGameLightningResultController>("Result");
-            Assert.True(TestHost.Until(() => result.transform.Find("skipFilter") == null, 900));   // the score is shown
-            Click(result.m_nextButton);   // the rewards
-            Assert.True(TestHost.Until(() => Number(result.m_expCount) == 10, 600));
-            TestHost.Frames(120);
-            Click(result.m_nextButton);   // the answers
-            var help = HomeTests.Shown<PopupHowToPlayController>();
-            Click(help.m_closeButton);
-            Assert.Equal(3, result.scrollContent.childCount);
-            Leaves(result.m_listTopButton);
+                // the result shows the total, then the rewards and the answers
+                var result = Result<Project.Result.MiniGameLightningResultController>("Result");
+                Assert.Equal(total, result.totalScoreNum.Number);
+                Assert.True(TestHost.Until(() => result.transform.Find("skipFilter") == null, 900));   // the score is shown
+                Click(result.m_nextButton);   // the rewards
+                Assert.True(TestHost.Until(() => Number(result.m_expCount) == 10, 600));
+                TestHost.Frames(120);
+                Click(result.m_nextButton);   // the answers
+                var help = HomeTests.Shown<PopupHowToPlayController>();
+                Click(help.m_closeButton);
+                Assert.Equal(4, result.scrollContent.childCount);
+                Leaves(result.m_listTopButton);
+            }
         });
         Assert.DoesNotContain("[Exception]", log);
     }
