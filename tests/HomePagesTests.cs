@@ -47,8 +47,6 @@ public class HomePagesTests : FreshDevice
         Assert.True(TestHost.Until(() => popup == null, 60));
     }
 
-    internal static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
-
     internal static int Number(Component view, string child) => view.transform.Find(child).GetComponent<LayoutUGUINumber>().Number;
 
     [Fact]

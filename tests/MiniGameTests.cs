@@ -515,8 +515,6 @@ public class MiniGameTests : IDisposable
         Assert.DoesNotContain("[Exception]", log);
     }
 
-    static string Text(Component view, string child) => view.transform.Find(child).GetComponent<Text>().text;
-
     /// <summary>The result scene stands with its view (T), as the game's end loaded it.</summary>
     internal static T Result<T>(string scene) where T : Component
     {

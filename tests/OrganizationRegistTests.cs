@@ -37,8 +37,6 @@ public class OrganizationRegistTests : FreshDevice
         return done();
     }, frames);
 
-    static string Text(Component view, string path) => view.transform.Find(path).GetComponent<Text>().text;
-
     static bool Loaded(string scene) => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == scene;
 
     static bool Shows(string text) => Object.FindObjectsOfType<Text>().Any(t => t.text.Contains(text));

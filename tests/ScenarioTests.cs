@@ -157,8 +157,6 @@ public class ScenarioTests : FreshDevice
     const string LessonList = "[0,[\"Unit 3\"],0,[[2,12,\"Shopping\",1,0,[[101,202,0,1,\"At the shop\",0]],[]],[1,11,\"Greetings\",1,1,[[101,201,0,1,\"Hello\",0]],[]]]]";
     const string UserInfo = "[0,\"Hanako\",\"S01\",\"hana\",\"Sakura School\",0,0,3,5,\"Every day\",1]";
 
-    static string Shown(GameObject root, string path) => root.transform.Find(path).GetComponent<Text>().text;
-
     [Fact]
     public void AfterTheDownloadSubStudyHomeGoesOnToStudyHomeWhichListsTheLessonsAndOpensMyPage()
     {
@@ -180,8 +178,8 @@ public class ScenarioTests : FreshDevice
                 && home.transform.Find("lesson/top/scroll/content").childCount > 3, 300));
             // A card for each lesson, in the order of their numbers.
             Assert.Equal(new[] { "001 Greetings", "002 Shopping" }, home.transform.Find("lesson/top/scroll/content").GetComponentsInChildren<StudyHomeLessonTopContent>()
-                .Select(c => Shown(c.gameObject, "number") + " " + Shown(c.gameObject, "title")));
-            Assert.Equal(("English 1", "Unit 3"), (Shown(home, "lesson/top/teachingMaterial"), Shown(home, "lesson/top/unit")));
+                .Select(c => Text(c, "number") + " " + Text(c, "title")));
+            Assert.Equal(("English 1", "Unit 3"), (Text(home.transform, "lesson/top/teachingMaterial"), Text(home.transform, "lesson/top/unit")));
 
             Click(home.transform.Find("tabs/myPage").GetComponent<Button>());
             Assert.True(TestHost.Until(() => home.transform.Find("myPage").gameObject.activeSelf && !FadeManager.IsFade(), 300));
@@ -189,8 +187,8 @@ public class ScenarioTests : FreshDevice
         });
         Assert.Contains(server.Requests, r => r.Path == "/api/material/lesson_list");
         Assert.False(home.transform.Find("lesson").gameObject.activeSelf);
-        Assert.Equal(("Hanako", "U-7", "Sakura School", "3"), (Shown(home, "myPage/top/account/user/name"), Shown(home, "myPage/top/account/accountId"),
-            Shown(home, "myPage/top/account/organization"), Shown(home, "myPage/top/tickets/count/num")));
+        Assert.Equal(("Hanako", "U-7", "Sakura School", "3"), (Text(home.transform, "myPage/top/account/user/name"), Text(home.transform, "myPage/top/account/accountId"),
+            Text(home.transform, "myPage/top/account/organization"), Text(home.transform, "myPage/top/tickets/count/num")));
         Assert.DoesNotContain("[Exception]", log);
     }
 
@@ -221,10 +219,10 @@ public class ScenarioTests : FreshDevice
             // The list settles, then the fade's cover goes.
             Assert.True(TestHost.Until(() => list.GetComponentInChildren<StudyHomeLessonListContent>() != null && !list.Init
                 && GameObject.Find("uGuiCanvas/solvitra_loading_fade(Clone)") == null, 300));
-            Assert.Equal("Greetings", Shown(list.gameObject, "title"));
+            Assert.Equal("Greetings", Text(list, "title"));
             // The content's card: its number, title and the stage of its medal.
             content = Assert.Single(list.GetComponentsInChildren<StudyHomeLessonListContent>());
-            Assert.Equal(("01", "Fruits", "LEARN"), (Shown(content.gameObject, "number"), Shown(content.gameObject, "title"), Shown(content.gameObject, "lpt/1/text")));
+            Assert.Equal(("01", "Fruits", "LEARN"), (Text(content, "number"), Text(content, "title"), Text(content, "lpt/1/text")));
             Click(content.GetComponent<Button>());
             TestHost.Until(() => SceneManager.GetActiveScene().name == "PortalModal", 300);
         });
@@ -270,11 +268,11 @@ public class ScenarioTests : FreshDevice
                 Set(s, "m_contentSizeFitter", list.GetComponent<ContentSizeFitter>());
             }) && list.childCount == 1 && !FadeManager.IsFade(), 300));
             var material = list.GetChild(0);
-            Assert.Equal("Class 1", Shown(material.gameObject, "button/name"));
+            Assert.Equal("Class 1", Text(material, "button/name"));
             Click(material.Find("button").GetComponent<Button>());
             Assert.True(TestHost.Until(() => material.Find("button/up").gameObject.activeSelf, 30));
             var units = material.GetComponentsInChildren<Solvitra_TeachingMaterialUnitContentController>();
-            Assert.Equal(new[] { "Unit 1", "Unit 2" }, units.Select(u => Shown(u.gameObject, "text")));
+            Assert.Equal(new[] { "Unit 1", "Unit 2" }, units.Select(u => Text(u, "text")));
 
             Click(units[1].GetComponent<Button>());
             Solvitra_PopupTeachingMaterialConfirm confirm = null;

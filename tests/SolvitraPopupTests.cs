@@ -21,8 +21,6 @@ public class SolvitraPopupTests : FreshDevice
 
     static GameObject Popup(string key) => GameObject.Find(key + "(Clone)");
 
-    static string Text(GameObject popup, string child) => popup.transform.Find(child).GetComponent<Text>().text;
-
     /// <summary>Once the popup has started, taps its button, then runs frames until the popup is gone (its close animation has ended).</summary>
     static void Close(GameObject popup, string button)
     {
@@ -46,7 +44,7 @@ public class SolvitraPopupTests : FreshDevice
         Assert.Equal(AssetBundleManager.Status.Fail, AssetBundleManager.Instance.isStatus);
         Assert.Equal("/AssetBundle//219/List/Windows/lspack_0", server.Requests[0].Path.Split('?')[0]);
         var popup = Popup("solvitra_error_small_popup");
-        Assert.StartsWith("コンテンツデータが正しくダウンロードできませんでした。", Text(popup, "body"));
+        Assert.StartsWith("コンテンツデータが正しくダウンロードできませんでした。", Text(popup.transform, "body"));
 
         TestHost.Log(() => { Close(popup, "ok"); TestHost.Until(() => SceneManager.GetActiveScene().name == "Boot", 300); });
         Assert.Equal("Boot", SceneManager.GetActiveScene().name);   // OK starts over
@@ -65,12 +63,12 @@ public class SolvitraPopupTests : FreshDevice
             Click(title.Find("support").GetComponent<Button>());
             TestHost.Frames(2);
             support = Popup("solvitra_home_support");
-            Assert.Equal("サポート", Text(support, "subTitle"));
+            Assert.Equal("サポート", Text(support.transform, "subTitle"));
 
             // Cancel closes the question and keeps the cache.
             Click(support.transform.Find("dataRepair").GetComponent<Button>());
             var ask = Popup("solvitra_home_okcancel_large");
-            Assert.StartsWith("データ修復には", Text(ask, "subTitle"));
+            Assert.StartsWith("データ修復には", Text(ask.transform, "subTitle"));
             Close(ask, "cancel");
             Assert.True(File.Exists(cached));
 
@@ -79,7 +77,7 @@ public class SolvitraPopupTests : FreshDevice
             Close(Popup("solvitra_home_okcancel_large"), "ok");
             Assert.False(File.Exists(cached));
             var done = Popup("solvitra_home_ok_small");
-            Assert.Equal("データ修復が完了しました", Text(done, "body"));
+            Assert.Equal("データ修復が完了しました", Text(done.transform, "body"));
             Close(done, "ok");
         });
         Assert.DoesNotContain("[Exception]", log);

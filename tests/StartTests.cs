@@ -22,8 +22,6 @@ public class StartTests : FreshDevice
         return Object.FindObjectOfType<Solvitra_TitleButtonController>();
     }
 
-    static string Text(Component title, string child) => title.transform.Find(child).GetComponent<UnityEngine.UI.Text>().text;
-
     [Fact]
     public void BootGoesToTitleThroughTheSolvitraLoading()
     {

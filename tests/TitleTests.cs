@@ -90,8 +90,6 @@ public class TitleTests : FreshDevice
 
     static bool Shown(string key) => Until(() => Popup(key) != null, 300);
 
-    static string Text(Transform view, string child) => view.Find(child).GetComponent<Text>().text;
-
     static void Tap(Transform view, string button) => Click(view.Find(button).GetComponent<Button>());
 
     /// <summary>Once the popup has started, taps its button and runs its close animation.</summary>
