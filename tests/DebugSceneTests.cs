@@ -33,6 +33,15 @@ public class DebugSceneTests : FreshDevice
         return screen;
     }
 
+    /// <summary>Starts the scene with its screen; once its Start ran, its start component.</summary>
+    static T Started<T>(string scene) where T : Component
+    {
+        Player.Start(scene);
+        Assert.True(TestHost.Until(() => Stands<T>(s => Screen(s, scene)), 5));
+        TestHost.Frames(2);
+        return Object.FindObjectOfType<T>();
+    }
+
     static T Field<T>(object owner, string name) => (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     static Button Named(string name) => Object.FindObjectsOfType<Button>().Single(b => b.name == name);
@@ -93,10 +102,7 @@ public class DebugSceneTests : FreshDevice
         using var server = new LocalServer(r => (200, replies[n++])).Map("api.learning-service.example");
         string log = TestHost.Log(() =>
         {
-            Player.Start("AdminCommand");
-            Assert.True(TestHost.Until(() => Stands<AdminCommandManager>(s => Screen(s, "AdminCommand")), 5));
-            TestHost.Frames(2);
-            var admin = Object.FindObjectOfType<AdminCommandManager>();
+            var admin = Started<AdminCommandManager>("AdminCommand");
             var result = Field<Text>(admin, "m_resultText");
 
             Click(Field<Button>(admin, "m_addMaterialButton"));
@@ -119,10 +125,7 @@ public class DebugSceneTests : FreshDevice
     {
         string log = TestHost.Log(() =>
         {
-            Player.Start("MessageTest");
-            Assert.True(TestHost.Until(() => Stands<MessageTestManager>(s => Screen(s, "MessageTest")), 5));
-            TestHost.Frames(2);
-            var test = Object.FindObjectOfType<MessageTestManager>();
+            var test = Started<MessageTestManager>("MessageTest");
             var messages = Field<Dropdown>(test, "m_dropDown");
             Assert.Equal("", messages.captionText.text);   // nothing chosen yet
 
@@ -138,13 +141,7 @@ public class DebugSceneTests : FreshDevice
     }
 
     /// <summary>DebugMenu with its screen; once its Start ran, a tap on the named button.</summary>
-    static void Menu(string button)
-    {
-        Player.Start("DebugMenu");
-        Assert.True(TestHost.Until(() => Stands<DebugMenuManager>(s => Screen(s, "DebugMenu")), 5));
-        TestHost.Frames(2);
-        Click(Field<Button>(Object.FindObjectOfType<DebugMenuManager>(), button));
-    }
+    static void Menu(string button) => Click(Field<Button>(Started<DebugMenuManager>("DebugMenu"), button));
 
     [Fact]
     public void TheDebugMenuOpensTheDebugGameDebugAndBrinenexScenes()
@@ -187,10 +184,7 @@ public class DebugSceneTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             Bundle("sayit_131101", ("Assets/Project/Data/AssetBundle/SayIt/131101/1/sayit.csv", "\"1\",\"\",\"りんご\",\"apple\""));
-            Player.Start("SayItSelect");
-            Assert.True(TestHost.Until(() => Stands<TestSayItSelect>(s => Screen(s, "SayItSelect")), 5));
-            TestHost.Frames(2);
-            var select = Object.FindObjectOfType<TestSayItSelect>();
+            var select = Started<TestSayItSelect>("SayItSelect");
             Assert.Equal("131101", Field<Dropdown>(select, "m_packDropDown").captionText.text);
 
             // No question added: nothing to start.
@@ -315,10 +309,7 @@ public class DebugSceneTests : FreshDevice
             {
                 TalkTests.Bundles();
                 TalkTests.SignedIn();
-                Player.Start("DebugAzureTTS");
-                Assert.True(TestHost.Until(() => Stands<DebugAzureTTS>(s => Screen(s, "DebugAzureTTS")), 5));
-                TestHost.Frames(2);
-                var tts = Object.FindObjectOfType<DebugAzureTTS>();
+                var tts = Started<DebugAzureTTS>("DebugAzureTTS");
                 Field<InputField>(tts, "_inputField").text = "Hello there.";
                 (Field<InputField>(tts, "_rateInputField").text, Field<InputField>(tts, "_pitchInputField").text) = ("0", "0");
                 Click(Field<Button>(tts, "_make"));

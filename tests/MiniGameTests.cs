@@ -426,13 +426,6 @@ public class MiniGameTests : IDisposable
     [Fact]
     public void ResultScenesShowTheGradesCommentAndCountsThatALessonLeft()
     {
-        var quest = Shown<Project.Result.GeneralResultController>("Result", play =>
-        {
-            play.PlayGameInfo.category = PlayData.Category.Quest;
-            play.StudyEnd = new StudyEnd { middleItemName = "At the shop", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2 };
-        });
-        Assert.Equal(("At the shop", "バッチリですね！\n英会話、ぜひ楽しんでください！"), (quest.m_middleNameText.text, quest.m_commentJp.text));
-
         // an organization's picture lesson (Say It, quiz): the grade table and its comment
         var picture = Shown<Project.Result.GeneralResultControllerORG>("ResultORG", play =>
         {
@@ -471,13 +464,14 @@ public class MiniGameTests : IDisposable
     {
         string log = TestHost.Log(() =>
         {
-            // a quest: Next shows its reward, then back to the quest list
+            // a quest: its name and the comment on its grades; Next shows its reward, then back to the quest list
             var quest = Shown<Project.Result.GeneralResultController>("Result", play =>
             {
                 play.PlayGameInfo.category = PlayData.Category.Quest;
                 play.StudyEnd = new StudyEnd { middleItemName = "At the shop", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2,
                     getExp = 20, reward = new Reward { itemType = 1, pointType = 1, pointNum = 100 } };
             });
+            Assert.Equal(("At the shop", "バッチリですね！\n英会話、ぜひ楽しんでください！"), (quest.m_middleNameText.text, quest.m_commentJp.text));
             TestHost.Frames(150);
             Click(quest.m_nextButton);
             Assert.True(TestHost.Until(() => Number(quest.m_rewardCount) == 100 && Number(quest.m_expCount) == 20, 300));
