@@ -241,7 +241,7 @@ public class OrganizationRegistTests : FreshDevice
             input.transform.Find("studentCode/input").GetComponent<InputField>().text = "S123";
             Tap<Solvitra_StudentCodeChangeController>("m_okButton");
             GameObject done = null;
-            Assert.True(Until(() => (done = GameObject.Find("solvitra_group_login_comp_popup(Clone)")) != null));
+            Assert.True(Until(() => (done = Popup("solvitra_group_login_comp_popup")) != null));
             Assert.True(done.transform.Find("regist_comp_pop/codeGroup").gameObject.activeSelf);
             Click(done.transform.Find("bt_ok").GetComponent<Button>());
             Assert.True(Until(() => done == null && input == null));

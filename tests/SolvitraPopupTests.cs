@@ -19,8 +19,6 @@ public class SolvitraPopupTests : FreshDevice
         return StartTests.WaitTitle().transform;
     }
 
-    static GameObject Popup(string key) => GameObject.Find(key + "(Clone)");
-
     /// <summary>Once the popup has started, taps its button, then runs frames until the popup is gone (its close animation has ended).</summary>
     static void Close(GameObject popup, string button)
     {

@@ -86,8 +86,6 @@ public class TitleTests : FreshDevice
         return log[..end];
     }
 
-    static GameObject Popup(string key) => GameObject.Find(key + "(Clone)");
-
     static bool Shown(string key) => Until(() => Popup(key) != null, 300);
 
     static void Tap(Transform view, string button) => Click(view.Find(button).GetComponent<Button>());
