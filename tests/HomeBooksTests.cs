@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using Project.Common;
 using Project.Home;
-using StubHost;
 using ToolSystem.Gfx;
 using UnityEngine;
 using UnityEngine.UI;

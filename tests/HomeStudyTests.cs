@@ -2,7 +2,6 @@ using System.Linq;
 using Project.Common;
 using Project.Home;
 using ToolSystem.Gfx;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static HomePagesTests;

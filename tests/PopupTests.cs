@@ -1,4 +1,3 @@
-using System;
 using Project.Common;
 using StubHost;
 using ToolSystem.Gfx;

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Project.Common;
 using StubHost;
@@ -11,7 +10,6 @@ using static Scenes;
 /// <summary>The Solvitra popups (src/Resources/Prefabs/UI) on the game's paths from Title.</summary>
 public class SolvitraPopupTests : FreshDevice
 {
-
     /// <summary>Title with its title screen, as its scene file holds it.</summary>
     static Transform Title()
     {

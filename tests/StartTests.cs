@@ -1,4 +1,3 @@
-using System;
 using Project.Common;
 using StubHost;
 using UnityEngine;
@@ -10,7 +9,6 @@ using Object = UnityEngine.Object;
 /// <summary>The program's start: Boot, the scene change with its transition, Title's first screen.</summary>
 public class StartTests : FreshDevice
 {
-
     /// <summary>Title's scene file holds the title prefab that TitleStart creates.</summary>
     internal static bool TitleSceneStands() => Stands<Project.Title.TitleStart>(start => Set(start, "m_solvitraTitlePrefab", View("Prefabs/Title/SolvitraTitle")));
 
