@@ -20,16 +20,7 @@ public class DebugSceneTests : FreshDevice
     static GameObject Screen(Component start, string scene)
     {
         var screen = Object.Instantiate(View($"Prefabs/{scene}/Screen"), GameObject.Find("uGuiCanvas/Main").transform);
-        static object Of(Transform t, Type type) => type == typeof(GameObject) ? t.gameObject : t.GetComponents<Component>().First(type.IsInstanceOfType);
-        foreach (Transform child in screen.transform)
-        {
-            var type = start.GetType().GetField(child.name, BindingFlags.Instance | BindingFlags.NonPublic)?.FieldType;
-            if (type == null) continue;
-            if (!type.IsArray) { Set(start, child.name, Of(child, type)); continue; }
-            var items = Array.CreateInstance(type.GetElementType(), child.childCount);
-            for (int i = 0; i < items.Length; i++) items.SetValue(Of(child.GetChild(i), type.GetElementType()), i);
-            Set(start, child.name, items);
-        }
+        PointAt(start, screen.transform);
         return screen;
     }
 

@@ -1,8 +1,6 @@
 using System;
-using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using Project.Common;
 using StubHost;
 using UnityEngine;
@@ -353,9 +351,7 @@ public class MiniGameTests : IDisposable
         game.gameObject.AddComponent<ToolSystem.Gfx.LayoutUGUIRuntime>();
         game.gameObject.AddComponent<AudioSource>();
         Set(game, "m_texUVFilePack", ScenarioTests.NoTextures);
-        foreach (var f in typeof(Project.WriteWordsGame.WriteWordButtonController).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            if (typeof(Object).IsAssignableFrom(f.FieldType) && game.transform.Find(f.Name) is Transform part)
-                f.SetValue(game, f.FieldType == typeof(GameObject) ? part.gameObject : part.GetComponents<Component>().FirstOrDefault(f.FieldType.IsInstanceOfType));
+        PointAt(game, game.transform);
     }
 
     /// <summary>Writes a stroke on the pad with a finger, through the points given (pad pixels, 0..600 from the lower left).</summary>
