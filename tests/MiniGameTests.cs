@@ -1,5 +1,4 @@
 using System;
-using System.IO.Compression;
 using System.Linq;
 using Project.Common;
 using StubHost;
