@@ -122,11 +122,8 @@ public class DebugSceneTests : FreshDevice
 
             messages.value = 7;
             Click(Field<Button>(test, "m_samplePopupButton"));
-            TestHost.Frames(15);
-            var popup = Object.FindObjectOfType<PopupS_Controller>();
-            Assert.Equal("404 Not Found.", popup.m_attention2Text.GetComponent<Text>().text);
-            Tap(popup.m_buttonOK);
-            Assert.True(TestHost.Until(() => popup == null, 30));
+            Assert.Equal("404 Not Found.", HomePagesTests.PopupMessage());
+            HomePagesTests.ClosePopup();
         });
         Assert.DoesNotContain("[Exception]", log);
     }

@@ -140,8 +140,9 @@ public class ScenarioTests : FreshDevice
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
     }
 
-    /// <summary>A student of a school's teaching material, signed in on their own device.</summary>
-    static void Student()
+    /// <summary>A student of a school's teaching material, signed in on their own device; the server answers with the unit's lessons
+    /// and the student's page.</summary>
+    static LocalServer Student(string lessons)
     {
         var play = PlayData.Instance;
         play.accountLoginResponseData = new WebApiManager.AccountLoginResponse { userCode = "U-7" };
@@ -150,6 +151,12 @@ public class ScenarioTests : FreshDevice
         play.IsSolvitraFlag = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
         play.teachingMaterialName = "English 1";
+        return new LocalServer(r => (200, r.Path switch
+        {
+            "/api/material/lesson_list" => lessons,
+            "/api/material/user_info" => UserInfo,
+            _ => "[0,[]]",
+        })).Map(ApiHost);
     }
 
     // The unit's lessons (number, id, title, progress, contents, medals) and the student's page (name, code, nickname, school, tickets).
@@ -159,13 +166,7 @@ public class ScenarioTests : FreshDevice
     [Fact]
     public void AfterTheDownloadSubStudyHomeGoesOnToStudyHomeWhichListsTheLessonsAndOpensMyPage()
     {
-        Student();
-        using var server = new LocalServer(r => (200, r.Path switch
-        {
-            "/api/material/lesson_list" => LessonList,
-            "/api/material/user_info" => UserInfo,
-            _ => "[0,[]]",
-        })).Map(ApiHost);
+        using var server = Student(LessonList);
         GameObject home = null;
         string log = TestHost.Log(() =>
         {
@@ -198,13 +199,7 @@ public class ScenarioTests : FreshDevice
     [Fact]
     public void AStudentsLessonCardShowsItsContentsAndAContentOpensItsPortal()
     {
-        Student();
-        using var server = new LocalServer(r => (200, r.Path switch
-        {
-            "/api/material/lesson_list" => VocabularyLesson,
-            "/api/material/user_info" => UserInfo,
-            _ => "[0,[]]",
-        })).Map(ApiHost);
+        using var server = Student(VocabularyLesson);
         StudyHomeLessonListContent content = null;
         string log = TestHost.Log(() =>
         {
@@ -300,7 +295,6 @@ public class ScenarioTests : FreshDevice
         string[] replies = { "[-10000,\"No such command\"]", "[0,[5,10,20,0,30,100,[0,111,222,333]]]" };
         int n = 0;
         using var server = new LocalServer(r => (200, replies[n++])).Map(ApiHost);
-        PopupS_Controller popup = null;
         string log = TestHost.Log(() =>
         {
             StubHost.Player.Start("Communication");
@@ -311,11 +305,8 @@ public class ScenarioTests : FreshDevice
 
             command.text = "nosuch 1";
             Click(send);
-            Assert.True(TestHost.Until(() => (popup = Object.FindObjectOfType<PopupS_Controller>()) != null, 60));
-            TestHost.Frames(15);
-            Assert.Equal("No such command\n(-10000)", popup.m_attention2Text.GetComponent<Text>().text);
-            Tap(popup.m_buttonOK);
-            Assert.True(TestHost.Until(() => popup == null, 60));
+            Assert.Equal("No such command\n(-10000)", HomePagesTests.PopupMessage());
+            HomePagesTests.ClosePopup();
 
             command.text = "addp 2 222";
             Click(send);
