@@ -148,10 +148,13 @@ public class MiniGameTests : IDisposable
             var (server, game) = LightningGame(801, false);
             using (server)
             {
-                // right, right, wrong; the fourth not at all (its time runs out)
-                Tap(game, "りんご", "apple");
-                Tap(game, "バナナ", "banana");
-                Tap(game, "りんご", "banana");
+                // right, right, wrong, each under its number; the fourth not at all (its time runs out)
+                var number = game.transform.Find("questionNumber").GetComponent<Text>();
+                foreach (var (n, question, card) in new[] { (1, "りんご", "apple"), (2, "バナナ", "banana"), (3, "りんご", "banana") })
+                {
+                    Assert.True(TestHost.Until(() => number.text == n + "/4"));
+                    Tap(game, question, card);
+                }
                 Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/minigame/end2"), 300));
                 var rows = PlayData.Instance.GameResult.orgPlayError;
                 Assert.Equal(new[] { true, true, false, false }, rows.ConvertAll(r => r.crrect));
