@@ -181,11 +181,7 @@ public class HomePagesTests : FreshDevice
     [Fact]
     public void MyCharaShowsTheNameOfATappedPiece()
     {
-        using var server = new LocalServer(r => r.Path switch
-        {
-            "/api/home/shop" => (200, HomeTests.Shop("V1,0,330020425,420020411,120010001,2,3,1")),
-            _ => (404, ""),
-        }).Map(ApiHost);
+        using var server = HomeTests.Server("V1,0,330020425,420020411,120010001,2,3,1");
         ViewModeButtonControl view = null;
         string log = TestHost.Log(() =>
         {
