@@ -57,6 +57,7 @@ public class VocabularyPortalmodalController : Solvitra_PopupController
             }
             else
             {
+                isPush = false;
                 CancelAction();
             }
         }

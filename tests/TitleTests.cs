@@ -306,7 +306,7 @@ public class TitleTests : FreshDevice
     }
 
     [Theory]
-    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null, null)]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING, typeof(VocabularyPortalmodalController), null, null, "StudyHome")]
     [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE, typeof(GrammarPortalmodalController), "questionNum", "全 1 問", "SentenceGame")]
     [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, typeof(RolePlayModalController), "character/name", "アン", null)]
     [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, typeof(AIConversationModalController), "character/name", "アン", null)]
@@ -336,8 +336,8 @@ public class TitleTests : FreshDevice
         if (child != null) Assert.Equal(text, Text(shown, child));
         if (game == null) return;
 
-        // Its start starts the lesson on the server, then the game.
-        replies["/api/organization/start"] = "[0,0,[],0,1]";
+        // Its start starts the lesson on the server, then the game; a refused start goes back to the study home.
+        replies["/api/organization/start"] = game == "StudyHome" ? "[5]" : "[0,0,[],0,1]";
         log = TestHost.Log(() =>
         {
             Tap(shown, "ok");
@@ -348,23 +348,24 @@ public class TitleTests : FreshDevice
         Assert.True(PlayData.Instance.isVoiceRecognitionSwitchingEnabled);
     }
 
-    [Fact]
-    public void PurchaseCheckFindsNoContractEvenWhereTheServerAnswersPaid()
+    [Theory]
+    [InlineData(0, "solvitra_home_ok_small", "NoContractDialogText")]
+    [InlineData(1, "solvitra_home_purchase", "NotExpireText")]   // paid, with no expiry date
+    public void PurchaseCheckShowsNoContractOrThePurchaseAsTheServerAnswers(int paid, string popup, string text)
     {
         replies["/api/auth/continue"] = "[0,0,7,\"S7\"]";        // the account continues
-        replies["/api/auth/login"] = "[0,7,\"S7\",0,\"Ann\",1]";  // and the server's purchase flag is set
+        replies["/api/auth/login"] = $"[0,7,\"S7\",0,\"Ann\",{paid}]";  // with the server's purchase flag
         string log = TestHost.Log(() =>
         {
             PlayData.Instance.UserCode = "U7"; PlayData.Instance.LoginId = "L7";
             Tap(Start("Title"), "support");
             Assert.True(Shown("solvitra_home_support"));
             Tap("solvitra_home_support", "subscriptionCancel");
-            Assert.True(Shown("solvitra_home_ok_small"));
+            Assert.True(Shown(popup));
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Equal(Resources.Load<TextAsset>("PurchaseCheck/NoContractDialogText").text, Text(Popup("solvitra_home_ok_small").transform, "body"));
-        Assert.False(PlayData.Instance.isIAP);
-        Assert.Null(Popup("solvitra_home_purchase"));
+        Assert.Equal(Resources.Load<TextAsset>("PurchaseCheck/" + text).text, Text(Popup(popup).transform, "body"));
+        Assert.Equal(paid == 1, PlayData.Instance.isIAP);
         Assert.StartsWith("[\"L7\",", Sent("/api/auth/login").Single().Body);
     }
 

@@ -264,10 +264,6 @@ namespace Project.Common
                 yield break;
             }
 
-            // isIAP is reset to false even after a successful login, which overrides the value
-            // just read from GetIAP(). Callers see true only as confirmation that the request
-            // succeeded.
-            PlayData.Instance.isIAP = false;
             isSuccess(true);
         }
         #endregion
