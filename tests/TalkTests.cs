@@ -217,9 +217,9 @@ public class TalkTests : IDisposable
         Assert.Equal(new[] { 1, 0 }, answers);
     }
 
-    /// <summary>A Say It pack of what's-this questions, one a dictionary with its grammar, and Say It started from its scene with the
-    /// shipped screen, "touch to start" tapped; the screen.</summary>
-    static SayItManager SayIt(int pack, PlayData.SayItMode mode, params string[] answers)
+    /// <summary>A Say It pack of the type's questions, one a dictionary with its grammar (a question's answers split by '|'), and Say It
+    /// started from its scene with the shipped screen, "touch to start" tapped; the screen.</summary>
+    static SayItManager SayIt(int pack, PlayData.SayItMode mode, PlayData.SayItType type, params string[] answers)
     {
         JuliusBundle();
         CommonBundle();
@@ -228,15 +228,16 @@ public class TalkTests : IDisposable
         play.PlayGameInfo.questionInfo.questionList = new List<Question>();
         for (int i = 1; i <= answers.Length; i++)
         {
-            string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/{i}/", word = answers[i - 1];
-            files.AddRange(new[] { (dir + "sayit.csv", $"5,,{word}の絵,{word},{word},{word}"), (dir + "mix_dict_dict.txt", $"0 [{word.ToUpper()}] {word}"),
-                (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1") });
+            string dir = $"Assets/Project/Data/AssetBundle/SayIt/{pack}/{i}/";
+            var words = answers[i - 1].Split('|');
+            files.AddRange(new[] { (dir + "sayit.csv", string.Join("\n", words.Select(w => $"5,,{w}の絵,{w},{w},{w}"))),
+                (dir + "mix_dict_dict.txt", string.Join("\n", words.Select(w => $"0 [{w.ToUpper()}] {w}"))), (dir + "mix_dict_dfa.txt", "0 0 1 0\n1 -1 -1 1") });
             play.PlayGameInfo.questionInfo.questionList.Add(new Question { questionText = "What's this?", dictionaryId = i });
         }
         Bundle("sayit_" + pack, files.ToArray());
         play.isOrganization = false;
         play.SelectedTrainingType = PlayData.TrainingType.SayIt;
-        play.SelectedSayItType = PlayData.SayItType.WhatsThis;
+        play.SelectedSayItType = type;
         play.SelectedSayItMode = mode;
         play.PlayGameInfo.smallItem.id = pack;
         Scene<SayItStart>("SayIt");
@@ -251,7 +252,7 @@ public class TalkTests : IDisposable
         Settings.JuliusHeard = "banana";   // not the first answer
         string log = TestHost.Log(() =>
         {
-            var next = SayIt(701, PlayData.SayItMode.Check, "apple", "orange").transform.Find("next").GetComponent<LayoutUGUIButton>();
+            var next = SayIt(701, PlayData.SayItMode.Check, PlayData.SayItType.WhatsThis, "apple", "orange").transform.Find("next").GetComponent<LayoutUGUIButton>();
             // Taps on next until the game moves on (one while an answer is being judged is not taken).
             bool Next(Func<bool> movedOn) => SpeechTests.Paced(() => { if (next.IsValidTouch) Click(next); return movedOn(); }, 900);
             // Next counts only once the answer was judged; then the second question hears its answer.
@@ -274,7 +275,7 @@ public class TalkTests : IDisposable
         Settings.JuliusHeard = "banana";
         try
         {
-            SayIt(702, PlayData.SayItMode.Quiz, "apple");
+            SayIt(702, PlayData.SayItMode.Quiz, PlayData.SayItType.WhatsThis, "apple");
             float touched = Time.time;
             Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count > 0, 600));
             // the quiz's 10 s limit, counted from the question
@@ -284,5 +285,26 @@ public class TalkTests : IDisposable
         var record = PlayData.Instance.GameResult.orgPlayRecord2[0];
         Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0][0], record.correctIncorrectFlag, record.answerText));
         Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
+
+        // Give Examples, two answers a question: a repeated answer is not taken and the clock runs on to the limit; the next question,
+        // after that one timed out listening, hears its own answers and shows them alone.
+        PlayData.Instance.PlayGameInfo.questionInfo.questionNum = 2;
+        Settings.JuliusHeard = "apple";
+        try
+        {
+            var screen = SayIt(703, PlayData.SayItMode.Quiz, PlayData.SayItType.GiveExamples, "apple|orange", "grape|melon");
+            var results = PlayData.Instance.GameResult.answerList;
+            // the engine took the sentence it heard; its next listen hears the next one
+            bool Heard() => SpeechTests.Paced(() => JuliusManager.GetStatus() is JuliusManager.Status.Recognition or JuliusManager.Status.ToEnd);
+            Assert.True(SpeechTests.Paced(() => Text(screen, "answer") == "apple") && Heard());
+            Settings.JuliusHeard = null;
+            Assert.True(SpeechTests.Paced(() => results.Count == 1, 2400));
+            Settings.JuliusHeard = "grape";
+            Heard();
+            Settings.JuliusHeard = "melon";
+            Assert.True(SpeechTests.Paced(() => results.Count == 2, 2400));
+            Assert.Equal((0, 1, "grape\nmelon"), (results[0][0], results[1][0], Text(screen, "answer")));
+        }
+        finally { JuliusManager.Instance.Clear(); }
     }
 }

@@ -56,6 +56,7 @@ namespace Project.Training
                 Debug.Log("★第 " + m_questionNo + " 問★");
                 // 発音情報を初期化する
                 m_phonemeInfoList = new List<PhonemeInfo>();
+                m_answerList = new List<string>();
 
                 // 「問題」の初期状態をセットする
                 m_sayItManager.SetRetirePart(m_questionNo);
@@ -187,8 +188,7 @@ namespace Project.Training
                 // エミー音声終了を待つ
                 yield return new WaitWhile(() => m_sayItManager.IsEvaluating);
 
-                // Julius is not stopped here as in the picture mode; only the dictionary for this
-                // question is disabled.
+                yield return m_sayItManager.StopJulius();
                 JuliusManager.Instance.DisableDictionary(JuliusManager.Instance.GetLoadDictionarys[m_sayItManager.GetJuliusDictIndex()]);
                 // 正解状態を解除する
                 m_sayItManager.isNext = false;
@@ -207,8 +207,8 @@ namespace Project.Training
         /// </summary>
         public IEnumerator GiveExamplesProcess()
         {
-            // Countdown is held off while recognition is judged and only turned on again after a
-            // correct answer that still needs more answers.
+            // Countdown is held off while recognition is judged and turned on again after a
+            // wrong answer or a correct answer that still needs more answers.
             m_sayItManager.isCountDown = false;          //音声認識終了後にカウントダウンを開始する設定（外部入力用）
 
             // 「いろいろ答える」を実行したときの Julius チェック
@@ -289,6 +289,7 @@ namespace Project.Training
             {
                 // NG だった場合
                 yield return m_sayItManager.FailedProccess();
+                m_sayItManager.isCountDown = true;
             }
 
             Debug.Log("SayItGiveExamplesController: SetButtonLock");
