@@ -41,10 +41,11 @@ public class HomeBooksTests : FreshDevice
             HomeTests.StartHome();
             ForgetSentences();
             Bundle("commontext_project", ("ms_sentence", "id\nid\nid\n\"1\",\"1\",\"Can I help you?\",\"お手伝いしましょうか？\",\"s0001.mp3\"\n"
-                + "\"2\",\"3\",\"I am sorry.\",\"ごめんなさい。\",\"s0002.mp3\""));
+                + "\"2\",\"3\",\"I am sorry.\",\"ごめんなさい。\",\"s0002.mp3\"\n\"3\",\"12\",\"Shall we go?\",\"行きましょうか？\",\"s0003.mp3\",\"\""));
+            Bundle("sentencebook_voice", ("s0003.wav", SpeechTests.Wave(new short[1600], 16000)));
             var book = Open<SentenceBookController>(Object.FindObjectOfType<HomeButtonController>().m_sentenceBookButton);
             string[] Listed() => Rows(book.m_scrollRect, "BookLabel", "SentenceNode/Fitter/NodeArea/txt_EN");
-            Assert.Equal(new[] { "伝える", "Can I help you?", "あやまる", "I am sorry." }, Listed());
+            Assert.Equal(new[] { "伝える", "Can I help you?", "あやまる", "I am sorry.", "提案する", "Shall we go?" }, Listed());
 
             // the search field drops emoji
             book.m_serachInputField.text = "\U0001F600i am";
@@ -66,6 +67,21 @@ public class HomeBooksTests : FreshDevice
             Assert.True(TestHost.Until(() => popup == null, 60));
             TestHost.Frames(5);
             Assert.Equal(new[] { "伝える", "Can I help you?" }, Listed());
+
+            // The last category is searched too, and a row's voice plays, then frees the input again.
+            book.m_serachInputField.text = "Shall";
+            book.m_serachInputField.onEndEdit.Invoke(book.m_serachInputField.text);
+            TestHost.Frames(30);
+            Assert.Equal(new[] { "提案する", "Shall we go?" }, Listed());
+            var voiceButton = book.m_scrollRect.content.GetComponentsInChildren<SentenceNodeManager>().Single(n => n.transform.Find("SentenceNode").gameObject.activeSelf)
+                .transform.Find("SentenceNode/Fitter/btn_VoiceText").GetComponent<Button>();
+            Click(voiceButton);
+            var voice = book.GetComponent<AudioSource>();
+            Assert.Equal("s0003", voice.clip.name);
+            Assert.True(TestHost.Until(() => !voice.isPlaying, 60));
+            TestHost.Frames(2);
+            Assert.False(book.m_inputMasks[0].activeSelf);
+            Assert.True(voiceButton.enabled);
         });
         Assert.DoesNotContain("[Exception]", log);
     }

@@ -65,7 +65,7 @@ namespace Project.Common
         public void AddItemUpData()
         {
             RectTransform content = isScrollRectEx.content;
-            while (m_items.Count < m_instantiatedItemCount)
+            while (m_items.Count < Mathf.Min(m_instantiatedItemCount, m_itemDatas.Count))
             {
                 GameObject obj = Instantiate(m_itemPrefab, content, false);
                 m_items.Add(obj.GetComponent<RectTransform>());

@@ -195,9 +195,7 @@ namespace Project.Home
 
                 case SentenceBookController.Status.StartsWith:
                    m_serachInputField.interactable = false;
-                // 11 is used here as the category limit, so category index 11 is not scanned by
-                // this state.
-                if (isStatusCount < 11)
+                if (isStatusCount < (int)SentenceData.Category.Non)
                 {
                     List<SentenceNodeNodeData> datas = SentenceManager.Instance.GetData()[(SentenceData.Category)isStatusCount];
                     int dataCount = isCount + 5000;
