@@ -409,7 +409,7 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                 PlayData.Instance.continuationUnitId = 0;
                 PlayData.Instance.continuationContentsId = 0;
                 PlayData.Instance.notificationDataList = PlayData.Instance.isOrganizationLoginAddUnitListResponse2.notificationDatas;
-                PlayData.Instance.teachingMaterials = PlayData.Instance.isOrganizationLoginAddUnitListResponse.teachingMaterials;
+                PlayData.Instance.teachingMaterials = PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials;
 
                 if (PlayData.Instance.isTitleSelectedPlayMode != PlayData.TttleSelectedPlayMode.GeneralMode)
                 {

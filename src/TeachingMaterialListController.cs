@@ -540,15 +540,15 @@ public class TeachingMaterialListController : MonoBehaviour
         {
             var materialList = currentAffiliation.teachingMaterialClassList;
 
+            // Existing rows are destroyed before rebuilding, so repeated class changes do not
+            // stack rows. Destroy takes effect at the end of the frame.
+            foreach (Transform tmp in m_scrollContent)
+            {
+                Destroy(tmp.gameObject);
+            }
+
             if (materialList != null && materialList.Count > 0)
             {
-                // Existing rows are destroyed before rebuilding, so repeated class changes do not
-                // stack rows. Destroy takes effect at the end of the frame.
-                foreach (Transform tmp in m_scrollContent)
-                {
-                    Destroy(tmp.gameObject);
-                }
-
                 for (int i = 0; i < materialList.Count; i++)
                 {
                     // Materials whose limit has passed are skipped; if all are skipped, the

@@ -62,7 +62,7 @@ public class DeviceTests : IDisposable
         Assert.True(SpeechTests.Paced(() => read != null, 300));
         var req = server.Requests.Single();
         Assert.Equal(("/api/organization/check_qrcode", "[\"T0002\",\"ACCOUNT_TYPE_EXCLUSIVE\"]"), (req.Path, req.Body));
-        Assert.Equal(("ORG1", "North School", "ACCOUNT_TYPE_EXCLUSIVE", "Class A", "T0002", false), (read.organizationCode, read.organizationName, read.affiliationCode, read.affiliationName, read.loginId, read.isNewQR));
+        Assert.Equal(("ORG1", "North School", "AFF1", "Class A", "T0002", false), (read.organizationCode, read.organizationName, read.affiliationCode, read.affiliationName, read.loginId, read.isNewQR));
 
         // Nothing to read: no event, and the reader keeps scanning.
         Camera(null);

@@ -65,13 +65,20 @@ public class OrganizationRegistTests : FreshDevice
             Until(() => false, 90);
             Assert.Empty(server.Requests);
 
+            // A new shared code (a login ID alone) gets the shared terminal's confirmation.
+            DeviceTests.Camera("valtavo/new///T0003");
+            Player.Start("OrganizationRegist");
+            Assert.True(Until(() => Settled("OrganizationRegistConf") && (check = Object.FindObjectOfType<CodeCheckController>()) != null));
+            TestHost.Frames(2);
+            Assert.Equal(("ログイン完了", "開始"), (Text(check, "txt_title (TextView)"), Text(check, "bt_ok/txt_ok (TextView)")));
+
             DeviceTests.Camera("valtavo/ORG1/AFF1/T0002");
             Player.Start("OrganizationRegist");
             Assert.True(Until(() => Settled("OrganizationRegistConf") && (check = Object.FindObjectOfType<CodeCheckController>()) != null));
             TestHost.Frames(2);
         });
         Assert.DoesNotContain("[Exception]", log);
-        var req = server.Requests.Single();
+        var req = server.Requests.Last();
         Assert.Equal(("/api/organization/check_qrcode", "[\"T0002\",\"ACCOUNT_TYPE_EXCLUSIVE\"]"), (req.Path, req.Body));
         Assert.Equal(("North School", "Class A"), (Text(check, "tbl_info (AbsoluteLayout)/txt_org (TextView)"), Text(check, "tbl_info (AbsoluteLayout)/txt_aff (TextView)")));
         Assert.Equal("T0002", PlayData.Instance.isQRReaderControllerReadResult.loginId);
@@ -180,11 +187,11 @@ public class OrganizationRegistTests : FreshDevice
     }
 
     /// <summary>A school's list from the login: classes past their limit dropped, the first class when the saved one is gone, a material
-    /// not open yet locked; the class change asks for the chosen class's materials; the last lesson continues at the download.</summary>
+    /// not open yet locked; the class change asks for the chosen class's materials (none: the old row goes); the last lesson continues at the download.</summary>
     [Fact]
     public void ASchoolsListFromTheLoginChangesClassAndContinuesTheLastLesson()
     {
-        using var server = new LocalServer(r => (200, "[0,[[22,\"Atlas L2\",0,null,null]]]")).Map(Api);
+        using var server = new LocalServer(r => (200, "[0,[]]")).Map(Api);
         var play = PlayData.Instance;
         play.IsSolvitraFlag = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
@@ -212,7 +219,9 @@ public class OrganizationRegistTests : FreshDevice
             var rows = Object.FindObjectsOfType<Text>().Where(t => t.name == "class_name").ToList();
             Assert.Equal(new[] { "Class A", "Class B" }, rows.Select(t => t.text));
             Click(rows[1].transform.parent.Find("bg").GetComponent<Button>());
-            Assert.True(Until(() => Text(list, "classChange/text") == "Class B" && Object.FindObjectsOfType<TeachingMaterialListContentController>().Length == 1 && Shows("Atlas L2")));
+            Assert.True(Until(() => Text(list, "classChange/text") == "Class B" && list.transform.Find("noMaterial").gameObject.activeSelf));
+            TestHost.Frames(1);
+            Assert.Empty(Object.FindObjectsOfType<TeachingMaterialListContentController>());
 
             Click(list.transform.Find("continue").GetComponent<Button>());
             Assert.True(Until(() => Loaded("Download")));

@@ -230,6 +230,9 @@ public class ScenarioTests : FreshDevice
     // the device, the material, flags, the API key, nothing to continue, the materials (name, id, flags, units, next class), no notices.
     const string LoginUnits = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,[[\"Class 1\",5,7,0]],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
         + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null],[32,\"Unit 2\",\"\"]],0,0]],0,[],0,[],0]";
+    // The reply to a sign-in with the login ID alone: as above, with a subgroup after the class and no class list.
+    const string Login2Units = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,\"\",0,[],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
+        + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null]],0,0]],0,[],0]";
 
     [Fact]
     public void TheTeachingMaterialListOpensAClassesUnitsAndDownloadsTheChosenOne()
@@ -241,11 +244,12 @@ public class ScenarioTests : FreshDevice
         using var server = new LocalServer(r => (200, r.Path switch
         {
             "/api/organization/login_add_unitlist" => LoginUnits,
+            "/api/organization/login2_add_unitlist" => Login2Units,
             "/api/setting/load" => "[0,0,0,0,0,1,0,0,0]",   // the app's settings: automatic recognition, no Whisper
             _ => "[0]",
         })).Map(ApiHost);
         Transform list = null;
-        string log = TestHost.Log(() =>
+        Transform Open()
         {
             StubHost.Player.Start("MaterialList");
             Assert.True(TestHost.Until(() => Stands<Solvitra_TeachingMaterialListController>(s =>
@@ -261,7 +265,15 @@ public class ScenarioTests : FreshDevice
                 Set(s, "m_scrollContentLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
                 Set(s, "m_contentSizeFitter", list.GetComponent<ContentSizeFitter>());
             }) && list.childCount == 1 && !FadeManager.IsFade(), 300));
-            var material = list.GetChild(0);
+            return list.GetChild(0);
+        }
+        string log = TestHost.Log(() =>
+        {
+            // A sign-in with the login ID alone lists its class too.
+            (play.OrganizationCode, play.affilationCode) = ("", "");
+            Assert.Equal("Class 1", Text(Open(), "button/name"));
+            (play.OrganizationCode, play.affilationCode) = ("ORG", "AFF");
+            var material = Open();
             Assert.Equal("Class 1", Text(material, "button/name"));
             Click(material.Find("button").GetComponent<Button>());
             Assert.True(TestHost.Until(() => material.Find("button/up").gameObject.activeSelf, 30));

@@ -239,21 +239,22 @@ namespace Project.OrganizationRegist
 		private IEnumerator CheckQR(string organizationCode, string affiliationCode, string loginId)
 		{
 			// Only a code with a login id and neither organization nor affiliation is sent as
-			// shared. Any other combination is sent as exclusive, replacing the affiliation read
-			// from the code.
+			// shared. Any other combination is sent as exclusive; the affiliation read from the
+			// code is passed on unchanged.
+			string accountType;
 			if ((string.IsNullOrEmpty (organizationCode) && string.IsNullOrEmpty (affiliationCode) && !string.IsNullOrEmpty (loginId)))
 			{
-				affiliationCode = "ACCOUNT_TYPE_SHARED_QR";
+				accountType = "ACCOUNT_TYPE_SHARED_QR";
 			}
 			else
 			{
-				affiliationCode = "ACCOUNT_TYPE_EXCLUSIVE";
+				accountType = "ACCOUNT_TYPE_EXCLUSIVE";
 			}
 			// Cleared before the call so OrganizationConfirm2 does not act on a result from an
 			// earlier scan.
 			_isQR = false;
 			bool isError = false;
-			yield return WebApiManager.Instance.OrganizationCheckQRCode(loginId, affiliationCode, (response, apiConnection) =>
+			yield return WebApiManager.Instance.OrganizationCheckQRCode(loginId, accountType, (response, apiConnection) =>
 				{
 					_isQR = response.qrFlag == 1;
 					PlayData.Instance.SolvitraQRReaderOrganizationName = response.organizationName;
