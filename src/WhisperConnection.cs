@@ -505,11 +505,11 @@ public class WhisperConnection:MonoBehaviour
                 {
                         //それ以外は単語3つの場合は中央英単語を除外する
                         var names = resultStr.Split(' ');
-                        // With fewer than 3 words the transcript is compared unchanged.
-                        if (names.Length >= 3)
+                        // With any other word count the transcript is compared unchanged.
+                        if (names.Length == 3)
                         {
-                                // Only the first and last words are kept, so every middle word is
-                                // dropped, not just one.
+                                // Only the first and last words are kept: the middle word (the
+                                // spoken name) is dropped.
                                 resultStr = names[0] + ' ' + names[(names.Length - 1)];
                         }
                 }

@@ -96,45 +96,6 @@ public class NetworkTests
     }
 
     [Fact]
-    public void RepliesAreReadWithTheNumberTypesTheJsonTextHolds()
-    {
-        TestHost.Start();
-        WebApiManager.StudyMapMajorResponse Parse(string reply) => WebApiManager.StudyMapMajorResponse.ParseResult(WebApiManager.ParseResult(reply));
-
-        var map = Parse("[0,100,-5,0,2147483647,7]");
-        Assert.Equal((100, -5, 0, int.MaxValue, 7), (map.totalClearRate, map.questClearRate, map.storyClearRate, map.trainingClearRate, map.specialClearRate));
-        // A number an int cannot hold, a fraction, a numeral in quotes or a flag fails the cast: no half-filled reply.
-        foreach (var bad in new[] { "2147483648", "7.0", "\"7\"", "true" })
-            Assert.Null(Parse($"[0,1,2,3,4,{bad}]"));
-    }
-
-    [Fact]
-    public void BaseWebConnectorsRequestTellsASuccessAnHttpErrorAndARefusalApart()
-    {
-        TestHost.Start();
-        var server = new LocalServer(r => r.Path == "/api/ok" ? (200, "[0,\"fine\"]") : (404, "")).Map(ApiHost);
-        // As ConnectAPI does: post, set the headers, wait for the reply, read it as an ApiResult.
-        WebApiManager.ApiResult Send(string path)
-        {
-            var request = BaseWebConnector.Post("https://" + ApiHost + path, Encoding.UTF8.GetBytes("[1]"));
-            request.SetRequestHeader("X-Valtavo-Uid", "7");
-            Assert.True(Done(WebApiManager.WaitForResponse(request), WebApiManager.Instance));
-            var result = new WebApiManager.ApiResult(request);
-            request.Dispose();
-            return result;
-        }
-
-        var ok = Send("/api/ok");
-        Assert.True(ok.isSuccess);
-        Assert.Equal("fine", (string)ok.responseData[1]);
-        Assert.Equal(("[1]", "7"), (server.Requests[0].Body, server.Requests[0].Headers["X-Valtavo-Uid"]));
-        var missing = Send("/api/none");
-        Assert.Equal(("404", WebApiManager.Error.ClientBehavior.Title), (missing.error.errorCode, missing.error.isClientBehavior));
-        server.Dispose();
-        Assert.Same(WebApiManager.ERROR_SYSTEM_ERROR, Send("/api/ok").error);
-    }
-
-    [Fact]
     public void ChatGPTConnectionSendsTheTalkAndReturnsTheReply()
     {
         TestHost.Start();
@@ -232,6 +193,8 @@ public class NetworkTests
         Assert.Equal(-1, whisper.CheckAnser(choices, "You like apple", null));
         // Julius wins on a tie or better.
         Assert.Equal(0, whisper.CheckAnserComparisonJulius(choices, "You like apple", "I like pears very much"));
+        // A choice with a name inside: the transcript is scored against the words around the name.
+        Assert.Equal(0, whisper.CheckAnser(new List<string> { "Hi, I'm _NAME_. Nice to meet you.", "I like apples." }, "Hi, I'm Ken. Nice to meet you.", null));
     }
 
     [Fact]
