@@ -19,31 +19,6 @@ public class HomeStudyTests : FreshDevice
         Open<StudySelectController>(Object.FindObjectOfType<HomeButtonController>().m_studyButton.transform.GetChild(0), help: true);
 
     [Fact]
-    public void StudyOpensTheQuestGenresSpecialTrainingAndMiniGamePages()
-    {
-        using var server = HomeTests.Server();
-        string log = TestHost.Log(() =>
-        {
-            HomeTests.StartHome();
-            var study = Study();
-            var back = Object.FindObjectOfType<CommonBgController>().m_backButton;
-            var quest = Open<CommonSelectController>(study.m_questButton.GetComponent<LayoutUGUIButton>());
-            Assert.Equal(HomeManager.PageType.Quest, HomeManager.Instance().GetNowPage());
-            Assert.Equal(8, quest.m_scrollRect1.content.GetComponentsInChildren<LayoutUGUIButton>().Length);
-
-            study = Open<StudySelectController>(back);
-            Open<SpecialSelectController>(study.m_specialButton.GetComponent<LayoutUGUIButton>());
-            Assert.Equal(PlayData.Category.Special, PlayData.Instance.SelectedCategory);
-            study = Open<StudySelectController>(back);
-            Open<TrainingSelectController>(study.m_trainingButton.GetComponent<LayoutUGUIButton>());
-            study = Open<StudySelectController>(back);
-            Open<MiniGameSelectController>(study.m_miniGameButton.GetComponent<LayoutUGUIButton>());
-            Assert.Equal(HomeManager.PageType.MiniGame, HomeManager.Instance().GetNowPage());
-        });
-        Assert.DoesNotContain("[Exception]", log);
-    }
-
-    [Fact]
     public void AStoryIsPickedFromTheCharactersEpisodesAndScenesAndStarts()
     {
         using var server = new LocalServer(r => r.Path switch

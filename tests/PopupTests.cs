@@ -1,7 +1,6 @@
 using Project.Common;
 using StubHost;
 using ToolSystem.Gfx;
-using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Scenes;
@@ -20,28 +19,6 @@ public class PopupTests
     static string Text(UguiInfoComponent view) => view.GetComponent<Text>().text;
 
     [Fact]
-    public void ErrorPopupShowsItsMessageAndOkAnswersAndClosesIt()
-    {
-        TestHost.Start();
-        int answered = 0;
-        string log = TestHost.Log(() =>
-        {
-            DebugScene();
-            PopupManager.ShowErrorPopup("Server busy", () => { answered++; PopupManager.ReleaseErrorPopup(); });
-            TestHost.Frames(15);
-        });
-        var popup = Object.FindObjectOfType<PopupS_Controller>();
-        Assert.Same(GameObject.Find("uGuiCanvas").transform, popup.transform.parent);
-        Assert.Equal("Server busy", Text(popup.m_attention2Text));
-        Tap(popup.m_buttonOK);
-        TestHost.Frames(5);
-        Assert.Equal(0, answered);   // its close animation runs first
-        Assert.True(TestHost.Until(() => answered == 1 && popup == null, 30));
-        Assert.False(PopupManager.IsExistErrorPopUp());
-        Assert.DoesNotContain("[Exception]", log);
-    }
-
-    [Fact]
     public void ErrorPopupIsSharedWhileItStandsAndEachButtonRunsItsOwnAction()
     {
         TestHost.Start();
@@ -56,6 +33,8 @@ public class PopupTests
             var error = Assert.Single(Object.FindObjectsOfType<PopupS_Controller>());
             Assert.Equal("second", Text(error.m_attention2Text));
             Tap(error.m_buttonOK);
+            TestHost.Frames(5);
+            Assert.True(PopupManager.IsExistErrorPopUp());   // its close animation runs first
             Assert.True(TestHost.Until(() => error == null && !PopupManager.IsExistErrorPopUp(), 30));
 
             PopupManager.GetOkCancelPopupSmall("Sure?", () => answers += "ok ", () => { answers += "cancel "; PopupManager.ReleasePopupS(); });

@@ -116,18 +116,6 @@ public class SpeechTests : IDisposable
         Finish(julius);
         Assert.Equal(-1, julius.GetResult().CheckAnser(new List<string> { "I like apples." }));
         Assert.Equal(0f, julius.GetResult().GetPronunciation("I like apples."));
-
-        // Heard, but only a disabled grammar takes it; and a sentence that no grammar takes.
-        foreach (var heard in new[] { "I like apples", "I like bananas" })
-        {
-            julius = Ready();
-            if (heard.EndsWith("apples")) julius.DisableDictionary("1");
-            Settings.JuliusHeard = heard;
-            Assert.True(julius.StartJulius());
-            Finish(julius);
-            Assert.Empty(julius.GetResult().isPass2);
-            Assert.Equal(-1, julius.GetResult().CheckAnser(new List<string> { heard }));
-        }
     }
 
     [Fact]

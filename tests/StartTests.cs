@@ -1,3 +1,4 @@
+using System.Linq;
 using Project.Common;
 using StubHost;
 using UnityEngine;
@@ -112,9 +113,9 @@ public class StartTests : FreshDevice
         {
             var data = PlayData.Instance;
             data.UserCode = "U1"; data.OrganizationCode = "ORG1"; data.LoginStatus = true; data.DeviceID = "D1"; data.DataVersion = 12;
-            UserDataSave.Instance.Initialization();
-            UserDataSave.Instance.SetUserData(new UserData { UserCode = "U1", LoginID = "L1", OrganizationID = 7 });
-            UserDataSave.Instance.SaveData(UserDataSave.Instance.GetUserData());
+            var save = UserDataSave.Instance;
+            save.Initialization();
+            for (int i = 0; i < 4; i++) save.SaveData(save.SetUserData(new UserData { UserCode = "U" + i, LoginID = "L" + i, OrganizationID = 7 }));
         });
         TestHost.Start();   // the next run: no object is left, the preferences are read again from their file
         Solvitra_TitleButtonController title = null;
@@ -124,7 +125,9 @@ public class StartTests : FreshDevice
         Assert.Equal("DATA Ver. 12", Text(title, "version"));
         // A saved account offers the account change in place of the first login.
         Assert.True(title.transform.Find("loginChange").gameObject.activeSelf);
-        var saved = Assert.Single(UserDataSave.Instance.GetUserDataList());
+        // Newest first; a fourth account is refused.
+        Assert.Equal(new[] { "U2", "U1", "U0" }, UserDataSave.Instance.GetUserDataList().Select(u => u.UserCode));
+        var saved = UserDataSave.Instance.GetUserDataList()[1];
         Assert.Equal(("U1", "L1", 7), (saved.UserCode, saved.LoginID, saved.OrganizationID));
     }
 

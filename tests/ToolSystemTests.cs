@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Project.Common;
 using Project.Home;
@@ -273,34 +272,5 @@ public class ToolSystemTests
         Assert.Equal(140f - 90f * (1f - 49f / 81f), pipe.transform.localPosition.y, 3);
         Assert.True(TestHost.Until(() => landed > 0, 10));
         Assert.Equal(new Vector3(100, 50, 0), pipe.transform.localPosition);
-    }
-
-    [Fact]
-    public void AccountsAndLoginReadBackAfterARestart()
-    {
-        var dataPath = StubHost.Settings.DataPath;
-        StubHost.Settings.DataPath = Directory.CreateTempSubdirectory().FullName;
-        try
-        {
-            TestHost.Start();
-            PlayData.Instance.LoginId = "learner01";
-            PlayData.Instance.LoginStatus = true;
-            var save = UserDataSave.Instance;
-            save.Initialization();
-            for (int i = 0; i < 4; i++) save.SaveData(save.SetUserData(new UserData { UserCode = "U" + i, LoginID = "id" + i }));
-
-            TestHost.Start();   // the next run reads the preferences afresh
-            Assert.Equal("learner01", PlayData.Instance.LoginId);
-            Assert.True(PlayData.Instance.LoginStatus);
-            UserDataSave.Instance.Initialization();
-            // Newest first; a fourth account is refused.
-            Assert.Equal(new[] { "U2", "U1", "U0" }, UserDataSave.Instance.GetUserDataList().Select(u => u.UserCode));
-            Assert.Equal("id1", UserDataSave.Instance.GetUserDataList()[1].LoginID);
-        }
-        finally
-        {
-            StubHost.Settings.DataPath = dataPath;
-            TestHost.Start();
-        }
     }
 }
