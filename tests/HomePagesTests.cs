@@ -311,14 +311,20 @@ public class HomePagesTests : FreshDevice
     [Fact]
     public void AGroupUserSeesTheUnitsAndSetsTheHandoverPasswordFromTheMenuAndARefusedOneChangesNothing()
     {
-        // A group user signed in (not a school's): StudyHome is their home, listing the class's units, and its menu has the handover password.
+        // A group user signed in (not a school's): StudyHome is their home, listing the class's units (and their details panel), its menu has
+        // the handover password, and a unit lists its lessons, a lesson its contents, whose details popup starts one.
+        using var forgotten = MiniGameTests.Forgotten();
         var play = PlayData.Instance;
         play.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
         (play.UserCode, play.affiliationName, play.isOrganization, play.IsSolvitraFlag) = ("U-7", "Class 1", true, false);
         int sent = 0;
         using var server = new LocalServer(r => r.Path switch
         {
-            "/api/material/unit_list" => (200, "[0,0,0,5,[[31,\"Unit 1\",\"Greetings\"],[32,\"Unit 2\",\"Shopping\"]]]"),
+            "/api/material/unit_list" => (200, "[0,1,0,5,[[31,\"Unit 1\",\"Greetings\"],[32,\"Unit 2\",\"Shopping\"]]]"),
+            // two lessons (number, id, title, progress, contents: case, id, mode, stage, title, status, counts)
+            "/api/material/lesson_list" => (200, "[0,[\"Unit 2\"],0,[[1,41,\"Lesson 1\",3,1,[[101,501,0,1,\"Hello\",0,3,1],[101,502,0,2,\"Hello again\",1,3,3]],[]],"
+                + "[2,42,\"Lesson 2\",2,2,[[302,503,0,0,\"Emmy\",0,1,1]],[]]]]"),
+            "/api/organization/start" => (200, "[0,0,[],0,1]"),
             "/api/account/change_password" => (200, sent++ == 0 ? "[0]" : "[-20010,\"Use another password\"]"),
             _ => (404, ""),
         }).Map(ApiHost);
@@ -332,6 +338,7 @@ public class HomePagesTests : FreshDevice
                 && (home = Object.FindObjectOfType<Project.StudyHome.StudyHomeController>()) != null && Shows(Project.StudyHome.StudyHomeController.Status.STUDY), 300));
             Assert.Equal(new[] { "Unit 1", "Unit 2" }, home.scrollContent.GetComponentsInChildren<StudyHome_L_CellButtonController>()
                 .Select(u => Text(u, "bt_unit (AbsoluteLayout)/txt_unit (TextView)")));
+            Assert.Equal("Unit 1  Greetings\nUnit 2  Shopping\n", Text(Object.FindObjectOfType<PushOpenLayoutController>(), "tab (AbsoluteLayout)/txt_details (TextView)"));
             Click(home.optionButton.transform.GetChild(0));
             Assert.True(TestHost.Until(() => Shows(Project.StudyHome.StudyHomeController.Status.MENU), 300));
             TestHost.Frames(2);
@@ -352,9 +359,33 @@ public class HomePagesTests : FreshDevice
             Assert.True(TestHost.Until(() => server.Requests.Count(r => r.Path == "/api/account/change_password") == 2, 120));
             TestHost.Frames(15);
             Assert.Null(Object.FindObjectOfType<PopupS_Controller>());
+
+            Click(home.studyTopButton.transform.GetChild(0));
+            Assert.True(TestHost.Until(() => Shows(Project.StudyHome.StudyHomeController.Status.STUDY), 300));
+            Click(home.scrollContent.GetComponentsInChildren<StudyHome_L_CellButtonController>()[1].transform.Find("bt_unit (AbsoluteLayout)"));
+            Assert.True(TestHost.Until(() => Shows(Project.StudyHome.StudyHomeController.Status.SUBSTUDY), 300));
+            const string M = "bt_group_list_m (AbsoluteLayout)", S = "bt_group_list_s (AbsoluteLayout)";
+            var lessons = home.scrollContentS.GetComponentsInChildren<StudyHome_M_CellButtonController>();
+            Assert.Equal(new[] { ("Lesson 1", "1/3", 1), ("Lesson 2", "2/2", 2) },
+                lessons.Select(l => (Text(l, M + "/txt_title (TextView)"), Text(l, M + "/txt_gauge (TextView)"), Number(l, M + "/num_lesson (AbsoluteLayout)"))));
+            Assert.Equal("Unit 2", home.smallTitle.text);
+            Click(lessons[0].transform.Find(M));
+            TestHost.Frames(15);
+            // a later content's button goes in before the earlier ones
+            var contents = home.scrollContentS.GetComponentsInChildren<StudyHome_S_CellButtonController>();
+            Assert.Equal(new[] { ("Hello again", "3/3"), ("Hello", "1/3") }, contents.Select(c => (Text(c, S + "/txt_title (TextView)"), Text(c, S + "/txt_item (TextView)"))));
+            Click(contents[1].transform.Find(S));
+            PopupQuestDetailGroup details = null;
+            Assert.True(TestHost.Until(() => (details = Object.FindObjectOfType<PopupQuestDetailGroup>()) != null, 60));
+            TestHost.Frames(15);
+            Assert.Equal("Hello", details.title.text);
+            Tap(details.okButton);
+            Assert.True(TestHost.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Quest", 600));
         });
         Assert.Equal(new[] { "[\"pass1234\"]", "[\"pass5678\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_password").Select(r => r.Body));
         Assert.Equal("pass1234", play.SaveAccountPW);
+        Assert.Equal(("[32,0,0]", "[101,501,0,0]"), (server.Requests.Single(r => r.Path == "/api/material/lesson_list").Body,
+            server.Requests.Single(r => r.Path == "/api/organization/start").Body));
         Assert.DoesNotContain("[Exception]", log);
     }
 }
