@@ -48,8 +48,8 @@ public class VocabularySolvitraResultPanel : MonoBehaviour {
         audioSource.Stop();
 
         var isVoiceFile = false;
-        // Fallback clip name built from the question number, e.g. isNo 12 gives q_12_w_0.
-        var fileName = "q_" + data.isNo.ToString() + "_w_0";
+        // Fallback clip name built from the question's own number, e.g. lightningIsNo 12 gives q_12_w_0.
+        var fileName = "q_" + data.lightningIsNo.ToString() + "_w_0";
 
         // The last callback plays the bundled mp3 named above; the result callback sets whether
         // voice playback started.

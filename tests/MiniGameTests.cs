@@ -41,14 +41,16 @@ public class MiniGameTests : IDisposable
         _ => (200, "[0]"),
     };
 
-    /// <summary>A lightning (vocabulary) pack of two cards, apple and banana, 3 s a question; each question is its text and its right card (1, 2).</summary>
-    internal static void LightningPack(int id, bool organization, params (string text, int card)[] questions)
+    /// <summary>A lightning (vocabulary) pack of two cards, apple and banana, 3 s a question; each question is its text and its right card (1, 2).
+    /// A shuffled pack is asked in a shuffled order and holds each question's voice, q_(its number)_w_0.</summary>
+    internal static void LightningPack(int id, bool organization, bool shuffled, params (string text, int card)[] questions)
     {
         string Row(params object[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
         var rows = string.Concat(questions.Select((q, i) => Row(i + 1, q.text, q.card == 1 ? "apple" : "banana", "", 2, q.card, 3 - q.card, "")));
-        Bundle(organization ? "org_9_" + id : "lg_" + id, ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"),
-            ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
-            ("lightning_touch_para", Row("3", "50", "0", "1")), ("lightning_touch_1", rows));
+        var texts = new[] { ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"), ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
+            ("lightning_touch_para", Row("3", "50", shuffled ? 1 : 0, "1")), ("lightning_touch_1", rows) };
+        var voices = (shuffled ? questions : []).Select((q, i) => ($"q_{i + 1}_w_0.wav", SpeechTests.Wave(new short[1600], 16000)));
+        Bundle(organization ? "org_9_" + id : "lg_" + id, texts.Select(f => (f.Item1, System.Text.Encoding.UTF8.GetBytes(f.Item2))).Concat(voices).ToArray());
     }
 
     /// <summary>Play data as the lesson list leaves it for a mini-game of the pack: mode, content, the signed-in account.</summary>
@@ -89,9 +91,9 @@ public class MiniGameTests : IDisposable
         TestHost.Start();
         Player.Start("LightningGame");
         CommonBundle();
-        LightningPack(901, true, ("りんご", 1), ("バナナ", 2));
+        LightningPack(901, true, true, ("りんご", 1), ("バナナ", 2), ("ぶどう", 2), ("もも", 1));   // asked りんご, バナナ, もも, ぶどう
         Selected(901, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
-        using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
+        using var server = new LocalServer(Replies(4, 1)).Map(ApiHost);
         Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
             && Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>() != null));
         var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
@@ -104,12 +106,15 @@ public class MiniGameTests : IDisposable
         }
         Tap("りんご", "apple");
         Tap("バナナ", "apple");
-        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 300));
-        Assert.Equal(new[] { true, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
+        // the last two run out
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 600));
+        Assert.Equal(new[] { true, false, false, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
         var result = Result<Project.Result.GeneralResultControllerSolvitra>("ResultORG");
-        Assert.Equal(("その調子です！\nさらなるレベルアップを目指しましょう！", "1", "2"), (Text(result, "_evaluationText"), Text(result, "_answerText"), Text(result, "_answerTotalText")));
-        // the vocabulary page lists the answers
-        Assert.Equal(new[] { "apple", "banana" }, result.transform.Find("vocabulary/scroll/content").GetComponentsInChildren<VocabularySolvitraResultPanel>(true).Select(p => Text(p, "ans")));
+        Assert.Equal(("その調子です！\nさらなるレベルアップを目指しましょう！", "1", "4"), (Text(result, "_evaluationText"), Text(result, "_answerText"), Text(result, "_answerTotalText")));
+        // the vocabulary page lists the answers; もも's speaker plays もも's voice (its own number 4, not its place 3)
+        var rows = result.transform.Find("vocabulary/scroll/content").GetComponentsInChildren<VocabularySolvitraResultPanel>(true);
+        Assert.Equal(new[] { "apple", "banana", "apple", "banana" }, rows.Select(p => Text(p, "ans")));
+        Assert.Contains("音声データあり: q_4_w_0", TestHost.Log(() => { Click(rows[2].transform.Find("ansSpeakers/speaker")); TestHost.Frames(2); }));
     }
 
     /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start";
@@ -119,7 +124,7 @@ public class MiniGameTests : IDisposable
         TestHost.Start();
         Player.Start("LightningGame");
         CommonBundle();
-        LightningPack(id, organization, ("りんご", 1), ("バナナ", 2), ("りんご", 1), ("ぶどう", 2));
+        LightningPack(id, organization, false, ("りんご", 1), ("バナナ", 2), ("りんご", 1), ("ぶどう", 2));
         var play = Selected(id, organization, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING);
         (play.PlayGameInfo.isLitningLevel, play.PlayGameInfo.isLitningPattern, play.PlayGameInfo.isLitningPack) = (new MiniGameLevelInfo { id = 1, level = 2 }, new MiniGamePatternInfo { id = 2 }, new MiniGamePackInfo { id = id });
         play.MiniGameStart.levelMagnification = 100;
@@ -309,7 +314,7 @@ public class MiniGameTests : IDisposable
     {
         TestHost.Start();
         Player.Start("SentenceGame");
-        Bundle("org_9_711", ("level", "1"), ("minigame_sentence_level1", Sentence("彼は走る") + "\n" + Sentence("彼女は走る")));
+        Bundle("org_9_711", ("level", "1"), ("minigame_sentence_level1", Sentence("彼は走る") + "\n" + Sentence("彼女は走る") + "\n" + Sentence("犬は走る")));
         Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), RunOrRuns);
         var play = Selected(711, true, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
         play.IsSolvitraFlag = true;
@@ -335,12 +340,15 @@ public class MiniGameTests : IDisposable
         }
         Answer(false);
         Answer(true);
-        Assert.Equal(new[] { false, true }, play.GameResult.orgPlayError.ConvertAll(r => r.crrect));
+        Assert.Equal(new[] { (false, "run."), (true, "runs.") }, play.GameResult.orgPlayError.ConvertAll(r => (r.crrect, r.isString)));
+        // the third question is left untouched: its 30 s run out and it is recorded as timed out
+        Assert.True(TestHost.Until(() => play.GameResult.orgPlayRecord.Count == 3, 1200));
+        Assert.Equal(DefineText.ANSWER_TEXT_TIMEUP, play.GameResult.orgPlayRecord[2].answerText);
 
         Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend"), 600));
         var result = Result<Project.Result.GeneralResultControllerSolvitra>("ResultORG");
         Assert.True(result.transform.Find("grammar").gameObject.activeSelf);
-        Assert.Equal(("1", "2"), (Text(result, "_answerText"), Text(result, "_answerTotalText")));
+        Assert.Equal(("1", "3"), (Text(result, "_answerText"), Text(result, "_answerTotalText")));
     }
 
     /// <summary>The WriteWordsGame scene's objects (its start component is the controller): the shipped screen's parts under the
@@ -381,6 +389,7 @@ public class MiniGameTests : IDisposable
         // two words of one letter; no model writing
         Bundle("org_9_721", ("writewords_param.csv", "0,0,0,0"), ("writewords_question.csv", "1,l,エル,l,,Write l.\n2,l,エル,l,,Write l."));
         var play = Selected(721, true, PlayData.MiniGameType.Non, WebApiManager.OrganizationLessonListResponse.ContentCase.WRITEWORDS);
+        play.LPTMode = PlayData.LPT.Try;   // Try: the result shows the counts
         using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
         Project.WriteWordsGame.WriteWordButtonController game = null;
         Assert.True(TestHost.Until(() => Stands<Project.WriteWordsGame.WriteWordButtonController>(WriteWordsScene)
@@ -406,7 +415,9 @@ public class MiniGameTests : IDisposable
 
         Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/writing_end"), 900));
         Assert.Equal(new[] { (1, false), (0, true) }, play.GameResult.orgPlayError.Select(r => (r.letswriteAnswerInfo[0].eval, r.letswriteAnswerInfo[0].skip)));
-        Assert.Equal("バッチリですね！\n英会話、ぜひ楽しんでください！", Result<Project.Result.GeneralResultControllerORG>("ResultORG").m_commentJp.text);
+        var result = Result<Project.Result.GeneralResultControllerORG>("ResultORG");
+        Assert.Equal("バッチリですね！\n英会話、ぜひ楽しんでください！", result.m_commentJp.text);
+        Assert.Equal((2, 1), (result.m_questionNums[0].Number, result.m_correctNums[0].Number));   // two words, one skipped
     }
 
     /// <summary>A result scene started on the play data that a lesson left: its result view once it shows.</summary>

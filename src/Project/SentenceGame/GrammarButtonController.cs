@@ -3143,7 +3143,6 @@ namespace Project.SentenceGame
                 {
                     for (int i = 0; i < sortList.Count; i++)
                     {
-                        anserText += sortList[i].GetSelectObject().GetComponentInChildren<GrammarWordPlace>().answerBlock.word + " "; // added 構文ビルド作業パネル
                         sortList[i].GetSelectObject().GetComponentInChildren<GrammarWordPlace>().SetIcon(GrammarWordPlace.Icon.Non);
                     }
                 }
@@ -3339,9 +3338,9 @@ namespace Project.SentenceGame
 
                 // 表示用の解答文のセット
                 string tmpAnserText = info.m_AnserText;
-                // When the answer time is at or over the limit, DefineText.ANSWER_TEXT_TIMEUP is
-                // sent in place of the given text.
-                if (context.answerTime >= context.limitTime)
+                // When the elapsed time is at or over the limit (the timer clamps it there on a time-out),
+                // DefineText.ANSWER_TEXT_TIMEUP is sent in place of the given text.
+                if (context.elapsedTime >= context.limitTime)
                 {
                     tmpAnserText = DefineText.ANSWER_TEXT_TIMEUP;
                 }

@@ -914,6 +914,11 @@ namespace Project.WriteWordsGame
             // loaded; with no letters the division below would throw.
             int allcount = listQuestionData.Select(x => x.strWords.Length).Sum();
 
+            // The counts are per word: a word with any skipped letter counts as unanswered,
+            // however many of its letters were skipped.
+            request.nQuestion = listQuestionData.Count;
+            request.nAnswer = listQuestionData.Count - skipQuestion.Count;
+
             PlayData.Instance.StudyEnd = new Project.Common.StudyEnd()
             {
                 lpt = (int)PlayData.Instance.LPTMode,
@@ -944,10 +949,6 @@ namespace Project.WriteWordsGame
                 PlayData.Instance.StudyEnd.talkEval = 4;    // ぜんぜんおぼえていない
             }
 
-            // The counts are per word: a word with any skipped letter counts as unanswered,
-            // however many of its letters were skipped.
-            request.nQuestion = listQuestionData.Count;
-            request.nAnswer = listQuestionData.Count - skipQuestion.Count;
             request.nEvaluation = PlayData.Instance.StudyEnd.talkEval;
             request.nJudgement = (request.listNotAnswer.Count == 0) ? 1 : 0;
             if (skipQuestion.Count > 0)
