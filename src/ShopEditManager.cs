@@ -128,14 +128,14 @@ public class ShopEditManager {
             // Only items present in the owned list are sent. Items not found are counted in
             // isAddsSort, and that count shortens the final array.
             if (haveData.ContainsKey(isSaves.isDiff.isAdds[i].isInteriorID)) {
-                isAdds[i] = new int[] { haveData[isSaves.isDiff.isAdds[i].isInteriorID].uniqueId, isSaves.isDiff.isAdds[i].isCnt };
+                isAdds[i - isAddsSort] = new int[] { haveData[isSaves.isDiff.isAdds[i].isInteriorID].uniqueId, isSaves.isDiff.isAdds[i].isCnt };
             } else {
                 isAddsSort++;
             }
         }
         if (isAddsSort > 0) {
-            // For example, 5 adds with 2 unknown give a 3-slot array, filled from the first 3
-            // slots of isAdds.
+            // For example, 5 adds with 2 unknown give a 3-slot array, copied from the first 3
+            // slots of isAdds, where the known items were packed.
             isSave.isAdds = new int[isSaves.isDiff.isAdds.Count - isAddsSort][];
             for (var i = 0; i < isSave.isAdds.Length; i++) {
                 isSave.isAdds[i] = isAdds[i];
@@ -151,7 +151,7 @@ public class ShopEditManager {
             // Same mapping as the adds: itemId becomes uniqueId, and unknown items shorten the
             // array by their count.
             if (haveData.ContainsKey(isSaves.isDiff.isDells[i].isInteriorID)) {
-                isDells[i] = new int[] { haveData[isSaves.isDiff.isDells[i].isInteriorID].uniqueId, isSaves.isDiff.isDells[i].isCnt };
+                isDells[i - isDellsSort] = new int[] { haveData[isSaves.isDiff.isDells[i].isInteriorID].uniqueId, isSaves.isDiff.isDells[i].isCnt };
             } else {
                 isDellsSort++;
             }

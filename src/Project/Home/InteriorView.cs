@@ -1292,8 +1292,8 @@ namespace Project.Home
                 {
                     moveYSet = 0;
                 }
-                // The same for the right edge, using the cell count of row 0 as the column count.
-                int moveXSet = isCells[0].Count - (cellPos.x + after.x);
+                // The same for the right edge of the expanded map.
+                int moveXSet = isMapData.GetBaseSizeXExpPoint() - (cellPos.x + after.x);
                 if (moveXSet > 0)
                 {
                     moveXSet = 0;

@@ -445,12 +445,11 @@ namespace Project.Home
 
                         //左向きにサーチ
                         int sizeRight = 0;
-                        // The left range is capped at 5, but near the left edge it is the column
-                        // index itself. The search can then reach column 0 and never goes below
-                        // it.
+                        // The left range is capped at 5, but near the left edge it is the distance
+                        // to the first column, which is below 0 in an expanded shop.
                         if (5 + isInteriorView.isMapData.GetBaseSizeXStartExp() > isPoint.x)
                         {
-                            sizeRight = isPoint.x;
+                            sizeRight = isPoint.x - isInteriorView.isMapData.GetBaseSizeXStartExp();
                         }
                         else
                         {
