@@ -84,13 +84,18 @@ public class ScenarioTests : FreshDevice
     {
         using var server = new LocalServer(r => (200, reply)).Map(ApiHost);
         Settings.JuliusHeard = "I am fine";
+        bool? titleOverFilter = null;
         string log = TestHost.Log(() =>
         {
             StubHost.Player.Start(scene);
             SpeechTests.Paced(() => Stands<T>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View(mainView)); Set(s, "m_titleTexUVFilePack", NoTextures); })
+                && (titleOverFilter ??= GameObject.Find("root_place_title_layout_root(Clone)/blackFilter") is GameObject f
+                    ? f.transform.parent.Find("title")?.GetComponent<Text>() != null : null) is var _
                 && SceneManager.GetActiveScene().name == "Result", 3000);
         });
         Assert.Equal("Result", SceneManager.GetActiveScene().name);
+        // The place name is on a child of the title, drawn over the black filter put first under it (the Solvitra role play shows no title).
+        Assert.NotEqual(false, titleOverFilter);
         Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'Result' loaded")));
         // The end carries the heard answer's grades: pronunciation, impression, fluency.
         Assert.Matches("16\\D+70\\D+100", Assert.Single(server.Requests, r => r.Path == end).Body);

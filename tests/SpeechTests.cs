@@ -105,7 +105,7 @@ public class SpeechTests : IDisposable
     }
 
     [Fact]
-    public void JuliusGivesNoResultWhenNothingFitsTheActiveGrammar()
+    public void JuliusGivesNoResultWhenNothingIsHeard()
     {
         // Nothing heard: the engine waits until the game stops it.
         var julius = Ready();
