@@ -414,6 +414,8 @@ public class MiniGameTests : IDisposable
         Click(skip);
 
         Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/writing_end"), 900));
+        // a word was skipped: the end request's judgement (its fifth element) is 0
+        Assert.Equal(0, (int)Newtonsoft.Json.Linq.JArray.Parse(server.Requests.Find(r => r.Path == "/api/organization/writing_end").Body)[4]);
         Assert.Equal(new[] { (1, false), (0, true) }, play.GameResult.orgPlayError.Select(r => (r.letswriteAnswerInfo[0].eval, r.letswriteAnswerInfo[0].skip)));
         var result = Result<Project.Result.GeneralResultControllerORG>("ResultORG");
         Assert.Equal("バッチリですね！\n英会話、ぜひ楽しんでください！", result.m_commentJp.text);

@@ -950,7 +950,6 @@ namespace Project.WriteWordsGame
             }
 
             request.nEvaluation = PlayData.Instance.StudyEnd.talkEval;
-            request.nJudgement = (request.listNotAnswer.Count == 0) ? 1 : 0;
             if (skipQuestion.Count > 0)
             {
                 foreach (KeyValuePair<int, string> kvp in skipQuestion)
@@ -959,6 +958,7 @@ namespace Project.WriteWordsGame
                     request.listNotAnswer.Add(array);
                 }
             }
+            request.nJudgement = (request.listNotAnswer.Count == 0) ? 1 : 0;
 
             // Each word's letter thumbnails go out as (index, word, list of (letter, base64 PNG,
             // eval)). Skipped letters carry no PNG and an eval of 0.
