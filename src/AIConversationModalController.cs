@@ -282,18 +282,22 @@ public class AIConversationModalController : MonoBehaviour
     /// </summary>
     private void SetCharacterInfo()
     {
-        // The current smallItem id must match a content entry, and m_playCharacterID must be in
-        // its characterList. Otherwise FirstOrDefault yields null and the member access throws.
+        // The current smallItem id must match a content entry. If its characterList is missing or
+        // does not hold m_playCharacterID, the current icon is kept.
         var characterLists = PlayData.Instance.isOrganizationLessonLists.contens
             .FirstOrDefault(x=>x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id).characterList;
 
+        var chara = characterLists?.FirstOrDefault(x=>x.characterId == PlayData.Instance.m_playCharacterID);
+        if (chara == null)
+        {
+            return;
+        }
+
         SetCharacterIcon(
             PlayData.Instance.m_playCharacterID,
-            characterLists.FirstOrDefault(x=>x.characterId == PlayData.Instance.m_playCharacterID)
-                .characterNameJp);
+            chara.characterNameJp);
             
-        PlayData.Instance.m_playCharacterNameEn = characterLists.FirstOrDefault(x=>x.characterId == PlayData.Instance.m_playCharacterID)
-            .characterNameEn;
+        PlayData.Instance.m_playCharacterNameEn = chara.characterNameEn;
         
     }
 

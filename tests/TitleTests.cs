@@ -349,6 +349,33 @@ public class TitleTests : FreshDevice
     }
 
     [Theory]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, "Alicia")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, "John")]
+    public void APopupWithoutCharactersComesBackFromItsCharacterPage(WebApiManager.OrganizationLessonListResponse.ContentCase mode, string name)
+    {
+        // Lesson 5 came without its character list: the popup shows its stand-in character, which its character page lists.
+        var content = new WebApiManager.OrganizationLessonListResponse.ContentList { contentCase = (int)mode, contentID = 5, lpt = 1, title = "Lesson 5" };
+        Bundle("org_2_5", ("prompt", "{\"defaultCharacter\":\"Ann\",\"first\":{\"prompt\":\"Hi\"},\"second\":{\"prompt\":\"Go on\"}}"),
+            ("5", "{\"Ver\":2,\"Name\":\"S5\",\"IPA\":\"0\",\"Config\":{\"NumberOfCharacters\":1,\"DefaultCharacters\":[\"Ann\"]},\"ScenarioList\":[\"Start\",\"End\"]}"));
+        Transform shown = null;
+        string log = TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.isOrganization = true; data.IsSolvitraFlag = true; data.isTeachingMaterialsID = 2;
+            data.isOrganizationLessonLists = new() { contens = new() { content } };
+            data.SetPlayGameInfoSolvitra(content);
+            shown = Start("PortalModal");
+            var page = shown.Find("characterChange");
+            Tap(shown, "chara");
+            Assert.True(Until(() => page.Find("panels").childCount == 1 && !FadeManager.IsFade()));
+            Tap(shown, "charaBack");
+            Assert.True(Until(() => !page.gameObject.activeSelf && !FadeManager.IsFade()));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(name, Text(shown, "character/name"));
+    }
+
+    [Theory]
     [InlineData(0, "solvitra_home_ok_small", "NoContractDialogText")]
     [InlineData(1, "solvitra_home_purchase", "NotExpireText")]   // paid, with no expiry date
     public void PurchaseCheckShowsNoContractOrThePurchaseAsTheServerAnswers(int paid, string popup, string text)
