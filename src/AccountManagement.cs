@@ -558,6 +558,7 @@ public class AccountManagement : MonoBehaviour
             if (!inError.Equals("-232"))
             {
                 error = true;
+                m_isPush = false;
             };
         });
         if (!error)
@@ -774,6 +775,10 @@ public class AccountManagement : MonoBehaviour
     private IEnumerator LoginCheck()
     {
         yield return InitializeAssetBundle();
+        if (AssetBundleManager.Instance.isStatus == AssetBundleManager.Status.Fail)
+        {
+            m_isPush = false;
+        }
         if (AssetBundleManager.Instance.isStatus != AssetBundleManager.Status.Fail)
         {
             var dedicate = PlayData.Instance.IsDedicatedAccount();

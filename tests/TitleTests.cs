@@ -209,6 +209,14 @@ public class TitleTests : FreshDevice
             Assert.Equal("U2" + Environment.NewLine + "South School", Text(screen, "exists/account1/name"));
             Assert.False(screen.Find("exists/account2").gameObject.activeSelf);
 
+            // A registration that the server refuses leaves the screen taking taps.
+            replies["/api/organization/env"] = "[-30001,\"Refused.\"]";
+            Tap(screen, "exists/add");
+            Assert.True(Shown("LoginPopup"));
+            Tap("LoginPopup", "pop/ok");
+            Assert.True(Until(() => Sent("/api/organization/env").Count == 1));
+            Frames(5);
+
             // The chosen account becomes the active one; the one in use takes its place in the list.
             Tap(screen, "exists/account1");
             Assert.True(Until(() => Settled("AccountManagement") && Screen("_accountManagement") != screen));
