@@ -345,7 +345,7 @@ public class AdminCommandManager : MonoBehaviour
             PlayerPrefs.DeleteKey("Omotenashi2_help_img10");
             PlayerPrefs.DeleteKey("Omotenashi2_help_img11");
             isSuccess = true;
-            isStatus = Status.Response;
+            m_resultText.text = "「" + m_processText + "」\nに成功しました。";
         }
         else
         {

@@ -96,8 +96,10 @@ public class DebugSceneTests : FreshDevice
             var admin = Started<AdminCommandManager>("AdminCommand");
             var result = Field<Text>(admin, "m_resultText");
 
+            Click(Field<Button>(admin, "m_howToPlayButton"));   // done on the device; the buttons take the next command
+            Assert.True(TestHost.Until(() => result.text == "「遊び方の表示をリセット」\nに成功しました。"));
             Click(Field<Button>(admin, "m_addMaterialButton"));
-            Assert.True(TestHost.Until(() => result.text.Contains("成功")));
+            Assert.True(TestHost.Until(() => result.text.Contains("素材")));
             Assert.Equal("「素材ポイント加算」\nに成功しました。", result.text);
             Assert.Equal((12, 10500, 200, 3), (PlayData.Instance.isLevel, PlayData.Instance.isMaterial, PlayData.Instance.isMoney, PlayData.Instance.isNice));
 
