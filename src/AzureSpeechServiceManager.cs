@@ -529,10 +529,9 @@ public class AzureSpeechServiceManager : MonoBehaviour
                 {
                     // rate(速度)とpitch(声の高さ)を入力する
                     // pitch→st:半音単位で指定
-                    SSMLText += @"<prosody rate='" + _voiceRate + "%' ";
-                    // A '+' is always put in front. A negative pitch such as "-3" therefore gives
-                    // "+-3st".
-                    SSMLText += @"pitch='+" + pitch + "st'>";
+                    SSMLText += @"<prosody rate='" + _voiceRate + (double.TryParse(_voiceRate, out _) ? "%" : "") + "' ";
+                    // A '+' is put in front unless the pitch already starts with '-', such as "-3".
+                    SSMLText += @"pitch='" + (pitch.StartsWith("-") ? "" : "+") + pitch + "st'>";
                     // The text goes into the SSML as it is, so markup inside it (such as vtml
                     // tags) reaches the service unchanged.
                     SSMLText += text;
