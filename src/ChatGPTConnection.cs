@@ -195,9 +195,13 @@ public class ChatGPTConnection : MonoBehaviour
             };
         }
 
-        // JsonUtility does not serialize Dictionary fields, so logit_bias is not written into this
-        // JSON.
+        // JsonUtility does not serialize Dictionary fields, so logit_bias is added to this JSON
+        // when it holds entries.
         var json = JsonUtility.ToJson(requestModel);
+        if (requestModel?.logit_bias?.Count > 0)
+        {
+            json = json.Insert(json.Length - 1, ",\"logit_bias\":" + JsonConvert.SerializeObject(requestModel.logit_bias));
+        }
         Debug.Log("自分: "+ userMessage);
         do
         {

@@ -103,7 +103,7 @@ public class NetworkTests
         SignedInWithAiKeys("azure_chatgpt_key_aes");
         using var server = new LocalServer(r => (200,
             "{\"choices\":[{\"index\":0,\"message\":{\"role\":\"assistant\",\"content\":\"I like tea. Do you?\"}}]}")).Map("assistant-openai.example");
-        var chat = new ChatGPTConnection("You are a guide.", "Wrap up.", "Do you?", null, 2, 0.5f);
+        var chat = new ChatGPTConnection("You are a guide.", "Wrap up.", "Do you?", new Dictionary<int, int> { { 1234, -100 } }, 2, 0.5f);
 
         var reply = Await(chat.RequestAsync("Hi"));
 
@@ -115,6 +115,9 @@ public class NetworkTests
         // The reply held the last question: the second prompt leads the next request, which is the last of max_count.
         reply = Await(chat.RequestAsync("Yes?"));
         Assert.StartsWith("{\"model\":\"study-assist-gpt-4.1-mini\",\"messages\":[{\"role\":\"system\",\"content\":\"Wrap up.\"}", server.Requests[1].Body);
+        // The logit bias goes with the second prompt only.
+        Assert.EndsWith(",\"temperature\":0.5,\"logit_bias\":{\"1234\":-100}}", server.Requests[1].Body);
+        Assert.DoesNotContain("logit_bias", req.Body);
         Assert.Equal(("I like tea. Thank you for chatting with me!", true), (reply.text, reply.isCheck));
     }
 
