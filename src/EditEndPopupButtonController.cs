@@ -51,7 +51,7 @@ public class EditEndPopupButtonController : Project.Common.PopupBase
         // ヘッダー取得
         m_header = GameObject.Find("uGuiCanvas/Main").transform.GetComponentInChildren<EditHeaderController>();
         // Text colour is fixed here rather than taken from the prefab.
-        m_text.color = new Color(75, 39, 6);
+        m_text.color = new Color32(75, 39, 6, 255);
         m_text.text = "編集中の配置を保存して\n終了しますか？";
     }
 
