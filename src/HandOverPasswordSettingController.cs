@@ -150,7 +150,7 @@ public class HandOverPasswordSettingController : MonoBehaviour
 	private char OnValidateInput(string text, int index, char addedChar)
 	{
 		// Returning '\0' from this handler makes the InputField drop the typed character.
-		Debug.LogWarning(string.Format("入力:{0}", addedChar));
+		Debug.LogWarning("入力");
 
 		// 文字が下記の記号の場合はtrueにする
 		var flag = false;
@@ -180,7 +180,7 @@ public class HandOverPasswordSettingController : MonoBehaviour
 			case "{":
 			case "}":
 			case "-":
-				Debug.LogWarning(string.Format("追加:{0}", addedChar));
+				Debug.LogWarning("追加");
 				flag = true;
 				break;
 		}
