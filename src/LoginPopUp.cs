@@ -56,6 +56,7 @@ public class LoginPopUp : Solvitra_PopupController
         m_QRLoginButton.onClick.RemoveAllListeners();
         // The field is read at click time, so an action set after Start still takes effect.
         m_QRLoginButton.onClick.AddListener(() => { m_QRcodeLogin?.Invoke(); });
+        m_GuestLoginButton.onClick.AddListener(OnClickGuestLogin);
 
         // Both branches move the popup down by m_PopPosY in world space.
         if (SceneManager.GetActiveScene().name == Project.Common.SceneChanger.Scene.AccountManagement.ToString())
