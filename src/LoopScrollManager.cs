@@ -18,7 +18,7 @@ public class LoopScrollManager : MonoBehaviour
         parentTran.GetComponent<RectTransform>().sizeDelta = new Vector2(parentTran.GetComponent<RectTransform>().sizeDelta.x, VoiceTextWorkData.JapaneseWordList.Count * 40);
 
         // スクロール内ボタン作成
-        for (var i = 0; i < 1; i++)
+        for (var i = 0; i < VoiceTextWorkData.JapaneseWordList.Count; i++)
         {
             // A copy for the closure, so each button reports its own index.
             var no = i;
