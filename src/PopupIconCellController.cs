@@ -131,6 +131,7 @@ public class PopupIconCellController : PrefabObjectBase
         else
         {
             PopupManager.GetPopupLarge().GetComponent<PopupL_Controller>().SetValidOkButton(false);
+            PlayData.Instance.isUserIcon = m_bkiconInfo;
         }
         
     }
