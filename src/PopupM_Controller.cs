@@ -155,6 +155,7 @@ public class PopupM_Controller : PopupBase
     private const string GOLD_CURRENCY = "ゴールド";
 
     private bool _isResize = false;
+    private Vector2 _baseSizeDelta;
 
     /// <summary>
     /// Wires each button to its handler. Each handler reads the action stored by the most recent
@@ -274,9 +275,14 @@ public class PopupM_Controller : PopupBase
 		// positions are applied in LateUpdate.
 		if (isReSize)
 		{
+			if (!_isResize) _baseSizeDelta = _baseRectTransform.sizeDelta;
 			_baseRectTransform.sizeDelta = new Vector2(
 				_baseRectTransform.sizeDelta.x,
 				500);
+		}
+		else if (_isResize)
+		{
+			_baseRectTransform.sizeDelta = _baseSizeDelta;
 		}
 		// The flag stays set until the next OkPopup call passes false. Other popup methods leave
 		// it as it is.
@@ -373,7 +379,7 @@ public class PopupM_Controller : PopupBase
         m_explain3Text.View.StartAnimGoStop(((int)PopupType.BatterySelect).ToString("00"));
         m_explain4Text.View.StartAnimGoStop(((int)PopupType.BatterySelect).ToString("00"));
 
-        // Text is added through the same coroutine as OkPopup, so each call adds another text
+        // Text is added through the same coroutine as OkPopup, so each call replaces the text
         // object under the scroll content.
         StartCoroutine(SetText(message));
     }
@@ -392,7 +398,8 @@ public class PopupM_Controller : PopupBase
         m_textScrollRect.content.anchorMax = new Vector2(0.5f, 0.5f);
         m_textScrollRect.content.pivot = new Vector2(0.5f, 0.5f);
 
-        VerticalLayoutGroup vlg = m_textScrollRect.content.gameObject.AddComponent<VerticalLayoutGroup>();
+        VerticalLayoutGroup vlg = m_textScrollRect.content.gameObject.GetComponent<VerticalLayoutGroup>();
+        if (vlg == null) vlg = m_textScrollRect.content.gameObject.AddComponent<VerticalLayoutGroup>();
         vlg.childControlWidth = false;
         vlg.childControlHeight = false;
         vlg.childForceExpandWidth = false;
@@ -405,8 +412,10 @@ public class PopupM_Controller : PopupBase
         fitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         fitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
-        // A new text object is created under the content on every call, and earlier ones are not
+        // A new text object is created under the content on every call, and earlier ones are
         // removed here.
+        foreach (Transform child in m_textScrollRect.content)
+            Destroy(child.gameObject);
         var text = InterfaceUI.CreateText(m_textScrollRect.content, NOTICE_TEXT_NAME, message, InterfaceRectTransformType.MiddleCenter,
             Vector2.zero, NOTICE_TEXT_SIZE, NOTICE_FONT_COLOR);
         text.fontSize = NOTICE_TEXT_FONT_SIZE;
@@ -533,7 +542,9 @@ public class PopupM_Controller : PopupBase
         if (rewardList.Count <= 1)
             m_etcText.View.StartAnimGoStop("non");
 
-        // Each icon is appended to the content row. Icons from earlier calls are not removed here.
+        // Each icon is appended to the content row. Icons from earlier calls are removed here.
+        foreach (Transform child in m_rewardContent.transform)
+            Destroy(child.gameObject);
         foreach (Reward reward in rewardList)
         {
             GameObject icon = Instantiate(m_rewardIcon);
@@ -555,7 +566,8 @@ public class PopupM_Controller : PopupBase
 		m_textScrollRect.content.anchorMax = new Vector2(0.5f, 0.5f);
 		m_textScrollRect.content.pivot = new Vector2(0.5f, 0.5f);
 
-		VerticalLayoutGroup vlg = m_textScrollRect.content.gameObject.AddComponent<VerticalLayoutGroup>();
+		VerticalLayoutGroup vlg = m_textScrollRect.content.gameObject.GetComponent<VerticalLayoutGroup>();
+		if (vlg == null) vlg = m_textScrollRect.content.gameObject.AddComponent<VerticalLayoutGroup>();
 		vlg.childControlWidth = false;
 		vlg.childControlHeight = false;
 		vlg.childForceExpandWidth = false;
@@ -566,6 +578,8 @@ public class PopupM_Controller : PopupBase
 		fitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 		fitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
+		foreach (Transform child in m_textScrollRect.content)
+			Destroy(child.gameObject);
 		var text = InterfaceUI.CreateText(m_textScrollRect.content, NOTICE_TEXT_NAME, inWords, InterfaceRectTransformType.MiddleCenter,
 			Vector2.zero, NOTICE_TEXT_SIZE, NOTICE_FONT_COLOR);
 		text.fontSize = NOTICE_TEXT_FONT_SIZE;
