@@ -767,6 +767,10 @@ public class PopupQuestDetail : PopupBase
                         SceneChanger.LoadScene(SceneChanger.Scene.Quest);
                     });
                 }
+                else
+                {
+                    isWait = false;
+                }
                 break;
             case PlayData.Category.Story:
                 yield return isStoryApiData.StoryStart(PlayData.Instance.PlayGameId);
@@ -778,6 +782,10 @@ public class PopupQuestDetail : PopupBase
                         // Storyへ遷移
                         SceneChanger.LoadScene(SceneChanger.Scene.Story);
                     });
+                }
+                else
+                {
+                    isWait = false;
                 }
                 break;
             case PlayData.Category.Training:
@@ -794,6 +802,10 @@ public class PopupQuestDetail : PopupBase
                                 SceneChanger.LoadScene(SceneChanger.Scene.SayIt);
                             });
                         }
+                        else
+                        {
+                            isWait = false;
+                        }
                         break;
                     // 話す練習
                     case PlayData.TrainingType.SpeachTraining:
@@ -807,6 +819,10 @@ public class PopupQuestDetail : PopupBase
                                 SceneChanger.LoadScene(SceneChanger.Scene.SpeachTraining);
                             });
                         }
+                        else
+                        {
+                            isWait = false;
+                        }
                         break;
                     // ミニレッスン
                     case PlayData.TrainingType.MiniLesson:
@@ -819,6 +835,10 @@ public class PopupQuestDetail : PopupBase
                                 SceneChanger.LoadScene(SceneChanger.Scene.MiniLesson);
                             });
                         }
+                        else
+                        {
+                            isWait = false;
+                        }
                         break;
                     // ロールプレイ
                     case PlayData.TrainingType.RolePlay:
@@ -830,6 +850,10 @@ public class PopupQuestDetail : PopupBase
                                 CashClear();
                                 SceneChanger.LoadScene(SceneChanger.Scene.RolePlay);
                             });
+                        }
+                        else
+                        {
+                            isWait = false;
                         }
                         break;
                 }
@@ -875,6 +899,10 @@ public class PopupQuestDetail : PopupBase
                         }
                     });
                 }
+                else
+                {
+                    isWait = false;
+                }
                 break;
             case PlayData.Category.Special:
                 yield return isCollaborationApiData.CollaborationStart(PlayData.Instance.PlayGameId);
@@ -885,6 +913,10 @@ public class PopupQuestDetail : PopupBase
                         CashClear();
                         SceneChanger.LoadScene(SceneChanger.Scene.Special);
                     });
+                }
+                else
+                {
+                    isWait = false;
                 }
                 break;
             default:

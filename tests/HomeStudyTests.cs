@@ -21,6 +21,7 @@ public class HomeStudyTests : FreshDevice
     [Fact]
     public void AStoryIsPickedFromTheCharactersEpisodesAndScenesAndStarts()
     {
+        int starts = 0;
         using var server = new LocalServer(r => r.Path switch
         {
             "/api/home/shop" => (200, HomeTests.Shop()),
@@ -30,7 +31,8 @@ public class HomeStudyTests : FreshDevice
             // two scenes: the first open, one battery, level 1, not cleared; the second not yet unlocked
             "/api/story/scene_list" => (200, "[0,[[0,301,\"At the cafe\",1,1,0,\"Cafe\",\"Order a drink\",0,0,0,0,[]],"
                 + "[0,302,\"At the park\",1,1,1,\"Park\",\"Take a walk\",0,0,0,0,[]]]]"),
-            "/api/story/start" => (200, "[0,0]"),
+            // the first start is turned down, the second goes through
+            "/api/story/start" => (200, starts++ == 0 ? "[-10000,\"Busy\"]" : "[0,0]"),
             _ => (404, ""),
         }).Map(ApiHost);
         string log = TestHost.Log(() =>
@@ -54,9 +56,13 @@ public class HomeStudyTests : FreshDevice
             Click(scenes[0].transform.Find("bt_cell (AbsoluteLayout)"));
             var detail = HomeTests.Shown<PopupQuestDetail>();
             Click(detail.m_okButton);
+            // the popup stays and takes the tap again
+            Assert.True(TestHost.Until(() => starts == 1, 60));
+            TestHost.Frames(5);
+            Click(detail.m_okButton);
             Assert.True(TestHost.Until(() => SceneManager.GetActiveScene().name == "Story", 300));
         });
         Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'Story' loaded")));
-        Assert.Equal("{\"story_id\":301}", server.Requests.Single(r => r.Path == "/api/story/start").Body);
+        Assert.Equal(new[] { "{\"story_id\":301}", "{\"story_id\":301}" }, server.Requests.Where(r => r.Path == "/api/story/start").Select(r => r.Body));
     }
 }
