@@ -572,6 +572,14 @@ public class PopupS_Controller : PopupBase
         SetDisplayType(DisplayType.Word);
         SetPopupButton(PopupButtonType.OkCancel);
 
+        // 既にワードが作成済みの場合は生成済みのものを使う
+        if (GetComponent<WordPopupController>() != null)
+        {
+            m_okAction = okAction;
+            m_cancelAction = cancelAction;
+            return;
+        }
+
         #region ワード用のスクロールの設定
 
         // The path is resolved by GameObject names including their "(AbsoluteLayout)" and
