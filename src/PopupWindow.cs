@@ -82,9 +82,8 @@ public class PopupWindow : MonoBehaviour
 
     IEnumerator UpdateLoad()
     {
-        // This waits one frame at most, not until IsReady turns true; a runtime still loading
-        // after that frame is used anyway.
-        if (!mRunTime.IsReady)
+        // This waits frame by frame until IsReady turns true.
+        while (!mRunTime.IsReady)
             yield return null;
 
         LayoutUGUIRuntime.TextureSet[] texSetList = mRunTime.CollectUseTextureSet(new TexUVFilePack[] { mTexUVFilePackList });
