@@ -270,8 +270,11 @@ namespace Project.Common
             float inTimeOut = 5f)
         {
             // キャッシュから読めなければダウンロードする
-            if (AssetBundleCacheManager.Load(assetBundleName, hash) != null)
+            var cachedBundle = AssetBundleCacheManager.Load(assetBundleName, hash);
+            if (cachedBundle != null)
             {
+                // 確認用に読んだバンドルは解放し、呼び出し側が改めて読めるようにする
+                cachedBundle.Unload(false);
                 yield return null;
             }
             else
