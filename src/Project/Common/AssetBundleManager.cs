@@ -343,7 +343,7 @@ namespace Project.Common
 			foreach (KeyValuePair<string, Data> pair in isDict)
 			{
 				//hack 会話音声のはunloadAllAssetBundlesで解放されてしまうため、すぐに解放する
-				if(pair.Key.IndexOf ("ch_") == 0)
+				if(pair.Key.IndexOf ("ch_") == 0 && pair.Value.assetBundle != null)
 				{
 					pair.Value.assetBundle.Unload(false);
 				}
@@ -517,13 +517,17 @@ namespace Project.Common
 					},
 					(UnityWebRequest www) =>
 					{
-						// Timeouts and progress are ignored for streaming assets, so only the
-						// server attempt reports them.
+						// A timeout from streaming assets is retried from the server, as a
+						// failure is; only the server attempt reports timeouts and progress.
 						if (!isAssetBundleInfoList.isDownloadlists[cnt].isStreamingAssets)
 						{
 							ErrorTimeOut(www, "AssetBundleManager.DownloadAll");
 							onFailed.Invoke(Error.Failed);
 							isBreak = true;
+						}
+						else
+						{
+							isRetry = true;
 						}
 					},
 					(UnityWebRequest www) =>
@@ -632,12 +636,19 @@ namespace Project.Common
 						(UnityWebRequest www) =>
 						{
 							ErrorTimeOut(www, "AssetBundleManager.DownloadAll:Retry");
+							onFailed.Invoke(Error.Failed);
+							isBreak = true;
 						},
 						(UnityWebRequest www) =>
 						{
 							onRuntime.Invoke(ldownloadNum, ldownloadMaxNum, ldownloadSize + (long)(www.downloadedBytes), ldownloadMaxSize);
 						},
 						5.0f);
+
+					if (isBreak)
+					{
+						yield break;
+					}
 				}
 			}
 
