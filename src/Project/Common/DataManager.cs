@@ -385,13 +385,13 @@ namespace Project.Common
         {
             TextAsset text = null;
 
-            // The bundle name is the type prefix plus the scenario. For example, a Quest scenario
-            // "0101" gives "sc_0101", and the text asset inside is named after the scenario alone.
-            m_scenarioAssetName = GetScenarioNane(inType) + scenario;
-
             // Only one scenario bundle is held at a time. The Dfa, Dict, audio, texture and
             // Whisper getters all read the bundle opened by the most recent GetScenarioText call.
             UnloadScenarioAssetBundle();
+
+            // The bundle name is the type prefix plus the scenario. For example, a Quest scenario
+            // "0101" gives "sc_0101", and the text asset inside is named after the scenario alone.
+            m_scenarioAssetName = GetScenarioNane(inType) + scenario;
 
             m_scenarioAssetBundle = AssetBundleManager.Instance.GetAssetBundle(m_scenarioAssetName);
             if (m_scenarioAssetBundle != null)
@@ -1334,9 +1334,9 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetMiniGameLevelOrg)} {_assetName}/{assetBundle}");
 
-            // The asset names are listed before the null check below, so a missing bundle throws
-            // here rather than reaching it.
-            var list = assetBundle.GetAllAssetNames();
+            // The asset names are listed only when the bundle exists, so a missing bundle reaches
+            // the null check below.
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1374,7 +1374,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetSentenceGameQuestionByLevelORG)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1406,7 +1406,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetMiniGameQuotaOrg)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1474,7 +1474,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameParameterORG)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1504,7 +1504,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameWordInfosORG)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1534,7 +1534,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameQuestionParameterORG)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1564,7 +1564,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameQuestionsORG)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1594,7 +1594,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningAudioClip)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1619,7 +1619,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameParameter)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1640,7 +1640,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameWordInfos)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1661,7 +1661,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameQuestionParameter)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -1682,7 +1682,7 @@ namespace Project.Common
             var assetBundle = AssetBundleManager.Instance.GetAssetBundle(_assetName);
             Debug.Log($" {nameof(GetLightningGameQuestions)} {_assetName}/{assetBundle}");
 
-            var list = assetBundle.GetAllAssetNames();
+            var list = assetBundle != null ? assetBundle.GetAllAssetNames() : new string[0];
             foreach (string str in list)
             {
                 Debug.Log(str ?? "");
@@ -2296,11 +2296,11 @@ namespace Project.Common
                 // unloading instead of being dropped right away.
                 if (inst)
                 {
-                    AddInteriorTns("in_tn_" + id);
+                    AddInteriorTns("int_tn_" + id);
                 }
                 else
                 {
-                    AssetBundleManager.Instance.UnloadAssetBundle("in_tn_" + id, true);
+                    AssetBundleManager.Instance.UnloadAssetBundle("int_tn_" + id, true);
                 }
             }
             return sprite;
