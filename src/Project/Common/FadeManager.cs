@@ -59,15 +59,12 @@ namespace Project.Common
 
                     }
 
-                    // Ceiling of the normalized time. For example, 0.4 gives 1.
-                    float endAnimTime = Mathf.Ceil(m_eyeLoadCtrlAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime);
-
                     switch (m_status)
                     {
                         case FadeStatus.FadeOut:
-                            // Advances whenever normalizedTime is below its own ceiling, which
-                            // holds unless it is an exact whole number.
-                            if (m_eyeLoadCtrlAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime < endAnimTime)
+                            // Advances once normalizedTime reaches 1, when the animation has
+                            // played through.
+                            if (m_eyeLoadCtrlAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
                             {
                                 m_status = FadeStatus.WaitFadeIn;
                             }
@@ -78,7 +75,7 @@ namespace Project.Common
                             break;
 
                         case FadeStatus.FadeIn:
-                            if (m_eyeLoadCtrlAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime < endAnimTime)
+                            if (m_eyeLoadCtrlAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f)
                             {
                                 m_status = FadeStatus.Non;
                             }
@@ -288,7 +285,7 @@ namespace Project.Common
         {
             string currentSceneName = SceneManager.GetActiveScene().name;
 
-            if (PlayData.Instance.IsSolvitraFlag || currentSceneName == "Title" || currentSceneName == "OrganizationRegist" || currentSceneName == "OrganizationRegistConf")
+            if (PlayData.Instance.isGeneralMode == false && (PlayData.Instance.IsSolvitraFlag || currentSceneName == "Title" || currentSceneName == "OrganizationRegist" || currentSceneName == "OrganizationRegistConf"))
             {
                 if (m_connectIcon != null)
                 {
