@@ -43,7 +43,7 @@ namespace Project.Common
 
                 if (instance != null || Application.isPlaying == false)
                 {
-                    return null;
+                    return instance;
                 }
 
 
