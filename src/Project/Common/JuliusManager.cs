@@ -1524,12 +1524,12 @@ namespace Project.Common
 		}
 
 		/// <summary>
-		/// Waits until the stop coroutine has moved the status to ToEnd, then releases the engine
-		/// and resets to Non. It never completes if the status never reaches ToEnd.
+		/// Waits until the recognition thread has moved the status to End, then releases the engine
+		/// and resets to Non. It never completes if the status never reaches End.
 		/// </summary>
 		private IEnumerator ClearAsync()
 		{
-			while (isStatus != Status.ToEnd)
+			while (isStatus != Status.End)
 			{
 				yield return null;
 			}
