@@ -72,6 +72,11 @@ namespace Project.Common
                 {
                     yield return null;
                 }
+
+                if (m_status != status)
+                {
+                    yield break;
+                }
             }
 
             foreach (UguiInfoComponent com in m_fadeList)
