@@ -382,13 +382,14 @@ namespace Project.Common
             if (rtFlg == true)
             {
                 //レンダリング用、カメラの位置等の設定
-                GetLive2DObject(name).transform.localPosition = new Vector3(Live2DObjectList.Count * 10, 0f, 0f);
-                string renderName = "Live2DRender" + Live2DObjectList.Count.ToString();
+                int slot = GetFreeRenderSlot(GetLive2DObject(name));
+                GetLive2DObject(name).transform.localPosition = new Vector3(slot * 10, 0f, 0f);
+                string renderName = "Live2DRender" + slot.ToString();
 
                 // The camera's name must be the model name plus "_Camera", because
                 // AllUnLoadLive2DModel finds it by that name to destroy it.
                 GameObject tmp = new GameObject(name + "_Camera");
-                tmp.transform.localPosition = new Vector3(Live2DObjectList.Count * 10, 0f, -4.5f);
+                tmp.transform.localPosition = new Vector3(slot * 10, 0f, -4.5f);
                 //レンダリング用アセットを参照
                 Camera scenarioCamera = tmp.AddComponent<Camera>();
                 scenarioCamera.clearFlags = CameraClearFlags.SolidColor;
@@ -414,6 +415,21 @@ namespace Project.Common
             }
 
             return go;
+        }
+
+        /// <summary>
+        /// 他のモデルが使っていない最小のレンダリング番号を返す
+        /// </summary>
+        private static int GetFreeRenderSlot(GameObject model)
+        {
+            for (int slot = 1; slot < Live2DObjectList.Count; slot++)
+            {
+                if (!Live2DObjectList.Any(x => x != null && x != model && Mathf.RoundToInt(x.transform.localPosition.x) == slot * 10))
+                {
+                    return slot;
+                }
+            }
+            return Live2DObjectList.Count;
         }
 
         /// <summary>

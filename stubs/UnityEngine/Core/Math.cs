@@ -227,6 +227,7 @@ namespace UnityEngine
         public static float Ceil(float f) => MathF.Ceiling(f);
         internal static float Round(float f) => MathF.Round(f);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
+        public static int RoundToInt(float f) => (int)MathF.Round(f);
         internal static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
