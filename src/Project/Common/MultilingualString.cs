@@ -189,7 +189,8 @@ namespace Project.Common
 
 
 		/// <summary>
-		/// Japanese is served from its table; every other language goes to the English entry.
+		/// Japanese is served from its table; every other language goes to the English entry,
+		/// or to the Japanese table while no English entry exists.
 		/// </summary>
 		public static string GetString(LanguageType language, StringType inType)
 		{
@@ -201,9 +202,13 @@ namespace Project.Common
 			}
 			else
 			{
-				// languageTypes has no English key, so this indexer throws KeyNotFoundException
-				// for any non-Japanese language.
-				returnString = languageTypes[LanguageType.English][inType];
+				// languageTypes may have no English key, so the Japanese table is used in its place.
+				Dictionary<StringType, string> table;
+				if (!languageTypes.TryGetValue(LanguageType.English, out table))
+				{
+					table = japaneseStrings;
+				}
+				returnString = table[inType];
 			}
 			return returnString;
 		}
