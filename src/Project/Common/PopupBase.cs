@@ -114,6 +114,7 @@ namespace Project.Common
         {
             m_blackFilter.SetActive(true);
             m_currentViewBase.enabled = true;
+            isPopupClosing = false;
             
             var layout = m_currentViewBase as AbsoluteLayout;
             // Only child views that are themselves AbsoluteLayout are animated; the root is
