@@ -571,11 +571,11 @@ namespace Project.Common
                 Application.OpenURL(url);
             });
 
-            // Copies every writable property declared on the old component's runtime type onto the
+            // Copies every writable property declared on Text from the old component onto the
             // new one, so font, size and alignment set in the editor carry over. DeclaredOnly
             // skips inherited properties.
             BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-            foreach (PropertyInfo info in text.GetType().GetProperties(flags))
+            foreach (PropertyInfo info in typeof(Text).GetProperties(flags))
             {
                 if (!info.CanWrite) continue;
 
