@@ -49,8 +49,19 @@ public class PopupTests
             Assert.Equal("Retry?", retry.m_allText.GetComponent<Text>().text);
             Tap(retry.m_buttonOK);
             Assert.True(TestHost.Until(() => retry == null, 30));
+
+            // In the Solvitra mode an error that comes while the API's error popup stands shows in the Solvitra error popup.
+            PlayData.Instance.IsSolvitraFlag = true;
+            ApiPopupController.Instance.ShowOkPopup("offline", null, true);
+            PopupManager.ShowErrorPopup("third", () => answers += " seen");
+            TestHost.Frames(2);
+            var solvitra = Popup("solvitra_error_small_popup");
+            Assert.Equal("third", Scenes.Text(solvitra.transform, "body"));
+            Click(solvitra.transform.Find("ok").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => solvitra == null, 120));
+            PlayData.Instance.IsSolvitraFlag = false;
         });
-        Assert.Equal("cancel retry", answers);
+        Assert.Equal("cancel retry seen", answers);
         Assert.DoesNotContain("[Exception]", log);
     }
 }

@@ -308,10 +308,15 @@ namespace Project.Common
             //Solvitra判定
             if (PlayData.Instance.CheckSolvitra())
             {
-                // For Solvitra the error goes through the shared Solvitra small error popup. When
+                // For Solvitra the error goes through the Solvitra small error popup. When
                 // OK is pressed, that popup is released before the caller's action runs, so the
                 // action can open a new popup without the old one still being there.
-                GetPopupErrorSmall().GetComponent<Solvitra_PopupController>().DataRepair(null, null, message, () =>
+                GameObject solvitraErrorObj = GetPopupErrorSmall();
+                if (solvitraErrorObj.GetComponent<Solvitra_PopupController>() == null)
+                {
+                    solvitraErrorObj = GetPopup("solvitra_error_small_popup");
+                }
+                solvitraErrorObj.GetComponent<Solvitra_PopupController>().DataRepair(null, null, message, () =>
                 {
                     ReleasePopupErrorSmall();
                     // okAction may be null. In that case closing the popup is the only effect.
@@ -1192,13 +1197,13 @@ namespace Project.Common
                    ResourceAccessor.Exist("root_popup_store_select_layout_root") ||
                    ResourceAccessor.Exist("root_popup_item_detail_layout_root") ||
                    ResourceAccessor.Exist("root_popup_full_layout_root") ||
-                   ResourceAccessor.Exist("solvitra_download") ||
+                   ResourceAccessor.Exist("solvitra_download_start_popup") ||
                    ResourceAccessor.Exist("solvitra_home_inquiry") ||
                    ResourceAccessor.Exist("solvitra_home_normallogin_privacypolicy") ||
                    ResourceAccessor.Exist("solvitra_home_ok_medium") ||
                    ResourceAccessor.Exist("solvitra_home_ok_small") ||
                    ResourceAccessor.Exist("solvitra_home_okcancel_large") ||
-                   ResourceAccessor.Exist("solvitra_home_okcancel_midium") ||
+                   ResourceAccessor.Exist("solvitra_home_okcancel_medium") ||
                    ResourceAccessor.Exist("solvitra_home_purchase") ||
                    ResourceAccessor.Exist("solvitra_home_purchase_restore") ||
                    ResourceAccessor.Exist("solvitra_home_support") ||
@@ -1216,10 +1221,10 @@ namespace Project.Common
                    ResourceAccessor.Exist("solvitra_home_ok_variable") ||
                    ResourceAccessor.Exist("solvitra_AIConversation_end") ||
                    ResourceAccessor.Exist("solvitra_group_login_before_popup") ||
-                   ResourceAccessor.Exist("root_popup_solvitra_error_small") ||
-                   ResourceAccessor.Exist("root_popup_solvitra_error_large") ||
-                   ResourceAccessor.Exist("root_popup_solvitra_empty_small_popup") ||
-                   ResourceAccessor.Exist("root_popup_solvitra_empty_midium_popup");
+                   ResourceAccessor.Exist("solvitra_error_small_popup") ||
+                   ResourceAccessor.Exist("solvitra_error_large_popup") ||
+                   ResourceAccessor.Exist("solvitra_empty_small_popup") ||
+                   ResourceAccessor.Exist("solvitra_empty_midium_popup");
         }
 
         /// <summary>
