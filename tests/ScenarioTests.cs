@@ -127,6 +127,43 @@ public class ScenarioTests : FreshDevice
     }
 
     [Fact]
+    public void TheLogTappedOverTheHelpLeavesTheMenuWorking()
+    {
+        JuliusBundle();
+        Emmy();
+        Scenario("scs_", "ScenarioStory");
+        Player(PlayData.Category.Story, PlayData.TrainingType.Non, 901);
+        PlayData.Instance.SetHelpRedisplay((int)HelpView.HELP_TYPE.SPEAK_FIRST, false);   // a new user: the speaking help shows on every call
+        PlayData.Instance.isVoiceRecognitionSwitchingEnabled = false;   // who talks by holding the button
+        using var server = new LocalServer(r => (200, "[0,[1,5,5,0,10,100,[0,0,0,0]]]")).Map(ApiHost);   // the retire's reply: the user's state
+        string log = TestHost.Log(() =>
+        {
+            void CloseHelp()
+            {
+                var help = HomeTests.Shown<PopupHowToPlayController>();
+                Click(help.m_closeButton);
+                Assert.True(TestHost.Until(() => help == null, 60));
+            }
+            StubHost.Player.Start("Story");
+            Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab"));
+                Set(s, "m_titleTexUVFilePack", NoTextures); }), 60));
+            var manager = Object.FindObjectOfType<ScenarioManager>();
+            CloseHelp();   // the first speaking part's
+            Assert.True(TestHost.Until(() => manager.GetScenarioStatus() == ScenarioManager.Status.Speak, 300));
+            var menu = Object.FindObjectOfType<ScenarioController>().transform.Find("sideMenu");
+            Tap(menu.Find("help").GetComponent<UguiInfoComponent>());
+            // the log tapped while the help is up does not open; once the help has closed, retire asks and goes home
+            Tap(menu.Find("log").GetComponent<UguiInfoComponent>());
+            CloseHelp();
+            Tap(menu.Find("retire").GetComponent<UguiInfoComponent>());
+            Assert.StartsWith("リタイアしますか？", HomePagesTests.PopupMessage());
+            HomePagesTests.ClosePopup();
+            Assert.True(TestHost.Until(() => SceneManager.GetActiveScene().name == "Home", 300));
+        });
+        Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'Home' loaded")));
+    }
+
+    [Fact]
     public void AStoryWithoutItsScriptShowsTheErrorAndGoesHome()
     {
         PopupS_Controller popup = null;

@@ -701,21 +701,20 @@ namespace Project.Common
                 if(IsAutoMode())
                 {
                     // In automatic mode the mic is only restored once Julius has reached Start.
-                    // The flag is cleared either way, so a later status change will not retry
-                    // here.
+                    // Until then the flag stays set, so the check runs again next frame.
                     if (JuliusManager.GetStatus() == JuliusManager.Status.Start)
                     {
                         ChangeMicStatus(MicStatus.auto);
                         m_toggleMenuButton.SetValid(true);
+                        isLostFocus = false;
                     }
                 }
                 else
                 {
                     ChangeMicStatus(MicStatus.push);
                     m_toggleMenuButton.SetValid(true);
+                    isLostFocus = false;
                 }
-
-                isLostFocus = false;
             }
         }
         /// <summary>
@@ -1631,6 +1630,10 @@ namespace Project.Common
                 {
                     SoundManager.Instance.PlaySE(SoundManager.AudioData.ButtonSelect, false);
                     StartCoroutine(LogDialog());
+                }
+                else
+                {
+                    m_isClick = false;
                 }
             }
         }
