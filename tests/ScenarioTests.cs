@@ -40,12 +40,21 @@ public class ScenarioTests : FreshDevice
             ("mix_dict_dict.txt", "0 [] silB\n1 [] silE\n2 [yes] y eh s\n"), ("mix_dict_dfa.txt", "0 1 1 0 0\n1 2 2 0 0\n2 0 3 0 0\n3 -1 -1 1 0\n"));
     }
 
-    // A script of a place title, Emmy's help, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
-    internal const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\",\"ScenarioList\":["
-        + "\"Start\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
-        + "\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
+    /// <summary>Emmy's Live2D model and the common texts' name of her bundle, as the download leaves them.</summary>
+    static void Emmy()
+    {
+        Bundle("commontext_project", ("ChearToNumber", "Emmy,emmy"));
+        Bundle("ch_emmy", ("Assets/Chara/Emmy.prefab", "{\"name\":\"Emmy\",\"components\":[{\"$type\":\"Live2D.Cubism.Core.CubismModel\"},{\"$type\":\"UnityEngine.Animator\"}]}"));
+    }
+
+    // A script of a park whose picture is not downloaded, a place title, Emmy's help, Emmy coming in and going out with no listed
+    // effect, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
+    internal const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\","
+        + "\"Config\":{\"BackGrounds\":[{\"Name\":\"park\",\"FileName\":\"0044\"}],\"Positions\":[{\"Name\":\"Center\",\"CenterY\":-150}]},\"ScenarioList\":["
+        + "\"Start\",\"BackGround;park;\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
+        + "\"Char;Emmy;F01W01;In;;Center;1\",\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
         + "\"Switch;Case;0;元気です;I am fine.;I am fine.;I AM FINE;fine;100;0\",\"Switch;Default;0;;;;;fine;0;0\","
-        + "\"Speak\",\"Label;fine\",\"End\"]}";
+        + "\"Speak\",\"Label;fine\",\"Char;Emmy;;Out;;;1\",\"End\"]}";
     const string Dict = "0 [] silB\n1 [] silE\n2 [I] AY\n3 [AM] ae m\n4 [FINE] f ay n\n";
     const string Dfa = "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n";
 
@@ -111,6 +120,7 @@ public class ScenarioTests : FreshDevice
     public void AScenarioHearsTheAnswerAndSendsItsEndOnToResult(string scene, PlayData.Category category, PlayData.TrainingType training, string bundle, string folder, string end, string reply)
     {
         JuliusBundle();
+        Emmy();
         Scenario(bundle, folder);
         Player(category, training, 901);
         PlayToResult<ScenarioManager>(scene, "Prefabs/Story/m_mainPrefab", end, reply);

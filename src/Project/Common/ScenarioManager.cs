@@ -1957,9 +1957,11 @@ namespace Project.Common
 				rawImage.texture = tex;
 
 				RectTransform rect = obj.GetComponent<RectTransform>();
-				// tex is used here even if loading failed, so a missing texture throws after the
-				// debug notice.
-				rect.sizeDelta = new Vector2(tex.width, tex.height);
+				// The size is taken from the texture only when it was loaded.
+				if (tex != null)
+				{
+					rect.sizeDelta = new Vector2(tex.width, tex.height);
+				}
 			}
 			else
 			{
@@ -2304,9 +2306,9 @@ namespace Project.Common
 					if (position != null)
 					{
 						endPos = position.CenterX;
-						// effect is null when the script's effect is not in Config.Effects, so
-						// ToUpper here throws for an unlisted effect.
-						switch (effect.ToUpper())
+						// effect is null when the script's effect is not in Config.Effects; no
+						// offset is applied then.
+						switch (effect?.ToUpper())
 						{
 							case "GOLEFT":
 								endPos = charTransform.GetComponent<RectTransform>().sizeDelta.x / 2;
@@ -2360,7 +2362,7 @@ namespace Project.Common
 						ModelManager.ChangeAnimation( scenarioDetail.Name, scenarioDetail.Motion);
 					}
 					
-					switch (effect.ToUpper())
+					switch (effect?.ToUpper())
 					{
 						case "GOLEFT":
 							endPos = charTransform.GetComponent<RectTransform>().sizeDelta.x * -1;
