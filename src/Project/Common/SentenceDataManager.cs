@@ -199,9 +199,8 @@ namespace Project.Common
                                 }
                             }
                         }
-                        // Add throws on a duplicate key, and the catch below turns that into the
-                        // error popup; entries added before that point stay cached.
-                        m_selectWordDict.Add(key, wordInfo);
+                        // A key that is already cached is replaced with the newly parsed entry.
+                        m_selectWordDict[key] = wordInfo;
                     }
 
                     m_selectWordDict.TryGetValue(id, out list);
@@ -227,7 +226,7 @@ namespace Project.Common
         public List<QuestionByLevel> GetQuestionInfoByLevel(int level)
         {
             List<QuestionByLevel> questionInfo = null;
-            if (m_questionByLevelDict.TryGetValue(level, out questionInfo))
+            if (!PlayData.Instance.isOrganization && m_questionByLevelDict.TryGetValue(level, out questionInfo))
             {
                 return questionInfo;
             }
@@ -253,9 +252,14 @@ namespace Project.Common
                     {
                         string line = sr.ReadLine();
                         // Fields are split on "," including the quotes, so a comma inside a quoted
-                        // field does not break the field. Only the first field keeps its leading
-                        // quote, and that quote is removed at j == 0.
+                        // field does not break the field. The first field keeps its leading
+                        // quote, which is removed at j == 0; the last field's closing quote is removed here.
                         string[] csvArray = line.Split(new[] { "\",\"" }, System.StringSplitOptions.None);
+                        string lastField = csvArray[csvArray.Length - 1];
+                        if (lastField.EndsWith("\""))
+                        {
+                            csvArray[csvArray.Length - 1] = lastField.Substring(0, lastField.Length - 1);
+                        }
                         csvData.Add(csvArray);
                     }
 
@@ -370,11 +374,18 @@ namespace Project.Common
                         tmpQestionLevel.Add(q);
                     }
 
-                    // The list is cached by level only, even for organisation lessons whose data
-                    // also depends on the small item id.
-                    m_questionByLevelDict.Add(level,tmpQestionLevel);
+                    // The list is cached by level only, so organisation lessons, whose data
+                    // also depends on the small item id, are not cached.
+                    if (PlayData.Instance.isOrganization)
+                    {
+                        questionInfo = tmpQestionLevel;
+                    }
+                    else
+                    {
+                        m_questionByLevelDict.Add(level,tmpQestionLevel);
 
-                    m_questionByLevelDict.TryGetValue(level, out questionInfo);
+                        m_questionByLevelDict.TryGetValue(level, out questionInfo);
+                    }
                 }
                 else
                 {
