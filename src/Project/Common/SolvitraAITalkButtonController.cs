@@ -1043,7 +1043,7 @@ namespace Project.Common
             {
                 IsRestart = true;
                 ChangeMicStatus(MicStatus.justawait);
-                yield return m_scenarioManager.StopJulius();
+                yield return m_aiController.StopJulius();
             }
 
             // This toggles whatever mode is current and saves it. The bool overload sets an
@@ -1087,11 +1087,11 @@ namespace Project.Common
 
             // Julius is restarted only if it was stopped above and the scenario is still waiting
             // for speech. In push mode the learner restarts it.
-            if (IsRestart && m_scenarioManager.GetScenarioStatus() == ScenarioManager.Status.Speak)
+            if (IsRestart && GetScenarioStatus() == Status.Speak)
             {
                 if (isAutoMode)
                 {
-                    m_scenarioManager.StartJulius();
+                    m_aiController.StartJulius();
                     ChangeMicStatus(MicStatus.auto);
                 }
                 else
@@ -1102,9 +1102,9 @@ namespace Project.Common
 
             m_pushButton.View.StartAnimGoStop(isAutoMode ? "00" : "01");
             m_autoButton.View.StartAnimGoStop(isAutoMode ? "00" : "01");
-            m_scenarioManager.isMicOn = isAutoMode;
+            m_aiController.isMicOn = isAutoMode;
 
-            Debug.Log(m_scenarioManager.isMicOn ? "マイクON" : "マイクOFF");
+            Debug.Log(m_aiController.isMicOn ? "マイクON" : "マイクOFF");
             
             m_micOnButton.GetComponent<LayoutUGUIButton>().SetValid(true);
             m_micOffButton.GetComponent<LayoutUGUIButton>().SetValid(true);
@@ -1269,8 +1269,8 @@ namespace Project.Common
                 case MicStatus.auto:    // AIモード時の一プッシュモードのボタン画像
                     {
                         // Mic states for the learner are not shown while it is the character's
-                        // turn. m_micStatus has still already changed, so a later call with the
-                        // same value is ignored.
+                        // turn. m_micStatus is then cleared, so a later call with the same value
+                        // is applied.
                         if (!m_aiController.GetCharTurnFlag())
                         {
                             StartCoroutine(ShowSpeakNow(true));
@@ -1302,6 +1302,10 @@ namespace Project.Common
                             }
                             Debug.LogWarning("auto -----------------------------------");
 
+                        }
+                        else
+                        {
+                            m_micStatus = MicStatus.non;
                         }
                         break;
                     }
@@ -1359,6 +1363,10 @@ namespace Project.Common
                             m_envRealModeIcon.SetActive(false);
                             m_envModeIcon.SetActive(true);
                             Debug.LogWarning("push -----------------------------------");
+                        }
+                        else
+                        {
+                            m_micStatus = MicStatus.non;
                         }
                         break;
                     }
@@ -1633,9 +1641,10 @@ namespace Project.Common
 
                 m_startToTalkButton.gameObject.SetActive(isStart);
                 m_endToTalkButton.gameObject.SetActive(!isStart);
-                // Unlike StartEndTalkButtonChange, the start button comes back not interactable. A
-                // later push status turns it back on through TalkButtonActive.
-                m_startToTalkButton.interactable = false;
+                // Unlike StartEndTalkButtonChange, the start button comes back interactable only if
+                // push status is already applied. Otherwise a later push status turns it on through
+                // TalkButtonActive.
+                m_startToTalkButton.interactable = m_micStatus == MicStatus.push;
 
                 m_startToTalkAnimator.Play("Start_in");
                 m_startToTalkButton.enabled = false;
@@ -2219,7 +2228,7 @@ namespace Project.Common
         public void LogButton_OnClick()
         {
             // m_isClick serialises the log and retire actions. LogDialog and CloseRetire clear it.
-            // If a popup is already present, the log path leaves it set.
+            // If a popup is already present, the log path clears it at once.
             if (!m_isClick)
             {
                 m_isClick = true;
@@ -2230,6 +2239,10 @@ namespace Project.Common
 
                     StartCoroutine(LogDialog());
 
+                }
+                else
+                {
+                    m_isClick = false;
                 }
             }
         }
