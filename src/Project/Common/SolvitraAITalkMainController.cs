@@ -1600,6 +1600,7 @@ namespace Project.Common
 
             // studyEnd is handed to PlayData before SetDummyStudyEnd fills its fields. They share
             // the same object, so the later values are still seen.
+            studyEnd.middleItemName = PlayData.Instance.StudyEnd?.middleItemName;
             PlayData.Instance.StudyEnd = studyEnd;
 
             // AI外国語会話通信
