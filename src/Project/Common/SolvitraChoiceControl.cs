@@ -432,6 +432,10 @@ namespace Project.Common
         public void SetChoiceText(CHOICE_TYPE type, List<ScenarioData.ScenarioDetails> choiceList)
         {
             // A new question clears any earlier hidden-choice state.
+            if (isHiddenChoice == true)
+            {
+                m_envButtonTripleSampleVoice[2].GetComponent<Button>().interactable = true;
+            }
             isHiddenChoice = false;
 
             m_answerList.Clear();
@@ -812,7 +816,7 @@ namespace Project.Common
                         {
                             if (PlayData.Instance.IsSolvitraFlag == true)
                             {
-                                var imgComp = m_envTripleChoiceTextEnList[i].transform.parent.gameObject.GetComponent<Image>();
+                                var imgComp = m_envDoubleChoiceTextEnList[i].transform.parent.gameObject.GetComponent<Image>();
                                 if (PlayData.Instance.LPTMode != PlayData.LPT.Learn)
                                 {
                                     m_envDoubleChoiceTextEnList[i].text = enValue;
@@ -993,6 +997,8 @@ namespace Project.Common
 
             m_envTripleChoiceTextEnList[idx].text = enValue;
             m_envTripleChoiceTextJpList[idx].text = jpValue;
+            m_TripleChoiceTextEnList[idx].text = enValue;
+            m_TripleChoiceTextJpList[idx].text = jpValue;
 
             var txtList3P = m_TripleChoiceTextEnList[idx].transform.parent.transform;
             var comp3P = txtList3P.transform.Find("tbl_talk_choice (AbsoluteLayout)/talk_choice_anim (AbsoluteLayout)").GetComponent<UguiInfoComponent>();
