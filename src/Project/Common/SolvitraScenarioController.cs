@@ -598,11 +598,11 @@ namespace Project.Common
                 {
                     ChangeMicStatus(MicStatus.auto);
                     m_toggleMenuButton.SetValid(true);
-                }
 
-                // In auto mode isLostFocus is cleared even when the recognizer has not reached
-                // Start, so recovery is attempted only once.
-                isLostFocus = false;
+                    // In auto mode isLostFocus stays set until the recognizer reaches Start, so
+                    // recovery is checked again every frame.
+                    isLostFocus = false;
+                }
             }
             else
             {
@@ -1879,6 +1879,10 @@ namespace Project.Common
 
                     StartCoroutine(MenuButtonLog(true));
                     StartCoroutine(LogDialog());
+                }
+                else
+                {
+                    m_isClick = false;
                 }
             }   
         }
