@@ -97,7 +97,9 @@ public class ScenarioTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             StubHost.Player.Start(scene);
-            SpeechTests.Paced(() => Stands<T>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View(mainView)); Set(s, "m_titleTexUVFilePack", NoTextures); })
+            // The Solvitra scene's own backdrop (art, a placeholder here) is what it shows for any background.
+            SpeechTests.Paced(() => Stands<T>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View(mainView)); Set(s, "m_titleTexUVFilePack", NoTextures);
+                    if (s is SolvitraScenarioManager) Set(s, "m_backGround", Resources.Load<Sprite>("SolvitraRolePlay/m_backGround")); })
                 && (titleOverFilter ??= GameObject.Find("root_place_title_layout_root(Clone)/blackFilter") is GameObject f
                     ? f.transform.parent.Find("title")?.GetComponent<Text>() != null : null) is var _
                 && SceneManager.GetActiveScene().name == "Result", 3000);
@@ -130,6 +132,7 @@ public class ScenarioTests : FreshDevice
     public void SolvitraRolePlayHearsTheAnswerAndSendsItsEndOnToResult()
     {
         JuliusBundle();
+        Emmy();
         Scenario("srp_", "RolePlay");
         Player(PlayData.Category.Training, PlayData.TrainingType.RolePlay, 901);
         PlayData.Instance.IsSolvitraFlag = true;

@@ -1761,7 +1761,10 @@ namespace Project.Common
                 }
 
                 texObj.AddComponent<RawImage>().texture = tex;
-                texObj.GetComponent<RectTransform>().sizeDelta = new Vector2(tex.width, tex.height);
+                if (tex != null)
+                {
+                    texObj.GetComponent<RectTransform>().sizeDelta = new Vector2(tex.width, tex.height);
+                }
             }
             else
             {
@@ -2014,6 +2017,7 @@ namespace Project.Common
             Transform charObj = m_charImageObjects.transform.Find(scenarioDetail.Name + "Render");
 
             string effect = m_scenarioData.Config.Effects.Find(x => x.Equals(scenarioDetail.Effect));
+            if (effect == null) effect = "None";
             float pos = 0;
             float posY = 0;
 
