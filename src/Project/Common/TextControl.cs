@@ -83,17 +83,20 @@ namespace Project.Common
                     }
 
                     //文字出力計算
-                    int nextUpdateWord = (int)(Mathf.Clamp01(((Time.time / m_textSpeedRate) - m_timeElapsed) / (m_timeUntilDisplay)) * m_currentText.Length);
+                    int nextUpdateWord = Mathf.Min((int)(Mathf.Clamp01(((Time.time / m_textSpeedRate) - m_timeElapsed) / (m_timeUntilDisplay)) * m_currentText.Length), m_sentenceList.Count);
                     if (nextUpdateWord != m_lastUpdateWord)
                     {
                         // Only entries between the previous and new index are unwrapped, so each
                         // entry is processed once.
                         for (int i = m_wordIdx; i < nextUpdateWord; i++)
                         {                            
-                            // Markup entries never contain these tags, so this only affects
-                            // wrapped characters.
-                            m_sentenceList[i] = (m_sentenceList[i].Replace(START_TAG, ""));
-                            m_sentenceList[i] = (m_sentenceList[i].Replace(END_TAG, ""));
+                            // Only wrapped characters both start and end with these tags, so
+                            // markup entries are left as written.
+                            if (m_sentenceList[i].StartsWith(START_TAG) && m_sentenceList[i].EndsWith(END_TAG))
+                            {
+                                m_sentenceList[i] = (m_sentenceList[i].Replace(START_TAG, ""));
+                                m_sentenceList[i] = (m_sentenceList[i].Replace(END_TAG, ""));
+                            }
                         }
 
                         string wordLine = "";
