@@ -56,7 +56,9 @@ namespace Project.Common {
 							int k = 0;
 							miniGameInfo.reward.itemType = (int)reward[k++];
 							miniGameInfo.reward.itemId = (int)reward[k++];
+							miniGameInfo.reward.itemNum = (int)reward[k++];
 							miniGameInfo.reward.pointType = (int)reward[k++];
+							miniGameInfo.reward.pointNum = (int)reward[k++];
 						}
 						// プレミアムロック
 						miniGameInfo.isPremiumLock = (int)miniGameResponse[j++] == 1;
