@@ -508,7 +508,7 @@ namespace Project.Common {
                     lpt = data.lpt;
                     title = data.title;
                     status = data.status;
-                    maxCnt = data.status;
+                    maxCnt = data.maxCnt;
                     clearCnt = data.clearCnt;
                     medals = data.medals;
                     talkMode = data.talkMode;
