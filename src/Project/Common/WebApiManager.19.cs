@@ -745,9 +745,13 @@ namespace Project.Common
                         {
                             //メンテナンス
                             case "-102":
-                                //通信リトライ
-                                isReTryRequest = true;
-                                continue;
+                                //通信リトライ(５回まで)
+                                if (time < 6)
+                                {
+                                    isReTryRequest = true;
+                                    continue;
+                                }
+                                break;
                             case "-232":
                                 //変更通知をして、stagingへ接続するようにしてください。
                                 m_ReqCnt = 0;
