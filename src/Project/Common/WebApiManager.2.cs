@@ -140,7 +140,7 @@ namespace Project.Common
 
 			// The completion callback runs only when the server reports success. On failure, only
 			// the error callback above is involved.
-			if (apiResult.isSuccess)
+			if (apiResult != null && apiResult.isSuccess)
 			{
 				_deleteComplateCallback();
 			}
