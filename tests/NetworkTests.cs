@@ -89,6 +89,10 @@ public class NetworkTests
         Assert.True(answered);
         Assert.Equal(("500", "down", "https://" + ApiHost + "/api/setting/load"), (error.errorCode, error.errorMessage, error.failureApi));
         Assert.Equal(0, WebApiManager.Instance.reqCnt);
+        // The withdrawal notice's caller hears back too (it goes on to Title).
+        answered = false;
+        Assert.True(Done(WebApiManager.Instance.OrganizationDeleteNotify("ORG", "L-1", 1, 1, "", (res, con) => answered = res == null, e => error = e), host));
+        Assert.True(answered);
 
         server.Dispose(); // nothing listens on the port any more
         Assert.True(Done(WebApiManager.Instance.SettingLoad(null, e => error = e), host));

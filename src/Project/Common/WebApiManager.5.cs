@@ -456,7 +456,7 @@ namespace Project.Common
         yield return Connect(g_ServerUri + "/api/organization/delete_notify", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
         var response = OrganizationDeleteNotifyResponse.ParseResult(webApiManagerRespons);
 
-        if (!webApiManagerRespons.isSuccess && (webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
+        if ((webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
         {
             yield return ShowErrorPopup(ERROR_UNKNOWN, "");
         }
@@ -697,7 +697,7 @@ namespace Project.Common
         yield return Connect(g_ServerUri + "/api/organization/delete_notify", LitJson.JsonMapper.ToJson(Sendmessage), true, true, true, true, true, true, true, (ret, apiRet) => { webApiManagerRespons = ret; apiConnection = apiRet; }, errorHandler: new ErrorHandler(errorHandler));
         var response = OrganizationDeleteNotifyResponse2.ParseResult(webApiManagerRespons);
 
-        if (!webApiManagerRespons.isSuccess && (webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
+        if ((webApiManagerRespons != null) && (webApiManagerRespons.isSuccess) && (response == null))
         {
             yield return ShowErrorPopup(ERROR_UNKNOWN, "");
         }
