@@ -661,12 +661,11 @@ namespace Project.Common
                                 dat.Title = (string)notification[j++];
                                 dat.Body = (string)notification[j++];
 
-                                // Casting to string before the null check means a non-string value
-                                // throws and fails the whole parse.
-                                var js1 = (string)notification[j++];
+                                // The start time is checked for null before it is cast to string.
+                                var js1 = notification[j++];
                                 if (js1 != null)
                                 {
-                                    if (DateTime.TryParseExact(js1, "yyyy-MM-dd HH:mm:ss",
+                                    if (DateTime.TryParseExact((string)js1, "yyyy-MM-dd HH:mm:ss",
                                                 null, DateTimeStyles.None, out var sta))
                                         dat.DataTime = sta;
                                 }
@@ -1001,10 +1000,10 @@ namespace Project.Common
                                 dat.Title = (string)notification[j++];
                                 dat.Body = (string)notification[j++];
 
-                                var js1 = (string)notification[j++];
+                                var js1 = notification[j++];
                                 if (js1 != null)
                                 {
-                                    if (DateTime.TryParseExact(js1, "yyyy-MM-dd HH:mm:ss",
+                                    if (DateTime.TryParseExact((string)js1, "yyyy-MM-dd HH:mm:ss",
                                                 null, DateTimeStyles.None, out var sta))
                                         dat.DataTime = sta;
                                 }
