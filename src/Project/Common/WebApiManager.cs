@@ -594,7 +594,7 @@ namespace Project.Common
             PlayData.Instance.IsLoginIrregular = string.IsNullOrEmpty(inLoginId);
             yield return AccountLogin(inLoginId, "", "", organizationCode, false, false);
 
-            if (PlayData.Instance.bChangeMaterialScene)
+            if (PlayData.Instance.bRegistrationScene)
             {
                 yield break;
             }
