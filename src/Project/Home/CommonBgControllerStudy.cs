@@ -623,15 +623,19 @@ namespace Project.Home
             switch (menuType)
             {
                 case GuildMenu.mission:
+                    isGuildMenuOpen = false;
                     GuildMenuControl(false);
                     break;
                 case GuildMenu.member:
+                    isGuildMenuOpen = false;
                     GuildMenuControl(false);
                     break;
                 case GuildMenu.unconfirm:
+                    isGuildMenuOpen = false;
                     GuildMenuControl(false);
                     break;
                 case GuildMenu.info:
+                    isGuildMenuOpen = false;
                     GuildMenuControl(false);
                     break;
                 // Withdrawal leaves the menu open here; closing happens from LeaveGuild's popup
@@ -790,6 +794,7 @@ namespace Project.Home
                     // Help does nothing and leaves the menu open.
                     break;
                 case SayItMenu.OriginalPack:
+                    isSayItMenuOpen = false;
                     SayItMenuControl(false);
                     break;
                 default:
