@@ -41,6 +41,8 @@ namespace Project.Home
 
 		private GachaItem m_gachaItem;
 
+		private Coroutine m_inAnimCoroutine;
+
 		private const int GACHA_VIEW_MAX = 5;
 
 		private void Start()
@@ -122,9 +124,14 @@ namespace Project.Home
 
 		private void PopupCheck()
 		{
+			if (m_inAnimCoroutine != null)
+			{
+				StopCoroutine(m_inAnimCoroutine);
+				m_inAnimCoroutine = null;
+			}
 			if (m_posNumber == 2)
 			{
-				StartCoroutine(InAnimation());
+				m_inAnimCoroutine = StartCoroutine(InAnimation());
 			}
 			else
 			{
