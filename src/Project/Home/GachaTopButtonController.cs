@@ -483,8 +483,9 @@ namespace Project.Home
                     yield return m_homeManager.isGachaApiData.GachaPlay(targetGachaData.gachaID, (int)gachType, ()=> { isError = true; });
                     if (isError)
                     {
-                        // If the API call fails, this exits early. onClick and touch permission
-                        // are left unreset on this path.
+                        // If the API call fails, this exits early after allowing input again.
+                        onClick = false;
+                        TouchPermission();
                         yield break;
                     }
 
