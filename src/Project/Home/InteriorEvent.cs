@@ -8,7 +8,7 @@ namespace Project.Home
     /// <summary>
     /// Forwards pointer events to delegates supplied through SetEvent.
     /// </summary>
-    public class InteriorEvent : UnityEngine.MonoBehaviour,IPointerClickHandler, IDragHandler
+    public class InteriorEvent : UnityEngine.MonoBehaviour,IPointerClickHandler, IDragHandler, IEndDragHandler
     {
         private UnityAction<PointerEventData> onPointerClick;
         private UnityAction<PointerEventData> onDrag;
