@@ -235,8 +235,8 @@ namespace Project.Home
 
         System.Collections.IEnumerator UpdateLoad(RectTransform inParent, Vector2 imageSize)
         {
-            // Waits a frame while the layout is not yet ready, before textures are collected.
-            if (false == runtime.IsReady)
+            // Waits frame by frame while the layout is not yet ready, before textures are collected.
+            while (false == runtime.IsReady)
             {
                 // レイアウトデータ全体数等が揃うまで待機。
                 yield return null;
