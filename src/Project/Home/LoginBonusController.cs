@@ -123,6 +123,7 @@ namespace Project.Home
 
             // Expects at least six entries in the bonus data and six thumbnail, check mark and
             // arrow slots; fewer throws.
+            int todayIndex = 3;
             for (int i = 0; i < 6; i++) {
 
                 ThumbnailUpdate(m_thumbnail[i], loginBonusData[i].type, loginBonusData[i].id, loginBonusData[i].pointType);
@@ -137,11 +138,12 @@ namespace Project.Home
                 // intro ends, then shows as received.
                 if (status == 2) {               // 今受け取れたものをとっておく
                     m_thisTimeGetLists.Add(m_checkMark[i]);
+                    todayIndex = i;
                 }
             }
 
-            // The text always describes the entry at index 3, whichever slot was claimed today.
-            LoginBonusData data = loginBonusData[3];
+            // The text describes the entry claimed today, or the entry at index 3 when none was.
+            LoginBonusData data = loginBonusData[todayIndex];
             string itemStr = string.Empty;
             int itemNum = 0;
 
