@@ -329,7 +329,7 @@ namespace Project.Home
                                     // Only children that fit inside the parent's image and do not
                                     // overlap an earlier child are kept; the cells they cover are
                                     // then marked on the parent.
-                                    if (ChkDataParentChild(tmpArrangement, tmpArrangementParent) == true)
+                                    if ((tmpInteriorFormat != null) && (ChkDataParentChild(tmpArrangement, tmpArrangementParent) == true))
                                     {
                                         SetDataParentChild(tmpArrangement, tmpArrangementParent);
                                         tmpArrangementParent.isChilds.Add(tmpArrangement);
@@ -624,9 +624,8 @@ namespace Project.Home
                             case Project.Common.InteriorData.InteriorFormat.Direction.Back: tmpStringsList.Add("2"); break;
                             case Project.Common.InteriorData.InteriorFormat.Direction.Left: tmpStringsList.Add("8"); break;
                             case Project.Common.InteriorData.InteriorFormat.Direction.Right: tmpStringsList.Add("4"); break;
-                            // FrontBack writes no direction field, which shifts every later field
-                            // of that record when read back.
-                            case Project.Common.InteriorData.InteriorFormat.Direction.FrontBack: break;
+                            // FrontBack writes its enum value, which SetMapData casts back.
+                            case Project.Common.InteriorData.InteriorFormat.Direction.FrontBack: tmpStringsList.Add(((int)arrangement.isDirection).ToString()); break;
                         }
                         tmpStringsList.Add("0");
                     }
@@ -649,7 +648,7 @@ namespace Project.Home
                             case Project.Common.InteriorData.InteriorFormat.Direction.Back: tmpStringsList.Add("2"); break;
                             case Project.Common.InteriorData.InteriorFormat.Direction.Left: tmpStringsList.Add("8"); break;
                             case Project.Common.InteriorData.InteriorFormat.Direction.Right: tmpStringsList.Add("4"); break;
-                            case Project.Common.InteriorData.InteriorFormat.Direction.FrontBack: break;
+                            case Project.Common.InteriorData.InteriorFormat.Direction.FrontBack: tmpStringsList.Add(((int)arrangement.isDirection).ToString()); break;
                         }
                         tmpStringsList.Add("1");
 
@@ -662,7 +661,7 @@ namespace Project.Home
                             case Project.Common.InteriorData.InteriorFormat.Direction.Back: tmpStringsList.Add("2"); break;
                             case Project.Common.InteriorData.InteriorFormat.Direction.Left: tmpStringsList.Add("8"); break;
                             case Project.Common.InteriorData.InteriorFormat.Direction.Right: tmpStringsList.Add("4"); break;
-                            case Project.Common.InteriorData.InteriorFormat.Direction.FrontBack: break;
+                            case Project.Common.InteriorData.InteriorFormat.Direction.FrontBack: tmpStringsList.Add(((int)arrangement.isParent.isDirection).ToString()); break;
                         }
                     }
                 }
