@@ -180,7 +180,7 @@ namespace Project.Home
         IEnumerator UpdateLoad(RectTransform inParent)
         {
             // load中なら待つ
-            if (!runtime.IsReady)
+            while (!runtime.IsReady)
             {
                 yield return null;
             }
