@@ -404,8 +404,8 @@ namespace Project.Home
             var isButtonClick = false;
             var isOkButtonOnClick = false;
             string name = string.Empty;
-            // When a popup already exists none is opened and isButtonClick is never set, so the
-            // wait loop below never ends and isClick stays set.
+            // When a popup already exists none is opened; the lock is cleared and the coroutine
+            // ends without waiting.
             if (!m_homeManager.IsExistPopUp())
             {
                 var popup = m_homeManager.GetPopupSmall();
@@ -426,6 +426,11 @@ namespace Project.Home
                             // only handles the OK path.
                             isClick = false;
                         });
+            }
+            else
+            {
+                isClick = false;
+                yield break;
             }
 
             while (isButtonClick == false)
