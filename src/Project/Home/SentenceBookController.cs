@@ -106,8 +106,7 @@ namespace Project.Home
                 yield return null;
             }
 
-            // First frame fills Tell only; the remaining categories are loaded in Update from
-            // index 1 onward.
+            // First frame fills up to 5000 rows of Tell; the remaining rows are loaded in Update.
             List<SentenceNodeNodeData> datas = SentenceManager.Instance.GetData()[SentenceData.Category.Tell];
             isCount = 0;
             for (int i = 0; i < datas.Count; i++)
@@ -127,7 +126,7 @@ namespace Project.Home
             EntrySentenceBook();
 
             //センテンスブックのセットアップ
-            isStatusCount = 1;
+            if (isCount == 0) { isStatusCount = 1; }
             isStatus = SentenceBookController.Status.Init;
         }
 
@@ -183,6 +182,7 @@ namespace Project.Home
                     if (isCount >= datas.Count)
                     {
                         isStatus = SentenceBookController.Status.Non;
+                        m_serachInputField.interactable = true;
                     }
                     GC.Collect();
                 }
@@ -313,9 +313,9 @@ namespace Project.Home
                 // A category holding only its label row adds nothing, leaving the list empty.
                 if (datas.Count > 1) { isReuseScrollRect.AddItemDataOnly(datas[i]); }
                 isCount++;
-                // The category index is kept only if the first batch of 5000 covers the whole
-                // list; otherwise loading continues in state One.
-                if (isCount >= 5000) { isStatusCount = 0; break; }
+                // The first batch stops at 5000 rows; if the list is longer, loading continues
+                // in state One.
+                if (isCount >= 5000) { break; }
             }
             if (isCount < datas.Count)
             {
