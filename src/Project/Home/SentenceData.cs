@@ -116,7 +116,10 @@ namespace Project.Home
                     string line = Reader.ReadLine(); // 一行ずつ読み込む
                     // Columns are split on the quote-comma-quote sequence, so a field containing
                     // that sequence would be cut in two.
-                    Lines.Add(line.Split(new string[] { "\",\"" }, System.StringSplitOptions.None));
+                    string[] fields = line.Split(new string[] { "\",\"" }, System.StringSplitOptions.None);
+                    fields[0] = fields[0].TrimStart('"');
+                    fields[fields.Length - 1] = fields[fields.Length - 1].TrimEnd('"');
+                    Lines.Add(fields);
                 }
 
                 //カテゴリ登録
