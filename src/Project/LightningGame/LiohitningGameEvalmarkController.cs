@@ -53,11 +53,15 @@ namespace Project.LightningGame
             int t_iw1 = t_i % 10; t_i /= 10;
             totalTimeInt1.View.StartAnimGoStop(t_iw1.ToString("00"));
             // Hides the tens cell when the time is under 10 s, so 5.07 shows without a leading
-            // zero. It is never re-enabled here.
+            // zero. It is enabled again when the time is 10 s or more.
             if (t_iw1 == 0)
             {
                 //桁無しの表示はオフ
                 totalTimeInt1.View.enabled = false;
+            }
+            else
+            {
+                totalTimeInt1.View.enabled = true;
             }
         }
         /// <summary>
