@@ -194,7 +194,10 @@ public class MiniGameTests : IDisposable
         Mouse.Held = true;
         try
         {
-            ball.transform.Find("look/normalBall/bg_f_ball1 (ImageView)").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnDrag(pointer);
+            // Unity's order: the drag begins once, then each move is a drag
+            var trigger = ball.transform.Find("look/normalBall/bg_f_ball1 (ImageView)").GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.OnBeginDrag(pointer);
+            trigger.OnDrag(pointer);
             TestHost.Frames(2);
             pipe.transform.Find("hit").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnDrop(pointer);
         }

@@ -105,8 +105,8 @@ namespace Project.PhonicsGame
 			parentRect = (rect.parent as RectTransform);
 
 			EventTrigger.Entry entry = new EventTrigger.Entry();
-			entry.eventID = EventTriggerType.Drag;
-			// One Drag entry is shared by both ball backgrounds, so a drag on either sprite starts
+			entry.eventID = EventTriggerType.BeginDrag;
+			// One BeginDrag entry is shared by both ball backgrounds, so a drag on either sprite starts
 			// Ball_Drag.
 			entry.callback.AddListener((x) => {
 				Ball_Drag();
