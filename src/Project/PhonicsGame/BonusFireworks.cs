@@ -89,8 +89,8 @@ namespace Project.PhonicsGame
 			letterPoint.SetNumber(info.letterPoint);
 			// For example, 1.5 shows as 1 and 5. Only one decimal digit is kept, truncated, so
 			// 1.58 shows as 1 and 5.
-			answerScale[0].SetNumber((int)(info.answerTimeScale) / 1);
-			answerScale[1].SetNumber((int)(info.answerTimeScale % 1f* 10f));
+			answerScale[0].SetNumber((int)((decimal)info.answerTimeScale) / 1);
+			answerScale[1].SetNumber((int)((decimal)info.answerTimeScale % 1m * 10m));
 			phonicsNum.SetNumber(info.phonicsNum);
 			phonicsPoint.SetNumber(info.phonicsPoint);
 		}
