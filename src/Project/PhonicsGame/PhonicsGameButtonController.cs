@@ -869,7 +869,7 @@ namespace Project.PhonicsGame
                         }
 
                         // 再抽選
-                        list.RemoveAt(randomNum);
+                        list.Remove(selectWord[0]);
                     }
 
                     if (candidateAnswerList.Count < 5) {
@@ -1963,8 +1963,8 @@ namespace Project.PhonicsGame
         /// フィルター画面を作る
         /// </summary>
         private void CreateFilter(UnityAction action, Transform SetSiblingTransform) {
-            // Only one black filter exists at a time. PauseButton_OnClick uses its existence as
-            // the pause-open flag.
+            // Only one black filter exists at a time. PauseButton_OnClick opens the pause only
+            // when none exists.
             if (m_blackFilter == null) {
 
                 // Canvas生成
@@ -2196,7 +2196,7 @@ namespace Project.PhonicsGame
                 (pauseFnt.View as AbsoluteLayout).StartAllAnimLoopFrame(0, 49);
 
                 CreateFilter(()=>{}, pauseFnt.transform);
-            } else {
+            } else if (currentState == GameState.Pause) {
                 // ポーズを閉じる
                 foreach (var obj in ballObjectList) {
                     obj.ShowFont();
