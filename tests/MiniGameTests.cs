@@ -476,17 +476,23 @@ public class MiniGameTests : IDisposable
     {
         string log = TestHost.Log(() =>
         {
-            // a quest: its name and the comment on its grades; Next shows its reward, then back to the quest list
+            // a quest: its name and the comment on its grades; Next shows its reward and fills the gauge of an early level
+            // (maxima under 50) up to the level-up, then back to the quest list
             var quest = Shown<Project.Result.GeneralResultController>("Result", play =>
             {
                 play.PlayGameInfo.category = PlayData.Category.Quest;
+                play.PlayGameInfo.bkExpMax = 30;
                 play.StudyEnd = new StudyEnd { middleItemName = "At the shop", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2,
-                    getExp = 20, reward = new Reward { itemType = 1, pointType = 1, pointNum = 100 } };
+                    getExp = 20, reward = new Reward { itemType = 1, pointType = 1, pointNum = 100 },
+                    isLevelUp = 1, levelUpReward = new LevelUpReward { baseLevel = 1, updateLevel = 2 }, userInfo = new ResponseUserInfo { nowExp = 10, maxExp = 40 } };
             });
             Assert.Equal(("At the shop", "バッチリですね！\n英会話、ぜひ楽しんでください！"), (quest.m_middleNameText.text, quest.m_commentJp.text));
             TestHost.Frames(150);
             Click(quest.m_nextButton);
             Assert.True(TestHost.Until(() => Number(quest.m_rewardCount) == 100 && Number(quest.m_expCount) == 20, 300));
+            PopupM_Controller levelUp = null;
+            Assert.True(TestHost.Until(() => (levelUp = Object.FindObjectOfType<PopupM_Controller>()) != null, 300));
+            Scenes.Tap(levelUp.m_buttonOK);
             TestHost.Frames(150);
             Leaves(quest.m_questTopButton);
 

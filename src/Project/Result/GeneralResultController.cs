@@ -841,7 +841,7 @@ namespace Project.Result
                         // Each frame adds a fiftieth of the saved level max, so a full bar takes
                         // about 50 frames. For example, a max of 500 adds 10 per frame. The value
                         // is capped at the max.
-                        wkPoint += (PlayData.Instance.PlayGameInfo.bkExpMax / 50);
+                        wkPoint += Mathf.Max(1, PlayData.Instance.PlayGameInfo.bkExpMax / 50);
                         if (wkPoint > PlayData.Instance.PlayGameInfo.bkExpMax)
                         {
                             wkPoint = PlayData.Instance.PlayGameInfo.bkExpMax;
@@ -871,7 +871,7 @@ namespace Project.Result
 
                         break;
                     case 1:
-                        wkPoint += (PlayData.Instance.PlayGameInfo.bkExpMax / 50);
+                        wkPoint += Mathf.Max(1, PlayData.Instance.PlayGameInfo.bkExpMax / 50);
                         if (wkPoint > PlayData.Instance.PlayGameInfo.bkExpMax)
                         {
                             wkPoint = PlayData.Instance.PlayGameInfo.bkExpMax;
@@ -906,7 +906,7 @@ namespace Project.Result
                         // The final fill steps by a fiftieth of the new maxExp and stops at
                         // nowExp. The ratio is taken against maxExp, so the bar ends at
                         // nowExp/maxExp.
-                        wkPoint += (m_studyEnd.userInfo.maxExp / 50);
+                        wkPoint += Mathf.Max(1, m_studyEnd.userInfo.maxExp / 50);
                         if (wkPoint > m_studyEnd.userInfo.nowExp)
                         {
                             wkPoint = m_studyEnd.userInfo.nowExp;
