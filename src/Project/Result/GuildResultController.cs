@@ -116,8 +116,7 @@ namespace Project.Result
 
         /// <summary>
         /// Pages through the team's quest list until the played quest is found, then opens its
-        /// detail popup. The loop only ends on a match, an empty page or a successful start call; a
-        /// failed GuildTop call makes it request the same page again without waiting.
+        /// detail popup. The loop only ends on a match, an empty page or a failed GuildTop call.
         /// </summary>
         IEnumerator RetryCheck()
         {
@@ -149,7 +148,7 @@ namespace Project.Result
                     {
                         Debug.Log("あったはずのクエスト公開期間終了等でなくなった");
                         // The quest is started directly instead of through the detail popup; on
-                        // success the coroutine just ends and leaves the scene as it is.
+                        // success the quest scene is loaded.
                         yield return isGuildApiData.GuildQuestStart(PlayData.Instance.isGuildId,
                             PlayData.Instance.PlayGameId,
                             PlayData.Instance.PlayGameInfo.smallItem.shareId,
@@ -157,6 +156,7 @@ namespace Project.Result
                         );
                         if (isGuildApiData.isSuccess)
                         {
+                            SceneChanger.LoadScene(SceneChanger.Scene.GuildQuest, SceneChanger.TransType.Loading);
                             yield break;
                         }
                         else
@@ -167,6 +167,10 @@ namespace Project.Result
                             yield break;
                         }
                     }
+                }
+                else
+                {
+                    yield break;
                 }
             }
         }
