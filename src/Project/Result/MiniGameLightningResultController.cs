@@ -180,6 +180,7 @@ namespace Project.Result
         bool isSkip = false;
         bool isNextFlg = false;
         bool isButton = false;
+        bool isListStarted = false;
         public Project.Common.SmallItem isNextData = null;
         #endregion
 
@@ -1026,6 +1027,11 @@ namespace Project.Result
         /// <returns></returns>
         IEnumerator ResultList()
         {
+            if (isListStarted)
+            {
+                yield break;
+            }
+            isListStarted = true;
             if (m_miniGameEnd.judgement != 0)
             {
                 m_root.StartAllAnimGoStop("go_out_k02", "st_out_k02");
@@ -1328,7 +1334,7 @@ namespace Project.Result
                 UnityEngine.Object.FindObjectOfType<EventSystem>().enabled = true;
             }
 
-            // Setting isNextFlg here means a later Next press calls ResultList again.
+            // Setting isNextFlg here marks the list as shown; a later Next press does not rebuild it.
             isNextFlg = true;
         }
 
@@ -1450,8 +1456,8 @@ namespace Project.Result
 
                         // The bar advances one fiftieth of the old maximum each frame, so a full
                         // bar takes about 50 frames. Example: maximum 1000 adds 20 per frame. If
-                        // the maximum is below 50 the step is 0 and the bar never fills.
-                        wkPoint += PlayData.Instance.PlayGameInfo.bkExpMax / 50;
+                        // the maximum is below 50 the step is 1.
+                        wkPoint += Math.Max(1, PlayData.Instance.PlayGameInfo.bkExpMax / 50);
                         if (wkPoint > PlayData.Instance.PlayGameInfo.bkExpMax)
                         {
                             wkPoint = PlayData.Instance.PlayGameInfo.bkExpMax;
@@ -1477,7 +1483,7 @@ namespace Project.Result
                         }
                         break;
                     case 1:
-                        wkPoint += PlayData.Instance.PlayGameInfo.bkExpMax / 50;
+                        wkPoint += Math.Max(1, PlayData.Instance.PlayGameInfo.bkExpMax / 50);
                         if (wkPoint > PlayData.Instance.PlayGameInfo.bkExpMax)
                         {
                             wkPoint = PlayData.Instance.PlayGameInfo.bkExpMax;
@@ -1512,7 +1518,7 @@ namespace Project.Result
                         // State 2 steps by one fiftieth of the new maximum and stops at
                         // userInfo.nowExp. After a level-up it waits 0.3 seconds, then shows the
                         // level-up popup and waits until it closes.
-                        wkPoint += m_miniGameEnd.userInfo.maxExp / 50;
+                        wkPoint += Math.Max(1, m_miniGameEnd.userInfo.maxExp / 50);
                         if (wkPoint > m_miniGameEnd.userInfo.nowExp)
                         {
                             wkPoint = m_miniGameEnd.userInfo.nowExp;
