@@ -515,9 +515,9 @@ namespace Project.Result
                                 sleectItemAbs[i].enabled = true;
                         }
                         // Each frame adds 1/50 of the old maximum, so a full bar takes about 50
-                        // frames. If bkExpMax is under 50 the step is 0 and this loop never ends.
+                        // frames. The step is at least 1, so a maximum under 50 still advances.
                         // The same applies to maxExp in status 2.
-                        wkPoint += PlayData.Instance.PlayGameInfo.bkExpMax / 50;
+                        wkPoint += Mathf.Max(1, PlayData.Instance.PlayGameInfo.bkExpMax / 50);
                         if (wkPoint >  PlayData.Instance.PlayGameInfo.bkExpMax)
                             wkPoint = PlayData.Instance.PlayGameInfo.bkExpMax;
                         gaugeWorkPoint = (float)wkPoint / (float)PlayData.Instance.PlayGameInfo.bkExpMax;
@@ -541,7 +541,7 @@ namespace Project.Result
                         }
                         break;
                     case 1:
-                        wkPoint += PlayData.Instance.PlayGameInfo.bkExpMax / 50;
+                        wkPoint += Mathf.Max(1, PlayData.Instance.PlayGameInfo.bkExpMax / 50);
                         if (wkPoint > PlayData.Instance.PlayGameInfo.bkExpMax)
                             wkPoint = PlayData.Instance.PlayGameInfo.bkExpMax;
                         gaugeWorkPoint = (float)wkPoint / (float)PlayData.Instance.PlayGameInfo.bkExpMax;
@@ -565,7 +565,7 @@ namespace Project.Result
                             if(!sleectItemAbs2[i].ID.Contains("symbol"))
                                 sleectItemAbs2[i].enabled = wkPoint > 0;
                         }
-                        wkPoint += m_miniGameEnd.userInfo.maxExp / 50;
+                        wkPoint += Mathf.Max(1, m_miniGameEnd.userInfo.maxExp / 50);
                         // Stops at the new current exp, so the gauge ends at nowExp/maxExp. For
                         // example, with nowExp 20 and maxExp 200 it stops at 0.1.
                         if (wkPoint > m_miniGameEnd.userInfo.nowExp)
