@@ -515,6 +515,7 @@ public class MiniGameTests : IDisposable
                 play.isOrganization = true;
                 play.PlayGameInfo.isOrgCase = WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING;
                 play.StudyEnd = new StudyEnd { middleItemName = "Fruit", questionsNum = 2, correctNum = 1, judgement = 2 };
+                play.isOrganizationLessonLists = null;   // every lesson done
                 play.GameResult.orgPlayError.AddRange(new[] {
                     new OrgPlayError { isNo = 1, crrect = true, isString = "りんご", answerEn = "apple", VoiceText = "apple", time = 1, realTime = 1 },
                     new OrgPlayError { isNo = 2, crrect = false, isString = "バナナ", answerEn = "banana", VoiceText = "banana", time = 3, realTime = 3 } });
@@ -522,6 +523,8 @@ public class MiniGameTests : IDisposable
             TestHost.Frames(150);
             Click(org.m_nextButton);
             Assert.True(TestHost.Until(() => org.scrollContent.GetComponentsInChildren<ToolSystem.Gfx.LayoutUGUIButton>().Length == 2, 300));
+            Scenes.Tap(org.m_retryButton);   // no lesson to open again: the buttons stay free
+            TestHost.Frames(5);
             Leaves(org.m_trainingTopButton, "StudyHome");   // an organization user's home
         });
         Assert.DoesNotContain("[Exception]", log);

@@ -2904,14 +2904,14 @@ namespace Project.Result
 
         /// <summary>
         /// Opens the detail popup for lesson cnt. Retry passes the current index and Next passes
-        /// the following one. An index beyond the list opens nothing. The list must be non-null.
+        /// the following one. An index beyond the list, or a null list, opens nothing.
         /// </summary>
         private IEnumerator RetryButton(int cnt)
         {
 
             yield return null;
 
-            if (cnt < PlayData.Instance.isOrganizationLessonLists.contens.Count)
+            if (PlayData.Instance.isOrganizationLessonLists != null && cnt < PlayData.Instance.isOrganizationLessonLists.contens.Count)
             {
                 PopupManager.GetPopupQuestDetailGroup(PlayData.Instance.isOrganizationLessonLists.contens[cnt],
                     PlayData.Instance.isOrgChild, cnt, null);
