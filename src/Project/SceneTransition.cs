@@ -137,7 +137,7 @@ namespace Project
 
                     // Mathf.Lerp clamps t to 0..1, so alpha never exceeds 1 and the loop is
                     // certain to end.
-                    color.a = Mathf.Lerp(0.0f, 1.0f, elapsedTime / duration);
+                    color.a = duration > 0.0f ? Mathf.Lerp(0.0f, 1.0f, elapsedTime / duration) : 1.0f;
                     mChildImage.color = color;
                     elapsedTime += Time.deltaTime;
                 }
@@ -169,7 +169,7 @@ namespace Project
                 {
                     yield return null;
 
-                    color.a = Mathf.Lerp(1.0f, 0.0f, elapsedTime / duration);
+                    color.a = duration > 0.0f ? Mathf.Lerp(1.0f, 0.0f, elapsedTime / duration) : 0.0f;
                     mChildImage.color = color;
                     elapsedTime += Time.deltaTime;
                 }
