@@ -178,9 +178,9 @@ namespace Project.SentenceGame
             entry.eventID = EventTriggerType.PointerUp;
             entry.callback.AddListener((x) =>
             {
-                // The lookup here takes the first card under this object, not the selected one as
-                // PointerDown does, so it only matches when that card is the one on show.
-                if(!isLock) GetComponentInChildren<GrammarWordPlace>().ChangePlate(GrammarWordPlace.PlateState.Default);
+                // The lookup here takes the selected card, as PointerDown does, so the card that
+                // was greyed on press is the one restored.
+                if(!isLock) GetSelectObject().GetComponentInChildren<GrammarWordPlace>().ChangePlate(GrammarWordPlace.PlateState.Default);
             });
 
             trigger.triggers.Add(entry);
