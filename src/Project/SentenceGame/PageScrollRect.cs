@@ -243,13 +243,18 @@ namespace Project.SentenceGame
         public void SetPage(int pageIdx)
         {
             // pageIdx is an offset from the centre in pages, with 0 meaning the current centre;
-            // the animation always runs the forward rotation branch.
-            float x = (-2 + pageIdx) * (pageWidth);
+            // the animation moves one page in the direction of the offset.
+            if (pageIdx == 0)
+            {
+                return;
+            }
+            int sign = pageIdx > 0 ? 1 : -1;
+            float x = (-2 + sign) * (pageWidth);
             if (moveCoroutine != null)
             {
                 StopCoroutine(moveCoroutine);
             }
-            moveCoroutine = StartCoroutine(CoPageMove(new Vector2(x, content.anchoredPosition.y), 1));
+            moveCoroutine = StartCoroutine(CoPageMove(new Vector2(x, content.anchoredPosition.y), sign));
         }
 
         Coroutine moveCoroutine = null;
