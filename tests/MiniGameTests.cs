@@ -313,6 +313,25 @@ public class MiniGameTests : IDisposable
     }
 
     [Fact]
+    public void SentenceGameOfAnOrganizationWithNoQuestionsOfItsLevelSaysSoAndGoesHome()
+    {
+        TestHost.Start();
+        Player.Start("SentenceGame");
+        Bundle("org_9_702", ("level", "1"));   // no questions of level 1
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), RunOrRuns);
+        Selected(702, true, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
+        string log = TestHost.Log(() =>
+        {
+            Assert.True(TestHost.Until(() => Stands<Project.SentenceGame.SentenceGameStart>(s =>
+                { SceneParts(); GameObject.Find("uGuiCanvas").AddComponent<SentenceDataManager>(); Set(s, "miniGamePrefab", View("Prefabs/SentenceGame/miniGamePrefab")); })
+                && Object.FindObjectOfType<PopupS_Controller>() != null));
+            TestHost.Frames(2);
+            Leaves(Object.FindObjectOfType<PopupS_Controller>().m_buttonOK, "StudyHome");
+        });
+        Assert.DoesNotContain("[Exception]", log);
+    }
+
+    [Fact]
     public void GrammarGameOfAnOrganizationsSolvitraLessonJudgesEachQuestionOnceAndShowsItsResult()
     {
         TestHost.Start();

@@ -293,7 +293,7 @@ namespace Project.SentenceGame
 			questionList = SentenceDataManager.Instance().GetQuestionInfoByLevel(PlayData.Instance.PlayGameInfo.smallItem.level);
 
 			// 法人の構文ビルドか
-			if (PlayData.Instance.isOrganization)
+			if (PlayData.Instance.isOrganization && questionList != null)
 			{
 				// 構文ビルドで使用する問題総数をゲーム画面のUIにセットしたい
 				syntaxBuildWork.m_TotalQuestionNum = questionList.Count;
