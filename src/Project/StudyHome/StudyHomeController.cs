@@ -839,8 +839,8 @@ namespace Project.StudyHome
             bool isOkButtonOnClick = false;
 
             string name = string.Empty;
-            // The name popup opens only when no other popup is showing. When one is, isButtonClick
-            // is never set and this coroutine waits forever with isWait held.
+            // The name popup opens only when no other popup is showing. When one is, the input
+            // lock is released and this coroutine ends.
             if (!PopupManager.IsExistPopUp())
             {
                 // 表示
@@ -859,6 +859,11 @@ namespace Project.StudyHome
                         isButtonClick = true;
                         isWait = false;
                     });
+            }
+            else
+            {
+                isWait = false;
+                yield break;
             }
             while (true)
             {
@@ -959,7 +964,7 @@ namespace Project.StudyHome
             SoundManager.Instance.PlaySE(SoundManager.AudioData.ButtonSelect);
             Debug.Log("メニューボタンが押されました");
 
-            if (hamburgerMenuButtonToggle.isOn)
+            if (!hamburgerMenuButtonToggle.isOn)
             {
                 OpenMenu();
             }
@@ -1125,9 +1130,12 @@ namespace Project.StudyHome
             {
                 PageJump(Status.STUDY);
             }
-            // This runs in the same frame in which LoadPageObject starts, so the lock is cleared
-            // before the first transition is done. A tap during that fade can therefore start a
-            // second jump.
+            // This waits until LoadPageObject has finished the first transition and released the
+            // lock, so a tap during that fade cannot start a second jump.
+            while (isWait)
+            {
+                yield return null;
+            }
             isWait = false;
         }
 
