@@ -37,6 +37,7 @@ namespace Project.Title
 
         private bool isOnClickBack = false;
         private bool tapFlag = false;
+        private bool isWaitingTap = false;
 
         private Action _purchaseMicrosoftStoreRetry;
         private bool _isPurchaseMicrosoftStoreRetryEnd;
@@ -166,7 +167,7 @@ namespace Project.Title
         /// </summary>
         void Update()
         {
-            if (!tapFlag)
+            if (!tapFlag || isWaitingTap)
             {
                 return;
             }
@@ -650,6 +651,10 @@ namespace Project.Title
         private IEnumerator CoInitializeStart(bool nextStart)
         {
             yield return InitializeAssetBundle();
+            if (AssetBundleManager.Instance.isStatus == AssetBundleManager.Status.Fail)
+            {
+                isOnClickBack = false;
+            }
             if (AssetBundleManager.Instance.isStatus != AssetBundleManager.Status.Fail)
             {
                 string isLoginID = PlayData.Instance.LoginId;
@@ -1009,12 +1014,18 @@ namespace Project.Title
 
                 Debug.Log("タップ待ち");
                 // tapFlag is cleared first, so only a tap made after this point counts. Update
-                // also reacts to tapFlag whenever no fade is running.
+                // leaves it to this loop while it waits.
                 tapFlag = false;
+                isWaitingTap = true;
                 while (true)
                 {
                     Debug.Log("タップ待ち2");
-                    if (tapFlag == true) break;
+                    if (tapFlag == true)
+                    {
+                        tapFlag = false;
+                        isWaitingTap = false;
+                        break;
+                    }
 
                     yield return null;
                 }
