@@ -89,6 +89,7 @@ namespace Project.Training
                 // Phoneme records are collected per question and start empty for each one.
                 m_phonemeInfoList = new List<PhonemeInfo>();
                 m_sayItManager.isSuccess = false;
+                isOrgAnswerText = "";
 
                 m_sayItManager.SetRetirePart(m_questionNo);
                 m_sayItManager.DictId = qestion.dictionaryId;
