@@ -59,6 +59,7 @@ namespace Project.Training
                 Debug.Log("★第 " + m_questionNo + " 問★");
                 // 発音情報を初期化する
                 m_phonemeInfoList = new List<PhonemeInfo>();
+                this.isOrgAnswerText = "";
 
                 // 「問題」の初期状態をセットする
                 m_sayItManager.isSuccess = false; // 正解か不正解か
