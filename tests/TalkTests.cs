@@ -306,5 +306,14 @@ public class TalkTests : IDisposable
             Assert.Equal((0, 1, "grape\nmelon"), (results[0][0], results[1][0], Text(screen, "answer")));
         }
         finally { JuliusManager.Instance.Clear(); }
+
+        // A TOEIC quiz whose choice is not marked right ("OK"): the first question runs out of time and the second comes.
+        Settings.JuliusHeard = null;
+        try
+        {
+            SayIt(704, PlayData.SayItMode.Quiz, PlayData.SayItType.TOEICQuiz, "apple", "grape");
+            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count == 2, 2400));
+        }
+        finally { JuliusManager.Instance.Clear(); }
     }
 }

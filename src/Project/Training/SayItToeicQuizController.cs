@@ -44,6 +44,7 @@ namespace Project.Training
 
                 //音素の初期化
                 m_phonemeInfoList = new List<PhonemeInfo> { };
+                isOrgAnswerText = "";
                 m_sayItManager.SetRetirePart(m_questionNo);
 
                 m_sayItManager.DictId = question.dictionaryId;
@@ -205,22 +206,25 @@ namespace Project.Training
 
                         //不正解時の追加処理
                         OrgPlayError error;
-                        // The "OK" entry is assumed to exist here; without one, questionDetails
-                        // stays null and the field reads below throw.
+                        // The "OK" entry is looked up here; without one, questionDetails
+                        // stays null and no error entry is recorded.
                         QuestionDetails questionDetails=null;
                         for (int i = 0; i < m_questionDetailsList.Count; i++)
                             if (m_questionDetailsList[i].choice.Equals("OK")) { questionDetails = m_questionDetailsList[i]; break; }
-                        error = new OrgPlayError();
-                        error.Id = questionDetails.wordId;
-                        error.answerEn = questionDetails.answerEn;
-                        error.answerJp = questionDetails.answerJp;
-                        error.errorEn = "";//エラーとなった発音は受け取らない
-                        error.errorJp = "";//エラーとなった発音は受け取らない
-                        error.score = 0;//スコアは取ってないため定数を与えておく
-                        error.isNo = m_questionNo;//何問目か判別する用の代入
-                        error.VoiceText = questionDetails.voiceText;
+                        if (questionDetails != null)
+                        {
+                            error = new OrgPlayError();
+                            error.Id = questionDetails.wordId;
+                            error.answerEn = questionDetails.answerEn;
+                            error.answerJp = questionDetails.answerJp;
+                            error.errorEn = "";//エラーとなった発音は受け取らない
+                            error.errorJp = "";//エラーとなった発音は受け取らない
+                            error.score = 0;//スコアは取ってないため定数を与えておく
+                            error.isNo = m_questionNo;//何問目か判別する用の代入
+                            error.VoiceText = questionDetails.voiceText;
 
-                        PlayData.Instance.GameResult.orgPlayError.Add(error);
+                            PlayData.Instance.GameResult.orgPlayError.Add(error);
+                        }
                     }
                     yield return CloseChoiceList();
                 }
@@ -249,16 +253,19 @@ namespace Project.Training
                     QuestionDetails questionDetails = null;
                     for (int i = 0; i < m_questionDetailsList.Count; i++)
                         if (m_questionDetailsList[i].choice.Equals("OK")) { questionDetails = m_questionDetailsList[i]; break; }
-                    error = new OrgPlayError();
-                    error.Id = questionDetails.wordId;
-                    error.answerEn = questionDetails.answerEn;
-                    error.answerJp = questionDetails.answerJp;
-                    error.errorEn = "";//エラーとなった発音は受け取らない
-                    error.errorJp = "";//エラーとなった発音は受け取らない
-                    error.score = 0;//スコアは取ってないため定数を与えておく
-                    error.isNo = m_questionNo;//何問目か判別する用の代入
+                    if (questionDetails != null)
+                    {
+                        error = new OrgPlayError();
+                        error.Id = questionDetails.wordId;
+                        error.answerEn = questionDetails.answerEn;
+                        error.answerJp = questionDetails.answerJp;
+                        error.errorEn = "";//エラーとなった発音は受け取らない
+                        error.errorJp = "";//エラーとなった発音は受け取らない
+                        error.score = 0;//スコアは取ってないため定数を与えておく
+                        error.isNo = m_questionNo;//何問目か判別する用の代入
 
-                    PlayData.Instance.GameResult.orgPlayError.Add(error);
+                        PlayData.Instance.GameResult.orgPlayError.Add(error);
+                    }
 
                     if (PlayData.Instance.isOrganization)
                     {
