@@ -340,9 +340,9 @@ namespace Project.Training
         public override IEnumerator CommandSentence(Project.Common.ScenarioData.ScenarioDetails scenarioDetail)
         {
             //キャラをシーンごとにランダムで変える
-            if (PlayData.Instance.IsSolvitraFlag && !PlayData.Instance.IsNoChangeScenarioChara)
+            if (PlayData.Instance.IsSolvitraFlag && !PlayData.Instance.IsNoChangeScenarioChara && !string.IsNullOrEmpty(scenarioDetail.Name) && !"Player".Equals(scenarioDetail.Name))
             {
-                // Any speaker name may be replaced by the playing character's name when Solvitra
+                // A partner speaker name may be replaced by the playing character's name when Solvitra
                 // is on and character change is allowed.
                 scenarioDetail.Name = SetPlayCharName(PlayData.Instance.m_playCharacterID);
             }
