@@ -197,6 +197,28 @@ public class TalkTests : IDisposable
     }
 
     [Fact]
+    public void SpeakingTrainingWithoutItsSentenceShowsTheErrorAndGoesHome()
+    {
+        Bundles(("spkngtr_303", Sentence("Assets/Project/Data/AssetBundle/SpkngTr/303/").Skip(1).ToArray()));   // the grammar, no sentence
+        var play = PlayData.Instance;
+        play.isOrganization = false;
+        play.SelectedTrainingType = PlayData.TrainingType.SpeachTraining;
+        play.SelectedSpeachTrainingType = PlayData.SpeachTrainingType.Check;
+        play.PlayGameInfo.smallItem.id = 303;
+        string log = TestHost.Log(() =>
+        {
+            Scene<SpeachTrainingStart>("SpeachTraining");
+            Assert.True(MiniGameTests.TouchToStart());
+            PopupS_Controller error = null;
+            Assert.True(TestHost.Until(() => (error = Object.FindObjectOfType<PopupS_Controller>()) != null));
+            TestHost.Frames(2);
+            Tap(error.m_buttonOK);
+            Assert.True(Loaded("Home"));
+        });
+        Assert.DoesNotContain("[Exception]", log[..log.IndexOf("[Player] scene 'Home' requested")]);
+    }
+
+    [Fact]
     public void OrganizationSpeakingTrainingJudgesEachSentenceAndSendsTheLessonEnd()
     {
         // Two sentences; the learner says the first one for both.

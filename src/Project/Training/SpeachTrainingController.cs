@@ -193,14 +193,15 @@ namespace Project.Training
             m_retire.retirePart = 1;
             //詳細情報
             m_questionDetails = GetQuestionDetails();
-            // After the error popup closes, execution still continues with a null
-            // m_questionDetails, which GetAnswer dereferences.
+            // After the error popup closes, the session is ended and the player returns home.
             if (m_questionDetails == null) //詳細情報を取得できないとき
             {
                 //エラーポップアップを表示して、閉じるボタンを押したら解放するように設定
                 PopupManager.ShowErrorPopup("出題内容が取得できませんでした。", delegate { PopupManager.ReleasePopup(); });
                 while (PopupManager.IsExistErrorPopUp())
                     yield return null;
+                yield return EndErrorSpeachTraining();
+                yield break;
             }
             //　ジュリアン辞書のCountを設定
             m_sayItManager.SetJuliusDictIndex(1);
