@@ -179,9 +179,8 @@ namespace Project.Training
                 m_questionCount = cnt;
                 m_questionDetails = GetQuestionDetails(cnt);
 
-                // After the popup closes, the loop carries on with m_questionDetails still null.
-                // Later lines read its fields, so GetQuestionDetails must return a value for every
-                // index below isMaxCnt.
+                // After the popup closes, a question whose details could not be read is skipped
+                // and the loop moves on to the next index.
                 if (m_questionDetails == null)
                 {
                     PopupManager.ShowErrorPopup("出題内容が取得できませんでした。", PopupManager.ReleasePopup);
@@ -189,6 +188,8 @@ namespace Project.Training
                     {
                         yield return null;
                     }
+                    cnt++;
+                    continue;
                 }
 
                 //UnityEditorでこの辞書は何を見るべきなのかを計算させる
