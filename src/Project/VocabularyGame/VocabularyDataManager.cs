@@ -412,6 +412,7 @@ namespace Project.VocabularyGame
                                 {
                                     splitString[0] = splitString[0].Substring(1);
                                 }
+                                splitString[splitString.Length - 1] = splitString[splitString.Length - 1].TrimEnd('"');
                                 if (float.TryParse(splitString[cnt], out isQuestionParameter.isTime))
 								{
 									Debug.Log("単体制限時間の取得に成功");
@@ -557,6 +558,7 @@ namespace Project.VocabularyGame
 								//最後まで来たら終了
 								break;
 							}
+							splitString[splitString.Length - 1] = splitString[splitString.Length - 1].TrimEnd('"');
 
 							int cnt = 0;
 							if (splitString[0].Length > 1)
@@ -614,9 +616,9 @@ namespace Project.VocabularyGame
 							++cnt;
 							Debug.Log("splitString c " + cnt + ":" + splitString[cnt]);
 							// Reads at most 26 incorrect IDs, stopping at the first empty or
-							// non-numeric field; a row ending before 26 fields throws past its end
-							// and is caught as a load error.
-							for (int i = cnt + 26; cnt < i; ++cnt)
+							// non-numeric field; a row ending before 26 fields stops at its last
+							// field.
+							for (int i = cnt + 26; cnt < i && cnt < splitString.Length; ++cnt)
 							{
 
 								Debug.Log(" splitString[cnt] : " + splitString[cnt]);
