@@ -73,9 +73,13 @@ namespace Project.VocabularyGame
             // 先頭が０の場合、非表示にする
             if (IntVal1 == 0)
             {
-                // Only the leading slot is ever hidden, and nothing here turns it back on, so a
-                // later call with a time of ten seconds or more would still find it disabled.
+                // Only the leading slot is ever hidden; it is turned back on below when the
+                // time is ten seconds or more.
                 totalTimeInt1.View.enabled = false;
+            }
+            else
+            {
+                totalTimeInt1.View.enabled = true;
             }
         }
 
