@@ -1563,10 +1563,9 @@ namespace Project
                             }
                         }
 
-                        // The schedule IDs are read only when the whole reply has at least 7
-                        // entries. The test uses the total count rather than the cursor, so it
-                        // assumes entries 1 to 5 were all present.
-                        if (result.responseData.Count >= 7)
+                        // The schedule IDs are read only when both remain in the reply after the
+                        // cursor.
+                        if (result.responseData.Count >= i + 2)
                         {
                             //次回授業済みスケジュール設定があるユニットIDを設定
                             res.nextClassScheduleUnitID = (int)result.responseData[i++];
@@ -1575,9 +1574,9 @@ namespace Project
                             res.nextClassScheduleLessonID = (int)result.responseData[i++];
                         }
 
-                        // With 8 or more entries the general-mode flag follows the two schedule
-                        // IDs. Otherwise it keeps its default of 0.
-                        if (result.responseData.Count >= 8)
+                        // The general-mode flag follows the two schedule IDs, so it is read only
+                        // when the reply has a ninth entry. Otherwise it keeps its default of 0.
+                        if (result.responseData.Count >= 9)
                         {
                             //一般モード制御フラグを設定
                             res.generalModeControlFlag = (int)result.responseData[i++];
