@@ -130,4 +130,14 @@ public class QRCodeTest : MonoBehaviour
     {
         SceneChanger.LoadScene(SceneChanger.Scene.Debug, SceneChanger.TransType.Base);
     }
+
+    void OnDestroy()
+    {
+        if (m_webCam != null)
+        {
+            m_webCam.Stop();
+            Destroy(m_webCam);
+            m_webCam = null;
+        }
+    }
 }
