@@ -17,7 +17,7 @@ public static class RectTransformExtension
         // negative scale.
         float w = Mathf.Abs(topRight.x - bottomLeft.x);
         float h = Mathf.Abs(bottomLeft.y - topRight.y);
-        return new Rect(bottomLeft.x, bottomLeft.y, w, h);
+        return new Rect(bottomLeft.x * scale.x, bottomLeft.y * scale.y, w * scale.x, h * scale.y);
     }
 
     public static bool IsFullyVisibleFrom(this RectTransform rectTransform, Rect windowRect)
