@@ -419,12 +419,12 @@ public class RolePlayModalController : MonoBehaviour
     private void SetCharacterInfo()
     {
         // FirstOrDefault returns null when the current id is not in characterList (for example the
-        // fallback id 9), and reading the name would then throw.
-        SetCharacterIcon(PlayData.Instance.m_playCharacterID, characterList.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameJp);
+        // fallback id 9); the current names are then kept.
+        SetCharacterIcon(PlayData.Instance.m_playCharacterID, characterList?.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID)?.characterNameJp ?? m_characterName.text);
 
         //選択中のキャラではなくてもキャラ名は取得しておく
         m_characterName.text = PlayData.GetCharName(m_characterName.text);
-        PlayData.Instance.m_playCharacterNameEn = characterList.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID).characterNameEn;
+        PlayData.Instance.m_playCharacterNameEn = characterList?.FirstOrDefault(x => x.characterId == PlayData.Instance.m_playCharacterID)?.characterNameEn ?? PlayData.Instance.m_playCharacterNameEn;
     }
 
     private void SetCharacterInfoModal()
@@ -488,15 +488,10 @@ public class RolePlayModalController : MonoBehaviour
                             if (item.characterNameEn == scenarioData.Config.DefaultCharacters[i])
                             {
                                 SetCharacterIcon(item.characterId, item.characterNameJp);
-                                PlayData.Instance.m_selectCharacterName.Add(item.characterNameEn);
-                                PlayData.Instance.m_selectCharacterID.Add(item.characterId);
-                            }
-                            else
-                            {
-                                PlayData.Instance.m_selectCharacterName.Add(item.characterNameEn);
-                                PlayData.Instance.m_selectCharacterID.Add(item.characterId);
                             }
                         }
+                        PlayData.Instance.m_selectCharacterName.Add(item.characterNameEn);
+                        PlayData.Instance.m_selectCharacterID.Add(item.characterId);
                     }
                 }
             }
