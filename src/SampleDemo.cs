@@ -63,8 +63,8 @@ public class SampleDemo : MonoBehaviour
 
     IEnumerator UpdateLoad()
     {
-        // This waits one frame at most, not until IsReady turns true.
-        if (!runtime.IsReady)
+        // This waits frame by frame until IsReady turns true.
+        while (!runtime.IsReady)
             yield return null;
 
         LayoutUGUIRuntime.TextureSet[] texSetList = runtime.CollectUseTextureSet(new TexUVFilePack[] { texUVFilePackList });
