@@ -64,11 +64,11 @@ public class SceneDemo : MonoBehaviour {
             };
 
             mRunTime[i].Initialize(mUVManagerList);
-
-            // One coroutine is started per panel, and each of them sets up and animates every
-            // panel, so with N panels each panel goes through this N times.
-            StartCoroutine("UpdateLoad");
         }
+
+        // One coroutine is started once every panel exists, and it sets up and animates every
+        // panel.
+        StartCoroutine("UpdateLoad");
     }
 
     IEnumerator UpdateLoad()
@@ -79,9 +79,8 @@ public class SceneDemo : MonoBehaviour {
         // 実行する
         for (int i = 0; i < runTimeMax; i++)
         {
-            // Each not-ready panel adds one frame of waiting; this does not wait until IsReady is
-            // true.
-            if (!mRunTime[i].IsReady)
+            // Each not-ready panel is waited on frame by frame until IsReady is true.
+            while (!mRunTime[i].IsReady)
                 yield return null;
         }
 
