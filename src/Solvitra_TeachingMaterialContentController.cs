@@ -364,6 +364,9 @@ public class Solvitra_TeachingMaterialContentController : MonoBehaviour
 
     IEnumerator Open ()
     {
+      // With no unit rows there is nothing to measure, so the row stays closed.
+      if (unitContentLastIndexRectTransform == null)
+        yield break;
       isOpeningorClosing = true;
       m_arraowIconDown.SetActive (false);
       m_arraowIconUp.SetActive (true);
@@ -483,6 +486,12 @@ public class Solvitra_TeachingMaterialContentController : MonoBehaviour
           // measures the last row.
           SetUnitData (materialUnitListResponse);
         }
+      }
+      // With no unit rows there is nothing to measure, so the row stays closed.
+      if (unitContentLastIndexRectTransform == null)
+      {
+        isOpeningorClosing = false;
+        yield break;
       }
       m_arraowIconDown.SetActive (false);
       m_arraowIconUp.SetActive (true);

@@ -285,9 +285,9 @@ public class ScenarioTests : FreshDevice
     // the device, the material, flags, the API key, nothing to continue, the materials (name, id, flags, units, next class), no notices.
     const string LoginUnits = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,[[\"Class 1\",5,7,0]],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
         + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null],[32,\"Unit 2\",\"\"]],0,0]],0,[],0,[],0]";
-    // The reply to a sign-in with the login ID alone: as above, with a subgroup after the class and no class list.
+    // The reply to a sign-in with the login ID alone: as above, with a subgroup after the class, no class list and no units yet.
     const string Login2Units = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,\"\",0,[],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
-        + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null]],0,0]],0,[],0]";
+        + "[[\"English 1\",7,1,0,[],0,0]],0,[],0]";
 
     [Fact]
     public void TheTeachingMaterialListOpensAClassesUnitsAndDownloadsTheChosenOne()
@@ -324,9 +324,13 @@ public class ScenarioTests : FreshDevice
         }
         string log = TestHost.Log(() =>
         {
-            // A sign-in with the login ID alone lists its class too.
+            // A sign-in with the login ID alone lists its class too; with no units its row stays closed.
             (play.OrganizationCode, play.affilationCode) = ("", "");
-            Assert.Equal("Class 1", Text(Open(), "button/name"));
+            var empty = Open();
+            Assert.Equal("Class 1", Text(empty, "button/name"));
+            Click(empty.Find("button").GetComponent<Button>());
+            TestHost.Frames(10);
+            Assert.False(empty.Find("button/up").gameObject.activeSelf);
             (play.OrganizationCode, play.affilationCode) = ("ORG", "AFF");
             var material = Open();
             Assert.Equal("Class 1", Text(material, "button/name"));
