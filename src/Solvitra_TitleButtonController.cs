@@ -34,6 +34,7 @@ public class Solvitra_TitleButtonController : MonoBehaviour
     private bool isOnClickBack = false;
 
     bool tapFlag = false;
+    bool isWaitingTap = false;
 
     Project.Common.RuntimePermissionController isRuntimePermissionController = null;
 
@@ -183,7 +184,7 @@ public class Solvitra_TitleButtonController : MonoBehaviour
 
     private void Update()
     {
-        if (!tapFlag)
+        if (!tapFlag || isWaitingTap)
         {
             return;
         }
@@ -232,6 +233,7 @@ public class Solvitra_TitleButtonController : MonoBehaviour
 
         if (AssetBundleManager.Instance.isStatus == AssetBundleManager.Status.Fail)
         {
+            isOnClickBack = false;
             yield break;
         }
 
@@ -497,7 +499,7 @@ public class Solvitra_TitleButtonController : MonoBehaviour
         {
             isOnClickBack = true;
             // Update picks up tapFlag once no fade is running, then starts the free sign-up flow
-            // and clears the flag.
+            // and clears the flag. A flow waiting after a terms cancel picks it up instead.
             tapFlag = true;
 
             // Chromeはエラー
@@ -769,11 +771,14 @@ public class Solvitra_TitleButtonController : MonoBehaviour
             // OnClickBG.
             Debug.Log("タップ待ち");
             tapFlag = false;
+            isWaitingTap = true;
             while (true)
             {
                 Debug.Log("タップ待ち2");
                 if (tapFlag)
                 {
+                    tapFlag = false;
+                    isWaitingTap = false;
                     break;
                 }
                 else

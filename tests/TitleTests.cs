@@ -20,6 +20,7 @@ public class TitleTests : FreshDevice
     /// <summary>The server's answer by API path ("[0]" where none is set); the asset list holds these terms versions.</summary>
     readonly Dictionary<string, string> replies = new();
     int termVersionServer = 1;
+    bool listFails;   // the asset list comes empty
 
     public TitleTests()
     {
@@ -27,7 +28,7 @@ public class TitleTests : FreshDevice
         {
             string path = r.Path.Split('?')[0];
             if (path == "/AssetBundle//219/List/Windows/lspack_0")
-                return (200, NetworkTests.Bundle(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
+                return (200, listFails ? Array.Empty<byte>() : NetworkTests.Bundle(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
             return (200, Encoding.UTF8.GetBytes(replies.GetValueOrDefault(path, "[0]")));
         }).Map(Api);
     }
@@ -104,7 +105,12 @@ public class TitleTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             PlayData.Instance.IsLoginAccountType = "General"; PlayData.Instance.GeneralModeControlFlag = false;   // general mode is open
-            Tap(Start("Title"), "normalLogin");
+            var title = Start("Title");
+            listFails = true;   // the tap ends there, and the title takes the next one
+            Tap(title, "normalLogin");
+            Frames(10);
+            listFails = false;
+            Tap(title, "normalLogin");
             Assert.True(Shown("solvitra_home_normallogin_privacypolicy"));
             Assert.Equal(Resources.Load<TextAsset>("Terms").text, Text(Popup("solvitra_home_normallogin_privacypolicy").transform, "body"));
             Tap("solvitra_home_normallogin_privacypolicy", "ok");
