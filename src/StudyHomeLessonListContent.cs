@@ -264,8 +264,10 @@ public class StudyHomeLessonListContent : MonoBehaviour {
                 int viewHigtScore     = 4;
                 int viewHigtScoreLPT  = 0;
 
-                // Only histories whose ID starts with "621" are compared for variation groups.
-                var viewHistories = medalhist.Where(x => x.contentID.ToString().StartsWith("621")).ToList();
+                // Only histories whose ID starts with "621" and that belong to this group's variants
+                // are compared.
+                var viewHistories = medalhist.Where(x => x.contentID.ToString().StartsWith("621") &&
+                                                         variationList.Any(v => v.contentID == x.contentID)).ToList();
 
                 foreach (var viewHistory in viewHistories) {
                     if (viewHistory.HigtScore                                                                   < viewHigtScore &&
@@ -304,8 +306,8 @@ public class StudyHomeLessonListContent : MonoBehaviour {
                         _highScorelptImage.gameObject.SetActive(false);
                     }
 
-                    // viewIndex is assumed to be found; a history ID that is not among this
-                    // group's variants gives -1.
+                    // viewContentId comes from a history of this group's variants, so viewIndex
+                    // is found.
                     int viewIndex = variationList.
                                     FindIndex(x => x.contentID == viewContentId);
 
