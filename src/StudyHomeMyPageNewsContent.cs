@@ -25,6 +25,7 @@ public class StudyHomeMyPageNewsContent : MonoBehaviour
 
     private bool _isTitleReSize = false;
     private float _baseTextSize;
+    private bool _hasBaseTextSize = false;
 
     private string[] _categories = new string[]
     {
@@ -53,7 +54,11 @@ public class StudyHomeMyPageNewsContent : MonoBehaviour
 
         //1行の高さを取得
         var newsTitleRect = _title.transform as RectTransform;
-        _baseTextSize = newsTitleRect.sizeDelta.y;
+        if (!_hasBaseTextSize)
+        {
+            _baseTextSize = newsTitleRect.sizeDelta.y;
+            _hasBaseTextSize = true;
+        }
 
         // Types outside the table show no category. Types 0 and 1 both map to INFORMATION.
         var categoryText = data.newsType < _categories.Length ? _categories[data.newsType] : "";
