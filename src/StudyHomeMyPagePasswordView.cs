@@ -200,10 +200,16 @@ public class StudyHomeMyPagePasswordView : StudyHomeMyPageViewBase
     {
         // The saved password and the local user data are updated only in the success callback. On
         // an error nothing is shown and nothing is stored.
-        yield return Project.Common.WebApiManager.Instance.AccountPassword(_passwordInputField.text, (Project.Common.WebApiManager.AccountPasswordResponse res, Project.Common.WebApiManager.ApiConnection apiRet) =>
+        string password = _passwordInputField.text;
+        yield return Project.Common.WebApiManager.Instance.AccountPassword(password, (Project.Common.WebApiManager.AccountPasswordResponse res, Project.Common.WebApiManager.ApiConnection apiRet) =>
         {
+            // A refused or failed request comes here too, with no response.
+            if (res == null)
+            {
+                return;
+            }
             _passwordSaveFinish.SetActive(true);
-            Project.Common.PlayData.Instance.SaveAccountPW = _passwordInputField.text;
+            Project.Common.PlayData.Instance.SaveAccountPW = password;
             UserDataSave.Instance.PasswordChange(Project.Common.PlayData.Instance.UserCode);
 
         }, (Project.Common.WebApiManager.Error error) =>

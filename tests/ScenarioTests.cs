@@ -206,10 +206,12 @@ public class ScenarioTests : FreshDevice
         play.IsSolvitraFlag = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
         play.teachingMaterialName = "English 1";
+        int passwords = 0;
         return new LocalServer(r => (200, r.Path switch
         {
             "/api/material/lesson_list" => lessons,
             "/api/material/user_info" => UserInfo,
+            "/api/account/change_password" => passwords++ == 0 ? "[0]" : "[-20010,\"Use another password\"]",
             _ => "[0,[]]",
         })).Map(ApiHost);
     }
@@ -239,7 +241,25 @@ public class ScenarioTests : FreshDevice
             Click(home.transform.Find("tabs/myPage").GetComponent<Button>());
             Assert.True(TestHost.Until(() => home.transform.Find("myPage").gameObject.activeSelf && !FadeManager.IsFade(), 300));
             TestHost.Frames(2);
+
+            // The password page keeps the password that the server took, though the field changed before its answer; a refused one is not kept.
+            UserDataSave.Instance.Initialization();
+            Click(home.transform.Find("myPage/top/scroll/content/password").GetComponent<Button>());
+            var page = home.transform.Find("myPage/password");
+            Assert.True(TestHost.Until(() => page.gameObject.activeSelf && !FadeManager.IsFade(), 300));
+            var password = page.Find("input").GetComponent<InputField>();
+            password.text = "pass1234";
+            Click(page.Find("save").GetComponent<Button>());
+            password.text = "pass12345";
+            Assert.True(TestHost.Until(() => page.Find("saved").gameObject.activeSelf, 120));
+            password.text = "pass5678";
+            Click(page.Find("save").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => server.Requests.Count(r => r.Path == "/api/account/change_password") == 2, 120));
+            TestHost.Frames(15);
+            Assert.False(page.Find("saved").gameObject.activeSelf);
         });
+        Assert.Equal(new[] { "[\"pass1234\"]", "[\"pass5678\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_password").Select(r => r.Body));
+        Assert.Equal("pass1234", PlayData.Instance.SaveAccountPW);
         Assert.Contains(server.Requests, r => r.Path == "/api/material/lesson_list");
         Assert.False(home.transform.Find("lesson").gameObject.activeSelf);
         Assert.Equal(("Hanako", "U-7", "Sakura School", "3"), (Text(home.transform, "myPage/top/account/user/name"), Text(home.transform, "myPage/top/account/accountId"),
