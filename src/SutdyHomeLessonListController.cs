@@ -502,12 +502,13 @@ public class SutdyHomeLessonListController : MonoBehaviour
             {
                 count = bandIndex[j + 1];
             }
-            else if (bandIndex.Count == 1)
+            else if (bandIndex.Count == 1 || bandIndex[0] != 0)
             {
-                // A single band start at index k first yields the k items before it. The block
-                // below then adds the remaining items. With k 2 and 5 items, the slices are 0–1
-                // and 2–4.
-                count = bandIndex[j];
+                // When the first band start is not 0, each slice ends before the next band start,
+                // the first holding the items before it. The block below then adds the remaining
+                // items. With [2] and 5 items, the slices are 0–1 and 2–4; with [2,5] and 8, 0–1,
+                // 2–4 and 5–7.
+                count = bandIndex[j] - i;
             }
             else
             {
