@@ -129,6 +129,8 @@ public class SutdyHomeLessonTopController : MonoBehaviour
             // Picks the first lesson holding the continuation content; the button is shown only
             // when that id is positive.
             var lesson = response.lists.FirstOrDefault(x => x.contens.Any(y => y.contentID == PlayData.Instance.continuationContentsId));
+            if (lesson == null)
+                return;
             gotoListAction?.Invoke(lesson.title,"",lesson.contens,lesson.medalHistoryList, true);
         });
 
@@ -195,7 +197,8 @@ public class SutdyHomeLessonTopController : MonoBehaviour
                 }
 
                 PlayData.Instance.continuationUnitId = 0;
-                gotoListAction?.Invoke(response.lists[count2].title,"", response.lists[count2].contens,response.lists[count2].medalHistoryList, true);
+                if (count2 < response.lists.Count)
+                    gotoListAction?.Invoke(response.lists[count2].title,"", response.lists[count2].contens,response.lists[count2].medalHistoryList, true);
                 return;
             }
             
