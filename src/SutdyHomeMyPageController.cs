@@ -893,8 +893,11 @@ public class SutdyHomeMyPageController : MonoBehaviour
             (error) => { }
         );
 
-        // The fetched list is not kept; the shared list is only cleared.
-        _favoriteCharaDataList.CharaList.Clear();
+        // The fetched list becomes the shared list; a failed request gives none and keeps the old one.
+        if (data != null)
+        {
+            _favoriteCharaDataList = data;
+        }
     }
 
     public IEnumerator GetUserInfo()
