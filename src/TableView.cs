@@ -280,22 +280,24 @@ public class VerticalViewController<T> : LayoutUGUIScrollSupport
 
     private IEnumerator UpdateLoad()
     {
+        var runTime = m_runTime;
+
         // Waits a single frame at most; it does not loop until IsReady.
-        if (!m_runTime.IsReady)
+        if (!runTime.IsReady)
         {
             yield return null;
         }
 
-        var sets = m_runTime.CollectUseTextureSet(new TexUVFilePack[] { m_texUVFilePackList });
+        var sets = runTime.CollectUseTextureSet(new TexUVFilePack[] { m_texUVFilePackList });
 
-        m_runTime.PasteTexture(sets);
-        m_runTime.IsUpdate = true;
+        runTime.PasteTexture(sets);
+        runTime.IsUpdate = true;
 
-        m_runTime.transform.SetParent(ScrollContent, false);
-        m_runTime.transform.localPosition = m_position;
-        m_runTime.transform.localScale = m_scale;
+        runTime.transform.SetParent(ScrollContent, false);
+        runTime.transform.localPosition = m_position;
+        runTime.transform.localScale = m_scale;
 
-        AddViewV(m_runTime.gameObject, m_cellWidth, m_cellHeight);
+        AddViewV(runTime.gameObject, m_cellWidth, m_cellHeight);
 
         UpdateVisibleRect();
     }
