@@ -264,6 +264,13 @@ public class TeachingMaterialListContentController : MonoBehaviour
             CreatUnitList(MaterialUnitListResponse, materialName);
         }
 
+        //Unitが無い場合は展開しない
+        if (unitContentLastIndexRectTransform == null)
+        {
+            isOpeningorClosing = false;
+            yield break;
+        }
+
         //アイコンの矢印上下切り替え
         m_envArraowIconDown.SetActive(false);
         m_envArraowIconUp.SetActive(true);
