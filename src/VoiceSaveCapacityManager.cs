@@ -60,7 +60,7 @@ public class VoiceSaveCapacityManager : MonoBehaviour
         var fileInfo = new System.IO.FileInfo(cacheAudioPath + "/" + voiceFileName);
         // FileInfo is never null, and Length throws FileNotFoundException for a missing file
         // rather than returning 0.
-        if (fileInfo == null || fileInfo.Length == 0)
+        if (fileInfo == null || !fileInfo.Exists || fileInfo.Length == 0)
         {
             Debug.Log("音声ファイルキャッシュ：音声ファイルがありません");
             fs.Close();
