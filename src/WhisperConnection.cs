@@ -135,6 +135,7 @@ public class WhisperConnection:MonoBehaviour
                 }
 
                 //送られてきたテキスト取得
+                retryCount = 0;
                 while (retryCount <= MAX_RETRIES)
                 {
                         using (var www = UnityWebRequest.Post(apiUrl, form))
