@@ -23,11 +23,12 @@ public class TalkTests : IDisposable
 
     public TalkTests() => TestHost.Start();
 
-    /// <summary>The learner's voice, the account and the lesson's play data are this test's only.</summary>
+    /// <summary>The learner's voice, the mic mode, the account and the lesson's play data are this test's only.</summary>
     public void Dispose()
     {
         (Settings.JuliusHeard, Settings.MicrophoneWav) = (null, null);
         PlayData.Instance.IsPaidAccount = false;
+        PlayData.Instance.isVoiceRecognitionSwitchingEnabled = true;   // the saved mic mode's default
         PlayData.Instance.InitOrganization();
     }
 
@@ -133,6 +134,26 @@ public class TalkTests : IDisposable
         var end = Assert.Single(game.Requests, r => r.Path == "/api/organization/chatgpt_end");
         Assert.Contains("I like apples.", end.Body);
         Assert.Contains("Thank you for chatting with me!", end.Body);
+    }
+
+    [Fact]
+    public void AiConversationsMicButtonSwitchesToPushToTalk()
+    {
+        var (chat, transcribe) = AiConversation("api.openai.com", false);
+        using (chat) using (transcribe)
+        {
+            string log = TestHost.Log(() =>
+            {
+                Scene<AITalkMainController>("AITalk", s => Set(s, "m_mainPrefab", View("Prefabs/AITalk/m_mainPrefab")));
+                Assert.True(SpeechTests.Paced(() => ModelManager.GetAudioSource("EmmyTeacher")?.isPlaying == true));
+                var mic = GameObject.Find("AITalk/Main/m_mainPrefab(Clone)/micOn").GetComponent<LayoutUGUIButton>();
+                Assert.True(SpeechTests.Paced(() => mic.IsValidTouch));
+                Click(mic);
+                // The switch ends with the mic buttons taking taps again.
+                Assert.True(SpeechTests.Paced(() => mic.IsValidTouch && !PlayData.Instance.isVoiceRecognitionSwitchingEnabled));
+            });
+            Assert.DoesNotContain("[Exception]", log);
+        }
     }
 
     [Fact]

@@ -791,7 +791,7 @@ namespace Project.Common
             {
                 IsRestart = true;
                 ChangeMicStatus(MicStatus.justawait);
-                yield return this.m_scenarioManager.StopJulius();
+                yield return this.m_aiController.StopJulius();
             }
 
             // The new mode is written to PlayData at once, so every later check of
@@ -838,11 +838,11 @@ namespace Project.Common
             }
             // Recognition is resumed only if it was stopped above and the scenario is still in
             // Speak. In push mode nothing starts until the learner presses the button.
-            if (IsRestart && this.m_scenarioManager.GetScenarioStatus() == ScenarioManager.Status.Speak)
+            if (IsRestart && this.GetScenarioStatus() == Status.Speak)
             {
                 if (this.isAutoMode)
                 {
-                    this.m_scenarioManager.StartJulius();
+                    StartCoroutine(this.m_aiController.startJulius());
                     this.ChangeMicStatus(MicStatus.auto);
                 }
                 else
@@ -854,9 +854,9 @@ namespace Project.Common
             this.m_pushButton.View.StartAnimGoStop(!this.isAutoMode ? "01" : "00");
             this.m_autoButton.View.StartAnimGoStop(!this.isAutoMode ? "01" : "00");
 
-            this.m_scenarioManager.isMicOn = this.isAutoMode;
+            this.m_aiController.isMicOn = this.isAutoMode;
 
-            Debug.Log(m_scenarioManager.isMicOn ? "マイクON" : "マイクOFF");
+            Debug.Log(m_aiController.isMicOn ? "マイクON" : "マイクOFF");
 
             this.m_micOnButton.GetComponent<LayoutUGUIButton>().SetValid(true);
             this.m_micOffButton.GetComponent<LayoutUGUIButton>().SetValid(true);
