@@ -250,14 +250,19 @@ namespace Project.SentenceGame
 
         public void SetPage(int pageIdx)
         {
-            // pageIdx is an offset from the centre slot. The sign passed is always 1, so the
-            // end-of-move rotation is always one plate right, whatever offset is given.
-            float posX = (-2 + pageIdx) * pageWidth;
+            // pageIdx is an offset from the centre slot, with 0 meaning the current centre; the
+            // animation moves one page in the direction of the offset.
+            if (pageIdx == 0)
+            {
+                return;
+            }
+            int sign = pageIdx > 0 ? 1 : -1;
+            float posX = (-2 + sign) * pageWidth;
             if (moveCoroutine != null)
             {
                 StopCoroutine(moveCoroutine);
             }
-            moveCoroutine = StartCoroutine(CoPageMove(new Vector2(posX, content.anchoredPosition.y), 1));
+            moveCoroutine = StartCoroutine(CoPageMove(new Vector2(posX, content.anchoredPosition.y), sign));
         }
 
         Vector2 defaultTextRectSize = new Vector2(380, 34);
