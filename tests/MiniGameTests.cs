@@ -42,11 +42,11 @@ public class MiniGameTests : IDisposable
     };
 
     /// <summary>A lightning (vocabulary) pack of two cards, apple and banana, 3 s a question; each question is its text and its right card (1, 2).
-    /// A shuffled pack is asked in a shuffled order and holds each question's voice, q_(its number)_w_0.</summary>
+    /// A shuffled pack is asked in a shuffled order and holds each question's voice, q_(its number)_w_0. Every second question's row ends at its wrong card, the others with an empty field.</summary>
     internal static void LightningPack(int id, bool organization, bool shuffled, params (string text, int card)[] questions)
     {
         string Row(params object[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
-        var rows = string.Concat(questions.Select((q, i) => Row(i + 1, q.text, q.card == 1 ? "apple" : "banana", "", 2, q.card, 3 - q.card, "")));
+        var rows = string.Concat(questions.Select((q, i) => Row(new object[] { i + 1, q.text, q.card == 1 ? "apple" : "banana", "", 2, q.card, 3 - q.card, "" }.Take(8 - i % 2).ToArray())));
         var texts = new[] { ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"), ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
             ("lightning_touch_para", Row("3", "50", shuffled ? 1 : 0, "1")), ("lightning_touch_1", rows) };
         var voices = (shuffled ? questions : []).Select((q, i) => ($"q_{i + 1}_w_0.wav", SpeechTests.Wave(new short[1600], 16000)));

@@ -434,6 +434,7 @@ namespace Project.LightningGame
                                     splitString[0] = splitString[0].Substring(1);
                                 }
 
+                                splitString[splitString.Length - 1] = splitString[splitString.Length - 1].TrimEnd('"');
 
                                 if (float.TryParse(splitString[c], out isQuestionParameter.isTime) == true)
                                 {
@@ -576,6 +577,7 @@ namespace Project.LightningGame
                             {
                                 break;
                             }
+                            splitString[splitString.Length - 1] = splitString[splitString.Length - 1].TrimEnd('"');
                             int cnt = 0;
 
                             if (splitString[0].Length > 1)
@@ -635,8 +637,8 @@ namespace Project.LightningGame
                             // At most 26 incorrect-choice IDs are read, starting after the correct
                             // ID. Reading stops at the first empty or non-numeric field, so any
                             // IDs after a gap are ignored. A row that is shorter than the 26-field
-                            // window throws, and the load fails through the catch.
-                            for (int n = cnt + 26; cnt < n; cnt++)
+                            // window stops at its last field.
+                            for (int n = cnt + 26; cnt < n && cnt < splitString.Length; cnt++)
                             {
                                 Debug.Log(" splitString[cnt] : " + splitString[cnt]);
                                 if (string.IsNullOrEmpty(splitString[cnt]) == true)
