@@ -755,7 +755,8 @@ namespace Project.Home
 			SoundManager.Instance.PlaySE(SoundManager.AudioData.ButtonSelect, false);
 			
 			Debug.Log("メニューボタンが押されました");
-			if(IsMenuOpen())
+			// The toggle has already switched on this tap, so it shows the state asked for.
+			if(!IsMenuOpen())
 			{
 				CloseMenu();
 			}
