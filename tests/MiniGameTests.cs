@@ -42,11 +42,11 @@ public class MiniGameTests : IDisposable
     };
 
     /// <summary>A lightning (vocabulary) pack of two cards, apple and banana, 3 s a question; each question is its text and its right card (1, 2).
-    /// A shuffled pack is asked in a shuffled order and holds each question's voice, q_(its number)_w_0.</summary>
+    /// A shuffled pack is asked in a shuffled order and holds each question's voice, q_(its number)_w_0. Every second question's row ends at its wrong card, the others with an empty field.</summary>
     internal static void LightningPack(int id, bool organization, bool shuffled, params (string text, int card)[] questions)
     {
         string Row(params object[] fields) => "\"" + string.Join("\",\"", fields) + "\"\n";
-        var rows = string.Concat(questions.Select((q, i) => Row(i + 1, q.text, q.card == 1 ? "apple" : "banana", "", 2, q.card, 3 - q.card, "")));
+        var rows = string.Concat(questions.Select((q, i) => Row(new object[] { i + 1, q.text, q.card == 1 ? "apple" : "banana", "", 2, q.card, 3 - q.card, "" }.Take(8 - i % 2).ToArray())));
         var texts = new[] { ("minigame_lightning_touch_para", "100,150,200,1.0,0.5"), ("minigame_lightning_touch", Row("1", "apple", "", "") + Row("2", "banana", "", "")),
             ("lightning_touch_para", Row("3", "50", shuffled ? 1 : 0, "1")), ("lightning_touch_1", rows) };
         var voices = (shuffled ? questions : []).Select((q, i) => ($"q_{i + 1}_w_0.wav", SpeechTests.Wave(new short[1600], 16000)));
@@ -194,7 +194,10 @@ public class MiniGameTests : IDisposable
         Mouse.Held = true;
         try
         {
-            ball.transform.Find("look/normalBall/bg_f_ball1 (ImageView)").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnDrag(pointer);
+            // Unity's order: the drag begins once, then each move is a drag
+            var trigger = ball.transform.Find("look/normalBall/bg_f_ball1 (ImageView)").GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            trigger.OnBeginDrag(pointer);
+            trigger.OnDrag(pointer);
             TestHost.Frames(2);
             pipe.transform.Find("hit").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnDrop(pointer);
         }
@@ -307,6 +310,25 @@ public class MiniGameTests : IDisposable
         Assert.True(TestHost.Until(() => game.transform.Find("correctNumber").GetComponent<ToolSystem.Gfx.LayoutUGUINumber>().Number == 1, 600));
 
         ScoreSentAndShown(server, 701, 0, 3000);
+    }
+
+    [Fact]
+    public void SentenceGameOfAnOrganizationWithNoQuestionsOfItsLevelSaysSoAndGoesHome()
+    {
+        TestHost.Start();
+        Player.Start("SentenceGame");
+        Bundle("org_9_702", ("level", "1"));   // no questions of level 1
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), RunOrRuns);
+        Selected(702, true, PlayData.MiniGameType.Sentence, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
+        string log = TestHost.Log(() =>
+        {
+            Assert.True(TestHost.Until(() => Stands<Project.SentenceGame.SentenceGameStart>(s =>
+                { SceneParts(); GameObject.Find("uGuiCanvas").AddComponent<SentenceDataManager>(); Set(s, "miniGamePrefab", View("Prefabs/SentenceGame/miniGamePrefab")); })
+                && Object.FindObjectOfType<PopupS_Controller>() != null));
+            TestHost.Frames(2);
+            Leaves(Object.FindObjectOfType<PopupS_Controller>().m_buttonOK, "StudyHome");
+        });
+        Assert.DoesNotContain("[Exception]", log);
     }
 
     [Fact]
@@ -473,17 +495,23 @@ public class MiniGameTests : IDisposable
     {
         string log = TestHost.Log(() =>
         {
-            // a quest: its name and the comment on its grades; Next shows its reward, then back to the quest list
+            // a quest: its name and the comment on its grades; Next shows its reward and fills the gauge of an early level
+            // (maxima under 50) up to the level-up, then back to the quest list
             var quest = Shown<Project.Result.GeneralResultController>("Result", play =>
             {
                 play.PlayGameInfo.category = PlayData.Category.Quest;
+                play.PlayGameInfo.bkExpMax = 30;
                 play.StudyEnd = new StudyEnd { middleItemName = "At the shop", pronunciationEval = 1, impressionEval = 1, fluencyEval = 1, talkEval = 2, judgement = 2,
-                    getExp = 20, reward = new Reward { itemType = 1, pointType = 1, pointNum = 100 } };
+                    getExp = 20, reward = new Reward { itemType = 1, pointType = 1, pointNum = 100 },
+                    isLevelUp = 1, levelUpReward = new LevelUpReward { baseLevel = 1, updateLevel = 2 }, userInfo = new ResponseUserInfo { nowExp = 10, maxExp = 40 } };
             });
             Assert.Equal(("At the shop", "バッチリですね！\n英会話、ぜひ楽しんでください！"), (quest.m_middleNameText.text, quest.m_commentJp.text));
             TestHost.Frames(150);
             Click(quest.m_nextButton);
             Assert.True(TestHost.Until(() => Number(quest.m_rewardCount) == 100 && Number(quest.m_expCount) == 20, 300));
+            PopupM_Controller levelUp = null;
+            Assert.True(TestHost.Until(() => (levelUp = Object.FindObjectOfType<PopupM_Controller>()) != null, 300));
+            Scenes.Tap(levelUp.m_buttonOK);
             TestHost.Frames(150);
             Leaves(quest.m_questTopButton);
 
@@ -506,6 +534,7 @@ public class MiniGameTests : IDisposable
                 play.isOrganization = true;
                 play.PlayGameInfo.isOrgCase = WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING;
                 play.StudyEnd = new StudyEnd { middleItemName = "Fruit", questionsNum = 2, correctNum = 1, judgement = 2 };
+                play.isOrganizationLessonLists = null;   // every lesson done
                 play.GameResult.orgPlayError.AddRange(new[] {
                     new OrgPlayError { isNo = 1, crrect = true, isString = "りんご", answerEn = "apple", VoiceText = "apple", time = 1, realTime = 1 },
                     new OrgPlayError { isNo = 2, crrect = false, isString = "バナナ", answerEn = "banana", VoiceText = "banana", time = 3, realTime = 3 } });
@@ -513,6 +542,8 @@ public class MiniGameTests : IDisposable
             TestHost.Frames(150);
             Click(org.m_nextButton);
             Assert.True(TestHost.Until(() => org.scrollContent.GetComponentsInChildren<ToolSystem.Gfx.LayoutUGUIButton>().Length == 2, 300));
+            Scenes.Tap(org.m_retryButton);   // no lesson to open again: the buttons stay free
+            TestHost.Frames(5);
             Leaves(org.m_trainingTopButton, "StudyHome");   // an organization user's home
         });
         Assert.DoesNotContain("[Exception]", log);

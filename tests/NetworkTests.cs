@@ -89,6 +89,10 @@ public class NetworkTests
         Assert.True(answered);
         Assert.Equal(("500", "down", "https://" + ApiHost + "/api/setting/load"), (error.errorCode, error.errorMessage, error.failureApi));
         Assert.Equal(0, WebApiManager.Instance.reqCnt);
+        // The withdrawal notice's caller hears back too (it goes on to Title).
+        answered = false;
+        Assert.True(Done(WebApiManager.Instance.OrganizationDeleteNotify("ORG", "L-1", 1, 1, "", (res, con) => answered = res == null, e => error = e), host));
+        Assert.True(answered);
 
         server.Dispose(); // nothing listens on the port any more
         Assert.True(Done(WebApiManager.Instance.SettingLoad(null, e => error = e), host));
@@ -103,7 +107,7 @@ public class NetworkTests
         SignedInWithAiKeys("azure_chatgpt_key_aes");
         using var server = new LocalServer(r => (200,
             "{\"choices\":[{\"index\":0,\"message\":{\"role\":\"assistant\",\"content\":\"I like tea. Do you?\"}}]}")).Map("assistant-openai.example");
-        var chat = new ChatGPTConnection("You are a guide.", "Wrap up.", "Do you?", null, 2, 0.5f);
+        var chat = new ChatGPTConnection("You are a guide.", "Wrap up.", "Do you?", new Dictionary<int, int> { { 1234, -100 } }, 2, 0.5f);
 
         var reply = Await(chat.RequestAsync("Hi"));
 
@@ -115,6 +119,9 @@ public class NetworkTests
         // The reply held the last question: the second prompt leads the next request, which is the last of max_count.
         reply = Await(chat.RequestAsync("Yes?"));
         Assert.StartsWith("{\"model\":\"study-assist-gpt-4.1-mini\",\"messages\":[{\"role\":\"system\",\"content\":\"Wrap up.\"}", server.Requests[1].Body);
+        // The logit bias goes with the second prompt only.
+        Assert.EndsWith(",\"temperature\":0.5,\"logit_bias\":{\"1234\":-100}}", server.Requests[1].Body);
+        Assert.DoesNotContain("logit_bias", req.Body);
         Assert.Equal(("I like tea. Thank you for chatting with me!", true), (reply.text, reply.isCheck));
     }
 

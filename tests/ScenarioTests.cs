@@ -40,12 +40,21 @@ public class ScenarioTests : FreshDevice
             ("mix_dict_dict.txt", "0 [] silB\n1 [] silE\n2 [yes] y eh s\n"), ("mix_dict_dfa.txt", "0 1 1 0 0\n1 2 2 0 0\n2 0 3 0 0\n3 -1 -1 1 0\n"));
     }
 
-    // A script of a place title, Emmy's help, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
-    internal const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\",\"ScenarioList\":["
-        + "\"Start\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
-        + "\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
+    /// <summary>Emmy's Live2D model and the common texts' name of her bundle, as the download leaves them.</summary>
+    static void Emmy()
+    {
+        Bundle("commontext_project", ("ChearToNumber", "Emmy,emmy"));
+        Bundle("ch_emmy", ("Assets/Chara/Emmy.prefab", "{\"name\":\"Emmy\",\"components\":[{\"$type\":\"Live2D.Cubism.Core.CubismModel\"},{\"$type\":\"UnityEngine.Animator\"}]}"));
+    }
+
+    // A script of a park whose picture is not downloaded, a place title, Emmy's help, Emmy coming in and going out with no listed
+    // effect, one line said to the player and one answer to say ("I am fine"), and the answer's grammar.
+    internal const string Script = "{\"Ver\":1,\"SVer\":1,\"Player\":\"Player\",\"Name\":\"S901\",\"IPA\":\"0\","
+        + "\"Config\":{\"BackGrounds\":[{\"Name\":\"park\",\"FileName\":\"0044\"}],\"Positions\":[{\"Name\":\"Center\",\"CenterY\":-150}]},\"ScenarioList\":["
+        + "\"Start\",\"BackGround;park;\",\"Intro;公園;1\",\"Help;Normal;Smile;Heart;In\",\"HelpSentence;答えてみよう;1\",\"Help;Normal;Smile;Heart;Out\","
+        + "\"Char;Emmy;F01W01;In;;Center;1\",\"Sentence;Ralph;元気？;How are you?;How are you?;;0\","
         + "\"Switch;Case;0;元気です;I am fine.;I am fine.;I AM FINE;fine;100;0\",\"Switch;Default;0;;;;;fine;0;0\","
-        + "\"Speak\",\"Label;fine\",\"End\"]}";
+        + "\"Speak\",\"Label;fine\",\"Char;Emmy;;Out;;;1\",\"End\"]}";
     const string Dict = "0 [] silB\n1 [] silE\n2 [I] AY\n3 [AM] ae m\n4 [FINE] f ay n\n";
     const string Dfa = "0 1 1 0 0\n1 4 2 0 0\n2 3 3 0 0\n3 2 4 0 0\n4 0 5 0 0\n5 -1 -1 1 0\n";
 
@@ -88,7 +97,9 @@ public class ScenarioTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             StubHost.Player.Start(scene);
-            SpeechTests.Paced(() => Stands<T>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View(mainView)); Set(s, "m_titleTexUVFilePack", NoTextures); })
+            // The Solvitra scene's own backdrop (art, a placeholder here) is what it shows for any background.
+            SpeechTests.Paced(() => Stands<T>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View(mainView)); Set(s, "m_titleTexUVFilePack", NoTextures);
+                    if (s is SolvitraScenarioManager) Set(s, "m_backGround", Resources.Load<Sprite>("SolvitraRolePlay/m_backGround")); })
                 && (titleOverFilter ??= GameObject.Find("root_place_title_layout_root(Clone)/blackFilter") is GameObject f
                     ? f.transform.parent.Find("title")?.GetComponent<Text>() != null : null) is var _
                 && SceneManager.GetActiveScene().name == "Result", 3000);
@@ -111,6 +122,7 @@ public class ScenarioTests : FreshDevice
     public void AScenarioHearsTheAnswerAndSendsItsEndOnToResult(string scene, PlayData.Category category, PlayData.TrainingType training, string bundle, string folder, string end, string reply)
     {
         JuliusBundle();
+        Emmy();
         Scenario(bundle, folder);
         Player(category, training, 901);
         PlayToResult<ScenarioManager>(scene, "Prefabs/Story/m_mainPrefab", end, reply);
@@ -120,10 +132,48 @@ public class ScenarioTests : FreshDevice
     public void SolvitraRolePlayHearsTheAnswerAndSendsItsEndOnToResult()
     {
         JuliusBundle();
+        Emmy();
         Scenario("srp_", "RolePlay");
         Player(PlayData.Category.Training, PlayData.TrainingType.RolePlay, 901);
         PlayData.Instance.IsSolvitraFlag = true;
         PlayToResult<SolvitraScenarioManager>("SolvitraRolePlay", "Prefabs/SolvitraRolePlay/m_mainPrefab", "/api/roleplay/end", StudyEnd);
+    }
+
+    [Fact]
+    public void TheLogTappedOverTheHelpLeavesTheMenuWorking()
+    {
+        JuliusBundle();
+        Emmy();
+        Scenario("scs_", "ScenarioStory");
+        Player(PlayData.Category.Story, PlayData.TrainingType.Non, 901);
+        PlayData.Instance.SetHelpRedisplay((int)HelpView.HELP_TYPE.SPEAK_FIRST, false);   // a new user: the speaking help shows on every call
+        PlayData.Instance.isVoiceRecognitionSwitchingEnabled = false;   // who talks by holding the button
+        using var server = new LocalServer(r => (200, "[0,[1,5,5,0,10,100,[0,0,0,0]]]")).Map(ApiHost);   // the retire's reply: the user's state
+        string log = TestHost.Log(() =>
+        {
+            void CloseHelp()
+            {
+                var help = HomeTests.Shown<PopupHowToPlayController>();
+                Click(help.m_closeButton);
+                Assert.True(TestHost.Until(() => help == null, 60));
+            }
+            StubHost.Player.Start("Story");
+            Assert.True(TestHost.Until(() => Stands<ScenarioManager>(s => { OnCanvas(s); Set(s, "m_mainPrefab", View("Prefabs/Story/m_mainPrefab"));
+                Set(s, "m_titleTexUVFilePack", NoTextures); }), 60));
+            var manager = Object.FindObjectOfType<ScenarioManager>();
+            CloseHelp();   // the first speaking part's
+            Assert.True(TestHost.Until(() => manager.GetScenarioStatus() == ScenarioManager.Status.Speak, 300));
+            var menu = Object.FindObjectOfType<ScenarioController>().transform.Find("sideMenu");
+            Tap(menu.Find("help").GetComponent<UguiInfoComponent>());
+            // the log tapped while the help is up does not open; once the help has closed, retire asks and goes home
+            Tap(menu.Find("log").GetComponent<UguiInfoComponent>());
+            CloseHelp();
+            Tap(menu.Find("retire").GetComponent<UguiInfoComponent>());
+            Assert.StartsWith("リタイアしますか？", HomePagesTests.PopupMessage());
+            HomePagesTests.ClosePopup();
+            Assert.True(TestHost.Until(() => SceneManager.GetActiveScene().name == "Home", 300));
+        });
+        Assert.DoesNotContain("[Exception]", log.Remove(log.IndexOf("[Player] scene 'Home' loaded")));
     }
 
     [Fact]
@@ -156,10 +206,12 @@ public class ScenarioTests : FreshDevice
         play.IsSolvitraFlag = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
         play.teachingMaterialName = "English 1";
+        int passwords = 0;
         return new LocalServer(r => (200, r.Path switch
         {
             "/api/material/lesson_list" => lessons,
             "/api/material/user_info" => UserInfo,
+            "/api/account/change_password" => passwords++ == 0 ? "[0]" : "[-20010,\"Use another password\"]",
             _ => "[0,[]]",
         })).Map(ApiHost);
     }
@@ -189,7 +241,25 @@ public class ScenarioTests : FreshDevice
             Click(home.transform.Find("tabs/myPage").GetComponent<Button>());
             Assert.True(TestHost.Until(() => home.transform.Find("myPage").gameObject.activeSelf && !FadeManager.IsFade(), 300));
             TestHost.Frames(2);
+
+            // The password page keeps the password that the server took, though the field changed before its answer; a refused one is not kept.
+            UserDataSave.Instance.Initialization();
+            Click(home.transform.Find("myPage/top/scroll/content/password").GetComponent<Button>());
+            var page = home.transform.Find("myPage/password");
+            Assert.True(TestHost.Until(() => page.gameObject.activeSelf && !FadeManager.IsFade(), 300));
+            var password = page.Find("input").GetComponent<InputField>();
+            password.text = "pass1234";
+            Click(page.Find("save").GetComponent<Button>());
+            password.text = "pass12345";
+            Assert.True(TestHost.Until(() => page.Find("saved").gameObject.activeSelf, 120));
+            password.text = "pass5678";
+            Click(page.Find("save").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => server.Requests.Count(r => r.Path == "/api/account/change_password") == 2, 120));
+            TestHost.Frames(15);
+            Assert.False(page.Find("saved").gameObject.activeSelf);
         });
+        Assert.Equal(new[] { "[\"pass1234\"]", "[\"pass5678\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_password").Select(r => r.Body));
+        Assert.Equal("pass1234", PlayData.Instance.SaveAccountPW);
         Assert.Contains(server.Requests, r => r.Path == "/api/material/lesson_list");
         Assert.False(home.transform.Find("lesson").gameObject.activeSelf);
         Assert.Equal(("Hanako", "U-7", "Sakura School", "3"), (Text(home.transform, "myPage/top/account/user/name"), Text(home.transform, "myPage/top/account/accountId"),
@@ -235,9 +305,9 @@ public class ScenarioTests : FreshDevice
     // the device, the material, flags, the API key, nothing to continue, the materials (name, id, flags, units, next class), no notices.
     const string LoginUnits = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,[[\"Class 1\",5,7,0]],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
         + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null],[32,\"Unit 2\",\"\"]],0,0]],0,[],0,[],0]";
-    // The reply to a sign-in with the login ID alone: as above, with a subgroup after the class and no class list.
+    // The reply to a sign-in with the login ID alone: as above, with a subgroup after the class, no class list and no units yet.
     const string Login2Units = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,\"\",0,[],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
-        + "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null]],0,0]],0,[],0]";
+        + "[[\"English 1\",7,1,0,[],0,0]],0,[],0]";
 
     [Fact]
     public void TheTeachingMaterialListOpensAClassesUnitsAndDownloadsTheChosenOne()
@@ -274,9 +344,13 @@ public class ScenarioTests : FreshDevice
         }
         string log = TestHost.Log(() =>
         {
-            // A sign-in with the login ID alone lists its class too.
+            // A sign-in with the login ID alone lists its class too; with no units its row stays closed.
             (play.OrganizationCode, play.affilationCode) = ("", "");
-            Assert.Equal("Class 1", Text(Open(), "button/name"));
+            var empty = Open();
+            Assert.Equal("Class 1", Text(empty, "button/name"));
+            Click(empty.Find("button").GetComponent<Button>());
+            TestHost.Frames(10);
+            Assert.False(empty.Find("button/up").gameObject.activeSelf);
             (play.OrganizationCode, play.affilationCode) = ("ORG", "AFF");
             var material = Open();
             Assert.Equal("Class 1", Text(material, "button/name"));

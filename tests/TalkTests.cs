@@ -23,11 +23,12 @@ public class TalkTests : IDisposable
 
     public TalkTests() => TestHost.Start();
 
-    /// <summary>The learner's voice, the account and the lesson's play data are this test's only.</summary>
+    /// <summary>The learner's voice, the mic mode, the account and the lesson's play data are this test's only.</summary>
     public void Dispose()
     {
         (Settings.JuliusHeard, Settings.MicrophoneWav) = (null, null);
         PlayData.Instance.IsPaidAccount = false;
+        PlayData.Instance.isVoiceRecognitionSwitchingEnabled = true;   // the saved mic mode's default
         PlayData.Instance.InitOrganization();
     }
 
@@ -136,6 +137,26 @@ public class TalkTests : IDisposable
     }
 
     [Fact]
+    public void AiConversationsMicButtonSwitchesToPushToTalk()
+    {
+        var (chat, transcribe) = AiConversation("api.openai.com", false);
+        using (chat) using (transcribe)
+        {
+            string log = TestHost.Log(() =>
+            {
+                Scene<AITalkMainController>("AITalk", s => Set(s, "m_mainPrefab", View("Prefabs/AITalk/m_mainPrefab")));
+                Assert.True(SpeechTests.Paced(() => ModelManager.GetAudioSource("EmmyTeacher")?.isPlaying == true));
+                var mic = GameObject.Find("AITalk/Main/m_mainPrefab(Clone)/micOn").GetComponent<LayoutUGUIButton>();
+                Assert.True(SpeechTests.Paced(() => mic.IsValidTouch));
+                Click(mic);
+                // The switch ends with the mic buttons taking taps again.
+                Assert.True(SpeechTests.Paced(() => mic.IsValidTouch && !PlayData.Instance.isVoiceRecognitionSwitchingEnabled));
+            });
+            Assert.DoesNotContain("[Exception]", log);
+        }
+    }
+
+    [Fact]
     public void OrganizationAiConversationTalksWithItsCharacterUntilItsEndIsSent()
     {
         var (chat, transcribe) = AiConversation("transcribe.example", false);
@@ -194,6 +215,28 @@ public class TalkTests : IDisposable
             "[0,1,\"m\",1,\"s\",0,0,1,1,1,1,1,[],0,0,[],[1,1,1,0,0,1,[0,0,0,0]]]", "Result");
         Assert.StartsWith("{\"play_game_id\":301,", end.Body);
         Assert.Equal(new[] { 1 }, Assert.Single(PlayData.Instance.GameResult.answerList));
+    }
+
+    [Fact]
+    public void SpeakingTrainingWithoutItsSentenceShowsTheErrorAndGoesHome()
+    {
+        Bundles(("spkngtr_303", Sentence("Assets/Project/Data/AssetBundle/SpkngTr/303/").Skip(1).ToArray()));   // the grammar, no sentence
+        var play = PlayData.Instance;
+        play.isOrganization = false;
+        play.SelectedTrainingType = PlayData.TrainingType.SpeachTraining;
+        play.SelectedSpeachTrainingType = PlayData.SpeachTrainingType.Check;
+        play.PlayGameInfo.smallItem.id = 303;
+        string log = TestHost.Log(() =>
+        {
+            Scene<SpeachTrainingStart>("SpeachTraining");
+            Assert.True(MiniGameTests.TouchToStart());
+            PopupS_Controller error = null;
+            Assert.True(TestHost.Until(() => (error = Object.FindObjectOfType<PopupS_Controller>()) != null));
+            TestHost.Frames(2);
+            Tap(error.m_buttonOK);
+            Assert.True(Loaded("Home"));
+        });
+        Assert.DoesNotContain("[Exception]", log[..log.IndexOf("[Player] scene 'Home' requested")]);
     }
 
     [Fact]
@@ -304,6 +347,15 @@ public class TalkTests : IDisposable
             Settings.JuliusHeard = "melon";
             Assert.True(SpeechTests.Paced(() => results.Count == 2, 2400));
             Assert.Equal((0, 1, "grape\nmelon"), (results[0][0], results[1][0], Text(screen, "answer")));
+        }
+        finally { JuliusManager.Instance.Clear(); }
+
+        // A TOEIC quiz whose choice is not marked right ("OK"): the first question runs out of time and the second comes.
+        Settings.JuliusHeard = null;
+        try
+        {
+            SayIt(704, PlayData.SayItMode.Quiz, PlayData.SayItType.TOEICQuiz, "apple", "grape");
+            Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count == 2, 2400));
         }
         finally { JuliusManager.Instance.Clear(); }
     }

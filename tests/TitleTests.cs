@@ -20,6 +20,7 @@ public class TitleTests : FreshDevice
     /// <summary>The server's answer by API path ("[0]" where none is set); the asset list holds these terms versions.</summary>
     readonly Dictionary<string, string> replies = new();
     int termVersionServer = 1;
+    bool listFails;   // the asset list comes empty
 
     public TitleTests()
     {
@@ -27,7 +28,7 @@ public class TitleTests : FreshDevice
         {
             string path = r.Path.Split('?')[0];
             if (path == "/AssetBundle//219/List/Windows/lspack_0")
-                return (200, NetworkTests.Bundle(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
+                return (200, listFails ? Array.Empty<byte>() : NetworkTests.Bundle(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
             return (200, Encoding.UTF8.GetBytes(replies.GetValueOrDefault(path, "[0]")));
         }).Map(Api);
     }
@@ -104,7 +105,12 @@ public class TitleTests : FreshDevice
         string log = TestHost.Log(() =>
         {
             PlayData.Instance.IsLoginAccountType = "General"; PlayData.Instance.GeneralModeControlFlag = false;   // general mode is open
-            Tap(Start("Title"), "normalLogin");
+            var title = Start("Title");
+            listFails = true;   // the tap ends there, and the title takes the next one
+            Tap(title, "normalLogin");
+            Frames(10);
+            listFails = false;
+            Tap(title, "normalLogin");
             Assert.True(Shown("solvitra_home_normallogin_privacypolicy"));
             Assert.Equal(Resources.Load<TextAsset>("Terms").text, Text(Popup("solvitra_home_normallogin_privacypolicy").transform, "body"));
             Tap("solvitra_home_normallogin_privacypolicy", "ok");
@@ -208,6 +214,14 @@ public class TitleTests : FreshDevice
             Assert.Equal("U1" + Environment.NewLine + "North School", Text(screen, "exists/account0/name"));
             Assert.Equal("U2" + Environment.NewLine + "South School", Text(screen, "exists/account1/name"));
             Assert.False(screen.Find("exists/account2").gameObject.activeSelf);
+
+            // A registration that the server refuses leaves the screen taking taps.
+            replies["/api/organization/env"] = "[-30001,\"Refused.\"]";
+            Tap(screen, "exists/add");
+            Assert.True(Shown("LoginPopup"));
+            Tap("LoginPopup", "pop/ok");
+            Assert.True(Until(() => Sent("/api/organization/env").Count == 1));
+            Frames(5);
 
             // The chosen account becomes the active one; the one in use takes its place in the list.
             Tap(screen, "exists/account1");
@@ -346,6 +360,33 @@ public class TitleTests : FreshDevice
         Assert.DoesNotContain("[Exception]", Before(log, game));
         Assert.Equal($"[{(int)mode},5,0,2]", Sent("/api/organization/start").Single().Body);
         Assert.True(PlayData.Instance.isVoiceRecognitionSwitchingEnabled);
+    }
+
+    [Theory]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, "Alicia")]
+    [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, "John")]
+    public void APopupWithoutCharactersComesBackFromItsCharacterPage(WebApiManager.OrganizationLessonListResponse.ContentCase mode, string name)
+    {
+        // Lesson 5 came without its character list: the popup shows its stand-in character, which its character page lists.
+        var content = new WebApiManager.OrganizationLessonListResponse.ContentList { contentCase = (int)mode, contentID = 5, lpt = 1, title = "Lesson 5" };
+        Bundle("org_2_5", ("prompt", "{\"defaultCharacter\":\"Ann\",\"first\":{\"prompt\":\"Hi\"},\"second\":{\"prompt\":\"Go on\"}}"),
+            ("5", "{\"Ver\":2,\"Name\":\"S5\",\"IPA\":\"0\",\"Config\":{\"NumberOfCharacters\":1,\"DefaultCharacters\":[\"Ann\"]},\"ScenarioList\":[\"Start\",\"End\"]}"));
+        Transform shown = null;
+        string log = TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.isOrganization = true; data.IsSolvitraFlag = true; data.isTeachingMaterialsID = 2;
+            data.isOrganizationLessonLists = new() { contens = new() { content } };
+            data.SetPlayGameInfoSolvitra(content);
+            shown = Start("PortalModal");
+            var page = shown.Find("characterChange");
+            Tap(shown, "chara");
+            Assert.True(Until(() => page.Find("panels").childCount == 1 && !FadeManager.IsFade()));
+            Tap(shown, "charaBack");
+            Assert.True(Until(() => !page.gameObject.activeSelf && !FadeManager.IsFade()));
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal(name, Text(shown, "character/name"));
     }
 
     [Theory]
