@@ -129,7 +129,7 @@ namespace Project.Training
                 }
                 else
                 {
-                    ///issue 1508 デフォルトアニメーション
+                    ///デフォルトアニメーション
                     ModelManager.ChangeAnimation("Emmy", "F01W01");
                 }
 
