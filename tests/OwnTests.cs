@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Scenes;
 
-/// <summary>The jobs of the game's own classes that issue 7 filled: the organization lightning game's end and result comments (the general lightning game's scores: MiniGameTests; Say It: TalkTests; the sentence book: HomeBooksTests).</summary>
+/// <summary>The jobs of the game's own classes that were filled in: the organization lightning game's end and result comments (the general lightning game's scores: MiniGameTests; Say It: TalkTests; the sentence book: HomeBooksTests).</summary>
 public class OwnTests
 {
     [Fact]
