@@ -51,7 +51,7 @@ namespace Project.Common
                     ret.guildQuestInfo.scenarioJsonData = Encoding.GetEncoding("UTF-8").GetString(Convert.FromBase64String((string)result.responseData[i++]));
 
                     // 辞書情報の取得
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         // Each dictionary entry is a pair in a fixed order: dictionary bytes at 0,
                         // then DFA bytes at 1. Both are Base64 and are stored as raw bytes without
@@ -135,7 +135,7 @@ namespace Project.Common
                     ret.guildQuestEnd.judgement = (Int32)result.responseData[i++];
 
                     // data index.11: Reward
-                    var reward = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                    var reward = result.responseData[i++].OfType<JsonData>().ToList();
                     Int32 j;
                     // The reward array may be empty. In that case the reward keeps its default
                     // values. When it is present, it must hold all five values (item type, id and
@@ -151,7 +151,7 @@ namespace Project.Common
                     }
 
                     // data index.12: UserInfo
-                    var userInfo = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                    var userInfo = result.responseData[i++].OfType<JsonData>().ToList();
                     // User info may also be empty, which leaves its defaults. When it is present,
                     // it must carry six numbers followed by a nested currency array.
                     if (userInfo.Count > 0)
@@ -164,7 +164,7 @@ namespace Project.Common
                         ret.guildQuestEnd.userInfo.nowExp = (Int32)userInfo[j++];
                         ret.guildQuestEnd.userInfo.maxExp = (Int32)userInfo[j++];
 
-                        var currency = ((JsonData)userInfo[j++]).OfType<JsonData>().ToList();
+                        var currency = userInfo[j++].OfType<JsonData>().ToList();
                         // Currency index 0 is not read. Material, gold and iinePoint come from
                         // positions 1, 2 and 3, so the array needs at least four elements.
                         Int32 k = 1;
@@ -248,7 +248,7 @@ namespace Project.Common
                     ret.responseCode = (Int32)result.responseCode.Value;
                     Int32 i = 1;
 
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         Int32 subIndex = 0;
 
@@ -269,7 +269,7 @@ namespace Project.Common
 
                         // progress取得
                         Int32 subsubIndex = 0;
-                        var progress = ((JsonData)data[subIndex++]).OfType<JsonData>().ToList();
+                        var progress = data[subIndex++].OfType<JsonData>().ToList();
                         // Progress is a numerator/denominator pair. For example [3,10] means 3 of
                         // 10 done. The denominator is stored as given, so a caller dividing by it
                         // must handle zero.
@@ -278,7 +278,7 @@ namespace Project.Common
 
                         // 報酬取得
                         subsubIndex = 0;
-                        var reward = ((JsonData)data[subIndex++]).OfType<JsonData>().ToList();
+                        var reward = data[subIndex++].OfType<JsonData>().ToList();
                         // Unlike the quest end reward, this reward is read without a length check.
                         // Each mission must carry all five reward values, or the whole reply
                         // yields null.
@@ -330,7 +330,7 @@ namespace Project.Common
 
                     // An empty user info array leaves the defaults. A non-empty one follows the
                     // same layout as in the quest end reply, with currency read from position 1.
-                    var userInfo = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                    var userInfo = result.responseData[i++].OfType<JsonData>().ToList();
                     if (userInfo.Count > 0)
                     {
                         Int32 j;
@@ -343,7 +343,7 @@ namespace Project.Common
                         ret.responseUserInfo.maxExp = (Int32)userInfo[j++];
 
                         Int32 k;
-                        var currency = ((JsonData)userInfo[j++]).OfType<JsonData>().ToList();
+                        var currency = userInfo[j++].OfType<JsonData>().ToList();
                         // Currency position 0 is skipped here as well.
                         k = 1;
                         ret.responseUserInfo.currency.material = (Int32)currency[k++];
@@ -383,7 +383,7 @@ namespace Project.Common
                     var ret = new WebApiManager.GuildListResponse();
                     ret.responseCode = (Int32)result.responseCode.Value;
                     Int32 i = 1;
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         int j = 0;
                         Guild guild = new Guild();
@@ -438,7 +438,7 @@ namespace Project.Common
                     ret.guildMemberInfo.nowPage = (Int32)result.responseData[i++];
                     ret.guildMemberInfo.allMemberNum = (Int32)result.responseData[i++];
                     ret.guildMemberInfo.memberLimit = (Int32)result.responseData[i++];
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         int j = 0;
                         GuildMember member = new GuildMember();
@@ -715,7 +715,7 @@ namespace Project.Common
                     ret.friendNum = (Int32)result.responseData[i++];
                     ret.friendMax = (Int32)result.responseData[i++];
 
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         Int32 j = 0;
                         FriendList friends = new FriendList();
@@ -729,7 +729,7 @@ namespace Project.Common
                         friends.level = (Int32)data[j++];
                         ret.friendLists.Add(friends);
                     }
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         Int32 j = 0;
                         FriendList pickupUsers = new FriendList();
@@ -743,7 +743,7 @@ namespace Project.Common
                         pickupUsers.level = (Int32)data[j++];
                         ret.picupUserLists.Add(pickupUsers);
                     }
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         Int32 j = 0;
                         ActivityList activities = new ActivityList();
@@ -862,7 +862,7 @@ namespace Project.Common
                     ret.responseCode = (Int32)result.responseCode.Value;
                     Int32 i = 1;
 
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         // Each draw entry is written to the log as JSON before it is parsed.
                         Debug.Log(data.ToJson() ?? "");
@@ -930,7 +930,7 @@ namespace Project.Common
                     ret.responseCode = (Int32)result.responseCode.Value;
                     Int32 i = 1;
 
-                    foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                    foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                     {
                         Debug.Log(data.ToJson() ?? "");
                         Int32 j = 0;
