@@ -265,7 +265,7 @@ namespace Project.Common
                     model.studyEnd.talkEval = (int)result.responseData[resdatIdx++];
                     model.studyEnd.judgement = (int)result.responseData[resdatIdx++];
 
-                    var rewardList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var rewardList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     int rewardListIdx = 0;
                     // An empty reward array leaves studyEnd.reward at its defaults. A non-empty
                     // array must hold at least five values, or the indexer throws and the whole
@@ -284,14 +284,14 @@ namespace Project.Common
                     // When the level-up array is empty, levelUpReward keeps whatever StudyEnd
                     // initialised it to. When it is present it holds base level, new level, then a
                     // nested array of five-value rewards.
-                    var levelupList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var levelupList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     if(levelupList.Count > 0) {
                         int rewardListLv = 0;
                         var levelUpReward = new LevelUpReward();
                         levelUpReward.baseLevel = (int)levelupList[rewardListLv++];
                         levelUpReward.updateLevel = (int)levelupList[rewardListLv++];
 
-                        foreach(var rewardListItem in ((JsonData)levelupList[rewardListLv++]).OfType<JsonData>()) {
+                        foreach(var rewardListItem in levelupList[rewardListLv++].OfType<JsonData>()) {
                             int rewardListItemLv = 0;
                             var levelUpItem = new Reward();
                             levelUpItem.itemType = (int)rewardListItem[rewardListItemLv++];
@@ -309,7 +309,7 @@ namespace Project.Common
                     // User info is required: level, battery, maxBattery, batteryDate, nowExp and
                     // maxExp, then the currency array as the seventh element. A missing element
                     // fails the whole parse.
-                    var ruserInfoList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var ruserInfoList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     int rinfoList = 0;
                     model.studyEnd.userInfo.level = (int)ruserInfoList[rinfoList++];
                     model.studyEnd.userInfo.battery = (int)ruserInfoList[rinfoList++];
@@ -318,7 +318,7 @@ namespace Project.Common
                     model.studyEnd.userInfo.nowExp = (int)ruserInfoList[rinfoList++];
                     model.studyEnd.userInfo.maxExp = (int)ruserInfoList[rinfoList++];
 
-                    var ruserInfoListCur = ((JsonData)ruserInfoList[rinfoList++]).OfType<JsonData>().ToList();
+                    var ruserInfoListCur = ruserInfoList[rinfoList++].OfType<JsonData>().ToList();
                     // The currency array is read from index 1, so element 0 is skipped; material,
                     // gold and iinePoint sit at indices 1, 2 and 3.
                     int rcurInfoList = 1;
@@ -362,7 +362,7 @@ namespace Project.Common
                     // The episode list is the array at index 1, and each entry holds id, Japanese
                     // name, English name and order in that order. An empty array yields an empty
                     // list, not null.
-                    foreach(var resDat in ((JsonData)result.responseData[resDatRoop++]).OfType<JsonData>()) {
+                    foreach(var resDat in result.responseData[resDatRoop++].OfType<JsonData>()) {
 
                         int reslt = 0;
                         EpisodeInfo ei = new EpisodeInfo();
@@ -409,7 +409,7 @@ namespace Project.Common
                     // value sent by the server.
                     int storyNo = 1;
 
-                    foreach(var resDat in ((JsonData)result.responseData[resDatRoop++]).OfType<JsonData>()) {
+                    foreach(var resDat in result.responseData[resDatRoop++].OfType<JsonData>()) {
                         int reslt = 0;
                         var ti = new SceneInfo();
                         ti.storyNo = storyNo;
@@ -436,7 +436,7 @@ namespace Project.Common
                         ti.isTryClear = (int)resDat[reslt++] == 1;
                         if(cnt == 0) {
                             ti.isClear = false;
-                            var firstRewardList = ((JsonData)resDat[reslt++]).OfType<JsonData>().ToList();
+                            var firstRewardList = resDat[reslt++].OfType<JsonData>().ToList();
                             // The first-clear reward is filled only when exactly five values
                             // arrive; otherwise FirstReward keeps its default values and parsing
                             // continues.
@@ -456,12 +456,12 @@ namespace Project.Common
                             // element after it.
                             reslt++;
                             int ctr = 0;
-                            foreach(var rv in ((JsonData)resDat[reslt++]).OfType<JsonData>()) {
+                            foreach(var rv in resDat[reslt++].OfType<JsonData>()) {
                                 // Logs every per-mode reward entry of a cleared scene on each
                                 // parse.
                                 Debug.Log(rv.IsArray.ToString() + rv.ToJson());
                                 var re = new Reward();
-                                var listRv = ((JsonData)rv).OfType<JsonData>().ToList();
+                                var listRv = rv.OfType<JsonData>().ToList();
                                 // A reward array with any element count other than five leaves an
                                 // empty Reward, which is still assigned to its slot by position.
                                 if(rv.Count == 5) {
@@ -532,7 +532,7 @@ namespace Project.Common
                     var model = new StoryRetireResponse();
                     model.responseCode = (int)result.responseCode;
                     int resdatIdx = 1;
-                    var ruserInfoList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var ruserInfoList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     int rinfoList = 0;
                     model.responseUserInfo.level = (int)ruserInfoList[rinfoList++];
                     model.responseUserInfo.battery = (int)ruserInfoList[rinfoList++];
@@ -541,7 +541,7 @@ namespace Project.Common
                     model.responseUserInfo.nowExp = (int)ruserInfoList[rinfoList++];
                     model.responseUserInfo.maxExp = (int)ruserInfoList[rinfoList++];
 
-                    var ruserInfoListCur = ((JsonData)ruserInfoList[rinfoList++]).OfType<JsonData>().ToList();
+                    var ruserInfoListCur = ruserInfoList[rinfoList++].OfType<JsonData>().ToList();
                     // The currency array is read from index 1, so element 0 is skipped; material,
                     // gold and iinePoint sit at indices 1, 2 and 3.
                     int rcurInfoList = 1;
@@ -595,7 +595,7 @@ namespace Project.Common
                     model.studyEnd.talkEval = (int)result.responseData[resdatIdx++];
                     model.studyEnd.judgement = (int)result.responseData[resdatIdx++];
 
-                    var rewardList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var rewardList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     int rewardListIdx = 0;
                     if(rewardList.Count > 0) {
                         model.studyEnd.reward.itemType = (int)rewardList[rewardListIdx++];
@@ -608,14 +608,14 @@ namespace Project.Common
                     model.studyEnd.getExp = (int)result.responseData[resdatIdx++];
                     model.studyEnd.isLevelUp = (int)result.responseData[resdatIdx++];
 
-                    var levelupList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var levelupList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     if(levelupList.Count > 0) {
                         int rewardListLv = 0;
                         var levelUpReward = new LevelUpReward();
                         levelUpReward.baseLevel = (int)levelupList[rewardListLv++];
                         levelUpReward.updateLevel = (int)levelupList[rewardListLv++];
 
-                        foreach(var rewardListItem in ((JsonData)levelupList[rewardListLv++]).OfType<JsonData>()) {
+                        foreach(var rewardListItem in levelupList[rewardListLv++].OfType<JsonData>()) {
                             int rewardListItemLv = 0;
                             var levelUpItem = new Reward();
                             levelUpItem.itemType = (int)rewardListItem[rewardListItemLv++];
@@ -630,7 +630,7 @@ namespace Project.Common
                         model.studyEnd.levelUpReward = levelUpReward;
                     }
 
-                    var ruserInfoList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var ruserInfoList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     int rinfoList = 0;
                     model.studyEnd.userInfo.level = (int)ruserInfoList[rinfoList++];
                     model.studyEnd.userInfo.battery = (int)ruserInfoList[rinfoList++];
@@ -639,7 +639,7 @@ namespace Project.Common
                     model.studyEnd.userInfo.nowExp = (int)ruserInfoList[rinfoList++];
                     model.studyEnd.userInfo.maxExp = (int)ruserInfoList[rinfoList++];
 
-                    var ruserInfoListCur = ((JsonData)ruserInfoList[rinfoList++]).OfType<JsonData>().ToList();
+                    var ruserInfoListCur = ruserInfoList[rinfoList++].OfType<JsonData>().ToList();
                     // The currency array is read from index 1, so element 0 is skipped; material,
                     // gold and iinePoint sit at indices 1, 2 and 3.
                     int rcurInfoList = 1;
@@ -681,7 +681,7 @@ namespace Project.Common
                     int resDatRoop = 1;
                     // Each place entry holds id, Japanese name, English name and order in that
                     // order. An empty array yields an empty list.
-                    foreach(var resDat in ((JsonData)result.responseData[resDatRoop++]).OfType<JsonData>()) {
+                    foreach(var resDat in result.responseData[resDatRoop++].OfType<JsonData>()) {
 
                         int reslt = 0;
                         PlaceInfo ti = new PlaceInfo();
@@ -727,7 +727,7 @@ namespace Project.Common
                     // topicNo is a client-side sequence numbered from 1 in arrival order.
                     int topicNo = 1;
 
-                    foreach(var resDat in ((JsonData)result.responseData[resDatRoop++]).OfType<JsonData>()) {
+                    foreach(var resDat in result.responseData[resDatRoop++].OfType<JsonData>()) {
                         int reslt = 0;
                         var ti = new TopicInfo();
                         ti.topicNo = topicNo;
@@ -749,7 +749,7 @@ namespace Project.Common
 
                         if(cnt == 0) {
                             ti.isClear = false;
-                            var firstRewardList = ((JsonData)resDat[reslt++]).OfType<JsonData>().ToList();
+                            var firstRewardList = resDat[reslt++].OfType<JsonData>().ToList();
                             if(firstRewardList.Count == 5) {
                                 int firstRewardIdx = 0;
 
@@ -768,9 +768,9 @@ namespace Project.Common
                             ti.isClear = true;
                             reslt++;
                             int ctr = 0;
-                            foreach(var rv in ((JsonData)resDat[reslt++]).OfType<JsonData>()) {
+                            foreach(var rv in resDat[reslt++].OfType<JsonData>()) {
                                 var re = new Reward();
-                                var listRv = ((JsonData)rv).OfType<JsonData>().ToList();
+                                var listRv = rv.OfType<JsonData>().ToList();
                                 if(rv.Count == 5) {
                                     int listRvCnt = 0;
 
@@ -837,7 +837,7 @@ namespace Project.Common
                     var model = new SpkngTrRetireResponse();
                     model.responseCode = (int)result.responseCode;
                     int resdatIdx = 1;
-                    var ruserInfoList = ((JsonData)result.responseData[resdatIdx++]).OfType<JsonData>().ToList();
+                    var ruserInfoList = result.responseData[resdatIdx++].OfType<JsonData>().ToList();
                     int rinfoList = 0;
                     model.responseUserInfo.level = (int)ruserInfoList[rinfoList++];
                     model.responseUserInfo.battery = (int)ruserInfoList[rinfoList++];
@@ -846,7 +846,7 @@ namespace Project.Common
                     model.responseUserInfo.nowExp = (int)ruserInfoList[rinfoList++];
                     model.responseUserInfo.maxExp = (int)ruserInfoList[rinfoList++];
 
-                    var ruserInfoListCur = ((JsonData)ruserInfoList[rinfoList++]).OfType<JsonData>().ToList();
+                    var ruserInfoListCur = ruserInfoList[rinfoList++].OfType<JsonData>().ToList();
                     // The currency array is read from index 1, so element 0 is skipped; material,
                     // gold and iinePoint sit at indices 1, 2 and 3.
                     int rcurInfoList = 1;
@@ -930,7 +930,7 @@ namespace Project.Common
                     int resDatRoop = 1;
 
                     // Each character entry holds its id and a lock flag, where 1 means locked.
-                    foreach(var resDat in ((JsonData)result.responseData[resDatRoop++]).OfType<JsonData>()) {
+                    foreach(var resDat in result.responseData[resDatRoop++].OfType<JsonData>()) {
                         int reslt = 0;
                         var ti = new CharLock();
                         ti.charId = (int)resDat[reslt++];
