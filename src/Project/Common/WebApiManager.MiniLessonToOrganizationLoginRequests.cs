@@ -583,7 +583,7 @@ namespace Project.Common
 
             // The response is stored whether the user chose the store or cancel. A login with a
             // pending update still counts as a login.
-            PlayData.Instance.isOrganizationLoginResponse = (WebApiManager.OrganizationLoginResponse)webApiManagerRespons;
+            PlayData.Instance.isOrganizationLoginResponse = webApiManagerRespons;
         }
 
         if (webApiManagerError != null)
