@@ -24,7 +24,7 @@ namespace Project.Common
 
             // The reply is held in a local variable because Connect reports it through a callback,
             // not through a return value. It is read only after the yield completes.
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             // The seven true flags are passed in the same positions for every endpoint in this
             // class. If one call needs different behaviour, change only that call and keep the
@@ -35,15 +35,15 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            // budget stays null if Connect ends without invoking its callback, so ParseResult must
+            // apiResult stays null if Connect ends without invoking its callback, so ParseResult must
             // accept null here. The caller's result callback runs regardless of whether
             // errorHandler has already been invoked.
-            var response = ProfileChangeNameResponse.ParseResult(budget);
+            var response = ProfileChangeNameResponse.ParseResult(apiResult);
             // The callback runs on every path, including failure. apiConnection may still be null
             // if the Connect callback never ran.
             result?.Invoke(response, apiConnection);
@@ -59,7 +59,7 @@ namespace Project.Common
                 password,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/profile/regpass",
@@ -67,12 +67,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = ProfileRegPassResponse.ParseResult(budget);
+            var response = ProfileRegPassResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -87,7 +87,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/profile/view",
@@ -95,12 +95,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = ProfileViewResponse.ParseResult(budget);
+            var response = ProfileViewResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -121,7 +121,7 @@ namespace Project.Common
                 request.errorList
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/quest/end",
@@ -129,12 +129,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = QuestEndResponse.ParseResult(budget);
+            var response = QuestEndResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -148,7 +148,7 @@ namespace Project.Common
                 inGenre,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/quest/place_list",
@@ -156,12 +156,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = QuestPlacelistResponse.ParseResult(budget);
+            var response = QuestPlacelistResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -178,7 +178,7 @@ namespace Project.Common
                 questRetire.id, questRetire.lpt, questRetire.retirePart, questRetire.failedList
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/quest/retire",
@@ -186,12 +186,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = QuestRetireResponse.ParseResult(budget);
+            var response = QuestRetireResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -205,7 +205,7 @@ namespace Project.Common
                 inQuestID,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/quest/start",
@@ -213,12 +213,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = QuestStartResponse.ParseResult(budget);
+            var response = QuestStartResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -232,7 +232,7 @@ namespace Project.Common
                 inPlace,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/quest/topic_list",
@@ -240,12 +240,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = QuestTopiclistResponse.ParseResult(budget);
+            var response = QuestTopiclistResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -258,7 +258,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/record/grade",
@@ -266,12 +266,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RecordGradeResponse.ParseResult(budget);
+            var response = RecordGradeResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -286,7 +286,7 @@ namespace Project.Common
                 inDaysAgo,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/record/history",
@@ -294,12 +294,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RecordHistoryResponse.ParseResult(budget);
+            var response = RecordHistoryResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -312,7 +312,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/roleplay/cate_list",
@@ -320,12 +320,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RoleplayCategorylistResponse.ParseResult(budget);
+            var response = RoleplayCategorylistResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -345,7 +345,7 @@ namespace Project.Common
                 request.errorList
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/roleplay/end",
@@ -353,12 +353,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RoleplayEndResponse.ParseResult(budget);
+            var response = RoleplayEndResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -372,7 +372,7 @@ namespace Project.Common
                 roleplayRetire.id, roleplayRetire.lpt, roleplayRetire.retirePart, roleplayRetire.failedList
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/roleplay/retire",
@@ -380,12 +380,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RoleplayRetireResponse.ParseResult(budget);
+            var response = RoleplayRetireResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -399,7 +399,7 @@ namespace Project.Common
                 roleplayId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/roleplay/start",
@@ -407,12 +407,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RoleplayStartResponse.ParseResult(budget);
+            var response = RoleplayStartResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -426,7 +426,7 @@ namespace Project.Common
                 categoryId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/roleplay/subcate_list",
@@ -434,12 +434,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RoleplaySubCategorylistResponse.ParseResult(budget);
+            var response = RoleplaySubCategorylistResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -454,7 +454,7 @@ namespace Project.Common
                 subCategoryId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/roleplay/topic_list",
@@ -462,16 +462,16 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = RoleplayTopiclistResponse.ParseResult(budget);
+            var response = RoleplayTopiclistResponse.ParseResult(apiResult);
             // Only this call checks for a reply that was marked successful but could not be
-            // parsed. A null budget or a failed result skips the popup, because the ErrorHandler
+            // parsed. A null apiResult or a failed result skips the popup, because the ErrorHandler
             // passed to Connect is left to deal with those cases.
-            if (budget?.isSuccess == true && response == null)
+            if (apiResult?.isSuccess == true && response == null)
             {
                 // The popup is awaited before the callback runs, so the caller is not told of the
                 // null response until the popup coroutine finishes. The callback still fires
@@ -501,7 +501,7 @@ namespace Project.Common
                 request.errorList
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/end",
@@ -509,12 +509,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItEndResponse.ParseResult(budget);
+            var response = SayItEndResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -529,7 +529,7 @@ namespace Project.Common
                 packId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/favorite",
@@ -537,12 +537,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItFavoriteResponse.ParseResult(budget);
+            var response = SayItFavoriteResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -559,7 +559,7 @@ namespace Project.Common
                 level,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/pack_list",
@@ -567,12 +567,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItPackListResponse.ParseResult(budget);
+            var response = SayItPackListResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -586,7 +586,7 @@ namespace Project.Common
                 sayItRetire.id, sayItRetire.lpt, sayItRetire.retirePart, sayItRetire.failedList
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/retire",
@@ -594,12 +594,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItRetireResponse.ParseResult(budget);
+            var response = SayItRetireResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -613,7 +613,7 @@ namespace Project.Common
                 sentenceId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/sentenceadd",
@@ -621,12 +621,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItSentenceAddResponse.ParseResult(budget);
+            var response = SayItSentenceAddResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -640,7 +640,7 @@ namespace Project.Common
                 sentenceId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/sentencedel",
@@ -648,12 +648,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItSentenceDelResponse.ParseResult(budget);
+            var response = SayItSentenceDelResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -666,7 +666,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/sentencelist",
@@ -674,12 +674,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItSentenceListResponse.ParseResult(budget);
+            var response = SayItSentenceListResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -692,7 +692,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/sentencereset",
@@ -700,12 +700,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItSentenceResetResponse.ParseResult(budget);
+            var response = SayItSentenceResetResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -719,7 +719,7 @@ namespace Project.Common
                 packId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/start",
@@ -727,12 +727,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItStartResponse.ParseResult(budget);
+            var response = SayItStartResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -746,7 +746,7 @@ namespace Project.Common
                 wordId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/wordadd",
@@ -754,12 +754,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItWordAddResponse.ParseResult(budget);
+            var response = SayItWordAddResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -773,7 +773,7 @@ namespace Project.Common
                 wordId,
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/worddel",
@@ -781,12 +781,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItWordDelResponse.ParseResult(budget);
+            var response = SayItWordDelResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -799,7 +799,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/wordlist",
@@ -807,12 +807,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItWordListResponse.ParseResult(budget);
+            var response = SayItWordListResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
 
@@ -825,7 +825,7 @@ namespace Project.Common
             {
             };
 
-            ApiResult budget = null;
+            ApiResult apiResult = null;
             ApiConnection apiConnection = null;
             yield return Connect(
                 g_ServerUri + "/api/sayit/wordreset",
@@ -833,12 +833,12 @@ namespace Project.Common
                 true, true, true, true, true, true, true,
                 (ret, apiRet) =>
                 {
-                    budget = ret;
+                    apiResult = ret;
                     apiConnection = apiRet;
                 },
                 new ErrorHandler(errorHandler)
             );
-            var response = SayItWordResetResponse.ParseResult(budget);
+            var response = SayItWordResetResponse.ParseResult(apiResult);
             result?.Invoke(response, apiConnection);
         }
     }
