@@ -100,8 +100,7 @@ namespace Project.Common
                 {
                     // The reply carries no payload beyond the code and raw text. Success is
                     // decided only by the null check above.
-                    AiTalkGameEndResponse webApiResult = new AiTalkGameEndResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
-                    return webApiResult;
+                    return new AiTalkGameEndResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
                 }
                 catch (System.Exception ex)
                 {
@@ -153,8 +152,7 @@ namespace Project.Common
                 if (result == null || !result.isSuccess) return null;
                 try
                 {
-                    AuthAgreeResponse webApiResult = new AuthAgreeResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
-                    return webApiResult;
+                    return new AuthAgreeResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
                 }
                 catch (System.Exception ex)
                 {
@@ -1008,8 +1006,7 @@ namespace Project.Common
                 if (result == null || !result.isSuccess) return null;
                 try
                 {
-                    AzureTTSCounterResponse webApiResult = new AzureTTSCounterResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
-                    return webApiResult;
+                    return new AzureTTSCounterResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
                 }
                 catch (System.Exception ex)
                 {
@@ -1111,8 +1108,7 @@ namespace Project.Common
                 if (result == null || !result.isSuccess) return null;
                 try
                 {
-                    FriendJoinResponse webApiResult = new FriendJoinResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
-                    return webApiResult;
+                    return new FriendJoinResponse() { responseCode = (int)result.responseCode, responseRawData = result.responseRawData };
                 }
                 catch (System.Exception ex)
                 {
