@@ -107,7 +107,7 @@ namespace Project.Common
             }
         }
         //レスポンス待ち処理
-        public static IEnumerator WaitForResponse(BaseWebConnector.Request request, float timeout = 10f)
+        public static IEnumerator WaitForResponse(BaseWebConnector.Request request, float timeout = API_TIME_OUT)
         {
             if (timeout > 0)
             {
