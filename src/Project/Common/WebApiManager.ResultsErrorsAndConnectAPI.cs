@@ -724,7 +724,7 @@ namespace Project.Common
 
                     if (connect.result.error.errorCode.Equals("ERROR_TIMEOUT"))
                     {
-                        if (time < 6)
+                        if (time < TRY_COUNT)
                         {
                             //５回まで自動再接続する
                             isReTryRequest = true;
@@ -746,7 +746,7 @@ namespace Project.Common
                             //メンテナンス
                             case "-102":
                                 //通信リトライ(５回まで)
-                                if (time < 6)
+                                if (time < TRY_COUNT)
                                 {
                                     isReTryRequest = true;
                                     continue;
