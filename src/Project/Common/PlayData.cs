@@ -2580,7 +2580,7 @@ namespace Project.Common
 
 			m_playGameInfo.bkLptMode = data.lpt;
 
-			m_playGameInfo.lptMode = (int)data.lpt switch
+			m_playGameInfo.lptMode = data.lpt switch
 			{
 				0 => LPT.Learn,
 				1 => LPT.Learn,
@@ -2628,7 +2628,7 @@ namespace Project.Common
 
 			m_playGameInfo.bkLptMode = data.lpt;
 
-			m_playGameInfo.lptMode = (int)data.lpt switch
+			m_playGameInfo.lptMode = data.lpt switch
 			{
 				0 => LPT.Learn,
 				1 => LPT.Learn,
@@ -2936,16 +2936,16 @@ namespace Project.Common
 				}
 				else if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
 					Debug.Log("発音：" + GameResult.pronunciationScore + " / " + SpeechCount + " = " + data.pronunciation);
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
 					Debug.Log("印象：" + GameResult.impressionScore + " / " + SpeechCount + " = " + data.impression);
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 					Debug.Log("流暢：" + GameResult.fluencyScore + " / " + SpeechCount + " = " + data.fluency);
 				}
 				if (SwitchCount > 0)
 				{
-					data.talkScore = (int)GameResult.talkScore / SwitchCount;
+					data.talkScore = GameResult.talkScore / SwitchCount;
 					Debug.Log("会話：" + GameResult.talkScore + " / " + SwitchCount + " = " + data.talkScore);
 				}
 				else
@@ -3022,11 +3022,11 @@ namespace Project.Common
 				}
 				else if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
 					Debug.Log("発音：" + data.pronunciation);
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
 					Debug.Log("印象：" + data.impression);
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 					Debug.Log("流暢：" + data.fluency);
 				}
 				data.talkScore = -1;
@@ -3064,9 +3064,9 @@ namespace Project.Common
 				}
 				else if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 				}
 				Debug.Log("発音：" + data.pronunciation);
 				Debug.Log("印象：" + data.impression);
@@ -3109,9 +3109,9 @@ namespace Project.Common
 					Debug.Log("発話回数：" + SpeechCount);
 					if (SpeechCount > 0)
 					{
-						data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
-						data.impression = (int)GameResult.impressionScore / SpeechCount;
-						data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+						data.pronunciation = GameResult.pronunciationScore / SpeechCount;
+						data.impression = GameResult.impressionScore / SpeechCount;
+						data.fluency = GameResult.fluencyScore / SpeechCount;
 					}
 				}
 				Debug.Log("発音：" + data.pronunciation);
@@ -3149,11 +3149,11 @@ namespace Project.Common
 				}
 				else if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
 					Debug.Log("発音：" + data.pronunciation);
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
 					Debug.Log("印象：" + data.impression);
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 					Debug.Log("流暢：" + data.fluency);
 				}
 				data.phonemeList = GameResult.phonemeList;
@@ -3200,16 +3200,16 @@ namespace Project.Common
 				}
 				else if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
 					Debug.Log("発音：" + data.pronunciation);
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
 					Debug.Log("印象：" + data.impression);
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 					Debug.Log("流暢：" + data.fluency);
 				}
 				if (SwitchCount > 0)
 				{
-					data.talkScore = (int)GameResult.talkScore / SwitchCount;
+					data.talkScore = GameResult.talkScore / SwitchCount;
 					Debug.Log("会話：" + GameResult.talkScore + " / " + SwitchCount + " = " + data.talkScore);
 				}
 				else
@@ -3250,19 +3250,19 @@ namespace Project.Common
 
 				if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
 					data.pronunciation = CheckScoreValue(data.pronunciation, data.scoreMax);
 					Debug.Log("発音：" + data.pronunciation);
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
 					data.impression = CheckScoreValue(data.impression, data.scoreMax);
 					Debug.Log("印象：" + data.impression);
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 					data.fluency = CheckScoreValue(data.fluency, data.scoreMax);
 					Debug.Log("流暢：" + data.fluency);
 				}
 				if (SwitchCount > 0)
 				{
-					data.talkScore = (int)GameResult.talkScore / SwitchCount;
+					data.talkScore = GameResult.talkScore / SwitchCount;
 					data.talkScore = CheckScoreValue(data.talkScore, data.scoreMax);
 					Debug.Log("会話：" + GameResult.talkScore + " / " + SwitchCount + " = " + data.talkScore);
 				}
@@ -3473,16 +3473,16 @@ namespace Project.Common
 				}
 				else if (SpeechCount > 0)
 				{
-					data.pronunciation = (int)GameResult.pronunciationScore / SpeechCount;
+					data.pronunciation = GameResult.pronunciationScore / SpeechCount;
 					Debug.Log("発音：" + data.pronunciation);
-					data.impression = (int)GameResult.impressionScore / SpeechCount;
+					data.impression = GameResult.impressionScore / SpeechCount;
 					Debug.Log("印象：" + data.impression);
-					data.fluency = (int)GameResult.fluencyScore / SpeechCount;
+					data.fluency = GameResult.fluencyScore / SpeechCount;
 					Debug.Log("流暢：" + data.fluency);
 				}
 				if (SwitchCount > 0)
 				{
-					data.talkScore = (int)GameResult.talkScore / SwitchCount;
+					data.talkScore = GameResult.talkScore / SwitchCount;
 				}
 				else
 				{
