@@ -72,7 +72,7 @@ namespace Project.Common
 
             for (int i = 0; i < samples.Count; i++)
             {
-                intValues[i] = (Int16)samples[i];
+                intValues[i] = samples[i];
                 // Bytes come out in the machine's byte order; WAV expects little-endian, which is
                 // what BitConverter gives on little-endian hardware.
                 BitConverter.GetBytes(intValues[i]).CopyTo(byteValues, i * 2);
