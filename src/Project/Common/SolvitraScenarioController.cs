@@ -2140,7 +2140,7 @@ namespace Project.Common
         {
             SetButtonInteractable(false);
 
-            Debug.Log("発音例ボタン押下：" + (int)btnIndex);
+            Debug.Log("発音例ボタン押下：" + btnIndex);
 
             ChangeMicStatus(MicStatus.justawait);
 
