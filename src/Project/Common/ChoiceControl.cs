@@ -91,8 +91,8 @@ namespace Project.Common
                     var rect = InterfaceButton.Make("DebugSelectButton", InterfaceRectTransformType.UpperLeft,
                         new Vector2(30, -70), new Vector2(50, 50), "◆");
 
-                    (rect as RectTransform).SetParent(m_choice_1pView.transform.GetChild(i).transform, false);
-                    (rect as RectTransform).SetAsLastSibling();
+                    rect.SetParent(m_choice_1pView.transform.GetChild(i).transform, false);
+                    rect.SetAsLastSibling();
                     var button = rect.gameObject.GetComponent<Button>();
                     // The loop variable is copied so each listener captures its own index;
                     // capturing i directly would give every button the final loop value.
@@ -105,8 +105,8 @@ namespace Project.Common
                     var rect = InterfaceButton.Make("DebugSelectButton", InterfaceRectTransformType.UpperLeft,
                         new Vector2(30, -70), new Vector2(50, 50), "◆");
 
-                    (rect as RectTransform).SetParent(m_choice_2pView.transform.GetChild(i).transform, false);
-                    (rect as RectTransform).SetAsLastSibling();
+                    rect.SetParent(m_choice_2pView.transform.GetChild(i).transform, false);
+                    rect.SetAsLastSibling();
                     var button = rect.gameObject.GetComponent<Button>();
                     // The 2P debug buttons map child i to answer index 1 - i, so child order is
                     // the reverse of the answer list order; with two children, child 0 selects
@@ -120,8 +120,8 @@ namespace Project.Common
                     var rect = InterfaceButton.Make("DebugSelectButton", InterfaceRectTransformType.UpperLeft,
                         new Vector2(30, -70), new Vector2(50, 50), "◆");
 
-                    (rect as RectTransform).SetParent(m_choice_3pView.transform.GetChild(i).transform, false);
-                    (rect as RectTransform).SetAsLastSibling();
+                    rect.SetParent(m_choice_3pView.transform.GetChild(i).transform, false);
+                    rect.SetAsLastSibling();
                     var button = rect.gameObject.GetComponent<Button>();
                     // The 3P debug buttons map child i to answer index 2 - i; for example child 0
                     // selects answer 2 and child 2 selects answer 0. Reordering the children of
