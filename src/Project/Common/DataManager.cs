@@ -2907,13 +2907,13 @@ namespace Project.Common
         {
             // The prefab must exist under Resources/Debug/Prefabs, or Instantiate receives null
             // and throws.
-            GameObject gameObject = Instantiate((GameObject)Resources.Load<GameObject>("Debug/Prefabs/" + name));
+            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Debug/Prefabs/" + name));
             return gameObject;
         }
 
         public GameObject GetObject(string name, Vector3 vector = new Vector3(), Quaternion quaternion = new Quaternion())
         {
-            GameObject gameObject = Instantiate((GameObject)Resources.Load<GameObject>("Debug/Prefabs/" + name), vector, quaternion);
+            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Debug/Prefabs/" + name), vector, quaternion);
             return gameObject;
         }
 
