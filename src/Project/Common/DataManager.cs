@@ -2907,14 +2907,12 @@ namespace Project.Common
         {
             // The prefab must exist under Resources/Debug/Prefabs, or Instantiate receives null
             // and throws.
-            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Debug/Prefabs/" + name));
-            return gameObject;
+            return Instantiate(Resources.Load<GameObject>("Debug/Prefabs/" + name));
         }
 
         public GameObject GetObject(string name, Vector3 vector = new Vector3(), Quaternion quaternion = new Quaternion())
         {
-            GameObject gameObject = Instantiate(Resources.Load<GameObject>("Debug/Prefabs/" + name), vector, quaternion);
-            return gameObject;
+            return Instantiate(Resources.Load<GameObject>("Debug/Prefabs/" + name), vector, quaternion);
         }
 
         public TextAsset GetPhonemeSendProbability()
