@@ -445,9 +445,7 @@ namespace Project.Common
         float volumeVoice = 0.5f;
 		public float VolumeVoice {
 			get {
-				float cnt = PlayerPrefs.GetFloat ("Omotenashi2_VolumeVoice", 0.5f);
-
-				return cnt;
+				return PlayerPrefs.GetFloat ("Omotenashi2_VolumeVoice", 0.5f);
 
 			} set {
 				volumeVoice = value;
@@ -458,8 +456,7 @@ namespace Project.Common
         float volumeBGM = 0.5f;
 		public float VolumeBGM {
 			get {
-				float cnt = PlayerPrefs.GetFloat ("Omotenashi2_VolumeBGM", 0.5f);
-				return cnt;
+				return PlayerPrefs.GetFloat ("Omotenashi2_VolumeBGM", 0.5f);
 
 			} set {
 				volumeBGM = value;
@@ -472,8 +469,7 @@ namespace Project.Common
 		{
 			get
 			{
-				float cnt = PlayerPrefs.GetFloat("Omotenashi2_VolumeSE", 0.5f);
-				return cnt;
+				return PlayerPrefs.GetFloat("Omotenashi2_VolumeSE", 0.5f);
 
 			}
 			set
@@ -572,8 +568,7 @@ namespace Project.Common
 		float voicePitch = 0.9f;
 		public float VoicePitch {
 			get {
-				float cnt = PlayerPrefs.GetFloat ("Omotenashi2_VoicePitch", 0.9f);
-				return cnt;
+				return PlayerPrefs.GetFloat ("Omotenashi2_VoicePitch", 0.9f);
 
 			} set {
 				voicePitch = value;
@@ -602,9 +597,7 @@ namespace Project.Common
 		int voiceType = MIC_RECOGNITION_LV_DEFAULT;
 		public int m_iMicRecognitionLv {
 			get {
-				int iData = PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceLevel", MIC_RECOGNITION_LV_DEFAULT);
-
-				return iData;
+				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceLevel", MIC_RECOGNITION_LV_DEFAULT);
 
 			} set {
 
@@ -646,9 +639,7 @@ namespace Project.Common
 		//Azureの発話 0:Woman 1:Man 2:Child
 		public int OptionVoiceType {
 			get {
-				int iData = PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceType", 0);
-
-				return iData;
+				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceType", 0);
 
 			} set {
 
@@ -661,9 +652,7 @@ namespace Project.Common
 		int voiceSpeed = 0;
 		public int OptionVoiceSpeed {
 			get {
-				int iData = PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceSpeed", 0);
-
-				return iData;
+				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceSpeed", 0);
 
 			} set {
 
@@ -676,9 +665,7 @@ namespace Project.Common
 		int voiceTypeSolvitra = 0;
 		public int OptionVoiceTypeSolvitra {
 			get {
-				int iData = PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceTypeSolvitra", 0);
-
-				return iData;
+				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceTypeSolvitra", 0);
 
 			} set {
 
@@ -691,9 +678,7 @@ namespace Project.Common
 		int voiceSpeedSolvitra = 0;
 		public int OptionVoiceSpeedSolvitra {
 			get {
-				int iData = PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceSpeedSolvitra", 0);
-
-				return iData;
+				return PlayerPrefs.GetInt ("Omotenashi2_OptionVoiceSpeedSolvitra", 0);
 
 			} set {
 
@@ -879,9 +864,7 @@ namespace Project.Common
 
 		public static string GetPushToken()
 		{
-			string token = "token";
-
-			return token;
+			return "token";
 		}
 
 		int dataVersion = 0;
