@@ -246,9 +246,7 @@ namespace Project.Common
 
 		public string GetVoiceLevelParameter(bool inAGC)
 		{
-			string str = DataManager.Instance.GetJuliusParameter(DataManager.JuliusParameter.VoiceLevel_Android).text; //音声レベルを取得
-
-			return str;
+			return DataManager.Instance.GetJuliusParameter(DataManager.JuliusParameter.VoiceLevel_Android).text; //音声レベルを取得
 		}
 
 		/// <summary>
