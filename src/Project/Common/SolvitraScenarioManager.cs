@@ -1335,7 +1335,7 @@ namespace Project.Common
 
                         Debug.Log("☆★★ENDE");
 
-                        var ASnowflake = 0;            //0:不正解  1：正解
+                        var inputStatus = 0;            //0:不正解  1：正解
                         var ATime = "";              //問題文
                         var ATime_en = "";
                         var AText2 = "";              //回答文
@@ -1365,7 +1365,7 @@ namespace Project.Common
                         bool Asnowflg = false;
                         if (tempSkip)
                         {
-                            ASnowflake = 0;
+                            inputStatus = 0;
                             if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION ||
                                 PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)
                             {
@@ -1439,7 +1439,7 @@ namespace Project.Common
                                         if (((m_juliusChoice.Point > 0) && (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)) ||
                                             ((m_juliusChoice.Point == 100) && (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION)))
                                         {
-                                            ASnowflake = 1;
+                                            inputStatus = 1;
                                             ATime = m_juliusChoice.JapaneseText;//問題文
                                             if (string.IsNullOrEmpty(ATime))
                                             {
@@ -1450,7 +1450,7 @@ namespace Project.Common
                                         }
                                         else
                                         {
-                                            ASnowflake = 0;
+                                            inputStatus = 0;
                                             ATime = rechoice.JapaneseText;//問題文
                                             if (string.IsNullOrEmpty(ATime))
                                             {
@@ -1475,7 +1475,7 @@ namespace Project.Common
                                 }
                                 else
                                 {
-                                    ASnowflake = 1;
+                                    inputStatus = 1;
                                     ATime = m_juliusChoice.JapaneseText;//問題文
                                     if (string.IsNullOrEmpty(ATime))
                                     {
@@ -1484,9 +1484,9 @@ namespace Project.Common
                                     ATime_en = m_juliusChoice.EnglishText;
                                     AText2 = "";
 
-                                    // ASnowflake was just set to 1, so AText2 always becomes the
+                                    // inputStatus was just set to 1, so AText2 always becomes the
                                     // English text of the chosen answer.
-                                    if (ASnowflake == 1)
+                                    if (inputStatus == 1)
                                     {
                                         AText2 = ATime_en;
                                     }
@@ -1499,7 +1499,7 @@ namespace Project.Common
                             }
                             else
                             {
-                                ASnowflake = 0;
+                                inputStatus = 0;
 
                                 if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION ||
                                     PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)
@@ -1559,8 +1559,8 @@ namespace Project.Common
                             Debug.LogFormat("ユーザー発話結果=" + AText2);
                             Debug.LogFormat("Julius認識テキスト=" + AText3);
 
-                            PlayData.Instance.AddORGQuestionInfo(ASnowflake, ATime, ATime_en, AText2, AText3, speakID);
-                            Debug.Log("★正解・不正解フラグ = " + ASnowflake);
+                            PlayData.Instance.AddORGQuestionInfo(inputStatus, ATime, ATime_en, AText2, AText3, speakID);
+                            Debug.Log("★正解・不正解フラグ = " + inputStatus);
                             Debug.Log("★問題テキスト = " + ATime);
                             Debug.Log("★正解テキスト = " + ATime_en);
                             Debug.Log("★回答テキスト = " + AText2);
