@@ -1336,7 +1336,7 @@ namespace Project.Common
                         Debug.Log("☆★★ENDE");
 
                         var inputStatus = 0;            //0:不正解  1：正解
-                        var ATime = "";              //問題文
+                        var questionText = "";              //問題文
                         var ATime_en = "";
                         var AText2 = "";              //回答文
                         var ErorText = new OrgPlayError();
@@ -1369,15 +1369,15 @@ namespace Project.Common
                             if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION ||
                                 PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)
                             {
-                                ATime = "";
+                                questionText = "";
                                 ATime_en = "";
 
                                 if (topIdx > -1)
                                 {
-                                    ATime = m_choiceList[topIdx].JapaneseText;
-                                    if (string.IsNullOrEmpty(ATime))
+                                    questionText = m_choiceList[topIdx].JapaneseText;
+                                    if (string.IsNullOrEmpty(questionText))
                                     {
-                                        ATime = DefineText.QUESTION_TEXT_BASE;
+                                        questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
                                     ATime_en = m_choiceList[topIdx].EnglishText;
 
@@ -1387,10 +1387,10 @@ namespace Project.Common
                             }
                             else
                             {
-                                ATime = m_choiceList[0].JapaneseText;
-                                if (string.IsNullOrEmpty(ATime))
+                                questionText = m_choiceList[0].JapaneseText;
+                                if (string.IsNullOrEmpty(questionText))
                                 {
-                                    ATime = DefineText.QUESTION_TEXT_BASE;
+                                    questionText = DefineText.QUESTION_TEXT_BASE;
                                 }
                                 ATime_en = m_choiceList[0].EnglishText;
 
@@ -1440,10 +1440,10 @@ namespace Project.Common
                                             ((m_juliusChoice.Point == 100) && (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION)))
                                         {
                                             inputStatus = 1;
-                                            ATime = m_juliusChoice.JapaneseText;//問題文
-                                            if (string.IsNullOrEmpty(ATime))
+                                            questionText = m_juliusChoice.JapaneseText;//問題文
+                                            if (string.IsNullOrEmpty(questionText))
                                             {
-                                                ATime = DefineText.QUESTION_TEXT_BASE;
+                                                questionText = DefineText.QUESTION_TEXT_BASE;
                                             }
                                             ATime_en = m_juliusChoice.EnglishText;
                                             AText2 = ATime_en;
@@ -1451,10 +1451,10 @@ namespace Project.Common
                                         else
                                         {
                                             inputStatus = 0;
-                                            ATime = rechoice.JapaneseText;//問題文
-                                            if (string.IsNullOrEmpty(ATime))
+                                            questionText = rechoice.JapaneseText;//問題文
+                                            if (string.IsNullOrEmpty(questionText))
                                             {
-                                                ATime = DefineText.QUESTION_TEXT_BASE;
+                                                questionText = DefineText.QUESTION_TEXT_BASE;
                                             }
                                             ATime_en = rechoice.EnglishText;
                                             AText2 = m_juliusChoice.EnglishText;
@@ -1476,10 +1476,10 @@ namespace Project.Common
                                 else
                                 {
                                     inputStatus = 1;
-                                    ATime = m_juliusChoice.JapaneseText;//問題文
-                                    if (string.IsNullOrEmpty(ATime))
+                                    questionText = m_juliusChoice.JapaneseText;//問題文
+                                    if (string.IsNullOrEmpty(questionText))
                                     {
-                                        ATime = DefineText.QUESTION_TEXT_BASE;
+                                        questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
                                     ATime_en = m_juliusChoice.EnglishText;
                                     AText2 = "";
@@ -1504,15 +1504,15 @@ namespace Project.Common
                                 if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION ||
                                     PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)
                                 {
-                                    ATime = "";
+                                    questionText = "";
                                     ATime_en = "";
 
                                     if (topIdx > -1)
                                     {
-                                        ATime = m_choiceList[topIdx].JapaneseText;
-                                        if (string.IsNullOrEmpty(ATime))
+                                        questionText = m_choiceList[topIdx].JapaneseText;
+                                        if (string.IsNullOrEmpty(questionText))
                                         {
-                                            ATime = DefineText.QUESTION_TEXT_BASE;
+                                            questionText = DefineText.QUESTION_TEXT_BASE;
                                         }
                                         ATime_en = m_choiceList[topIdx].EnglishText;
 
@@ -1521,10 +1521,10 @@ namespace Project.Common
                                 }
                                 else
                                 {
-                                    ATime = m_choiceList[0].JapaneseText;
-                                    if (string.IsNullOrEmpty(ATime))
+                                    questionText = m_choiceList[0].JapaneseText;
+                                    if (string.IsNullOrEmpty(questionText))
                                     {
-                                        ATime = DefineText.QUESTION_TEXT_BASE;
+                                        questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
                                     ATime_en = m_choiceList[0].EnglishText;
 
@@ -1559,9 +1559,9 @@ namespace Project.Common
                             Debug.LogFormat("ユーザー発話結果=" + AText2);
                             Debug.LogFormat("Julius認識テキスト=" + AText3);
 
-                            PlayData.Instance.AddORGQuestionInfo(inputStatus, ATime, ATime_en, AText2, AText3, speakID);
+                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, ATime_en, AText2, AText3, speakID);
                             Debug.Log("★正解・不正解フラグ = " + inputStatus);
-                            Debug.Log("★問題テキスト = " + ATime);
+                            Debug.Log("★問題テキスト = " + questionText);
                             Debug.Log("★正解テキスト = " + ATime_en);
                             Debug.Log("★回答テキスト = " + AText2);
                             Debug.Log("★Julius認識テキスト = " + AText3);
