@@ -1337,7 +1337,7 @@ namespace Project.Common
 
                         var inputStatus = 0;            //0:不正解  1：正解
                         var questionText = "";              //問題文
-                        var ATime_en = "";
+                        var correctText = "";
                         var AText2 = "";              //回答文
                         var ErorText = new OrgPlayError();
                         int topIdx = -1;
@@ -1370,7 +1370,7 @@ namespace Project.Common
                                 PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)
                             {
                                 questionText = "";
-                                ATime_en = "";
+                                correctText = "";
 
                                 if (topIdx > -1)
                                 {
@@ -1379,7 +1379,7 @@ namespace Project.Common
                                     {
                                         questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
-                                    ATime_en = m_choiceList[topIdx].EnglishText;
+                                    correctText = m_choiceList[topIdx].EnglishText;
 
                                     Asnowflg = true;
                                 }
@@ -1392,7 +1392,7 @@ namespace Project.Common
                                 {
                                     questionText = DefineText.QUESTION_TEXT_BASE;
                                 }
-                                ATime_en = m_choiceList[0].EnglishText;
+                                correctText = m_choiceList[0].EnglishText;
 
                                 Asnowflg = true;
                             }
@@ -1445,8 +1445,8 @@ namespace Project.Common
                                             {
                                                 questionText = DefineText.QUESTION_TEXT_BASE;
                                             }
-                                            ATime_en = m_juliusChoice.EnglishText;
-                                            AText2 = ATime_en;
+                                            correctText = m_juliusChoice.EnglishText;
+                                            AText2 = correctText;
                                         }
                                         else
                                         {
@@ -1456,7 +1456,7 @@ namespace Project.Common
                                             {
                                                 questionText = DefineText.QUESTION_TEXT_BASE;
                                             }
-                                            ATime_en = rechoice.EnglishText;
+                                            correctText = rechoice.EnglishText;
                                             AText2 = m_juliusChoice.EnglishText;
 
                                             if (string.IsNullOrEmpty(AText2))
@@ -1481,14 +1481,14 @@ namespace Project.Common
                                     {
                                         questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
-                                    ATime_en = m_juliusChoice.EnglishText;
+                                    correctText = m_juliusChoice.EnglishText;
                                     AText2 = "";
 
                                     // inputStatus was just set to 1, so AText2 always becomes the
                                     // English text of the chosen answer.
                                     if (inputStatus == 1)
                                     {
-                                        AText2 = ATime_en;
+                                        AText2 = correctText;
                                     }
                                     else
                                     {
@@ -1505,7 +1505,7 @@ namespace Project.Common
                                     PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW)
                                 {
                                     questionText = "";
-                                    ATime_en = "";
+                                    correctText = "";
 
                                     if (topIdx > -1)
                                     {
@@ -1514,7 +1514,7 @@ namespace Project.Common
                                         {
                                             questionText = DefineText.QUESTION_TEXT_BASE;
                                         }
-                                        ATime_en = m_choiceList[topIdx].EnglishText;
+                                        correctText = m_choiceList[topIdx].EnglishText;
 
                                         Asnowflg = true;
                                     }
@@ -1526,7 +1526,7 @@ namespace Project.Common
                                     {
                                         questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
-                                    ATime_en = m_choiceList[0].EnglishText;
+                                    correctText = m_choiceList[0].EnglishText;
 
                                     Asnowflg = true;
                                 }
@@ -1559,10 +1559,10 @@ namespace Project.Common
                             Debug.LogFormat("ユーザー発話結果=" + AText2);
                             Debug.LogFormat("Julius認識テキスト=" + AText3);
 
-                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, ATime_en, AText2, AText3, speakID);
+                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, correctText, AText2, AText3, speakID);
                             Debug.Log("★正解・不正解フラグ = " + inputStatus);
                             Debug.Log("★問題テキスト = " + questionText);
-                            Debug.Log("★正解テキスト = " + ATime_en);
+                            Debug.Log("★正解テキスト = " + correctText);
                             Debug.Log("★回答テキスト = " + AText2);
                             Debug.Log("★Julius認識テキスト = " + AText3);
                             Debug.Log("★発話パート = " + speakID);
