@@ -1338,7 +1338,7 @@ namespace Project.Common
                         var inputStatus = 0;            //0:不正解  1：正解
                         var questionText = "";              //問題文
                         var correctText = "";
-                        var AText2 = "";              //回答文
+                        var answerText = "";              //回答文
                         var ErorText = new OrgPlayError();
                         int topIdx = -1;
                         if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW ||
@@ -1396,7 +1396,7 @@ namespace Project.Common
 
                                 Asnowflg = true;
                             }
-                            AText2 = DefineText.ANSWER_TEXT_SKIP;
+                            answerText = DefineText.ANSWER_TEXT_SKIP;
                         }
                         else
                         {
@@ -1446,7 +1446,7 @@ namespace Project.Common
                                                 questionText = DefineText.QUESTION_TEXT_BASE;
                                             }
                                             correctText = m_juliusChoice.EnglishText;
-                                            AText2 = correctText;
+                                            answerText = correctText;
                                         }
                                         else
                                         {
@@ -1457,16 +1457,16 @@ namespace Project.Common
                                                 questionText = DefineText.QUESTION_TEXT_BASE;
                                             }
                                             correctText = rechoice.EnglishText;
-                                            AText2 = m_juliusChoice.EnglishText;
+                                            answerText = m_juliusChoice.EnglishText;
 
-                                            if (string.IsNullOrEmpty(AText2))
+                                            if (string.IsNullOrEmpty(answerText))
                                             {
-                                                AText2 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                                                answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                             }
-                                            else if (AText2.Contains(DefineText.PHWORD))
+                                            else if (answerText.Contains(DefineText.PHWORD))
                                             {
-                                                Debug.Log(string.Format(DefineText.PHWORD_LOG, AText2));
-                                                AText2 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                                                Debug.Log(string.Format(DefineText.PHWORD_LOG, answerText));
+                                                answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                             }
                                         }
 
@@ -1482,17 +1482,17 @@ namespace Project.Common
                                         questionText = DefineText.QUESTION_TEXT_BASE;
                                     }
                                     correctText = m_juliusChoice.EnglishText;
-                                    AText2 = "";
+                                    answerText = "";
 
-                                    // inputStatus was just set to 1, so AText2 always becomes the
+                                    // inputStatus was just set to 1, so answerText always becomes the
                                     // English text of the chosen answer.
                                     if (inputStatus == 1)
                                     {
-                                        AText2 = correctText;
+                                        answerText = correctText;
                                     }
                                     else
                                     {
-                                        AText2 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                                        answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                     }
                                     Asnowflg = true;
                                 }
@@ -1531,7 +1531,7 @@ namespace Project.Common
                                     Asnowflg = true;
                                 }
 
-                                AText2 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                                answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                             }
                         }
 
@@ -1543,27 +1543,27 @@ namespace Project.Common
                                 // When recognised speech exists it replaces the answer text. If it
                                 // converts to empty, or to text containing the placeholder word,
                                 // it is reported as unrecognisable.
-                                AText2 = isOrgAnswerText;
-                                AText3 = PlayData.ConvertUserSpeekingConstString(AText2);
+                                answerText = isOrgAnswerText;
+                                AText3 = PlayData.ConvertUserSpeekingConstString(answerText);
                                 if (string.IsNullOrEmpty(AText3))
                                 {
                                     // うまく取れてませんやり直し
-                                    AText2 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                                    answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                 }
                                 else if (AText3.Contains(DefineText.PHWORD))
                                 {
-                                    Debug.Log(string.Format(DefineText.PHWORD_LOG, AText2));
-                                    AText2 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                                    Debug.Log(string.Format(DefineText.PHWORD_LOG, answerText));
+                                    answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                 }
                             }
-                            Debug.LogFormat("ユーザー発話結果=" + AText2);
+                            Debug.LogFormat("ユーザー発話結果=" + answerText);
                             Debug.LogFormat("Julius認識テキスト=" + AText3);
 
-                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, correctText, AText2, AText3, speakID);
+                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, correctText, answerText, AText3, speakID);
                             Debug.Log("★正解・不正解フラグ = " + inputStatus);
                             Debug.Log("★問題テキスト = " + questionText);
                             Debug.Log("★正解テキスト = " + correctText);
-                            Debug.Log("★回答テキスト = " + AText2);
+                            Debug.Log("★回答テキスト = " + answerText);
                             Debug.Log("★Julius認識テキスト = " + AText3);
                             Debug.Log("★発話パート = " + speakID);
 
