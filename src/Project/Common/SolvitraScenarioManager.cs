@@ -1537,34 +1537,34 @@ namespace Project.Common
 
                         if (Asnowflg)
                         {
-                            string AText3 = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
+                            string userAnsText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                             if (!string.IsNullOrEmpty(isOrgAnswerText))
                             {
                                 // When recognised speech exists it replaces the answer text. If it
                                 // converts to empty, or to text containing the placeholder word,
                                 // it is reported as unrecognisable.
                                 answerText = isOrgAnswerText;
-                                AText3 = PlayData.ConvertUserSpeekingConstString(answerText);
-                                if (string.IsNullOrEmpty(AText3))
+                                userAnsText = PlayData.ConvertUserSpeekingConstString(answerText);
+                                if (string.IsNullOrEmpty(userAnsText))
                                 {
                                     // うまく取れてませんやり直し
                                     answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                 }
-                                else if (AText3.Contains(DefineText.PHWORD))
+                                else if (userAnsText.Contains(DefineText.PHWORD))
                                 {
                                     Debug.Log(string.Format(DefineText.PHWORD_LOG, answerText));
                                     answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                 }
                             }
                             Debug.LogFormat("ユーザー発話結果=" + answerText);
-                            Debug.LogFormat("Julius認識テキスト=" + AText3);
+                            Debug.LogFormat("Julius認識テキスト=" + userAnsText);
 
-                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, correctText, answerText, AText3, speakID);
+                            PlayData.Instance.AddORGQuestionInfo(inputStatus, questionText, correctText, answerText, userAnsText, speakID);
                             Debug.Log("★正解・不正解フラグ = " + inputStatus);
                             Debug.Log("★問題テキスト = " + questionText);
                             Debug.Log("★正解テキスト = " + correctText);
                             Debug.Log("★回答テキスト = " + answerText);
-                            Debug.Log("★Julius認識テキスト = " + AText3);
+                            Debug.Log("★Julius認識テキスト = " + userAnsText);
                             Debug.Log("★発話パート = " + speakID);
 
                         }
