@@ -1362,7 +1362,7 @@ namespace Project.Common
                         }
                         Debug.Log("★★★InterviewPointTopIdx=" + topIdx);
 
-                        bool Asnowflg = false;
+                        bool isRecogText = false;
                         if (tempSkip)
                         {
                             inputStatus = 0;
@@ -1381,7 +1381,7 @@ namespace Project.Common
                                     }
                                     correctText = m_choiceList[topIdx].EnglishText;
 
-                                    Asnowflg = true;
+                                    isRecogText = true;
                                 }
 
                             }
@@ -1394,7 +1394,7 @@ namespace Project.Common
                                 }
                                 correctText = m_choiceList[0].EnglishText;
 
-                                Asnowflg = true;
+                                isRecogText = true;
                             }
                             answerText = DefineText.ANSWER_TEXT_SKIP;
                         }
@@ -1470,7 +1470,7 @@ namespace Project.Common
                                             }
                                         }
 
-                                        Asnowflg = true;
+                                        isRecogText = true;
                                     }
                                 }
                                 else
@@ -1494,7 +1494,7 @@ namespace Project.Common
                                     {
                                         answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                                     }
-                                    Asnowflg = true;
+                                    isRecogText = true;
                                 }
                             }
                             else
@@ -1516,7 +1516,7 @@ namespace Project.Common
                                         }
                                         correctText = m_choiceList[topIdx].EnglishText;
 
-                                        Asnowflg = true;
+                                        isRecogText = true;
                                     }
                                 }
                                 else
@@ -1528,14 +1528,14 @@ namespace Project.Common
                                     }
                                     correctText = m_choiceList[0].EnglishText;
 
-                                    Asnowflg = true;
+                                    isRecogText = true;
                                 }
 
                                 answerText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                             }
                         }
 
-                        if (Asnowflg)
+                        if (isRecogText)
                         {
                             string userAnsText = DefineText.ANSWER_TEXT_UNRECOGNIZABLE;
                             if (!string.IsNullOrEmpty(isOrgAnswerText))
