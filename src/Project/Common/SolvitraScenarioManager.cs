@@ -1339,7 +1339,7 @@ namespace Project.Common
                         var questionText = "";              //問題文
                         var correctText = "";
                         var answerText = "";              //回答文
-                        var ErorText = new OrgPlayError();
+                        var setError = new OrgPlayError();
                         int topIdx = -1;
                         if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.INTERVIEW ||
                             PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION)
@@ -1418,15 +1418,15 @@ namespace Project.Common
                                     Debug.Log("PlayData.Instance.GameResult.orgPlayError " + PlayData.Instance.GameResult.orgPlayError);
                                     Debug.Log("ErrorCnt " + isOrgSpeakCnt);
 
-                                    ErorText.Id = m_juliusChoice.speechID;
-                                    ErorText.answerEn = rechoice.EnglishText;
-                                    ErorText.answerJp = rechoice.JapaneseText;
-                                    ErorText.errorEn = m_juliusChoice.EnglishText;
-                                    ErorText.errorJp = m_juliusChoice.JapaneseText;
-                                    ErorText.score = m_juliusChoice.Point;
-                                    ErorText.isNo = isOrgSpeakCnt;
-                                    ErorText.VoiceText = rechoice.VoiceText;
-                                    PlayData.Instance.GameResult.orgPlayError.Add(ErorText);
+                                    setError.Id = m_juliusChoice.speechID;
+                                    setError.answerEn = rechoice.EnglishText;
+                                    setError.answerJp = rechoice.JapaneseText;
+                                    setError.errorEn = m_juliusChoice.EnglishText;
+                                    setError.errorJp = m_juliusChoice.JapaneseText;
+                                    setError.score = m_juliusChoice.Point;
+                                    setError.isNo = isOrgSpeakCnt;
+                                    setError.VoiceText = rechoice.VoiceText;
+                                    PlayData.Instance.GameResult.orgPlayError.Add(setError);
                                 }
 
                                 if (PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.SIMULATION ||
