@@ -423,9 +423,9 @@ namespace Project.Common
         void LateUpdate()
         {
             // The auto button group follows the retire button's x every frame, after layout.
-            var abc = m_autoButtonparent.transform.position;
-            abc.x = m_retireButton.transform.position.x;
-            m_autoButtonparent.transform.position = abc;
+            var position = m_autoButtonparent.transform.position;
+            position.x = m_retireButton.transform.position.x;
+            m_autoButtonparent.transform.position = position;
 
         }
 
