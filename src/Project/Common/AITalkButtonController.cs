@@ -199,9 +199,9 @@ namespace Project.Common
         {
             // Keeps the auto button horizontally aligned with the retire button every frame, after
             // layout has moved it.
-            Vector3 local_pos = this.m_autoButtonparent.transform.position;
-            local_pos.x = this.m_retireButton.transform.position.x;
-            this.m_autoButtonparent.transform.position = local_pos;
+            Vector3 position = this.m_autoButtonparent.transform.position;
+            position.x = this.m_retireButton.transform.position.x;
+            this.m_autoButtonparent.transform.position = position;
         }
 
         public void Update()
