@@ -2427,7 +2427,7 @@ namespace Project.Common
                     string[] wordList = m_choiceList[i].EnglishText.Split(' ');
                     // Practice mode hides ceil(words × 0.5) words. Example: a 5-word sentence
                     // hides 3 words, and a 1-word sentence hides word 0.
-                    double testNum = Math.Ceiling((float)(wordList.Length * RATIO));
+                    double testNum = Math.Ceiling(wordList.Length * RATIO);
                     int[] randomInts = new int[(int)testNum];
 
                     if (testNum <= 1)
