@@ -2427,10 +2427,10 @@ namespace Project.Common
                     string[] wordList = m_choiceList[i].EnglishText.Split(' ');
                     // Practice mode hides ceil(words × 0.5) words. Example: a 5-word sentence
                     // hides 3 words, and a 1-word sentence hides word 0.
-                    double testNum = Math.Ceiling(wordList.Length * RATIO);
-                    int[] randomInts = new int[(int)testNum];
+                    double maskCount = Math.Ceiling(wordList.Length * RATIO);
+                    int[] randomInts = new int[(int)maskCount];
 
-                    if (testNum <= 1)
+                    if (maskCount <= 1)
                     {
                         randomInts[0] = 0;
                     }
