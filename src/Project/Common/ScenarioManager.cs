@@ -2669,11 +2669,11 @@ namespace Project.Common
 					var words = m_choiceList[i].EnglishText.Split(' ');
 					// Half the words, rounded up, are masked; for example 5 words gives ceil(2.5)
 					// = 3 masks and 1 word gives 1 mask.
-					var ary = Math.Ceiling(words.Length * RATIO);
-					int[] maskIndexs = new int[(int)ary];
+					var maskCount = Math.Ceiling(words.Length * RATIO);
+					int[] maskIndexs = new int[(int)maskCount];
 					// With one slot the first word is always masked. This branch avoids the random
 					// loop, where a new array already holds 0 as if index 0 were taken.
-					if (ary <= 1)
+					if (maskCount <= 1)
 					{
 						maskIndexs[0] = 0;
 					}
