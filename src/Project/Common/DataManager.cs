@@ -2237,8 +2237,7 @@ namespace Project.Common
             // item name with the part suffix appended.
             string id = string.Format("{0:0000}", interiorFormat.groupID) + string.Format("{0:000000}", interiorFormat.packID);
             if (interiorFormat.groupID.Equals("0000")) id = "0000000000";
-            string part_ = name + part;
-            return Instance.GetInterior(id, part_, inst);
+            return Instance.GetInterior(id, name + part, inst);
         }
 
         public Sprite GetInterior(string id, string name, bool inst = false)
