@@ -80,11 +80,11 @@ namespace Project.Common
 		private bool isResume = default;
 
 		/* ------------------------ tailmargin ---------------------------*/
-		private int tailmarginShort = 600;
-		private int tailmarginLong = 1500;
-		private int tailmarginManual = 19000;
+		private int tailmarginShort = TAIL_MARGIN_DEFAULT_VALUE_SHORT;
+		private int tailmarginLong = TAIL_MARGIN_DEFAULT_VALUE_LONG;
+		private int tailmarginManual = TAIL_MARGIN_DEFAULT_VALUE_MANUAL;
 		private int tailmarginMultipleChoiceMode;
-		private int m_iManualmode_stop_delay = 300; //停止ディレイ.
+		private int m_iManualmode_stop_delay = MANUALMODE_STOP_DELAY_DEFAULT_VALUE; //停止ディレイ.
 		private const int MANUALMODE_STOP_DELAY_DEFAULT_VALUE = 300;
 		private const int TAIL_MARGIN_DEFAULT_VALUE_SHORT = 600;
 		private const int TAIL_MARGIN_DEFAULT_VALUE_LONG = 1500;
@@ -96,8 +96,8 @@ namespace Project.Common
 		private const int DEBUG_ZC_PALAM_VALUE = 4;
 
 		/* ------------------------ RejectLong ---------------------------*/
-		private int rejectLong_Auto = 8000;
-		private int rejectLong_Manual = 20000;
+		private int rejectLong_Auto = REJECT_LONG_DEFAULT_VALUE_AUTO;
+		private int rejectLong_Manual = REJECT_LONG_DEFAULT_VALUE_MANUAL;
 		private const int REJECT_LONG_DEFAULT_VALUE_AUTO = 8000;
 		private const int REJECT_LONG_DEFAULT_VALUE_MANUAL = 20000;
 
