@@ -391,13 +391,13 @@ namespace Project.Common
             });
             eve.triggers.Add(Pointerdown);
             //▼リリース
-            EventTrigger.Entry PointerUne = new EventTrigger.Entry();
-            PointerUne.eventID = EventTriggerType.PointerUp;
-            PointerUne.callback.AddListener((BaseEventData x) =>
+            EventTrigger.Entry Pointerup = new EventTrigger.Entry();
+            Pointerup.eventID = EventTriggerType.PointerUp;
+            Pointerup.callback.AddListener((BaseEventData x) =>
             {
                 SpeakButton_OnPointerUp();
             });
-            eve.triggers.Add(PointerUne);
+            eve.triggers.Add(Pointerup);
 
             // 会話開始（プッシュ）ボタン
             this.m_startToTalkButton.onClick.AddListener(SpeakButton_OnPointerDown);
