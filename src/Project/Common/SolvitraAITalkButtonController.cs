@@ -2295,11 +2295,11 @@ namespace Project.Common
         {
             if (!isMenuOpening)
             {
-                StartCoroutine(dou());
+                StartCoroutine(modeChangeButtonDownEvent());
             }
         }
         bool m_modeChangeButtonDown = false;
-        private IEnumerator dou()
+        private IEnumerator modeChangeButtonDownEvent()
         {
             // A drag that starts during recognition throws away the current utterance. With
             // IsRecStop set, the End branch discards the result instead of scoring it.
@@ -2410,7 +2410,7 @@ namespace Project.Common
         private IEnumerator dov()
         {
 
-            // Waits for the open coroutine (dou) to finish, so closing the menu never overlaps an
+            // Waits for the open coroutine (modeChangeButtonDownEvent) to finish, so closing the menu never overlaps an
             // opening that is still running.
             while (isMenuOpening)
             {
