@@ -2340,7 +2340,7 @@ namespace Project.Common
                 }
             }
             // While the character's line is still playing, the side menu is neither opened here
-            // nor closed in dov.
+            // nor closed in modeChangeButtonUpEvent.
             if (m_scenarioStatus != Status.Play)
             {
                 yield return MenuButton(true);
@@ -2403,11 +2403,11 @@ namespace Project.Common
 
         public void ModeChangeButton_OnUp()
         {
-            StartCoroutine(dov());
+            StartCoroutine(modeChangeButtonUpEvent());
         }
 
 
-        private IEnumerator dov()
+        private IEnumerator modeChangeButtonUpEvent()
         {
 
             // Waits for the open coroutine (modeChangeButtonDownEvent) to finish, so closing the menu never overlaps an
