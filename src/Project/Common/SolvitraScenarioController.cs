@@ -1565,14 +1565,14 @@ namespace Project.Common
                 int level = (int)(dVal / eachVal) - 1;
                 // This is the volume as a 0–1 fraction of the 1200 cap, used as the scale of the
                 // solvitra volume object. For example, 650 / 1200 ≈ 0.54.
-                float img = dVal / juliusVolumeMax;
+                float howMuch = dVal / juliusVolumeMax;
 
                 if (PlayData.Instance.IsSolvitraFlag)
                 {
                     if (m_micStatus == MicStatus.listening)
                     {
                         m_envMicVolumeObj.SetActive(true);
-                        m_envMicVolumeObj.gameObject.transform.localScale = new Vector3(img, img);
+                        m_envMicVolumeObj.gameObject.transform.localScale = new Vector3(howMuch, howMuch);
                     }
                     else
                     {
