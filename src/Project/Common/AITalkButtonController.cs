@@ -1657,7 +1657,7 @@ namespace Project.Common
         {
             while (JuliusManager.GetStatus() == JuliusManager.Status.Start || JuliusManager.GetStatus() == JuliusManager.Status.Recognition)
             {
-                float rate = JuliusManager.Instance.GetVolume();
+                float juliusVolume = JuliusManager.Instance.GetVolume();
 
                 var max = 1200;
                 // Divides by the bar count, so an empty m_meterGageList throws here. Keep at least
@@ -1668,7 +1668,7 @@ namespace Project.Common
                 // gives between = 2 and lights bars 0 to 2. A volume under one step gives -1 and
                 // lights nothing. Integer division means bars beyond maxStep * Count are never
                 // reached when 1200 does not divide evenly.
-                int between = (int)(Math.Min(rate, max) / maxStep) - 1;
+                int between = (int)(Math.Min(juliusVolume, max) / maxStep) - 1;
 
                 for (int i = 0; i < this.m_meterGageList.Count(); i++)
                 {
