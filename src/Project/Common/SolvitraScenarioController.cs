@@ -1685,9 +1685,9 @@ namespace Project.Common
         {
             // A 0–1 rate maps straight to an animation frame, e.g. 0.37 → frame 37. Every caller
             // here passes 0, which shows frame 0.
-            int idx = (int)(rate * 100);
-            m_autoButtonEffect.View.StartAnimGoStopFrame(idx, idx);
-            m_pushButtonEffect.View.StartAnimGoStopFrame(idx, idx);
+            int frame = (int)(rate * 100);
+            m_autoButtonEffect.View.StartAnimGoStopFrame(frame, frame);
+            m_pushButtonEffect.View.StartAnimGoStopFrame(frame, frame);
         }
 
         /// <summary>
