@@ -1490,9 +1490,9 @@ namespace Project.Common
         {
             // rate is a 0–1 fraction turned into an animation frame. 0.35 shows frame 35, and 0
             // shows the silent frame.
-            var per = (int)(rate * 100);
-            m_autoButtonEffect.View.StartAnimGoStopFrame(per, per);
-            m_pushButtonEffect.View.StartAnimGoStopFrame(per, per);
+            var frame = (int)(rate * 100);
+            m_autoButtonEffect.View.StartAnimGoStopFrame(frame, frame);
+            m_pushButtonEffect.View.StartAnimGoStopFrame(frame, frame);
         }
 
         /// <summary>
