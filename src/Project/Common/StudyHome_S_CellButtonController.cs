@@ -39,10 +39,10 @@ namespace Project.Common
             {
                 isArrow.View.StartAnimGoStop("00");
                 // Assumes the arrow view is an AbsoluteLayout; a different type leaves this null.
-                AbsoluteLayout test = isArrow.View as AbsoluteLayout;
-                for (int i = 0; i < test.viewCount; i++)
+                AbsoluteLayout arrowLayout = isArrow.View as AbsoluteLayout;
+                for (int i = 0; i < arrowLayout.viewCount; i++)
                 {
-                    test[i].StartAnimLoopFrame(0, 20);
+                    arrowLayout[i].StartAnimLoopFrame(0, 20);
                 }
             }
             else
