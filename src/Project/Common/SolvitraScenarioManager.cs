@@ -2657,7 +2657,7 @@ namespace Project.Common
                 m_mainObj.GetComponentInChildren<SolvitraChoiceControl>().HideOtherChoice(type, m_juliusChoice.EnglishText, m_juliusChoice.JapaneseText);
 
                 var pronunciation = juliusResult.GetPronunciation(m_juliusChoice.JuliusText);
-                var fluxResult = juliusResult.GetImpression();
+                var impression = juliusResult.GetImpression();
                 var fluency = 0.0f;
                 var voiceFilePlayTime = 0.0f;
                 bool voiceFilePlayTimeGot = false;
@@ -2713,10 +2713,10 @@ namespace Project.Common
                 // ポイントを取る方
                 int scenarioPoint = m_juliusChoice.Point;
 
-                Debug.Log("JuliusCheck(): 発話：" + pronunciation + " 印象：" + fluxResult + " 流暢：" + fluency + " 会話：" + m_juliusChoice.Point + " 会話ポイント：" + scenarioPoint);
+                Debug.Log("JuliusCheck(): 発話：" + pronunciation + " 印象：" + impression + " 流暢：" + fluency + " 会話：" + m_juliusChoice.Point + " 会話ポイント：" + scenarioPoint);
 
                 // QuestResultを保存
-                PlayData.Instance.SetQuestResult(pronunciation, fluxResult, fluency, scenarioPoint);
+                PlayData.Instance.SetQuestResult(pronunciation, impression, fluency, scenarioPoint);
 
                 if (_phonemeInfo != null)
                 {
@@ -3049,16 +3049,16 @@ namespace Project.Common
             m_mainObj.GetComponentInChildren<SolvitraChoiceControl>().HideOtherChoice(type, m_juliusChoice.EnglishText, m_juliusChoice.JapaneseText);
 
             float pronunciation = PlayData.Instance.DebugPronunciation;
-            float fluxResult = PlayData.Instance.DebugImpression;
+            float impression = PlayData.Instance.DebugImpression;
             float fluency = PlayData.Instance.DebugFluency;
             int scenarioPoint = m_juliusChoice.Point;
             Debug.Log("DummyJuliusCheck: 日本語: " + m_juliusChoice.JapaneseText + "\n英語: " + m_juliusChoice.EnglishText
                 + "\n得点: " + m_juliusChoice.Point + "\n確率: " + m_juliusChoice.Percentage);
 
-            Debug.Log("DummyJuliusCheck: 発話：" + pronunciation + " 印象：" + fluxResult + " 流暢：" + fluency + " 会話：" + m_juliusChoice.Point + " 会話ポイント：" + scenarioPoint);
+            Debug.Log("DummyJuliusCheck: 発話：" + pronunciation + " 印象：" + impression + " 流暢：" + fluency + " 会話：" + m_juliusChoice.Point + " 会話ポイント：" + scenarioPoint);
 
             // QuestResultを保存
-            PlayData.Instance.SetQuestResult(pronunciation, fluxResult, fluency, scenarioPoint);
+            PlayData.Instance.SetQuestResult(pronunciation, impression, fluency, scenarioPoint);
 
             return m_juliusChoice != null;
         }
