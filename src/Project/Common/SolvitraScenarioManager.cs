@@ -252,8 +252,8 @@ namespace Project.Common
             if (!LoadJuliusDictionary())
             {
                 // Each error entry is a pair: the dictionary or part index, then 1.
-                int[] tmp = new int[2] { GetJuliusDictIndex(), 1 };
-                PlayData.Instance.GameResult.errorList.Add(tmp);
+                int[] errorData = new int[2] { GetJuliusDictIndex(), 1 };
+                PlayData.Instance.GameResult.errorList.Add(errorData);
 
                 PopupManager.ShowErrorPopup("Julius辞書の読込に失敗しました。", FatalError);
                 return;
@@ -1171,8 +1171,8 @@ namespace Project.Common
                         // status. A later Resume would therefore return to End, not Speak.
                         SetStatus(Status.End);
                         SetStatus(Status.Stop);
-                        int[] tmp = new int[2] { GetSpeakPart(), 1 };
-                        PlayData.Instance.GameResult.errorList.Add(tmp);
+                        int[] errorData = new int[2] { GetSpeakPart(), 1 };
+                        PlayData.Instance.GameResult.errorList.Add(errorData);
 
                         PopupManager.ShowErrorPopup("Julius辞書の有効化に失敗しました。", FatalError);
 
