@@ -1317,7 +1317,7 @@ namespace Project.Common
 
         public int GetMiniGameLevelOrg(int questId)
         {
-            var _list = 1;
+            var _level = 1;
 
             TextAsset text = null;
             string _assetName = null;
@@ -1347,14 +1347,14 @@ namespace Project.Common
                 text = assetBundle.LoadAsset<TextAsset>("level");
                 if (text != null)
                 {
-                    // int.TryParse sets _list to 0 when the text is not a number, so unparsable
+                    // int.TryParse sets _level to 0 when the text is not a number, so unparsable
                     // content gives level 0, not the default 1. Only a missing "level" asset keeps
                     // 1.
-                    int.TryParse(text.text, out _list);
+                    int.TryParse(text.text, out _level);
                 }
             }
 
-            return _list;
+            return _level;
         }
 
         public TextAsset GetSentenceGameQuestionByLevelORG(int level, int questId)
