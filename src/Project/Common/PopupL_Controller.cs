@@ -481,16 +481,16 @@ namespace Project.Common
             fitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
 
 
-            string lwaStr = string.Empty;
+            string lawStr = string.Empty;
             TextAsset lawText = DataManager.Instance.GetIAPLaw();
             // Concatenation calls TextAsset.ToString, which returns the asset's text. A null asset
             // leaves the string empty.
-            lwaStr += lawText;
+            lawStr += lawText;
 
             GameObject txt = GameObject.Instantiate(m_allText.gameObject);
             txt.SetParent(contentRectTransform.gameObject, false);
             txt.name = "txt_law";
-            txt.GetComponent<Text>().text = lwaStr;
+            txt.GetComponent<Text>().text = lawStr;
             txt.SetActive(true);
         }
 
