@@ -1490,8 +1490,7 @@ namespace Project.Common
                 speechOrderCount++;
 
 
-                var extraText2 = await chatGPTConnection.RequestAsync(extraText);
-                textResult = extraText2;
+                textResult = await chatGPTConnection.RequestAsync(extraText);
 
                 Debug.LogWarning("CommandSend : ChatGPT end");
 
@@ -1666,8 +1665,7 @@ namespace Project.Common
             {
                 // A null argument makes this the opening request with no learner text. Its reply
                 // gets no speechOrder, so numbering starts with the learner's first turn.
-                var res = await chatGPTConnection.RequestAsync(null);
-                textResult = res;
+                textResult = await chatGPTConnection.RequestAsync(null);
                 sendEndFlag = false;
 
                 //ChatGPTの返答情報を追加
