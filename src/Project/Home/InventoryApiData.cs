@@ -50,7 +50,6 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
@@ -59,11 +58,6 @@ namespace Project.Home
                     isHaveItems = WMlogin.isHaveItems;
                     isHaveIcons = WMlogin.isHaveIcons;
                     
-                }
-                else
-                {
-                    _ = webApiManagerError;
-
                 }
             }
         }
@@ -94,18 +88,12 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
                     isHaveFurnitures = WMlogin.isHaveFurnitures;
                     isNewHaveFurnitures = WMlogin.isNewItems;
                     isMySets = WMlogin.isMySets;
-
-                }
-                else
-                {
-                    _ = webApiManagerError;
 
                 }
             }
@@ -137,18 +125,12 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
                     isBatteryItems = WMlogin.isBatteryItems;
                     needMaterial = WMlogin.needMaterial;
                     haveMaterial = WMlogin.haveMaterial;
-                }
-                else
-                {
-                    _ = webApiManagerError;
-
                 }
             }
         }
@@ -181,7 +163,6 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
@@ -234,7 +215,6 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
@@ -281,15 +261,9 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
-                }
-                else
-                {
-                    _ = webApiManagerError;
-
                 }
             }
         }
@@ -321,7 +295,6 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
@@ -338,11 +311,6 @@ namespace Project.Home
                         nowMySetDatas.Add(d);
                     }
                     isMySets = nowMySetDatas;
-                }
-                else
-                {
-                    _ = webApiManagerError;
-
                 }
             }
         }
@@ -372,17 +340,11 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
                     isReadMySets = WMlogin;
                     }
-                else
-                {
-                    _ = webApiManagerError;
-
-                }
             }
         }
 
@@ -412,16 +374,10 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                _ = WMnotUsedApiRet;
                 if (WMlogin != null)
                 {
                     isSuccess = (WMlogin.responseCode == 0);
                     
-
-                }
-                else
-                {
-                    _ = webApiManagerError;
 
                 }
             }
@@ -448,15 +404,9 @@ namespace Project.Home
                     webApiManagerError = error;
                 }
             );
-            _ = WMnotUsedApiRet;
             if (WMlogin != null)
             {
                 isSuccess = (WMlogin.responseCode == 0);
-
-            }
-            else
-            {
-                _ = webApiManagerError;
 
             }
         }
@@ -481,15 +431,9 @@ namespace Project.Home
                     webApiManagerError = error;
                 }
             );
-            _ = WMnotUsedApiRet;
             if (WMlogin != null)
             {
                 isSuccess = (WMlogin.responseCode == 0);
-
-            }
-            else
-            {
-                _ = webApiManagerError;
 
             }
         }
@@ -514,7 +458,6 @@ namespace Project.Home
                     webApiManagerError = error;
                 }
             );
-            _ = WMnotUsedApiRet;
             if (WMlogin != null)
             {
                 isSuccess = (WMlogin.responseCode == 0);
@@ -535,11 +478,6 @@ namespace Project.Home
 
                     isCollectionDatas = WMlogin.m_collectionList;
                 }
-
-            }
-            else
-            {
-                _ = webApiManagerError;
 
             }
         }
