@@ -34,7 +34,7 @@ namespace Project.Home
             else
             {
 
-                InventoryListResponse WMlogin = null;
+                InventoryListResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -42,7 +42,7 @@ namespace Project.Home
                 yield return WebApiManager.Instance.InventoryList(
                     (InventoryListResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -50,13 +50,13 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
-                    isHaveFurnitures = WMlogin.isHaveFurnitures;
-                    isNewHaveFurnitures = WMlogin.isNewHaveFurnitures;
-                    isHaveItems = WMlogin.isHaveItems;
-                    isHaveIcons = WMlogin.isHaveIcons;
+                    isSuccess = (response.responseCode == 0);
+                    isHaveFurnitures = response.isHaveFurnitures;
+                    isNewHaveFurnitures = response.isNewHaveFurnitures;
+                    isHaveItems = response.isHaveItems;
+                    isHaveIcons = response.isHaveIcons;
                     
                 }
             }
@@ -72,7 +72,7 @@ namespace Project.Home
             else
             {
 
-                InventoryFurnListResponse WMlogin = null;
+                InventoryFurnListResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -80,7 +80,7 @@ namespace Project.Home
                 yield return WebApiManager.Instance.InventoryFurnList(
                     (InventoryFurnListResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -88,12 +88,12 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
-                    isHaveFurnitures = WMlogin.isHaveFurnitures;
-                    isNewHaveFurnitures = WMlogin.isNewItems;
-                    isMySets = WMlogin.isMySets;
+                    isSuccess = (response.responseCode == 0);
+                    isHaveFurnitures = response.isHaveFurnitures;
+                    isNewHaveFurnitures = response.isNewItems;
+                    isMySets = response.isMySets;
 
                 }
             }
@@ -109,7 +109,7 @@ namespace Project.Home
             else
             {
 
-                InventoryAmountResponse WMlogin = null;
+                InventoryAmountResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -117,7 +117,7 @@ namespace Project.Home
                 yield return WebApiManager.Instance.InventoryAmount(
                     (InventoryAmountResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -125,12 +125,12 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
-                    isBatteryItems = WMlogin.isBatteryItems;
-                    needMaterial = WMlogin.needMaterial;
-                    haveMaterial = WMlogin.haveMaterial;
+                    isSuccess = (response.responseCode == 0);
+                    isBatteryItems = response.isBatteryItems;
+                    needMaterial = response.needMaterial;
+                    haveMaterial = response.haveMaterial;
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace Project.Home
             else
             {
 
-                InventorySaleResponse WMlogin = null;
+                InventorySaleResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -155,7 +155,7 @@ namespace Project.Home
                     num,
                     (InventorySaleResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -163,19 +163,19 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
+                    isSuccess = (response.responseCode == 0);
                     //レスポンス
-                    responseUserInfo.level = WMlogin.userLevel;
-                    responseUserInfo.battery = WMlogin.nowStamina;
-                    responseUserInfo.maxBattery = WMlogin.maxStamina;
-                    responseUserInfo.batteryDate = WMlogin.lastStaminaTimestamp;
-                    responseUserInfo.nowExp = WMlogin.nowExp;
-                    responseUserInfo.maxExp = WMlogin.maxExp;
-                    responseUserInfo.currency.material = WMlogin.materiaPoint;
-                    responseUserInfo.currency.gold = WMlogin.goldPoint;
-                    responseUserInfo.currency.iinePoint = WMlogin.howNicePoint;
+                    responseUserInfo.level = response.userLevel;
+                    responseUserInfo.battery = response.nowStamina;
+                    responseUserInfo.maxBattery = response.maxStamina;
+                    responseUserInfo.batteryDate = response.lastStaminaTimestamp;
+                    responseUserInfo.nowExp = response.nowExp;
+                    responseUserInfo.maxExp = response.maxExp;
+                    responseUserInfo.currency.material = response.materiaPoint;
+                    responseUserInfo.currency.gold = response.goldPoint;
+                    responseUserInfo.currency.iinePoint = response.howNicePoint;
 
                     PlayData.Instance.ResponseDataToPlayData(responseUserInfo);
                 }
@@ -197,7 +197,7 @@ namespace Project.Home
             else
             {
 
-                InventoryRecoveryResponse WMlogin = null;
+                InventoryRecoveryResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -207,7 +207,7 @@ namespace Project.Home
                     uniqueId,
                     (InventoryRecoveryResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -215,10 +215,10 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
-                    responseUserInfo = WMlogin.responseUserInfo;
+                    isSuccess = (response.responseCode == 0);
+                    responseUserInfo = response.responseUserInfo;
 
                     PlayData.Instance.ResponseDataToPlayData(responseUserInfo);
                 }
@@ -239,7 +239,7 @@ namespace Project.Home
             else
             {
 
-                InventorySaveResponse WMlogin = null;
+                InventorySaveResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -253,7 +253,7 @@ namespace Project.Home
                     returnList,
                     (InventorySaveResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -261,9 +261,9 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
+                    isSuccess = (response.responseCode == 0);
                 }
             }
         }
@@ -276,7 +276,7 @@ namespace Project.Home
             else
             {
 
-                InventoryMySetSaveResponse WMlogin = null;
+                InventoryMySetSaveResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -287,7 +287,7 @@ namespace Project.Home
                     interiorData,
                     (InventoryMySetSaveResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -295,12 +295,12 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
+                    isSuccess = (response.responseCode == 0);
 
                     var nowMySetDatas = new List<MySet>();
-                    foreach (var data in WMlogin.isMySets)
+                    foreach (var data in response.isMySets)
                     {
                         var d = new MySet
                         {
@@ -323,7 +323,7 @@ namespace Project.Home
             else
             {
 
-                InventoryMySetReadResponse WMlogin = null;
+                InventoryMySetReadResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -332,7 +332,7 @@ namespace Project.Home
                     mySetNo,
                     (InventoryMySetReadResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -340,10 +340,10 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
-                    isReadMySets = WMlogin;
+                    isSuccess = (response.responseCode == 0);
+                    isReadMySets = response;
                     }
             }
         }
@@ -357,7 +357,7 @@ namespace Project.Home
             else
             {
 
-                InventoryMySetDeleteResponse WMlogin = null;
+                InventoryMySetDeleteResponse response = null;
                 ApiConnection WMnotUsedApiRet = null;
                 Error webApiManagerError = null;
                 isSuccess = false;
@@ -366,7 +366,7 @@ namespace Project.Home
                     mySetNo,
                     (InventoryMySetDeleteResponse res, ApiConnection apiRet) =>
                     {
-                        WMlogin = res;
+                        response = res;
                         WMnotUsedApiRet = apiRet;
                     },
                     (Error error) =>
@@ -374,9 +374,9 @@ namespace Project.Home
                         webApiManagerError = error;
                     }
                 );
-                if (WMlogin != null)
+                if (response != null)
                 {
-                    isSuccess = (WMlogin.responseCode == 0);
+                    isSuccess = (response.responseCode == 0);
                     
 
                 }
@@ -386,7 +386,7 @@ namespace Project.Home
         public IEnumerator InventroryExpand(int ItemUniqueID, int StoreNo)
         {
 
-            InventoryExpandResponse WMlogin = null;
+            InventoryExpandResponse response = null;
             ApiConnection WMnotUsedApiRet = null;
             Error webApiManagerError = null;
             isSuccess = false;
@@ -396,7 +396,7 @@ namespace Project.Home
                 StoreNo,
                 (InventoryExpandResponse res, ApiConnection apiRet) =>
                 {
-                    WMlogin = res;
+                    response = res;
                     WMnotUsedApiRet = apiRet;
                 },
                 (Error error) =>
@@ -404,9 +404,9 @@ namespace Project.Home
                     webApiManagerError = error;
                 }
             );
-            if (WMlogin != null)
+            if (response != null)
             {
-                isSuccess = (WMlogin.responseCode == 0);
+                isSuccess = (response.responseCode == 0);
 
             }
         }
@@ -414,7 +414,7 @@ namespace Project.Home
         public IEnumerator InventroryNewShop(int ItemUniqueID)
         {
 
-            InventoryNewShopResponse WMlogin = null;
+            InventoryNewShopResponse response = null;
             ApiConnection WMnotUsedApiRet = null;
             Error webApiManagerError = null;
             isSuccess = false;
@@ -423,7 +423,7 @@ namespace Project.Home
                 ItemUniqueID,
                 (InventoryNewShopResponse res, ApiConnection apiRet) =>
                 {
-                    WMlogin = res;
+                    response = res;
                     WMnotUsedApiRet = apiRet;
                 },
                 (Error error) =>
@@ -431,9 +431,9 @@ namespace Project.Home
                     webApiManagerError = error;
                 }
             );
-            if (WMlogin != null)
+            if (response != null)
             {
-                isSuccess = (WMlogin.responseCode == 0);
+                isSuccess = (response.responseCode == 0);
 
             }
         }
@@ -442,7 +442,7 @@ namespace Project.Home
         public IEnumerator InventoryCollection()
         {
 
-            InventoryCollectionResponse WMlogin = null;
+            InventoryCollectionResponse response = null;
             ApiConnection WMnotUsedApiRet = null;
             Error webApiManagerError = null;
             isSuccess = false;
@@ -450,7 +450,7 @@ namespace Project.Home
             yield return WebApiManager.Instance.InventoryCollection(
                 (InventoryCollectionResponse res, ApiConnection apiRet) =>
                 {
-                    WMlogin = res;
+                    response = res;
                     WMnotUsedApiRet = apiRet;
                 },
                 (Error error) =>
@@ -458,12 +458,12 @@ namespace Project.Home
                     webApiManagerError = error;
                 }
             );
-            if (WMlogin != null)
+            if (response != null)
             {
-                isSuccess = (WMlogin.responseCode == 0);
+                isSuccess = (response.responseCode == 0);
                 if (isSuccess)
                 {
-                    foreach (var value in WMlogin.m_collectionList)
+                    foreach (var value in response.m_collectionList)
                     {
                         var formatItem = InteriorManager.Instance.FindForItemID(value.id.ToString());
                         if (formatItem !=null)
@@ -476,7 +476,7 @@ namespace Project.Home
                         }
                     }
 
-                    isCollectionDatas = WMlogin.m_collectionList;
+                    isCollectionDatas = response.m_collectionList;
                 }
 
             }
