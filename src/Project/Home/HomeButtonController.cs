@@ -633,7 +633,7 @@ namespace Project.Home
 			// animation label. For example, store number 1 gives "00" and store number 12 gives
 			// "11". A store number of 0 gives "-01".
 			var wstr = string.Format("{0:00}",PlayData.Instance.isStoreNo -1);
-			((UguiInfoComponent)m_storeNo).View.StartAnimGoStop(wstr);
+			m_storeNo.View.StartAnimGoStop(wstr);
 			m_storeName.text = PlayData.Instance.isStoreName;
 		}
 
@@ -849,7 +849,7 @@ namespace Project.Home
 				else
 				{
 					// その他のページ
-					var layout = (AbsoluteLayout)GetComponent<LayoutUGUIRuntime>().Layout.Root;
+					var layout = GetComponent<LayoutUGUIRuntime>().Layout.Root;
 					for(int i = 0; i < layout.viewCount; i++)
 					{
 						var v = layout[i];
@@ -990,7 +990,7 @@ namespace Project.Home
 		/// </summary>
 		private void EntrySideMenu()
 		{
-			var layout = (AbsoluteLayout)GetComponent<LayoutUGUIRuntime>().Layout.Root;
+			var layout = GetComponent<LayoutUGUIRuntime>().Layout.Root;
 			for(int i = 0; i < layout.viewCount; i++)
 			{
 				var v = layout[i];
@@ -1023,7 +1023,7 @@ namespace Project.Home
 		
 		private void ExitSideMenu()
 		{
-			var layout = (AbsoluteLayout)GetComponent<LayoutUGUIRuntime>().Layout.Root;
+			var layout = GetComponent<LayoutUGUIRuntime>().Layout.Root;
 			for(int i = 0; i < layout.viewCount; i++)
 			{
 				var v = layout[i];
