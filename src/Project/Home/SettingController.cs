@@ -120,17 +120,17 @@ namespace Project.Home
             switch (m_settingType)
             {
                 case SettingType.GameSetting:
-                    var _soundSettingPrefabInstance = (GameObject)Instantiate(m_soundSettingPrefab);
+                    var _soundSettingPrefabInstance = Instantiate(m_soundSettingPrefab);
                     _soundSettingPrefabInstance.transform.SetParent(m_scrollRect.content.transform, false);
                     // Starts at 940, the paid-account height. SoundSettingController later sets
                     // 940 or 520 depending on the account.
                     _soundSettingPrefabInstance.GetComponent<RectTransform>().sizeDelta = new Vector2(750f, 940f);
 
-                    var _voiceSettingPrefabInstance = (GameObject)Instantiate(m_voiceSettingPrefab);
+                    var _voiceSettingPrefabInstance = Instantiate(m_voiceSettingPrefab);
                     _voiceSettingPrefabInstance.transform.SetParent(m_scrollRect.content.transform, false);
                     _voiceSettingPrefabInstance.GetComponent<RectTransform>().sizeDelta = new Vector2(750f, 520f);
 
-                    var _otherSettingPrefabInstance = (GameObject)Instantiate(m_otherSettingPrefab);
+                    var _otherSettingPrefabInstance = Instantiate(m_otherSettingPrefab);
                     _otherSettingPrefabInstance.transform.SetParent(m_scrollRect.content.transform, false);
                     _otherSettingPrefabInstance.GetComponent<RectTransform>().sizeDelta = new Vector2(750f, 520f);
 
@@ -138,14 +138,14 @@ namespace Project.Home
                     // assigned.
                     if (m_micRecognitionSettingPrefab != null)
                     {
-                        var _micRecognationSettingInstance = (GameObject)Instantiate(m_micRecognitionSettingPrefab);
+                        var _micRecognationSettingInstance = Instantiate(m_micRecognitionSettingPrefab);
                         _micRecognationSettingInstance.transform.SetParent(m_scrollRect.content.transform, false);
                         _micRecognationSettingInstance.GetComponent<RectTransform>().sizeDelta = new Vector2(750f, 520f);
                     }
 
                     break;
                 case SettingType.MicSetting:
-                    var _micSettingPrefabInstance = (GameObject)Instantiate(m_micSettingPrefab);
+                    var _micSettingPrefabInstance = Instantiate(m_micSettingPrefab);
                     _micSettingPrefabInstance.transform.SetParent(m_scrollRect.content.transform, false);
                     _micSettingPrefabInstance.GetComponent<RectTransform>().sizeDelta = new Vector2(750f, 520f);
 
