@@ -239,7 +239,7 @@ namespace Project.Home
                     , new Vector2(size.x / 2, size.y / 2 + 437.5f), size);
 
                 // 最大値として拡張分*3
-                int setCunt = (int)((float)cellSize * isMapData.isExpCunt * 3 / size.x) + 1;
+                int setCunt = (int)(cellSize * isMapData.isExpCunt * 3 / size.x) + 1;
 
                 for (int i = 0; i < setCunt; i++)
                 {
