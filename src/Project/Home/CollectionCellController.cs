@@ -43,8 +43,8 @@ public class CollectionCellController : PrefabObjectBase
 				isId = tnId;
 				// Rarity is the fifth digit from the right. For example, id 130205 gives 3, which
 				// selects frame "02".
-				int num = Mathf.FloorToInt(tnId/10000%10);
-				this.m_rareTable.View.StartAnimGoStop((num-1).ToString("00"));
+				int rarity = Mathf.FloorToInt(tnId/10000%10);
+				this.m_rareTable.View.StartAnimGoStop((rarity-1).ToString("00"));
 
 				this.m_thumbnail.gameObject.GetComponent<UguiInfoImageComponent>().View.enabled = true;
 
