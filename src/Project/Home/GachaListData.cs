@@ -59,13 +59,13 @@ namespace Project.Home
 			{
 				// Each slot spans five animation frames, and slot p rests at frames 5p-1 to 5p;
 				// e.g. slot 3 uses 14 to 15. Slot 0 keeps the layout's starting frame.
-				int num = m_posNumber * 5;
+				int restFrame = m_posNumber * 5;
 				for (int i = 0; i < m_absoluteLayout.viewCount; i++)
 				{
 					ViewBase viewBase = m_absoluteLayout[i];
 					if (viewBase is AbsoluteLayout)
 					{
-						viewBase.StartAnimGoStopFrame(num - 1, num);
+						viewBase.StartAnimGoStopFrame(restFrame - 1, restFrame);
 					}
 				}
 			}
@@ -117,9 +117,9 @@ namespace Project.Home
 			// Shows the local end time as "yyyy/MM/dd", a line break, then "HH:mm まで".
 			string text = $"{localDateTime.Year:0000}/{localDateTime.Month:00}/{localDateTime.Day:00}\n{localDateTime.Hour:00}:{localDateTime.Minute:00} まで";
 			// The text is found by a child path, so renaming those children breaks the lookup.
-			Text component = m_endTimeObj.gameObject.transform.Find("f_s_termbase (AbsoluteLayout)/txt_B_term (TextView)").GetComponent<Text>();
-			component.lineSpacing = 0.6f;
-			component.text = text;
+			Text termText = m_endTimeObj.gameObject.transform.Find("f_s_termbase (AbsoluteLayout)/txt_B_term (TextView)").GetComponent<Text>();
+			termText.lineSpacing = 0.6f;
+			termText.text = text;
 		}
 
 		private void PopupCheck()
@@ -146,20 +146,20 @@ namespace Project.Home
 			{
 				// When there is no image for imageID, falls back to a default per type: 1 → 10000,
 				// 2 → 20000, 3 → 30000. Other types request 0.
-				int num = 0;
+				int defaultImageId = 0;
 				switch (m_gachaItem.type)
 				{
 				case 1:
-					num = 10000;
+					defaultImageId = 10000;
 					break;
 				case 2:
-					num = 20000;
+					defaultImageId = 20000;
 					break;
 				case 3:
-					num = 30000;
+					defaultImageId = 30000;
 					break;
 				}
-				factorySeries = DataManager.Instance.GetFactorySeries(num);
+				factorySeries = DataManager.Instance.GetFactorySeries(defaultImageId);
 			}
 			m_bannerImageObj.sprite = factorySeries;
 		}
@@ -215,14 +215,14 @@ namespace Project.Home
 			{
 				// A left move from slot p plays frames 41-5p to 45-5p, e.g. slot 3 plays 26 to 30,
 				// then becomes slot 2.
-				int num = 41 - m_posNumber * 5;
-				int animFrameMax = num + 4;
+				int startFrame = 41 - m_posNumber * 5;
+				int animFrameMax = startFrame + 4;
 				for (int i = 0; i < m_absoluteLayout.viewCount; i++)
 				{
 					ViewBase viewBase = m_absoluteLayout[i];
 					if (viewBase is AbsoluteLayout)
 					{
-						viewBase.StartAnimGoStopFrame(num, animFrameMax);
+						viewBase.StartAnimGoStopFrame(startFrame, animFrameMax);
 					}
 				}
 				m_posNumber--;
@@ -231,14 +231,14 @@ namespace Project.Home
 			{
 				// Slot 0 wraps to slot 4 at frames 16 to 20 and takes the item passed in.
 				m_posNumber = 4;
-				int num2 = 36 - m_posNumber * 5;
-				int animFrameMax2 = num2 + 4;
+				int startFrame = 36 - m_posNumber * 5;
+				int animFrameMax = startFrame + 4;
 				for (int j = 0; j < m_absoluteLayout.viewCount; j++)
 				{
-					ViewBase viewBase2 = m_absoluteLayout[j];
-					if (viewBase2 is AbsoluteLayout)
+					ViewBase viewBase = m_absoluteLayout[j];
+					if (viewBase is AbsoluteLayout)
 					{
-						viewBase2.StartAnimGoStopFrame(num2, animFrameMax2);
+						viewBase.StartAnimGoStopFrame(startFrame, animFrameMax);
 					}
 				}
 				m_sortNumber = sortNumber;
@@ -256,14 +256,14 @@ namespace Project.Home
 			if (m_posNumber != 4)
 			{
 				// A right move from slot p plays frames 5p+1 to 5p+5, e.g. slot 2 plays 11 to 15.
-				int num = 1 + m_posNumber * 5;
-				int animFrameMax = num + 4;
+				int startFrame = 1 + m_posNumber * 5;
+				int animFrameMax = startFrame + 4;
 				for (int i = 0; i < m_absoluteLayout.viewCount; i++)
 				{
 					ViewBase viewBase = m_absoluteLayout[i];
 					if (viewBase is AbsoluteLayout)
 					{
-						viewBase.StartAnimGoStopFrame(num, animFrameMax);
+						viewBase.StartAnimGoStopFrame(startFrame, animFrameMax);
 					}
 				}
 				m_posNumber++;
@@ -272,14 +272,14 @@ namespace Project.Home
 			{
 				// Slot 4 wraps to slot 0, jumps to frame 1 and takes the item passed in.
 				m_posNumber = 0;
-				int num2 = 1;
-				int animFrameMax2 = 1;
+				int startFrame = 1;
+				int animFrameMax = 1;
 				for (int j = 0; j < m_absoluteLayout.viewCount; j++)
 				{
-					ViewBase viewBase2 = m_absoluteLayout[j];
-					if (viewBase2 is AbsoluteLayout)
+					ViewBase viewBase = m_absoluteLayout[j];
+					if (viewBase is AbsoluteLayout)
 					{
-						viewBase2.StartAnimGoStopFrame(num2, animFrameMax2);
+						viewBase.StartAnimGoStopFrame(startFrame, animFrameMax);
 					}
 				}
 				m_sortNumber = sortNumber;
