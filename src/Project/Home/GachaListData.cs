@@ -69,8 +69,7 @@ namespace Project.Home
 					}
 				}
 			}
-			bool state = m_posNumber == 2;
-			TouchEnabled(state);
+			TouchEnabled(m_posNumber == 2);
 			SetThumbnail();
 			PopupCheck();
 			m_guildBonusObject.View.enabled = m_guildBonus;
@@ -88,8 +87,7 @@ namespace Project.Home
 			{
 				m_endTimeObj.View.enabled = false;
 			}
-			bool state = m_posNumber == 2;
-			TouchEnabled(state);
+			TouchEnabled(m_posNumber == 2);
 			SetThumbnail();
 			PopupCheck();
 		}
@@ -247,8 +245,7 @@ namespace Project.Home
 			// Runs after the slot changes, so the popup animation and touch state match the new
 			// slot.
 			PopupCheck();
-			bool state = m_posNumber == 2;
-			TouchEnabled(state);
+			TouchEnabled(m_posNumber == 2);
 		}
 
 		public void LoopRight(int sortNumber, GachaItem gachaData)
@@ -286,8 +283,7 @@ namespace Project.Home
 				UpdateInfo(gachaData);
 			}
 			PopupCheck();
-			bool state = m_posNumber == 2;
-			TouchEnabled(state);
+			TouchEnabled(m_posNumber == 2);
 		}
 
 		public int GetSortNumber()
