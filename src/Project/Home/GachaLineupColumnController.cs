@@ -22,15 +22,15 @@ namespace Project.Home
 			if (data is GachaLineupColumnData)
 			{
 				GachaLineupColumnData gachaLineupColumnData = (GachaLineupColumnData)data;
-				bool flag = false;
+				bool anyItem = false;
 				for (int i = 0; i < 3; i++)
 				{
-					int num = gachaLineupColumnData.itemId[i];
-					if (num > 0)
+					int itemId = gachaLineupColumnData.itemId[i];
+					if (itemId > 0)
 					{
-						flag = true;
+						anyItem = true;
 						m_cellObjects[i].SetActive(true);
-						m_cellObjects[i].GetComponent<GachaResultData>().LineupSetup(num);
+						m_cellObjects[i].GetComponent<GachaResultData>().LineupSetup(itemId);
 					}
 					else
 					{
@@ -38,7 +38,7 @@ namespace Project.Home
 					}
 				}
 				// A row with no positive id hides itself entirely.
-				base.gameObject.SetActive(flag);
+				base.gameObject.SetActive(anyItem);
 			}
 		}
 
