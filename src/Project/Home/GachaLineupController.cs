@@ -45,21 +45,21 @@ namespace Project.Home
 
 		private void LoadData()
 		{
-			int num = 0;
+			int slot = 0;
 			GachaLineupColumnData gachaLineupColumnData = new GachaLineupColumnData();
 			// Packs ids three per row and adds a trailing partial row with its unused slots left
 			// 0. Seven ids give three rows, the last holding one id.
 			for (int i = 0; i < m_sortItemIdList.Count; i++)
 			{
-				gachaLineupColumnData.itemId[num] = m_sortItemIdList[i];
-				num++;
-				if (num >= 3)
+				gachaLineupColumnData.itemId[slot] = m_sortItemIdList[i];
+				slot++;
+				if (slot >= 3)
 				{
 					m_gachaLineupColumnLists.Add(gachaLineupColumnData);
-					num = 0;
+					slot = 0;
 					gachaLineupColumnData = new GachaLineupColumnData();
 				}
-				if (i + 1 >= m_sortItemIdList.Count && num != 0)
+				if (i + 1 >= m_sortItemIdList.Count && slot != 0)
 				{
 					m_gachaLineupColumnLists.Add(gachaLineupColumnData);
 				}
