@@ -262,7 +262,7 @@ namespace Project.Home
             // Slots 3 and 4 get entries from the end of the list going backwards, wrapping past
             // index 0. With 3 entries, slot 3 gets entry 2 and slot 4 gets entry 1.
             j = gachaSortDataList.Count - 1;
-            for (int i = 3; i < 5; i++)
+            for (int i = 3; i < GACHA_VIEW_MAX; i++)
             {
                 if (j < 0) { j = gachaSortDataList.Count - 1; }
                 CreateBanner(priorityOrder[i], j, gachaSortDataList[j]);
@@ -387,13 +387,12 @@ namespace Project.Home
             {
                 float diff = m_touchEndPosX - m_touchStartPosX;
 
-                // A move of more than 100 pixels to the right shows the banner to the left. This
-                // uses the same threshold as SWIPE_VALUE_MAX, but as a literal.
-                if (diff > 100.0f)
+                // A move of more than SWIPE_VALUE_MAX pixels to the right shows the banner to the left.
+                if (diff > SWIPE_VALUE_MAX)
                 {
                     LeftArrowButton_OnClick();
                 }
-                else if (diff < -100.0f)
+                else if (diff < -SWIPE_VALUE_MAX)
                 {
                     RightArrowButton_OnClick();
                 }
@@ -745,9 +744,9 @@ namespace Project.Home
             bool result = false;
             float diff = Input.mousePosition.x - m_touchStartPosX;
 
-            // The touch counts as a press, not a drag, while the pointer stays within 100 pixels
+            // The touch counts as a press, not a drag, while the pointer stays within SWIPE_VALUE_MAX pixels
             // of where it went down.
-            if (diff < 100.0f && diff > -100.0f) {
+            if (diff < SWIPE_VALUE_MAX && diff > -SWIPE_VALUE_MAX) {
                 result = true;
             }
             return result;
