@@ -239,9 +239,7 @@ namespace Project.Home
         {
             gachaSortDataList.Clear();
             //ガチャリストAPIデータからガチャリスト取得
-            List<GachaItem> apiList = new List<GachaItem>();
-            // This replaces the list made on the line above, so that list is never used.
-            apiList = m_homeManager.isGachaApiData.isGachaLists;
+            List<GachaItem> apiList = m_homeManager.isGachaApiData.isGachaLists;
 
             // 初登場を優先させつつDisplayOrder順に並び変える
             gachaSortDataList = apiList.OrderByDescending(x => x.initalSelectionflg).ThenBy(x => x.displayOrder).ToList();
