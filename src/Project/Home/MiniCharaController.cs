@@ -584,7 +584,7 @@ namespace Project.Home
                                     //キャラオフセットの調整(偶数の時だけ)
                                     if (val.isHitSize.x % 2 == 0)
                                     {
-                                        inChara.sitOffset = 31.25f;
+                                        inChara.sitOffset = PosOffset;
                                     }            
                                     else
                                     {
@@ -660,7 +660,7 @@ namespace Project.Home
                                     //キャラオフセットの調整(偶数の時だけ)
                                     if (val.isHitSize.y % 2 == 0)
                                     {
-                                        inChara.sitOffset = 31.25f;
+                                        inChara.sitOffset = PosOffset;
                                     }
                                     else
                                     {
@@ -733,7 +733,7 @@ namespace Project.Home
                                     //キャラオフセットの調整(偶数の時だけ)
                                     if (val.isHitSize.y % 2 == 0)
                                     {
-                                        inChara.sitOffset = 31.25f;
+                                        inChara.sitOffset = PosOffset;
                                     }
                                     else
                                     {
@@ -806,7 +806,7 @@ namespace Project.Home
                                     //キャラオフセットの調整(偶数の時だけ)
                                     if (val.isHitSize.x % 2 == 0)
                                     {
-                                        inChara.sitOffset = 31.25f;
+                                        inChara.sitOffset = PosOffset;
                                     }
                                     else
                                     {
@@ -1017,7 +1017,7 @@ namespace Project.Home
                     {
                         inChara.isMiniCharaMoveController.isChara.anchoredPosition = Vector2.Lerp(
                             new Vector2(inChara.SitStartPos.x * 62.5f, inChara.SitStartPos.y * 62.5f),
-                            new Vector2(inChara.isMovePoint.x * 62.5f + 31.25f, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
+                            new Vector2(inChara.isMovePoint.x * 62.5f + PosOffset, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
                             inChara.lerpTime);
                         inChara.lerpTime += SitSpeed;
                     }
@@ -1046,7 +1046,7 @@ namespace Project.Home
                     {
                         inChara.isMiniCharaMoveController.isChara.anchoredPosition = Vector2.Lerp(
                             new Vector2(inChara.SitStartPos.x * 62.5f, inChara.SitStartPos.y * 62.5f),
-                            new Vector2(inChara.isMovePoint.x * 62.5f + 31.25f, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
+                            new Vector2(inChara.isMovePoint.x * 62.5f + PosOffset, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
                             inChara.lerpTime);
                         inChara.lerpTime -= SitSpeed;
                     }
@@ -1081,7 +1081,7 @@ namespace Project.Home
                     {
                         inChara.isMiniCharaMoveController.isChara.anchoredPosition = Vector2.Lerp(
                             new Vector2(inChara.SitStartPos.x * 62.5f, inChara.SitStartPos.y * 62.5f),
-                            new Vector2(inChara.isMovePoint.x * 62.5f - 31.25f, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
+                            new Vector2(inChara.isMovePoint.x * 62.5f - PosOffset, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
                             inChara.lerpTime);
                         inChara.lerpTime += SitSpeed;
                     }
@@ -1111,7 +1111,7 @@ namespace Project.Home
                         inChara.isMiniCharaMoveController.isChara.anchoredPosition = Vector2.Lerp
                         (
                             new Vector2(inChara.SitStartPos.x * 62.5f + 7.8125f,inChara.SitStartPos.y * 62.5f),
-                            new Vector2(inChara.isMovePoint.x * 62.5f - 31.25f, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
+                            new Vector2(inChara.isMovePoint.x * 62.5f - PosOffset, inChara.isMovePoint.y * 62.5f - inChara.sitOffset),
                             inChara.lerpTime);
                         inChara.lerpTime -= SitSpeed;
                     }
