@@ -31,7 +31,7 @@ namespace Project.Home
         /// </summary>
         public int GetBaseSizeXExp()
         {
-            return baseSizeX + 3 * 2 * isExpCunt;
+            return baseSizeX + baseSizeExpansion * 2 * isExpCunt;
         }
 
         /// <summary>
