@@ -43,7 +43,7 @@ namespace Project.Home
 		{
 			// Hierarchyに表示するRoot（レイアウトRoot）を設定してHierarchy表示を綺麗に見やすくしています。
 			const string FILE_PATH_ROOT_LAYOUT = "Prefabs/040_Home/miniChara/root_balloon_00_layout_root";
-			GameObject baloonRootLayout = GameObject.Instantiate(Resources.Load(FILE_PATH_ROOT_LAYOUT) as GameObject) as GameObject;
+			GameObject baloonRootLayout = GameObject.Instantiate(Resources.Load(FILE_PATH_ROOT_LAYOUT) as GameObject);
 			baloonRootLayout.transform.SetParent(gameObject.transform, false);
 			// Childオブジェクト用の設定
 			// ※ CreateしたObjectから見たRootからの座標になるため、位置の初期化のみ行ってます。親とサイズが同じ場合変更は不要
