@@ -98,8 +98,8 @@ namespace Project.Home
 		/// </summary>
 		public void ChangeBalloon( BalloonType type )
 		{
-			int m_animSetIdx = (int)type;
-			string idx = m_animSetIdx.ToString("00");
+			int animSetIdx = (int)type;
+			string idx = animSetIdx.ToString("00");
 
 			// StartAnimGoStopはAbsolutePlayMode::Once以外のAnimPlayModeを持ったViewは無効になります。
 			// なので、Onceしか再生できません。
@@ -130,10 +130,10 @@ namespace Project.Home
 		/// </summary>
 		private IEnumerator BalloonEntry( BalloonType type )
 		{
-			int m_animSetIdx = (int)type;
+			int animSetIdx = (int)type;
 
 			//復帰させるためにタイプを選択してそのタイプので始まりアニメを再生（非アクティブ時であれば進めじゃなくてそのタイプの始まりから！）
-			ViewBase view = m_animSetList[m_animSetIdx].View;
+			ViewBase view = m_animSetList[animSetIdx].View;
 			view.StartAnimGoStop("st_wait", "st_stop");
 			while( !view.IsPlaying() )
 			{
@@ -159,11 +159,11 @@ namespace Project.Home
 		/// </summary>
 		private void BalloonExit( BalloonType type )
 		{
-			int m_animSetIdx = (int)type;
+			int animSetIdx = (int)type;
 			// 退場
 			// StartAnimGoStopはAbsolutePlayMode::Once以外のAnimPlayModeを持ったViewは無効になります。
 			// なので、Onceしか再生できません。
-			m_animSetList[m_animSetIdx].View.StartAnimGoStop("go_out", "st_out");
+			m_animSetList[animSetIdx].View.StartAnimGoStop("go_out", "st_out");
 		}
 
 		#endregion
