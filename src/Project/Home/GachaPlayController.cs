@@ -76,8 +76,8 @@ namespace Project.Home
         /// </summary>
         private IEnumerator UpdateLoad()
         {
-            LayoutUGUIRuntime m_runtime = GetComponent<LayoutUGUIRuntime>();
-            while (!m_runtime.IsReady) yield return null;
+            LayoutUGUIRuntime runtime = GetComponent<LayoutUGUIRuntime>();
+            while (!runtime.IsReady) yield return null;
             
             int maxType = 0;
             foreach (WebApiManager.GachaPlayResponse.Item gachaPlay in HomeManager.Instance().isGachaApiData.isGachaPlays)
