@@ -47,10 +47,10 @@ namespace Project.Home
 
         IEnumerator UpdateLoad()
         {
-            var m_runtime = GetComponent<LayoutUGUIRuntime>();
+            var runtime = GetComponent<LayoutUGUIRuntime>();
             // Waits for the layout runtime first, so the name and level views exist before they
             // are written.
-            while (!m_runtime.IsReady)
+            while (!runtime.IsReady)
             {
                 yield return null;
             }
