@@ -143,7 +143,7 @@ namespace Project.Home {
             isReuseScrollRect.ClearItemData();
 
             this.m_collectionColumnLists.Clear();
-            int num = 0;
+            int slot = 0;
 
             CollectionColumnData columnData = new CollectionColumnData();
             for(int i = 0; i < dataList.Count; i++) {
@@ -151,20 +151,20 @@ namespace Project.Home {
                 data.m_id = dataList[i].id;
                 data.isOpenFlg = dataList[i].isOpen;
 
-                columnData.m_columnDataList[num] = data;
+                columnData.m_columnDataList[slot] = data;
                 
-                num++;
+                slot++;
 
-                if(num >= 6) {
+                if(slot >= 6) {
                     this.m_collectionColumnLists.Add(columnData);
-                    num = 0;
+                    slot = 0;
 					
                     columnData = new CollectionColumnData();
                 }
 
-                // Adds the partial last row. When the count is a multiple of six, num is 0 here,
+                // Adds the partial last row. When the count is a multiple of six, slot is 0 here,
                 // so no empty row is added.
-                if((i + 1) >= dataList.Count && num != 0) {
+                if((i + 1) >= dataList.Count && slot != 0) {
                     this.m_collectionColumnLists.Add(columnData);
                 }
             }
