@@ -350,24 +350,24 @@ namespace Project.Home
         /// </summary>
         private void SubTabEnable(List<Project.Common.InteriorData.Classification> targetList)
         {
-            int num = 0;
+            int tabIndex = 0;
 
             foreach(var data in targetList) {
-                m_subTabButtonList[num].SetActive(true);
-                m_subTabButtonList[num].GetComponent<InteriorSubButtonControl>().SetUp(data,
+                m_subTabButtonList[tabIndex].SetActive(true);
+                m_subTabButtonList[tabIndex].GetComponent<InteriorSubButtonControl>().SetUp(data,
                     ClassificationSort);
 
-                if(num == 0) {
+                if(tabIndex == 0) {
                     // Only the first sub-tab is clicked, so the inventory opens on the first
                     // classification of the category.
-                    StartCoroutine(m_subTabButtonList[num].GetComponent<InteriorSubButtonControl>().OcClick(data));
+                    StartCoroutine(m_subTabButtonList[tabIndex].GetComponent<InteriorSubButtonControl>().OcClick(data));
                 }
 
-                num++;
+                tabIndex++;
             }
 
-            if(num != m_subTabMax) {
-                for(int i = num; i < m_subTabMax; i++) {
+            if(tabIndex != m_subTabMax) {
+                for(int i = tabIndex; i < m_subTabMax; i++) {
                     if(m_subTabButtonList[i].activeSelf)
                         m_subTabButtonList[i].SetActive(false);
                 }
