@@ -123,7 +123,6 @@ namespace Project.Home
             {
                 // The server's reply is stored so the confirm panel can read the nickname and
                 // level from it.
-                Project.Common.PlayData.Instance.isApiData.isAuthMigrateDatas = null;
                 Project.Common.PlayData.Instance.isApiData.isAuthMigrateDatas = webApiManagerRespons;
 
                 successAction();
