@@ -21,21 +21,21 @@ namespace Project.Home {
 			// handler below assumes it holds a loaded interior.
 			controller.init(MapData.InteriorDataEncode("V1,0,330020425,420020411"));
 
-			var m_buttonEditor = InterfaceButton.Make("Editor", InterfaceRectTransformType.MiddleCenter, new Vector2(0.0f, -300.0f), new Vector2(100.0f, 100.0f), "Editor");
-			m_buttonEditor.SetParent(canvasTransform, false);
-			m_buttonEditor.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonEditor = InterfaceButton.Make("Editor", InterfaceRectTransformType.MiddleCenter, new Vector2(0.0f, -300.0f), new Vector2(100.0f, 100.0f), "Editor");
+			buttonEditor.SetParent(canvasTransform, false);
+			buttonEditor.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.SetChangeEditEdit();
 			});
 
-			var m_buttonBase = InterfaceButton.Make("Base", InterfaceRectTransformType.MiddleCenter, new Vector2(100.0f, -300.0f), new Vector2(100.0f, 100.0f), "Base");
-			m_buttonBase.SetParent(canvasTransform, false);
-			m_buttonBase.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonBase = InterfaceButton.Make("Base", InterfaceRectTransformType.MiddleCenter, new Vector2(100.0f, -300.0f), new Vector2(100.0f, 100.0f), "Base");
+			buttonBase.SetParent(canvasTransform, false);
+			buttonBase.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.SetChangeEditBase();
 			});
 
-			var m_buttonAdd = InterfaceButton.Make("Add", InterfaceRectTransformType.MiddleCenter, new Vector2(-100.0f, -300.0f), new Vector2(100.0f, 100.0f), "Add");
-			m_buttonAdd.SetParent(canvasTransform, false);
-			m_buttonAdd.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonAdd = InterfaceButton.Make("Add", InterfaceRectTransformType.MiddleCenter, new Vector2(-100.0f, -300.0f), new Vector2(100.0f, 100.0f), "Add");
+			buttonAdd.SetParent(canvasTransform, false);
+			buttonAdd.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				// 全家具リスト
 				var interiorList = InteriorManager.Instance.GetList();
 				List<string> furnitureNameList = new List<string>();
@@ -47,9 +47,9 @@ namespace Project.Home {
 				// throws.
 				controller.AddNewFurniture(furnitureNameList[Random.Range(0, furnitureNameList.Count)]);
 			});
-			var m_buttonAddOrnament = InterfaceButton.Make("LAdd", InterfaceRectTransformType.MiddleCenter, new Vector2(-100.0f, -400.0f), new Vector2(100.0f, 100.0f), "LAdd");
-			m_buttonAddOrnament.SetParent(canvasTransform, false);
-			m_buttonAddOrnament.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonAddOrnament = InterfaceButton.Make("LAdd", InterfaceRectTransformType.MiddleCenter, new Vector2(-100.0f, -400.0f), new Vector2(100.0f, 100.0f), "LAdd");
+			buttonAddOrnament.SetParent(canvasTransform, false);
+			buttonAddOrnament.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				// 全家具リスト
 				var interiorList	= InteriorManager.Instance.GetList();
 				List<string>		furnitureNameList = new List<string>();
@@ -63,9 +63,9 @@ namespace Project.Home {
 				controller.AddNewFurniture(furnitureNameList[Random.Range(0, furnitureNameList.Count)]);
 			});
 
-			var m_buttonAddPedestal = InterfaceButton.Make("TAdd", InterfaceRectTransformType.MiddleCenter, new Vector2(-200.0f, -400.0f), new Vector2(100.0f, 100.0f), "TAdd");
-			m_buttonAddPedestal.SetParent( canvasTransform, false );
-			m_buttonAddPedestal.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonAddPedestal = InterfaceButton.Make("TAdd", InterfaceRectTransformType.MiddleCenter, new Vector2(-200.0f, -400.0f), new Vector2(100.0f, 100.0f), "TAdd");
+			buttonAddPedestal.SetParent( canvasTransform, false );
+			buttonAddPedestal.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				// 全家具リスト
 				var interiorList	= InteriorManager.Instance.GetList();
 				List<string>		furnitureNameList = new List<string>();
@@ -79,42 +79,42 @@ namespace Project.Home {
 				controller.AddNewFurniture(furnitureNameList[Random.Range(0, furnitureNameList.Count)]);
 			});
 
-			var m_buttonAllDel = InterfaceButton.Make("AllDel", InterfaceRectTransformType.MiddleCenter, new Vector2(-200.0f, -300.0f), new Vector2(100.0f, 100.0f), "AllDel");
-			m_buttonAllDel.SetParent(canvasTransform, false);
-			m_buttonAllDel.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonAllDel = InterfaceButton.Make("AllDel", InterfaceRectTransformType.MiddleCenter, new Vector2(-200.0f, -300.0f), new Vector2(100.0f, 100.0f), "AllDel");
+			buttonAllDel.SetParent(canvasTransform, false);
+			buttonAllDel.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.ClearFurniture();
 			});
 
-			var m_buttonADDConfirm = InterfaceButton.Make("ADD確定", InterfaceRectTransformType.MiddleCenter, new Vector2(-300.0f, -300.0f), new Vector2(100.0f, 100.0f), "ADD確定");
-			m_buttonADDConfirm.SetParent(canvasTransform, false);
-			m_buttonADDConfirm.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonADDConfirm = InterfaceButton.Make("ADD確定", InterfaceRectTransformType.MiddleCenter, new Vector2(-300.0f, -300.0f), new Vector2(100.0f, 100.0f), "ADD確定");
+			buttonADDConfirm.SetParent(canvasTransform, false);
+			buttonADDConfirm.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.AddConfirmFurniture();
 			});
 
-			var m_buttonRotation = InterfaceButton.Make("回転", InterfaceRectTransformType.MiddleCenter, new Vector2(200.0f, -300.0f), new Vector2(100.0f, 100.0f), "回転");
-			m_buttonRotation.SetParent(canvasTransform, false);
-			m_buttonRotation.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonRotation = InterfaceButton.Make("回転", InterfaceRectTransformType.MiddleCenter, new Vector2(200.0f, -300.0f), new Vector2(100.0f, 100.0f), "回転");
+			buttonRotation.SetParent(canvasTransform, false);
+			buttonRotation.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.RotationFurniture();
 			});
 
-			var m_buttonDebug = InterfaceButton.Make("デバックログ", InterfaceRectTransformType.MiddleCenter, new Vector2(300.0f, -300.0f), new Vector2(100.0f, 100.0f), "デバックログ");
-			m_buttonDebug.SetParent(canvasTransform, false);
-			m_buttonDebug.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonDebug = InterfaceButton.Make("デバックログ", InterfaceRectTransformType.MiddleCenter, new Vector2(300.0f, -300.0f), new Vector2(100.0f, 100.0f), "デバックログ");
+			buttonDebug.SetParent(canvasTransform, false);
+			buttonDebug.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.DebugView();
 			});
 
-			var m_buttonADDTest = InterfaceButton.Make("ADDTest", InterfaceRectTransformType.MiddleCenter, new Vector2(300.0f, -400.0f), new Vector2(100.0f, 100.0f), "AddTest");
-			m_buttonADDTest.SetParent(canvasTransform, false);
-			m_buttonADDTest.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonADDTest = InterfaceButton.Make("ADDTest", InterfaceRectTransformType.MiddleCenter, new Vector2(300.0f, -400.0f), new Vector2(100.0f, 100.0f), "AddTest");
+			buttonADDTest.SetParent(canvasTransform, false);
+			buttonADDTest.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				// Always adds the same fixed item id, so a placement can be repeated identically
 				// between runs.
 				controller.AddNewFurniture("120120082");
 			});
 
 			// MapData	
-			var m_buttonADDMapData = InterfaceButton.Make("ADDTest", InterfaceRectTransformType.MiddleCenter, new Vector2(300.0f, -500.0f), new Vector2(100.0f, 100.0f), "MapData");
-			m_buttonADDMapData.SetParent(canvasTransform, false);
-			m_buttonADDMapData.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonADDMapData = InterfaceButton.Make("ADDTest", InterfaceRectTransformType.MiddleCenter, new Vector2(300.0f, -500.0f), new Vector2(100.0f, 100.0f), "MapData");
+			buttonADDMapData.SetParent(canvasTransform, false);
+			buttonADDMapData.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				// GetMapData may return null; the coalesce keeps the log call from printing a
 				// null.
 				Debug.Log(controller.isInteriorView.isMapData.GetMapData() ?? "");
@@ -122,9 +122,9 @@ namespace Project.Home {
 
 			// Each button sits 100 units from its neighbours, matching its 100x100 size, so the
 			// grid has no gaps or overlap; moving one may cover another.
-			var m_buttonViewToMap = InterfaceButton.Make("ViewToMap", InterfaceRectTransformType.MiddleCenter, new Vector2(200.0f, -500.0f), new Vector2(100.0f, 100.0f), "ViewToMap");
-			m_buttonViewToMap.SetParent( canvasTransform, false );
-			m_buttonViewToMap.gameObject.GetComponent<Button>().onClick.AddListener(() => {
+			var buttonViewToMap = InterfaceButton.Make("ViewToMap", InterfaceRectTransformType.MiddleCenter, new Vector2(200.0f, -500.0f), new Vector2(100.0f, 100.0f), "ViewToMap");
+			buttonViewToMap.SetParent( canvasTransform, false );
+			buttonViewToMap.gameObject.GetComponent<Button>().onClick.AddListener(() => {
 				controller.isInteriorView.ViewToMaps();
 			});
         }
