@@ -121,7 +121,7 @@ namespace Project.Home
         }
 
 
-        IEnumerator AuthMigration(UnityEngine.Events.UnityAction isSuccess)
+        IEnumerator AuthMigration(UnityEngine.Events.UnityAction successAction)
         {
             WebApiManager.AuthMigrationResponse webApiManagerRespons = null;
             WebApiManager.ApiConnection apiConnection = null;
@@ -150,7 +150,7 @@ namespace Project.Home
             // untouched.
             if (webApiManagerRespons != null && webApiManagerRespons.responseCode == 0)
             {
-                isSuccess();
+                successAction();
                 //ログインIDは更新しておく
                 PlayData.Instance.LoginId = webApiManagerRespons.newLoginId;
                 Debug.Log("新しいログインIDは" + PlayData.Instance.LoginId);
