@@ -126,13 +126,11 @@ namespace Project.Home
             WebApiManager.AuthMigrationResponse webApiManagerRespons = null;
             WebApiManager.ApiConnection apiConnection = null;
             WebApiManager.Error webApiManagerError = null;
-            var userCode = m_userCode;
-            var password = m_passWord;
 
             //***  WebApiから値を受け取ります  ***
             yield return WebApiManager.Instance.AuthMigration(
                 //リクエスト
-                userCode, password,
+                m_userCode, m_passWord,
                 //レスポンス
                 (WebApiManager.AuthMigrationResponse res, WebApiManager.ApiConnection apiRet) =>
                 {
