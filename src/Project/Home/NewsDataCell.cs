@@ -158,7 +158,6 @@ namespace Project.Home
             if (removeObj!= null)
             {
                 Destroy(removeObj.gameObject);
-                removeObj = null;
             }
             // The dummy view is hidden again because the clone may copy it before the original's
             // view was hidden.
