@@ -81,7 +81,6 @@ namespace Project.Home
 				//後々ページ繰りするために保存しておく
 				this.isPageNo = webApiManagerRespons.pageNo;
 				this.isMaxPageNo = webApiManagerRespons.maxPage;
-				int idx = 0;
 				foreach (WebApiManager.PboxListResponse.PboxList i in webApiManagerRespons.pboxLists)
 				{
 					var p = new PresentData();
@@ -94,7 +93,6 @@ namespace Project.Home
 					p.pointType = i.pointType;
 					p.pointNum = i.pointNum;
 					this.isDatas.Add(p);
-					idx++;
 				}
 			}
 
