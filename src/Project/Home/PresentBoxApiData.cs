@@ -81,17 +81,17 @@ namespace Project.Home
 				//後々ページ繰りするために保存しておく
 				this.isPageNo = webApiManagerRespons.pageNo;
 				this.isMaxPageNo = webApiManagerRespons.maxPage;
-				foreach (WebApiManager.PboxListResponse.PboxList i in webApiManagerRespons.pboxLists)
+				foreach (WebApiManager.PboxListResponse.PboxList pbox in webApiManagerRespons.pboxLists)
 				{
 					var p = new PresentData();
-					p.presentTitle = i.comment;
-					p.cellNo = i.uniqueId;
+					p.presentTitle = pbox.comment;
+					p.cellNo = pbox.uniqueId;
 					p.pageNo = webApiManagerRespons.pageNo;
-					p.itemType = i.type;
-					p.itemId = i.id;
-					p.itemNum = i.num;
-					p.pointType = i.pointType;
-					p.pointNum = i.pointNum;
+					p.itemType = pbox.type;
+					p.itemId = pbox.id;
+					p.itemNum = pbox.num;
+					p.pointType = pbox.pointType;
+					p.pointNum = pbox.pointNum;
 					this.isDatas.Add(p);
 				}
 			}
