@@ -178,11 +178,11 @@ namespace Project.Home
 
 			//--- ボタンを作成
 			int CntMax = 0;
-			RectTransform m_cellRect = null;
+			RectTransform cellRect = null;
 			foreach (var smallItem in smallItemList)
 			{
 				GameObject button = Instantiate(m_smallItemPrefab);
-				m_cellRect = button.GetComponent<RectTransform>();
+				cellRect = button.GetComponent<RectTransform>();
 				button.transform.SetParent(m_scrollArea.content.transform, false);
 				button.GetComponent<SmallSelectController>().SetSmallItem(smallItem);
 
@@ -198,7 +198,7 @@ namespace Project.Home
 			}
 
 			//--- 末尾に空のセルを追加する
-			if (m_cellRect != null)
+			if (cellRect != null)
             {
 				// The spacer is one cell tall and only added for more than 5 items, letting the
 				// last cell scroll clear of the bottom edge.
@@ -207,7 +207,7 @@ namespace Project.Home
 					GameObject empty = new GameObject("empty");
 					empty.transform.SetParent(m_scrollArea.content.transform, false);
 					RectTransform rect = empty.AddComponent<RectTransform>();
-					rect.sizeDelta = m_cellRect.sizeDelta;
+					rect.sizeDelta = cellRect.sizeDelta;
 				}
 			}
 
@@ -235,9 +235,9 @@ namespace Project.Home
 
 			// Needs a scene object named exactly "Main Camera".
 			Camera camera = GameObject.Find("Main Camera").GetComponent<Camera>();
-			Vector2 m_screenSpacePos = RectTransformUtility.WorldToScreenPoint(camera, BaseRect.position);
+			Vector2 screenSpacePos = RectTransformUtility.WorldToScreenPoint(camera, BaseRect.position);
 			Vector3 worldSpacePos = Vector3.zero;
-			RectTransformUtility.ScreenPointToWorldPointInRectangle(BaseRect, m_screenSpacePos, camera, out worldSpacePos);
+			RectTransformUtility.ScreenPointToWorldPointInRectangle(BaseRect, screenSpacePos, camera, out worldSpacePos);
 			baseObj.GetComponent<RectTransform>().position = worldSpacePos;
 		}
     }
