@@ -222,17 +222,17 @@ namespace Project.Home
         {
             m_voiceText.text = Value.ToString();
             // Converts the slider's 0 to 100 value back to the 0 to 1 range stored in PlayData.
-            float _temp = Value / 100;
-            PlayData.Instance.VolumeVoice = _temp;
-            m_voiceGaugeController.SetValue(_temp);
+            float volume = Value / 100;
+            PlayData.Instance.VolumeVoice = volume;
+            m_voiceGaugeController.SetValue(volume);
         }
 
         private void BGMSlider_OnValueChanged(float Value)
         {
             m_bgmText.text = Value.ToString();
-            float _temp = Value / 100;
-            PlayData.Instance.VolumeBGM = _temp;
-            m_bgmGaugeController.SetValue(_temp);
+            float volume = Value / 100;
+            PlayData.Instance.VolumeBGM = volume;
+            m_bgmGaugeController.SetValue(volume);
             // BGM is the only volume pushed to the SoundManager immediately, so a change is heard
             // right away. Voice and SE use the stored value the next time they play.
             Common.SoundManager.Instance.BGMVolume();
@@ -241,9 +241,9 @@ namespace Project.Home
         private void SESlider_OnValueChanged(float Value)
         {
             m_seText.text = Value.ToString();
-            float _temp = Value / 100;
-            PlayData.Instance.VolumeSE = _temp;
-            m_seGaugeController.SetValue(_temp);
+            float volume = Value / 100;
+            PlayData.Instance.VolumeSE = volume;
+            m_seGaugeController.SetValue(volume);
         }
 
         /// <summary>
