@@ -320,7 +320,7 @@ namespace Project.Home
                 // A correctNum that does not parse as an integer shows as 0.
                 int raw = 0;
                 int.TryParse(m_historyData.correctNum, out raw);
-                (m_scoreObject as UguiInfoComponent).GetComponent<LayoutUGUINumber>().SetNumber(raw);
+                m_scoreObject.GetComponent<LayoutUGUINumber>().SetNumber(raw);
             }
         }
 
