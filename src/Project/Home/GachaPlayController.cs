@@ -112,13 +112,10 @@ namespace Project.Home
             }
             // The stored values are copied before Destroy so the new result controller gets the
             // same type, item and price.
-            var type = m_gachaType;
-            var item = m_gachaItem;
-            var price = m_itemPrice;
             // The result prefab is parented under the object found at "uGuiCanvas/Main", so that
             // object has to exist in the scene.
             var result = ResourceAccessor.GetPrefab("root_factory_play_res_layout_root", GameObject.Find("uGuiCanvas/Main").transform);
-            result.GetComponent<GachaResultController>().Setup(type, item, price);
+            result.GetComponent<GachaResultController>().Setup(m_gachaType, m_gachaItem, m_itemPrice);
             Destroy(this.gameObject);
         }
         private IEnumerator AnimationTransition()
