@@ -73,9 +73,8 @@ namespace Project.Home
 			// Reset first so an error callback, which leaves the response null, ends with false.
 			// In that case nothing below runs and the event is not fired.
 			isSuccess = false;
-			int inShopNo = PlayData.Instance.isStoreNo;
 
-			yield return WebApiManager.Instance.HomeShop(inShopNo,
+			yield return WebApiManager.Instance.HomeShop(PlayData.Instance.isStoreNo,
 				(WebApiManager.HomeShopResponse res, WebApiManager.ApiConnection apiRet) =>
 				{
 					webApiManagerRespons = res;
@@ -202,10 +201,8 @@ namespace Project.Home
 			WebApiManager.ApiConnection apiConnection = null;
 			WebApiManager.Error webApiManagerError = null;
 			isSuccess = false;
-			int inShopNo = PlayData.Instance.isStoreNo;
-			string inShopName = shopName;
 
-			yield return WebApiManager.Instance.HomeShopName(inShopNo, inShopName,
+			yield return WebApiManager.Instance.HomeShopName(PlayData.Instance.isStoreNo, shopName,
 				(WebApiManager.HomeShopNameResponse res, WebApiManager.ApiConnection apiRet) =>
 				{
 					webApiManagerRespons = res;
