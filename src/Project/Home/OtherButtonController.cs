@@ -286,22 +286,22 @@ namespace Project.Home
         private void CreateMenuButton()
         {
             // Both lists are readonly fields and are used as is, not copied.
-            List<MenuCellButtonController.MenuType> CHECK_TYPE_LIST = new List<MenuCellButtonController.MenuType>();
+            List<MenuCellButtonController.MenuType> typeList = new List<MenuCellButtonController.MenuType>();
             if (PlayData.Instance.isOrganization == false)
             {
-                CHECK_TYPE_LIST = GENERAL_MENU_LIST;
+                typeList = GENERAL_MENU_LIST;
             }
             else
             {
-                CHECK_TYPE_LIST = ORGANIZATION_MENU_LIST;
+                typeList = ORGANIZATION_MENU_LIST;
             }
-            for (int i = 0; i < CHECK_TYPE_LIST.Count; i++)
+            for (int i = 0; i < typeList.Count; i++)
             {
                 var Item = UnityEngine.Object.Instantiate(m_menuButtonPrefab);
                 // worldPositionStays false makes the new button take on the parent's layout, so
                 // the VerticalLayoutGroup can place it.
                 Item.transform.SetParent(m_ParentContent.transform, false);
-                Item.GetComponent<MenuCellButtonController>().SetRole(CHECK_TYPE_LIST[i]);
+                Item.GetComponent<MenuCellButtonController>().SetRole(typeList[i]);
             }
 
         }
@@ -309,26 +309,26 @@ namespace Project.Home
         /// <summary>リストのボタンパーツを直下に生成</summary>
         private void CreateHelpButton()
         {
-            List<Project.Common.PlayData.HelpType> CHECK_TYPE_LIST = new List<Project.Common.PlayData.HelpType>();
+            List<Project.Common.PlayData.HelpType> typeList = new List<Project.Common.PlayData.HelpType>();
             // Holds a single prefab despite the name; group and general help use different
             // prefabs, and both must carry HelpCellButtonController.
-            GameObject CHECK_PREFAB_LIST = null;
+            GameObject buttonPrefab = null;
             if (PlayData.Instance.isOrganization)
             {
-                CHECK_TYPE_LIST = ORGANIZATION_HELP_LIST;
-                CHECK_PREFAB_LIST = m_help2ButtonPrefab;
+                typeList = ORGANIZATION_HELP_LIST;
+                buttonPrefab = m_help2ButtonPrefab;
             }
             else
             {
-                CHECK_TYPE_LIST = GENERAL_HELP_LIST;
-                CHECK_PREFAB_LIST = m_helpButtonPrefab;
+                typeList = GENERAL_HELP_LIST;
+                buttonPrefab = m_helpButtonPrefab;
             }
-            for (int i = 0; i < CHECK_TYPE_LIST.Count; i++)
+            for (int i = 0; i < typeList.Count; i++)
             {
-                var Item = UnityEngine.Object.Instantiate(CHECK_PREFAB_LIST);
+                var Item = UnityEngine.Object.Instantiate(buttonPrefab);
                 
                 Item.transform.SetParent(m_ParentContent.transform, false);
-                Item.GetComponent<HelpCellButtonController>().SetRole(CHECK_TYPE_LIST[i]);
+                Item.GetComponent<HelpCellButtonController>().SetRole(typeList[i]);
             }
 
         }
