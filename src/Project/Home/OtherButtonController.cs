@@ -310,8 +310,8 @@ namespace Project.Home
         private void CreateHelpButton()
         {
             List<Project.Common.PlayData.HelpType> typeList = new List<Project.Common.PlayData.HelpType>();
-            // Holds a single prefab despite the name; group and general help use different
-            // prefabs, and both must carry HelpCellButtonController.
+            // Group and general help use different prefabs, and both must carry
+            // HelpCellButtonController.
             GameObject buttonPrefab = null;
             if (PlayData.Instance.isOrganization)
             {
