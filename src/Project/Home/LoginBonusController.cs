@@ -184,36 +184,36 @@ namespace Project.Home
             m_itemText.text = itemStr + "×" + itemNum.ToString();
         }
 
-        private void ThumbnailUpdate(ImageEx Object, int itemType, int itemID, int pointType)
+        private void ThumbnailUpdate(ImageEx thumbnail, int itemType, int itemID, int pointType)
         {
             if (itemType != 0)
             {
-                Object.sprite = DataManager.Instance.GetThumbnail(itemType, itemID, pointType);
+                thumbnail.sprite = DataManager.Instance.GetThumbnail(itemType, itemID, pointType);
             }
             else
             {
                 // Empty slots (type 0) hide the image instead of loading a sprite.
-                Object.enabled = false;
+                thumbnail.enabled = false;
             }
         }
 
-        private void StatusCheck(UguiInfoComponent Object, int status)
+        private void StatusCheck(UguiInfoComponent checkMark, int status)
         {
             switch (status)
             {
                 // まだもらえないとき
                 case 0:
-                    Object.View.enabled = false;
+                    checkMark.View.enabled = false;
                     break;
 
                 // 既にもらえるとき
                 case 1:
-                    Object.View.enabled = true;
+                    checkMark.View.enabled = true;
                     break;
 
                 // 受け取った後
                 case 2:
-                    Object.View.enabled = false;
+                    checkMark.View.enabled = false;
                     break;
 
                 default:
