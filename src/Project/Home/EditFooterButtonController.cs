@@ -315,9 +315,7 @@ namespace Project.Home
             m_onClick = true;
             isExistCode = true;
 
-            var text = string.Empty;
-
-            text = "全ての家具を片付けますか？";
+            var text = "全ての家具を片付けますか？";
             HomeManager.Instance().ShowOkCancelPopup(text, OK, Close);
 
             // Waits for the OK/Cancel popup to close. OK leaves isExistCode true, and Close clears
