@@ -716,8 +716,7 @@ namespace Project.Home
 
                 if (tmpBool == false)
                 {
-                    InteriorCell.Arrangement arrg = null;
-                    arrg = new InteriorCell.Arrangement();
+                    InteriorCell.Arrangement arrg = new InteriorCell.Arrangement();
                     arrg.isId = inInteriorID;
                     arrg.isDirection = inDirection;
                     arrg.isPoints = inVect;
@@ -757,8 +756,7 @@ namespace Project.Home
             else
             {
                 InteriorCell interiorCell = new InteriorCell();
-                InteriorCell.Arrangement arrg = null;
-                arrg = new InteriorCell.Arrangement();
+                InteriorCell.Arrangement arrg = new InteriorCell.Arrangement();
                 arrg.isId = inInteriorID;
                 arrg.isDirection = inDirection;
                 arrg.isPoints = inVect;
