@@ -286,7 +286,7 @@ namespace Project.Home
         private void CreateMenuButton()
         {
             // Both lists are readonly fields and are used as is, not copied.
-            List<MenuCellButtonController.MenuType> typeList = new List<MenuCellButtonController.MenuType>();
+            List<MenuCellButtonController.MenuType> typeList;
             if (PlayData.Instance.isOrganization == false)
             {
                 typeList = GENERAL_MENU_LIST;
@@ -309,10 +309,10 @@ namespace Project.Home
         /// <summary>リストのボタンパーツを直下に生成</summary>
         private void CreateHelpButton()
         {
-            List<Project.Common.PlayData.HelpType> typeList = new List<Project.Common.PlayData.HelpType>();
+            List<Project.Common.PlayData.HelpType> typeList;
             // Group and general help use different prefabs, and both must carry
             // HelpCellButtonController.
-            GameObject buttonPrefab = null;
+            GameObject buttonPrefab;
             if (PlayData.Instance.isOrganization)
             {
                 typeList = ORGANIZATION_HELP_LIST;
