@@ -193,10 +193,10 @@ namespace Project.Home
             // Store count as a two-digit state name, e.g. 3 becomes "03"; every AbsoluteLayout
             // child of the store view plays the same state.
             var storeCount = m_profileView.storeCount.ToString("00");
-            var Pd = m_userStore.View as AbsoluteLayout;
-            for (int i = 0; i < Pd.viewCount; i++)
+            var storeLayout = m_userStore.View as AbsoluteLayout;
+            for (int i = 0; i < storeLayout.viewCount; i++)
             {
-                var view = Pd[i];
+                var view = storeLayout[i];
                 if (view is AbsoluteLayout)
                 {
                     view.StartAnimGoStop(storeCount);
