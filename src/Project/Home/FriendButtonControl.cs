@@ -363,16 +363,16 @@ namespace Project.Home
                 AbsoluteLayout root = buttonList[i].View as AbsoluteLayout;
                 for (int n = 0; n < root.viewCount; n++)
                 {
-                    ViewBase son = root[n];
-                    if (son is AbsoluteLayout)
+                    ViewBase child = root[n];
+                    if (child is AbsoluteLayout)
                     {
                         if (activeList[i])
                         {
-                            son.StartAnimGoStop("go_bot_on_k01", "st_bot_on_k01");
+                            child.StartAnimGoStop("go_bot_on_k01", "st_bot_on_k01");
                         }
                         else
                         {
-                            son.StartAnimGoStop("go_bot_off_k01", "st_bot_off_k01");
+                            child.StartAnimGoStop("go_bot_off_k01", "st_bot_off_k01");
                         }
                     }
                 }
