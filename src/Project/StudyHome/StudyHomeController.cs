@@ -941,8 +941,6 @@ namespace Project.StudyHome
                 }
             );
             // The response is not used. Only the error result matters to the caller.
-            _ = apiConnection;
-            _ = webApiManagerRespons;
             if (webApiManagerError != null)
             {
                 errorAction();
