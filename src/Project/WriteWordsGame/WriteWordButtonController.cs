@@ -678,7 +678,7 @@ namespace Project.WriteWordsGame
             AnswerObjectCanvasGroup.gameObject.SetActive(true);
 
             // 正解表示 演出と音声と演出
-            yield return cvm(isBigger: true,
+            yield return CoScaleFadeAnswer(isBigger: true,
                 initScale: 0.8f,
                 finishScale: 1f,
                 scaleSpd: 0.06f,
@@ -689,7 +689,7 @@ namespace Project.WriteWordsGame
 
             yield return CoPlayVoiceWords(false);
 
-            yield return cvm(isBigger: false,
+            yield return CoScaleFadeAnswer(isBigger: false,
                 initScale: 1f,
                 finishScale: 0.8f,
                 scaleSpd: 0.06f,
@@ -1685,7 +1685,7 @@ namespace Project.WriteWordsGame
         }
 
         // 正解表示の拡大縮小とフェード
-        private IEnumerator cvm(
+        private IEnumerator CoScaleFadeAnswer(
             bool isBigger,
             float initScale = 1f, float finishScale = 1f,
             float scaleSpd = 0.06f,
