@@ -287,15 +287,15 @@ namespace Project.WriteWordsGame
             mojiOtehonBaseX = SampleWardTransform.localPosition.x;
             if (m_eval) mCmnEval = m_eval.GetComponent<CmnEvaluation>();
 
-            LayoutUGUIToggle menuButton = (LayoutUGUIToggle)m_menuButton.GetComponent<LayoutUGUIToggle>();
+            LayoutUGUIToggle menuButton = m_menuButton.GetComponent<LayoutUGUIToggle>();
             menuButton.onClick.AddListener(() => { MenuButton_OnClick(); });
             //toggle中のボタンを押せないように
             menuButton.SetValid(false);
 
-            LayoutUGUIButtonBase retireButton = (LayoutUGUIButtonBase)m_retireButton.GetComponent<LayoutUGUIButton>();
+            LayoutUGUIButtonBase retireButton = m_retireButton.GetComponent<LayoutUGUIButton>();
             retireButton.onClick.AddListener(() => { RetireButton_OnClick(); });
 
-            LayoutUGUIButtonBase helpButton = (LayoutUGUIButtonBase)m_helpButton.GetComponent<LayoutUGUIButton>();
+            LayoutUGUIButtonBase helpButton = m_helpButton.GetComponent<LayoutUGUIButton>();
             // ヘルプボタンを無効化
             helpButton.SetValid(false);
 
