@@ -557,7 +557,6 @@ namespace Project.WriteWordsGame
         {
             QuestionData questionData = listQuestionData[nQuestionNo];
 
-            GameObject sampleWordArray = sampleWordAreaSinior;
             if (bSampleEnable)
             {
                 sampleWordMask.gameObject.SetActive(PlayData.Instance.LPTMode != PlayData.LPT.Try);
@@ -567,7 +566,7 @@ namespace Project.WriteWordsGame
 
             GameObject answerMaru = sampleWordAreaSinior.transform.Find("sample_sinior_ans").gameObject;
 
-            RectTransform parent = sampleWordArray.GetComponent<RectTransform>();
+            RectTransform parent = sampleWordAreaSinior.GetComponent<RectTransform>();
             if (listSampleWordsAlphabet.Count > 0)
             {
                 foreach (var go in listSampleWordsAlphabet) {
