@@ -778,7 +778,7 @@ namespace Project.PhonicsGame
                 elapsedTime = Mathf.Min(elapsedTime, lerpTime);
                 // The animation runs from the number on screen to the current total over 1 s. It
                 // reads totalScore each frame.
-                var result = Tween.Evaluate((Tween.EasingFunc)0, (float)dispNum, (float)totalScore, elapsedTime / lerpTime);
+                var result = Tween.Evaluate(Tween.EasingFunc.Linear, (float)dispNum, (float)totalScore, elapsedTime / lerpTime);
                 scoreNumber.SetNumber((int)result);
                 if (elapsedTime == lerpTime) {
                     updateScoreCoroutine = null;
@@ -2049,7 +2049,7 @@ namespace Project.PhonicsGame
             while (true) {
                 time += Time.deltaTime;
                 time = Mathf.Min(time, transTime);
-                var result = Tween.Evaluate((Tween.EasingFunc)0, 0f, 255f, time / transTime);
+                var result = Tween.Evaluate(Tween.EasingFunc.Linear, 0f, 255f, time / transTime);
                 fadeAct( result );
 
                 if (time == transTime) {
