@@ -905,8 +905,7 @@ namespace Project.PhonicsGame
                     if (x.phonicsIdList.Count == 0) {
                         return false;
                     }
-                    var cnt = selectWord[0].phonicsIdList.Count == x.phonicsIdList.Count;
-                    return cnt;
+                    return selectWord[0].phonicsIdList.Count == x.phonicsIdList.Count;
                 });
             }
 
