@@ -129,8 +129,7 @@ namespace Project.Title
             if (!this.m_runtime.IsReady)
                 yield return null;
 
-            LayoutUGUIRuntime layoutRuntime = this.m_runtime;
-            var root = layoutRuntime.Layout.Root;
+            var root = this.m_runtime.Layout.Root;
             for (var i = 0; i < root.viewCount; i++)
             {
                 var view = root[i];
