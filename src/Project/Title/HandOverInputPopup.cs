@@ -407,11 +407,10 @@ namespace Project.Title
             WebApiManager.AuthLoginResponse webApiManagerRespons = null;
             WebApiManager.ApiConnection apiConnection = null;
             WebApiManager.Error webApiManagerError = null;
-            var loginId = inLoginId;
             var version = PlayData.GetAppVersion();
             var dataVersion = PlayData.Instance.DataVersion;
             var userCode = "";
-            yield return WebApiManager.Instance.AuthLogin(loginId, version, dataVersion, userCode, (WebApiManager.AuthLoginResponse res, WebApiManager.ApiConnection apiRet) => {
+            yield return WebApiManager.Instance.AuthLogin(inLoginId, version, dataVersion, userCode, (WebApiManager.AuthLoginResponse res, WebApiManager.ApiConnection apiRet) => {
                 webApiManagerRespons = res;
                 apiConnection = apiRet;
             }, (WebApiManager.Error error) => {
