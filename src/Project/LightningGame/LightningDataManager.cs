@@ -819,7 +819,7 @@ namespace Project.LightningGame
                 //数字
                 if (isQuestions[i].isSelect > QUESTION_COUNT)
                 {
-                    errorMessage = "問題数が " + (int)QUESTION_COUNT + " より大きいです";
+                    errorMessage = "問題数が " + QUESTION_COUNT + " より大きいです";
                     Debug.Log(errorMessage);
                     Debug.Log("ChkPara 1" + isQuestions[i].isSelect.ToString());
                     errChk = true;
