@@ -147,7 +147,7 @@ namespace Project.Download
 
 				// Integer division truncates toward zero; for example 1,500,000 bytes gives 1 MB
 				// and 900,000 bytes gives 0, which is raised to 1 so the popup never shows 0 MB.
-				long filesize = (long)(downloadMaxSize / 1024 / 1024);
+				long filesize = downloadMaxSize / 1024 / 1024;
 				if (filesize < 1)
 				{
 					filesize = 1;
@@ -247,8 +247,8 @@ namespace Project.Download
 
 							(int cnt1, int max1, long cnt2, long max2) => {
 
-								long filesizeCnt = (long)(cnt2 / 1024 / 1024);
-								long filesizeMax = (long)(max2 / 1024 / 1024);
+								long filesizeCnt = cnt2 / 1024 / 1024;
+								long filesizeMax = max2 / 1024 / 1024;
 								// A raised minimum of 1 keeps the ratio below from dividing by
 								// zero when the total is under 1 MB.
 								if (filesizeMax < 1)
@@ -577,7 +577,7 @@ namespace Project.Download
 
 				bool retButton = false;
 
-				long filesize = (long)(downloadMaxSize / 1024 / 1024);
+				long filesize = downloadMaxSize / 1024 / 1024;
 				// Same 1 MB floor as the other flow, so a download under 1 MB still reads 1 MB.
 				if(filesize < 1){
 
@@ -675,9 +675,9 @@ namespace Project.Download
 
 							(int cnt1, int max1, long cnt2, long max2) => {
 
-								long filesizeCnt = (long)(cnt2 / 1024 / 1024);
+								long filesizeCnt = cnt2 / 1024 / 1024;
 
-								long filesizeMax = (long)(max2 / 1024 / 1024);
+								long filesizeMax = max2 / 1024 / 1024;
 
 
 
