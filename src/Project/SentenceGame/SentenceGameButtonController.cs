@@ -858,7 +858,7 @@ namespace Project.SentenceGame
 			((RectTransform)insertIconArea.transform).offsetMin = offsetMin;
 			// Placeholder rows are moved out of wordRect only after the offsets are applied, so
 			// the real blocks keep the positions the placeholders produced.
-			dummyObj.ForEach(x => ((GameObject)x).SetParent(dummyPlateArea, false));
+			dummyObj.ForEach(x => x.SetParent(dummyPlateArea, false));
 			// Sibilingの設定が正常に動かないので整える。
 			yield return null;
 			wordPlaceRectList.Reverse(); // なんか降順になっているのでSiblingIndexの設定前に逆転
