@@ -563,7 +563,7 @@ namespace Project.SentenceGame
                     }
                 }
 
-                mousePosition = (Input.touchCount == 0) ? (Vector2)Input.mousePosition : ((Vector2)Input.GetTouch(0).position);
+                mousePosition = (Input.touchCount == 0) ? (Vector2)Input.mousePosition : Input.GetTouch(0).position;
 
                 onInsertIconList.ForEach(x => x.SetLeftOrRightView((Vector2)hasWordPlaceRect.GetDragObjPosition()));
 
@@ -3201,7 +3201,7 @@ namespace Project.SentenceGame
                 // Animator.Update with one frame's time makes the Animator enter its first state
                 // now, so GetCurrentAnimatorStateInfo returns that clip's length for the wait
                 // below.
-                context.ansAnimObj = GameObject.Instantiate(context.correctAnimPrefab) as GameObject;
+                context.ansAnimObj = GameObject.Instantiate(context.correctAnimPrefab);
                 context.ansAnimObj.transform.SetParent(context.ansAnimObjParent.transform, false);
                 Animator animator = context.ansAnimObj.GetComponentInChildren<Animator>();
                 animator.Update(Time.deltaTime);
@@ -3225,7 +3225,7 @@ namespace Project.SentenceGame
 
             IEnumerator IncorrectAnswer4SyntaxBuild()
             {
-                context.ansAnimObj = GameObject.Instantiate(context.incorrectAnimPrefab) as GameObject;
+                context.ansAnimObj = GameObject.Instantiate(context.incorrectAnimPrefab);
                 context.ansAnimObj.transform.SetParent(context.ansAnimObjParent.transform, false);
                 Animator animator = context.ansAnimObj.GetComponentInChildren<Animator>();
                 animator.Update(Time.deltaTime);
