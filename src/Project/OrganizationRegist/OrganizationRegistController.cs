@@ -167,7 +167,7 @@ namespace Project.OrganizationRegist
                     // camera.
                     if (WebCamTexture.devices.Length > 1) {
                         var prefab = Resources.Load("Prefabs/000_Common/CameraChange/CameraChangeButton") as GameObject;
-                        var cameraChangePopObj = Instantiate(prefab, m_revampCancelButton.transform.parent) as GameObject;
+                        var cameraChangePopObj = Instantiate(prefab, m_revampCancelButton.transform.parent);
                         var button = cameraChangePopObj.GetComponent<Button>();
                         var pos = m_revampCancelButton.transform.localPosition;
                         // The switch button is placed at a fixed offset of (+638, -1230) from the
@@ -342,7 +342,7 @@ namespace Project.OrganizationRegist
                     
                     if (WebCamTexture.devices.Length > 1) {
                         var prefab = Resources.Load("Prefabs/000_Common/CameraChange/CameraChangeButton") as GameObject;
-                        var cameraChangePopObj = Instantiate(prefab, m_revampCancelButton.transform.parent) as GameObject;
+                        var cameraChangePopObj = Instantiate(prefab, m_revampCancelButton.transform.parent);
                         var button = cameraChangePopObj.GetComponent<Button>();
                         var pos = m_revampCancelButton.transform.localPosition;
                         pos.x += 638;
