@@ -47,7 +47,7 @@ namespace Project.Training
         public IEnumerator StartSpeachTraining()
         {
             //各クラス取得
-            m_sayItManager = ((Component)this).GetComponent<SayItManager>();
+            m_sayItManager = GetComponent<SayItManager>();
             // The API components are added fresh on each call, so calling this coroutine twice
             // leaves duplicate components on the object.
             isSpkngTrApiData = gameObject.AddComponent<SpkngTrApiData>();
