@@ -267,7 +267,7 @@ namespace Project
                         res.subGroupID = (int)result.responseData[i++];
 
                         //所属クラスを設定
-                        foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                        foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                         {
                             // Each affiliation element has its own cursor that starts at 0. Only
                             // the reply-level cursor i moves from element to element.
@@ -347,7 +347,7 @@ namespace Project
                         res.continuationContentsId = (int)result.responseData[i++];
 
                         //教材リストを設定
-                        foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                        foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                         {
                             // Each material element uses its own cursor. Its unit list takes one
                             // slot, and the two schedule IDs follow it.
@@ -368,7 +368,7 @@ namespace Project
                             teachingMaterialClass.childrenFlg = (int)data[j++];
 
                             //ユニットリストを設定
-                            foreach (var data2 in ((JsonData)data[j++]).OfType<JsonData>().ToList())
+                            foreach (var data2 in data[j++].OfType<JsonData>().ToList())
                             {
                                 // Each unit element holds ID, title and subtitle in that order.
                                 // Here the subtitle is cast directly with no null handling.
@@ -402,7 +402,7 @@ namespace Project
                         {
                             // This array is taken as the fields of one notice. An empty array
                             // still uses up its slot in the reply.
-                            var data = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                            var data = result.responseData[i++].OfType<JsonData>().ToList();
                             if (data.Count > 0)
                             {
                                 var k = 0;
@@ -721,7 +721,7 @@ namespace Project
                         res.affiliationID = (int)result.responseData[i++];
 
                         //所属クラスを設定
-                        foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                        foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                         {
                             var j = 0;
                             //所属クラス
@@ -791,7 +791,7 @@ namespace Project
                         res.continuationContentsId = (int)result.responseData[i++];
 
                         //教材リストを設定
-                        foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList())
+                        foreach (var data in result.responseData[i++].OfType<JsonData>().ToList())
                         {
                             // The layout is name, ID, content flag, child flag, the unit list,
                             // then the two schedule IDs. Every field is required.
@@ -812,7 +812,7 @@ namespace Project
                             teachingMaterialClass.childrenFlg = (int)data[j++];
 
                             //ユニットリストを設定
-                            foreach (var data2 in ((JsonData)data[j++]).OfType<JsonData>().ToList())
+                            foreach (var data2 in data[j++].OfType<JsonData>().ToList())
                             {
                                 // Each unit element is read from its own position 0.
                                 var k = 0;
@@ -850,7 +850,7 @@ namespace Project
                             // The first notice array is read as the fields of a single notice, not
                             // as a list. An empty array adds nothing, but the cursor has already
                             // moved past it.
-                            var data = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                            var data = result.responseData[i++].OfType<JsonData>().ToList();
                             if (data.Count > 0)
                             {
                                 var k = 0;
@@ -884,7 +884,7 @@ namespace Project
                                 // Unlike the array above, this one is a list of notices. Each
                                 // element is one notice, with the same field layout and the same
                                 // 7-entry rule for the end time.
-                                var notificationList = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                                var notificationList = result.responseData[i++].OfType<JsonData>().ToList();
                                 if (notificationList.Count > 0)
                                 {
                                     foreach (var element in notificationList)
@@ -978,7 +978,7 @@ namespace Project
 
                         // Entry 1 holds the list of recommendations. Each element needs six fields
                         // in the order unit, lesson, contents, each as an ID followed by a name.
-                        foreach (var element in ((JsonData)result.responseData[1]).OfType<JsonData>())
+                        foreach (var element in result.responseData[1].OfType<JsonData>())
                         {
                             // The cursor restarts for each recommendation element.
                             int i = 0;
@@ -1261,7 +1261,7 @@ namespace Project
                         // Each question uses four positional fields: image ID, question text, hint
                         // and dictionary ID. A shorter element throws, and the whole parse returns
                         // null.
-                        foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>())
+                        foreach (var data in result.responseData[i++].OfType<JsonData>())
                         {
                             int k = 0;
                             var question = new Question();
@@ -1492,7 +1492,7 @@ namespace Project
                         res.childrenFlg = (int)result.responseData[i++];
 
                         //ユニットリストを設定
-                        foreach (var data in ((JsonData)result.responseData[i++]).OfType<JsonData>())
+                        foreach (var data in result.responseData[i++].OfType<JsonData>())
                         {
                             // Each unit element holds ID, title and subtitle.
                             var j = 0;
@@ -1531,7 +1531,7 @@ namespace Project
                             // This array is read as the fields of one notice, not as a list of
                             // notices. Entry 0 is the type, 1 the title, 2 the body and 3 the
                             // start time, then the optional end time and the two flags.
-                            var data = ((JsonData)result.responseData[i++]).OfType<JsonData>().ToList();
+                            var data = result.responseData[i++].OfType<JsonData>().ToList();
                             if (data.Count > 0)
                             {
                                 int cnt = 0;
