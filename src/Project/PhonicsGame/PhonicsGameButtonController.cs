@@ -1099,7 +1099,7 @@ namespace Project.PhonicsGame
             // Flattens both segmentations into one record per character, so "sh" gives two records
             // (length 2, positions 0 and 1) while "s","h" gives two records of length 1 at
             // position 0.
-            var test = new List<PhonicsCharBlock>();
+            var correctWordStrlist = new List<PhonicsCharBlock>();
             var pipeObjectStrlist = new List<PhonicsCharBlock>();
             for (int i  = 0; i < correctWordStr.Count; i++) {
                 for (int j = 0; j < correctWordStr[i].Length; j++) {
@@ -1107,7 +1107,7 @@ namespace Project.PhonicsGame
                     data.arrayNum = i;
                     data.joinNum = correctWordStr[i].Length;
                     data.num = j;
-                    test.Add(data);
+                    correctWordStrlist.Add(data);
                 }
             }
             for (int i  = 0; i < pipeObjectStr.Count; i++) {
@@ -1120,15 +1120,15 @@ namespace Project.PhonicsGame
                 }
             }
             var miss = new List<PhonicsCharBlock>();
-            // The two lists are compared by flat character position, and test is indexed with the
+            // The two lists are compared by flat character position, and correctWordStrlist is indexed with the
             // pipe side's index, so the pipe side must not have more characters than the correct
             // side. When the spelled word equals the correct word, both sides have the same count.
             for (int i = 0; i < pipeObjectStrlist.Count; i++) {
                 // A character counts as a miss when its segment length or its position in the
                 // segment differs. For example, pipes "sh","i","p" against "s","h","i","p" miss at
                 // both "sh" characters, so "sh" is returned, and "i","p" match.
-                if (pipeObjectStrlist[i].joinNum != test[i].joinNum  ||
-                    pipeObjectStrlist[i].num != test[i].num ) {
+                if (pipeObjectStrlist[i].joinNum != correctWordStrlist[i].joinNum  ||
+                    pipeObjectStrlist[i].num != correctWordStrlist[i].num ) {
                     miss.Add(pipeObjectStrlist[i]);
                 }
             }
