@@ -1286,13 +1286,13 @@ namespace Project.PhonicsGame
                 FireworksFont triangleTailFont = null;
 
                 AudioSource audioSource = this.GetComponent<AudioSource>();
-                var ads = new List<FireworksFont>();
+                var fireworksFontList = new List<FireworksFont>();
 
                 for (int i = 0; i < wordLimit; i++) {
                     var fwFont = Instantiate(fireworksFontPrefab);
                     fwFont.SetParent(wordArea.gameObject, false);
                     var fireworksFont = fwFont.GetComponentInChildren<FireworksFont>();
-                    ads.Add(fireworksFont);
+                    fireworksFontList.Add(fireworksFont);
                 }
 
                 var pipeCount = 0;
@@ -1338,7 +1338,7 @@ namespace Project.PhonicsGame
 
                                     // もし、子音ではなくサイレントでなかったら
                                     if (triangleTailFont == null && tempData.rule == "サイレントE") {
-                                      triangleTailFont = ads[wordCount];
+                                      triangleTailFont = fireworksFontList[wordCount];
                                       translateWordArea.text = "";
                                       isAccent = false;
                                     }
@@ -1348,8 +1348,8 @@ namespace Project.PhonicsGame
                         }
 
                         for (int j = 0; j < phonicsWordStr.Length; j++) {
-                            ads[wordCount].Alphabet = phonicsWordStr[j].ToString();
-                            ads[wordCount].Fire(isAccent);
+                            fireworksFontList[wordCount].Alphabet = phonicsWordStr[j].ToString();
+                            fireworksFontList[wordCount].Fire(isAccent);
                             wordCount++;
                         }
 
@@ -1386,13 +1386,13 @@ namespace Project.PhonicsGame
                         var phonicsWordStr = PhonicsDataManager.Instance().GetImageIDToWord(imageID);
 
                         for (int j = 0; j < phonicsWordStr.Length; j++) {
-                            ads[wordCount].Alphabet = phonicsWordStr[j].ToString();
+                            fireworksFontList[wordCount].Alphabet = phonicsWordStr[j].ToString();
                             // isAccent is not reset per letter. Once set for a piece, it stays
                             // true for the rest of that piece's letters.
                             if (phonicsWordStr.Length != 1 || (data.rule == "サイレントE" && triangleTailFont != null) ) {
                                 isAccent = true;
                             }
-                            ads[wordCount].Fire(isAccent);
+                            fireworksFontList[wordCount].Fire(isAccent);
                             wordCount++;
                         }
 
@@ -1411,7 +1411,7 @@ namespace Project.PhonicsGame
                         if (triangleTailFont == null && data.rule == "サイレントE") {
                             // The anchor is the last letter just emitted, so the triangle sits on
                             // the letter that carries the silent E.
-                            triangleTailFont = ads[wordCount - 1];
+                            triangleTailFont = fireworksFontList[wordCount - 1];
                             translateWordArea.text = ""; // 解説を表示させない
                         } else {
                             translateWordArea.text = data.rule;
@@ -1422,7 +1422,7 @@ namespace Project.PhonicsGame
                     }
                 }
                 // 文字の演出が終わるまで待つ
-                while (ads.Last().IsPlaying) {
+                while (fireworksFontList.Last().IsPlaying) {
                     yield return null;
                 }
                 yield return new WaitForSeconds(0.5f);
@@ -1494,7 +1494,7 @@ namespace Project.PhonicsGame
                 SoundManager.Instance.PlaySE(SoundManager.AudioData.QuestionCorrect, false);
 
                 // 文字を生成したオブジェクトの削除
-                foreach (var fwFont in ads) {
+                foreach (var fwFont in fireworksFontList) {
                     Destroy(fwFont.transform.parent.gameObject);
                 }
 
