@@ -1142,11 +1142,11 @@ namespace Project.PhonicsGame
                     dict[miss[i].arrayNum] = pipeObjectStr[miss[i].arrayNum][miss[i].num].ToString();
                 }
             }
-            var db = new List<string>();
+            var notPhonicsList = new List<string>();
             foreach (KeyValuePair<int, string> pair in dict) {
-                db.Add(pair.Value);
+                notPhonicsList.Add(pair.Value);
             }
-            return db;
+            return notPhonicsList;
         }
 
         /// <summary>
