@@ -32,13 +32,13 @@ namespace Project.StudyHome
             // all entries are expected to share one case, and an empty list throws.
             ChangeIcon(contentLists[0].contentCase);
             ChangeName(contentLists[0].contentCase);
-            _names[0].SetActive(contentLists[0].contentCase != 619);
-            _names[1].SetActive(contentLists[0].contentCase == 619);
+            _names[0].SetActive(contentLists[0].contentCase != (int)OrganizationLessonListResponse.ContentCase.AITALK);
+            _names[1].SetActive(contentLists[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.AITALK);
 
             List<OrganizationLessonListResponse.ContentList> contentLists2 = new List<OrganizationLessonListResponse.ContentList>();
             // For these two cases duplicate content IDs are merged, keeping the first occurrence
             // in order.
-            if (contentLists[0].contentCase == 620 || contentLists[0].contentCase == 612)
+            if (contentLists[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.PRACTICE || contentLists[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.ROLEPLAYING)
             {
                 for (int i = 0; i < contentLists.Count; i++)
                 {
@@ -49,7 +49,7 @@ namespace Project.StudyHome
                 }
             }
 
-            List<OrganizationLessonListResponse.ContentList> listLists = contentLists[0].contentCase == 620 || contentLists[0].contentCase == 612 ? contentLists2 : contentLists;
+            List<OrganizationLessonListResponse.ContentList> listLists = contentLists[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.PRACTICE || contentLists[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.ROLEPLAYING ? contentLists2 : contentLists;
 
             for (int i = 0; i < listLists.Count; i++)
             {
