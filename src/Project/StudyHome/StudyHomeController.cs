@@ -541,12 +541,11 @@ namespace Project.StudyHome
                         Debug.Log("News");
                         commonBgControllerStudy.SetBack(true);
                         commonBgControllerStudy.SetEvent(() => { if (!isWait) { isWait = true; this.PageJump(Status.STUDY); } });
-                        var webNo = Project.Home.HomeManager.PageType.News;
                         yield return isNewsApiData.NoticeList();
                         if (isNewsApiData.isSuccess)
                         {
                             ReleaseObject();
-                            ResourceAccessorForPageJump.GetPagePrefab(webNo, gameObject.transform.parent);
+                            ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.News, gameObject.transform.parent);
                         }
                     }
                     break;
