@@ -459,9 +459,8 @@ namespace Project.StudyHome
                     yield return isSettingApiData.SettingLoad();
                     if (isSettingApiData.isSuccess)
                     {
-                        var No = (int)Project.Home.HomeManager.PageType.Option;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.Option, gameObject.transform.parent);
                     }
                     break;
                 case Status.MicSetting:
@@ -492,9 +491,8 @@ namespace Project.StudyHome
                             }
                         }
                         // マイク再生設定
-                        var No = (int)Project.Home.HomeManager.PageType.MicSetting;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.MicSetting, gameObject.transform.parent);
                     }
                     break;
                 // お問い合わせ
@@ -502,9 +500,8 @@ namespace Project.StudyHome
                     commonBgControllerStudy.SetBack(true);
                     commonBgControllerStudy.SetEvent(() => { if (!isWait) { isWait = true; this.PageJump(Status.MENU); } });
                     {
-                        var No = (int)Project.Home.HomeManager.PageType.Contact;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.Contact, gameObject.transform.parent);
                     }
                     break;
                 // 利用規約
@@ -512,9 +509,8 @@ namespace Project.StudyHome
                     commonBgControllerStudy.SetBack(true);
                     commonBgControllerStudy.SetEvent(() => { if (!isWait) { isWait = true; this.PageJump(Status.MENU); } });
                     {
-                        var No = (int)Project.Home.HomeManager.PageType.Terms;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.Terms, gameObject.transform.parent);
                     }
                     break;
                 // ライセンス
@@ -522,9 +518,8 @@ namespace Project.StudyHome
                     commonBgControllerStudy.SetBack(true);
                     commonBgControllerStudy.SetEvent(() => { if (!isWait) { isWait = true; this.PageJump(Status.MENU); } });
                     {
-                        var No = (int)Project.Home.HomeManager.PageType.License;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.License, gameObject.transform.parent);
                     }
                     break;
                 // ヘルプ
@@ -532,9 +527,8 @@ namespace Project.StudyHome
                     commonBgControllerStudy.SetBack(true);
                     commonBgControllerStudy.SetEvent(() => { if (!isWait) { isWait = true; this.PageJump(Status.MENU); } });
                     {
-                        var No = (int)Project.Home.HomeManager.PageType.Help;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.Help, gameObject.transform.parent);
                     }
                     break;
                 case Status.NEWS: {
@@ -553,9 +547,8 @@ namespace Project.StudyHome
                         // 引き継ぎ用パスワード 
                         commonBgControllerStudy.SetBack(true);
                         commonBgControllerStudy.SetEvent(() => { if (!isWait) { isWait = true; this.PageJump(Status.MENU); } });
-                        var No = (int)Project.Home.HomeManager.PageType.HandOverPassword;
                         ReleaseObject();
-                        ResourceAccessorForPageJump.GetPagePrefab((Project.Home.HomeManager.PageType)No, gameObject.transform.parent);
+                        ResourceAccessorForPageJump.GetPagePrefab(Project.Home.HomeManager.PageType.HandOverPassword, gameObject.transform.parent);
                     }
                     break;
             }
