@@ -20,7 +20,7 @@ namespace Project.Quest
         IEnumerator PlayGoodWork()
         {
             isPlaying = true;
-            AbsoluteLayout abs = this.GetComponent<LayoutUGUIRuntime>().Layout.Root as AbsoluteLayout;
+            AbsoluteLayout abs = this.GetComponent<LayoutUGUIRuntime>().Layout.Root;
 
             abs.StartAllAnimGoStop("go_in", "st_stop");
             while (abs.IsPlayingAll())
