@@ -17,7 +17,7 @@ namespace UnityEngine
 
         static Store store;
         static string FilePath => Path.Combine(Settings.DataPath, "PlayerPrefs.json");
-        static Store S
+        static Store Loaded
         {
             get
             {
@@ -26,15 +26,15 @@ namespace UnityEngine
                 return store;
             }
         }
-        static void Remove(string key) { S.ints.Remove(key); S.floats.Remove(key); S.strings.Remove(key); }
+        static void Remove(string key) { Loaded.ints.Remove(key); Loaded.floats.Remove(key); Loaded.strings.Remove(key); }
 
-        public static void SetInt(string key, int value) { Remove(key); S.ints[key] = value; Save(); }
-        public static void SetFloat(string key, float value) { Remove(key); S.floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); S.strings[key] = value; Save(); }
-        public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
+        public static void SetInt(string key, int value) { Remove(key); Loaded.ints[key] = value; Save(); }
+        public static void SetFloat(string key, float value) { Remove(key); Loaded.floats[key] = value; Save(); }
+        public static void SetString(string key, string value) { Remove(key); Loaded.strings[key] = value; Save(); }
+        public static int GetInt(string key, int defaultValue = 0) => Loaded.ints.TryGetValue(key, out var v) ? v : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0f) => Loaded.floats.TryGetValue(key, out var v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Loaded.strings.TryGetValue(key, out var v) ? v : defaultValue;
+        public static bool HasKey(string key) => Loaded.ints.ContainsKey(key) || Loaded.floats.ContainsKey(key) || Loaded.strings.ContainsKey(key);
         public static void DeleteKey(string key) { Remove(key); Save(); }
         public static void Save() { if (store != null) File.WriteAllText(FilePath, JsonSerializer.Serialize(store)); }
         /// <summary>Forgets what is cached, so the next read comes from the file (the player's data path may change between runs).</summary>
