@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 /// the login screens, the study portal, the purchase check and support, each from its scene's start component.</summary>
 public class TitleTests : FreshDevice
 {
-    const string Api = "api.learning-service.example";
+    const string ApiHost = "api.learning-service.example";
     readonly LocalServer server;
     /// <summary>The server's answer by API path ("[0]" where none is set); the asset list holds these terms versions.</summary>
     readonly Dictionary<string, string> replies = new();
@@ -30,7 +30,7 @@ public class TitleTests : FreshDevice
             if (path == "/AssetBundle//219/List/Windows/lspack_0")
                 return (200, listFails ? Array.Empty<byte>() : NetworkTests.Bundle(("list.json", $"{{\"termVersion\":3,\"termVersionServer\":{termVersionServer},\"lists\":[]}}")));
             return (200, Encoding.UTF8.GetBytes(replies.GetValueOrDefault(path, "[0]")));
-        }).Map(Api);
+        }).Map(ApiHost);
     }
 
     public override void Dispose()
