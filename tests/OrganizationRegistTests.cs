@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 /// <summary>Organization registration by the camera's code, its confirmation and class list, a teaching material by code, the content download.</summary>
 public class OrganizationRegistTests : FreshDevice
 {
-    const string Api = "api.learning-service.example";
+    const string ApiHost = "api.learning-service.example";
 
     public override void Dispose()
     {
@@ -55,7 +55,7 @@ public class OrganizationRegistTests : FreshDevice
     [Fact]
     public void TheCameraCodeIsCheckedAndTheConfirmationShowsTheSchoolAndClass()
     {
-        using var server = new LocalServer(r => (200, "[0,1,\"North School\",3,\"Class A\",4,1]")).Map(Api);
+        using var server = new LocalServer(r => (200, "[0,1,\"North School\",3,\"Class A\",4,1]")).Map(ApiHost);
         CodeCheckController check = null;
         string log = TestHost.Log(() =>
         {
@@ -88,7 +88,7 @@ public class OrganizationRegistTests : FreshDevice
     public void TheConfirmationRegistersTheReadAccount()
     {
         // The login: user 5, organization 7 "North School", a dedicated terminal (4), terms version 100, a school.
-        using var server = new LocalServer(r => (200, "[0,5,\"S5\",0,\"Taro\",0,\"North School\",7,4,100,0,0,1,[],\"U5\",\"D5\",0,\"\",\"\",[],0,0,0,0,0,0]")).Map(Api);
+        using var server = new LocalServer(r => (200, "[0,5,\"S5\",0,\"Taro\",0,\"North School\",7,4,100,0,0,1,[],\"U5\",\"D5\",0,\"\",\"\",[],0,0,0,0,0,0]")).Map(ApiHost);
         PlayData.Instance.isQRReaderControllerReadResult = Read;
         UserDataSave.Instance.Initialization();   // as the title does
         string log = TestHost.Log(() =>
@@ -116,7 +116,7 @@ public class OrganizationRegistTests : FreshDevice
         // The organization login: two classes, "Class B" with material 6 and font 1.
         using var server = new LocalServer(r => r.Path == "/api/organization/login"
             ? (200, "[0,9,\"S9\",0,\"Taro\",0,\"North School\",7,\"\",0,[[\"Class A\",11,5,0],[\"Class B\",12,6,1]],\"U9\",\"D9\",0,0,0,\"\"]")
-            : (404, "")).Map(Api);
+            : (404, "")).Map(ApiHost);
         PlayData.Instance.isQRReaderControllerReadResult = Read;
         string log = TestHost.Log(() =>
         {
@@ -144,7 +144,7 @@ public class OrganizationRegistTests : FreshDevice
         using var server = new LocalServer(r => (200, r.Path == "/api/material/qr_info"
             ? "[0,11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]"
             : r.Path == "/api/material/unit_list" ? "[0,0,0,11,[[31,\"Unit 1\",\"Hello\"]]]"
-            : "[0,[[11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]]]")).Map(Api);
+            : "[0,[[11,\"Class A\",null,null,[[21,\"Atlas L1\",0,null,null]]]]]")).Map(ApiHost);
         PlayData.Instance.accountLoginResponseData = new WebApiManager.AccountLoginResponse();
         PlayData.Instance.IsSolvitraFlag = true;
         PlayData.Instance.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
@@ -191,7 +191,7 @@ public class OrganizationRegistTests : FreshDevice
     [Fact]
     public void ASchoolsListFromTheLoginChangesClassAndContinuesTheLastLesson()
     {
-        using var server = new LocalServer(r => (200, "[0,[]]")).Map(Api);
+        using var server = new LocalServer(r => (200, "[0,[]]")).Map(ApiHost);
         var play = PlayData.Instance;
         play.IsSolvitraFlag = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
@@ -235,7 +235,7 @@ public class OrganizationRegistTests : FreshDevice
     [Fact]
     public void ASchoolsListAsksForTheStudentCodeSendsItAndClosesItsCompletionPopup()
     {
-        using var server = new LocalServer(r => (200, r.Path == "/api/material/list" ? "[0,[]]" : "[0]")).Map(Api);
+        using var server = new LocalServer(r => (200, r.Path == "/api/material/list" ? "[0,[]]" : "[0]")).Map(ApiHost);
         var play = PlayData.Instance;
         play.IsSolvitraFlag = play.IsForcedInput = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
@@ -269,7 +269,7 @@ public class OrganizationRegistTests : FreshDevice
             + "{\"isName\":\"org_8_1\",\"isHath\":\"" + Hash + "\",\"isSize\":1}]}"));
         var content = NetworkTests.Bundle(("unit.csv", "1,Hello"));
         return new LocalServer(r => r.Path.StartsWith("/AssetBundle//219/List/Windows/lspack_0") ? (listStatus, list)
-            : r.Path.StartsWith("/AssetBundle//219/Base/Windows/org_6_1_" + Hash) ? (200, content) : (404, null)).Map(Api);
+            : r.Path.StartsWith("/AssetBundle//219/Base/Windows/org_6_1_" + Hash) ? (200, content) : (404, null)).Map(ApiHost);
     }
 
     /// <summary>A Solvitra school's class user (material 6) comes to Download; the title has asked for the asset list.</summary>
