@@ -79,7 +79,7 @@ public class TitleTests : FreshDevice
     /// <summary>A screen of the scene (active or not).</summary>
     static Transform Screen(string field) => GameObject.Find("uGuiCanvas/Main").transform.Find(field + "(Clone)");
 
-    /// <summary>The log up to the request of another part's scene (what that scene's start does is not this part's).</summary>
+    /// <summary>The log up to the request of another job's scene (what that scene's start does is not this job's).</summary>
     static string Before(string log, string scene)
     {
         int end = log.IndexOf($"[Player] scene '{scene}' requested");
