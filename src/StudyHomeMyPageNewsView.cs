@@ -82,10 +82,9 @@ public class StudyHomeMyPageNewsView : StudyHomeMyPageViewBase
         // お知らせ情報内容オブジェクトの破棄
         foreach (Transform child in _scrollView.content)
         {
-            var bass = child as Transform;
-            if (bass.GetComponent<Button>() != null)
+            if (child.GetComponent<Button>() != null)
             {
-                Destroy(bass.gameObject);
+                Destroy(child.gameObject);
             }
         }
 
@@ -99,8 +98,7 @@ public class StudyHomeMyPageNewsView : StudyHomeMyPageViewBase
     {
         foreach (Transform child in _scrollView.content)
         {
-            var bass = child as Transform;
-            var buttonComponent = bass.GetComponent<Button>();
+            var buttonComponent = child.GetComponent<Button>();
             if (buttonComponent != null)
             {
                 buttonComponent.enabled = isEnable;
