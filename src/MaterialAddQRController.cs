@@ -58,7 +58,7 @@ public class MaterialAddQRController : MonoBehaviour
 
 
     QRReaderController CreateQRReader(string deviceName = "") {
-        var cameraImage = Instantiate(m_cameraImage) as GameObject;
+        var cameraImage = Instantiate(m_cameraImage);
         var qrReaderController = cameraImage.GetComponent<QRReaderController>();
         qrReaderController.SetDeviceName(deviceName);
         qrReaderController.readMaterialHashSuccess.AddListener(QRReadSuccess);
