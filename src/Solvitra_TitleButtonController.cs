@@ -52,7 +52,7 @@ public class Solvitra_TitleButtonController : MonoBehaviour
 
     void Start()
     {
-        isRuntimePermissionController = this.gameObject.AddComponent<RuntimePermissionController>() as Project.Common.RuntimePermissionController;
+        isRuntimePermissionController = this.gameObject.AddComponent<RuntimePermissionController>();
 
         // セーブデータ初期化がされているか
         UserDataSave.Instance.Initialization();
