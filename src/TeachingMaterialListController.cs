@@ -222,7 +222,7 @@ public class TeachingMaterialListController : MonoBehaviour
                         bool isWait = false;
                         yield return pop.CloseAnim();
                         GameObject prefab = Resources.Load<GameObject>("Prefabs/UI/solvitra_group_login_comp_popup");
-                        GameObject popup = Instantiate(prefab, GameObject.Find("uGuiCanvas").transform) as GameObject;
+                        GameObject popup = Instantiate(prefab, GameObject.Find("uGuiCanvas").transform);
                         popup.transform.Find("regist_comp_pop/group").gameObject.SetActive(false);
                         popup.transform.Find("regist_comp_pop/codeGroup").gameObject.SetActive(true);
                         popup.GetComponentInChildren<Button>().onClick.AddListener(delegate
