@@ -340,7 +340,7 @@ public class TeachingMaterialListController : MonoBehaviour
             m_materialAddButton.onClick.RemoveAllListeners();
             m_materialAddButton.onClick.AddListener(() =>
             {
-                StartCoroutine(cot());
+                StartCoroutine(OpenMaterialAddQR());
             });
         }
 
@@ -391,7 +391,7 @@ public class TeachingMaterialListController : MonoBehaviour
         }
     }
 
-    private IEnumerator cot()
+    private IEnumerator OpenMaterialAddQR()
     {
         var isBrake = false;
         yield return isRuntimePermissionController.CheckPermissionCamera(() =>
