@@ -268,8 +268,7 @@ public class ChatGPTConnection : MonoBehaviour
                     isChangePrompt(errorMessages[index]);
                     bool isCheck = isCheckFinish(errorMessages[index]);
                     string strRes = getResponseText(isCheck, errorMessages[index]);
-                    ChatGPTReturnResponseModel aiRes = new ChatGPTReturnResponseModel { text = strRes, isCheck = isCheck };
-                    return aiRes;
+                    return new ChatGPTReturnResponseModel { text = strRes, isCheck = isCheck };
                 }
                 else
                 {
@@ -290,8 +289,7 @@ public class ChatGPTConnection : MonoBehaviour
                         bool isCheck = isCheckFinish(strtXt);
                         string strRes = getResponseText(isCheck, strtXt);
                         Debug.Log("レスポンス:" + strRes);
-                        ChatGPTReturnResponseModel aiRes = new ChatGPTReturnResponseModel { text = strRes, isCheck = isCheck, emotion = int.Parse(strEmo) };
-                        return aiRes;
+                        return new ChatGPTReturnResponseModel { text = strRes, isCheck = isCheck, emotion = int.Parse(strEmo) };
                     }
                     else
                     {
@@ -302,8 +300,7 @@ public class ChatGPTConnection : MonoBehaviour
                         isChangePrompt(res.choices[0].message.content);
                         bool isCheck = isCheckFinish(res.choices[0].message.content);
                         string strRes = getResponseText(isCheck, res.choices[0].message.content);
-                        ChatGPTReturnResponseModel aiRes = new ChatGPTReturnResponseModel { text = strRes, isCheck = isCheck };
-                        return aiRes;
+                        return new ChatGPTReturnResponseModel { text = strRes, isCheck = isCheck };
                     }
                 }
             }
