@@ -51,10 +51,10 @@ public class ChatGPTConnection : MonoBehaviour
         DataManager dataManager = DataManager.Instance;
         var jsonData = dataManager.GetChatGPTAESKey(true);
         AESKey msg = JsonUtility.FromJson<AESKey>(jsonData.ToString());
-        TextAsset twd = dataManager.GeAzureContentsFilter();
-        if (twd != null)
+        TextAsset contentsFilter = dataManager.GeAzureContentsFilter();
+        if (contentsFilter != null)
         {
-            _contentsFilterMessage = JsonConvert.DeserializeObject<ContentsFilterMessage>(twd.ToString());
+            _contentsFilterMessage = JsonConvert.DeserializeObject<ContentsFilterMessage>(contentsFilter.ToString());
         }
         string sKey = msg.key;
         string sIv = msg.iv;
