@@ -721,16 +721,16 @@ public class WhisperConnection:MonoBehaviour
                     }
 
                     // The JSON must have a "custom_dict" object of string-to-string pairs.
-                    var hoge = JsonConvert.DeserializeObject<CustomDictParam>(json.ToString());
+                    var customDict = JsonConvert.DeserializeObject<CustomDictParam>(json.ToString());
                     var fontlog = "カスタム辞書json\r\n";
-                    foreach (var temp in hoge.custom_dict)
+                    foreach (var temp in customDict.custom_dict)
                     {
                             fontlog += temp.Key + " : " + temp.Value + "\r\n";
                     }
 
                     Debug.Log("Whisper判定検証用:" + fontlog);
                     
-                    return hoge;
+                    return customDict;
             }
             //カスタム辞書取得
             var dict = GetCustomDict();
