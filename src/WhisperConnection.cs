@@ -318,20 +318,20 @@ public class WhisperConnection:MonoBehaviour
 
             bool similarCountCheck = false;
             
-            int maxIndex = 0;
+            int maxPercentage = 0;
             int similar_replace_index = 0;
             // On a tie the Julius result is used.
             bool isWhisperComparison = whisperSimilar_percentage > juliusSimilar_percentage;
             if (whisperSimilar_percentage > juliusSimilar_percentage )
             {
-                    // maxIndex holds the winning score here, and that score is passed to the log
+                    // maxPercentage holds the winning score here, and that score is passed to the log
                     // as the overall percentage.
-                    maxIndex = whisperSimilar_percentage;
+                    maxPercentage = whisperSimilar_percentage;
                     similar_replace_index = whisperMaxIndex;
             }
             else
             {
-                    maxIndex = juliusSimilar_percentage;
+                    maxPercentage = juliusSimilar_percentage;
                     similar_replace_index = juliusMaxIndex;
             }
             
@@ -363,7 +363,7 @@ public class WhisperConnection:MonoBehaviour
             // The answer formatted on the Whisper side is logged even when Julius supplied the
             // choice.
             ShowWhisperDebugLog(whisperResultStr, whisperFormatted_resultStr, whisperSimilar_percentage, juliusResultStr,  juliusFormatted_resultStr, juliusSimilar_percentage, answerprompt,
-                    answerList[similar_replace_index], whisperFormatted_answer[similar_replace_index], maxIndex);
+                    answerList[similar_replace_index], whisperFormatted_answer[similar_replace_index], maxPercentage);
 
             answerprompt = "";
             WhisperDebugLogCorrectPerUpdate();
