@@ -822,7 +822,7 @@ public class WhisperConnection:MonoBehaviour
             }
 
             //正解率
-            correctPercentage = (int)((float)(wordCount - lossCount) / (float)wordCount * 100.0f);
+            correctPercentage = (int)((float)(wordCount - lossCount) / wordCount * 100.0f);
             Debug.Log($"Whisper判定検証用:閾値：{wordCount} - {lossCount} / {wordCount} * 100"); 
             Debug.Log($"Whisper判定検証用:閾値：{correctPercentage}%");
 
