@@ -739,16 +739,16 @@ public class WhisperConnection:MonoBehaviour
                     return originStr;
             }
 
-            string Replace = originStr;
+            string replaced = originStr;
             //カスタム辞書による単語置き換え
             foreach (var entry in dict.custom_dict)
             {
                     // Replacements are plain substring replaces applied in dictionary order, so
                     // one entry's output can be changed by a later entry.
-                    Replace = Replace.Replace(entry.Key, entry.Value);
+                    replaced = replaced.Replace(entry.Key, entry.Value);
             }
-            Debug.Log($"Whisper判定検証用:カスタム辞書による置換:{originStr} → {Replace}");
-            return Replace;
+            Debug.Log($"Whisper判定検証用:カスタム辞書による置換:{originStr} → {replaced}");
+            return replaced;
     }
 
     /// <summary>
