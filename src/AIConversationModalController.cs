@@ -194,12 +194,12 @@ public class AIConversationModalController : MonoBehaviour
     /// </summary>
     IEnumerator OnClickOKButton()
     {
-        var organID = (int)PlayData.Instance.PlayGameInfo.isOrgCase;
+        var contentCase = (int)PlayData.Instance.PlayGameInfo.isOrgCase;
         var contentID = PlayData.Instance.PlayGameInfo.smallItem.id;
         
         // The next scene is chosen only after LessonStart finishes. A null response sends the
         // learner back to StudyHome.
-        yield return isLessonApiData.LessonStart(organID, contentID);
+        yield return isLessonApiData.LessonStart(contentCase, contentID);
 
         if (isLessonApiData.isOrganizationStartResponse != null)
         {
