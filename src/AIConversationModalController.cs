@@ -107,19 +107,19 @@ public class AIConversationModalController : MonoBehaviour
         // JsonUtility cannot fill a Dictionary, so the logit_bias block is kept out of trans_text
         // and read by hand. Every other line is copied as is.
         while (sr.Peek() != -1) {
-          string tmp = sr.ReadLine();
+          string line = sr.ReadLine();
           // The comma removal applies to the whole line, so "max_count": 2,147,483,647 is read as
           // 2147483647.
-          if (tmp.Contains("\"max_count\""))   //int_maxのパースエラー回避
+          if (line.Contains("\"max_count\""))   //int_maxのパースエラー回避
           {
-            tmp = tmp.Replace(",","");
+            line = line.Replace(",","");
           }
           // If the opening line also holds "}", the block is treated as closed on that line.
           // Otherwise every following line up to one containing "}" is a bias entry. Neither line
           // reaches trans_text.
-          if (tmp.Contains("\"logit_bias\""))
+          if (line.Contains("\"logit_bias\""))
           {
-            if (tmp.Contains("}"))
+            if (line.Contains("}"))
             {
               addLogitFlg = false;
             }
@@ -130,14 +130,14 @@ public class AIConversationModalController : MonoBehaviour
           }
           else if (addLogitFlg)
           {
-            if (tmp.Contains("}"))
+            if (line.Contains("}"))
             {
               addLogitFlg = false;
             }
             else
             {
               //※数値のみ取得した例：tokenID等
-              MatchCollection mc = Regex.Matches(tmp, @"-?[0-9]{1,6}"); 
+              MatchCollection mc = Regex.Matches(line, @"-?[0-9]{1,6}"); 
               // The first two signed numbers of up to six digits become key and value, so "1234":
               // -100 gives key 1234 and value -100. A line with fewer than two numbers, or a
               // repeated key, throws.
@@ -146,7 +146,7 @@ public class AIConversationModalController : MonoBehaviour
           }
           else
           {
-            trans_text = trans_text + tmp + "\r\n";
+            trans_text = trans_text + line + "\r\n";
           }
         } 
         //JSON⇒CLS型変換
