@@ -307,7 +307,7 @@ public class AIConversationModalController : MonoBehaviour
     private void SetCharacterInfoModal()
     {
         //キャラ名Dictionary
-        Dictionary<string, string> dd = DataManager.Instance.GetLive2DDatas();
+        Dictionary<string, string> live2DDatas = DataManager.Instance.GetLive2DDatas();
         var characterLists = PlayData.Instance.isOrganizationLessonLists.contens
             .FirstOrDefault(x=>x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id).characterList;
 
@@ -349,7 +349,7 @@ public class AIConversationModalController : MonoBehaviour
                         // In this branch the icon id comes from the Live2D data keyed by English
                         // name, not from characterId. Every list entry is added either way; the
                         // match only picks the icon.
-                        SetCharacterIcon(int.Parse(dd[charaList.characterNameEn]), charaList.characterNameJp);
+                        SetCharacterIcon(int.Parse(live2DDatas[charaList.characterNameEn]), charaList.characterNameJp);
                             
                         PlayData.Instance.m_selectCharacterName.Add(charaList.characterNameEn);
                         PlayData.Instance.m_selectCharacterID.Add(charaList.characterId);
