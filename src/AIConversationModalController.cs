@@ -333,11 +333,11 @@ public class AIConversationModalController : MonoBehaviour
                 }
 
                 // m_playCharacterID is still 0 only when no list entry matched MyCharacterId. The
-                // default name must then be present in the list, or defaultDD[0] throws.
+                // default name must then be present in the list, or defaultCharacters[0] throws.
                 if (PlayData.Instance.m_playCharacterID == 0)
                 {
-                    var defaultDD = characterLists.Where(x=>x.characterNameEn == defaultCharacterName).ToArray();
-                    SetCharacterIcon(defaultDD[0].characterId, defaultDD[0].characterNameJp);
+                    var defaultCharacters = characterLists.Where(x=>x.characterNameEn == defaultCharacterName).ToArray();
+                    SetCharacterIcon(defaultCharacters[0].characterId, defaultCharacters[0].characterNameJp);
                 }
             }
             else
