@@ -414,7 +414,7 @@ public class AIConversationModalController : MonoBehaviour
     /// モーダル内のキャラ情報の設定
     /// </summary>
     /// <param name="charID"></param>
-    private void SetCharacterIcon(int charID, string characterNameEn)
+    private void SetCharacterIcon(int charID, string characterName)
     {
         // Ids 1 to 14 map to m_CharacterList[id - 1], so the array needs 14 sprites. Other ids
         // keep the current sprite but still set the name and id.
@@ -467,7 +467,7 @@ public class AIConversationModalController : MonoBehaviour
         }
 
         // Most callers pass characterNameJp here. The fallback passes "John".
-        m_characterName.text = characterNameEn;
+        m_characterName.text = characterName;
         PlayData.Instance.m_playCharacterID = charID;
     }
 }
