@@ -141,7 +141,7 @@ public class RolePlayModalController : MonoBehaviour
         {
             // Only variation lists under contentCase 621 are searched here, while the title lookup
             // above accepts any content with a non-null variationContentLists.
-            var model = PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.contentCase == 621).SelectMany(x => x.variationContentLists).Where(x => x.contentID == id).ToArray();
+            var model = PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.contentCase == (int)WebApiManager.OrganizationLessonListResponse.ContentCase.VARIATION).SelectMany(x => x.variationContentLists).Where(x => x.contentID == id).ToArray();
             foreach (var item in model)
             {
                 disableArray = disableArray.Where(x => x != item.lpt).ToArray();
@@ -228,7 +228,7 @@ public class RolePlayModalController : MonoBehaviour
             {
                 // FirstOrDefault can return null when no variation matches, and reading exContents
                 // would then throw.
-                var content = PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.contentCase == 621).SelectMany(x => x.variationContentLists).FirstOrDefault(x => x.contentID == id);
+                var content = PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.contentCase == (int)WebApiManager.OrganizationLessonListResponse.ContentCase.VARIATION).SelectMany(x => x.variationContentLists).FirstOrDefault(x => x.contentID == id);
                 id = content.exContents;
             }
             else
@@ -446,7 +446,7 @@ public class RolePlayModalController : MonoBehaviour
             // Null when no matching content or character list is found; that case falls to the
             // fallback below.
             characterList = PlayData.Instance.PlayGameInfo.isOrgCase == WebApiManager.OrganizationLessonListResponse.ContentCase.VARIATION ? 
-                PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.contentCase == 621).SelectMany(x => x.variationContentLists).FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id)?.characterList :
+                PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.contentCase == (int)WebApiManager.OrganizationLessonListResponse.ContentCase.VARIATION).SelectMany(x => x.variationContentLists).FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id)?.characterList :
                 PlayData.Instance.isOrganizationLessonLists.contens.FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id).characterList;
 
             if (characterList != null)
