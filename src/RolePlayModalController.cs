@@ -83,7 +83,7 @@ public class RolePlayModalController : MonoBehaviour
             string contentName = PlayData.Instance.isOrganizationLessonLists.contens.Where(x => x.variationContentLists != null).SelectMany(x => x.variationContentLists).FirstOrDefault(x => x.contentID == PlayData.Instance.PlayGameInfo.smallItem.id)?.title;
             m_contentText.text = contentName;
 
-            PlayData.Instance.PlayGameInfo.bkLptMode = 1;
+            PlayData.Instance.PlayGameInfo.bkLptMode = (int)PlayData.LPT.Learn;
             PlayData.Instance.LPTMode = PlayData.LPT.Learn;
         }
         else
@@ -272,7 +272,7 @@ public class RolePlayModalController : MonoBehaviour
             // if it is also in activeLptModes; anything else ends up as Try.
             if(m_modeToggle[0].isOn == true && activeLptModes.Contains(1) == true)
             {
-                PlayData.Instance.PlayGameInfo.bkLptMode = 1;
+                PlayData.Instance.PlayGameInfo.bkLptMode = (int)PlayData.LPT.Learn;
                 PlayData.Instance.LPTMode = PlayData.LPT.Learn;
 
                 // Highlights are switched only when their state differs, and text color follows
@@ -297,7 +297,7 @@ public class RolePlayModalController : MonoBehaviour
             }
             else if (m_modeToggle[1].isOn == true && activeLptModes.Contains(2) == true)
             {
-                PlayData.Instance.PlayGameInfo.bkLptMode = 2;
+                PlayData.Instance.PlayGameInfo.bkLptMode = (int)PlayData.LPT.Practice;
                 PlayData.Instance.LPTMode = PlayData.LPT.Practice;
 
                 if (m_toggleHighLight[0].gameObject.activeInHierarchy == true)
@@ -320,7 +320,7 @@ public class RolePlayModalController : MonoBehaviour
             }
             else
             {
-                PlayData.Instance.PlayGameInfo.bkLptMode = 3;
+                PlayData.Instance.PlayGameInfo.bkLptMode = (int)PlayData.LPT.Try;
                 PlayData.Instance.LPTMode = PlayData.LPT.Try;
 
                 if (m_toggleHighLight[0].gameObject.activeInHierarchy == true)
