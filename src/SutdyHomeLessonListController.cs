@@ -324,7 +324,7 @@ public class SutdyHomeLessonListController : MonoBehaviour
                 if (contentCase == OrganizationLessonListResponse.ContentCase.PRACTICE || contentCase == OrganizationLessonListResponse.ContentCase.ROLEPLAYING)
                 {
                     var temp = new List<OrganizationLessonListResponse.ContentList>();
-                    if(content[0].contentCase == 620 || content[0].contentCase == 612)
+                    if(content[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.PRACTICE || content[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.ROLEPLAYING)
                     for (var i = 0; i < content.Count; i++)
                     {
                         if (!temp.Any(x => x.contentID == content[i].contentID))
@@ -362,7 +362,7 @@ public class SutdyHomeLessonListController : MonoBehaviour
             if (contentCase == OrganizationLessonListResponse.ContentCase.PRACTICE || contentCase == OrganizationLessonListResponse.ContentCase.ROLEPLAYING)
             {
                 var temp = new List<OrganizationLessonListResponse.ContentList>();
-                if (sort[0].contentCase == 620 || sort[0].contentCase == 612)
+                if (sort[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.PRACTICE || sort[0].contentCase == (int)OrganizationLessonListResponse.ContentCase.ROLEPLAYING)
                     for (var i = 0; i < sort.Count; i++)
                     {
                         if (!temp.Any(x => x.contentID == sort[i].contentID))
