@@ -203,7 +203,7 @@ public class StudyHomeLessonListContent : MonoBehaviour {
                         ContentCase.              LIGHTNING ||
                         data.contentCase == (int)OrganizationLessonListResponse.
                         ContentCase.              SENTENCESCRAMBLE) {
-                        _highScoreText.fontSize = 12;
+                        _highScoreText.fontSize = _highScoreLptFontSize;
 
                         _lptImages[x].gameObject.SetActive(true);
                         _lptTexts[x].text = GetLPTText(viewInfo.historyLPT[x]);
