@@ -23,7 +23,7 @@ public class SutdyHomeLessonTopController : MonoBehaviour
     private List<OrganizationLessonListResponse.ContentList> _updateContentList = new List<OrganizationLessonListResponse.ContentList>();
     private readonly float _moveTime = 0.5f;
     
-    private RectTransform _tras;
+    private RectTransform _scrollRectTransform;
     private CanvasGroup _canvasGroup;
     private bool _isMove;
     private float _startVerticalPos;
@@ -39,7 +39,7 @@ public class SutdyHomeLessonTopController : MonoBehaviour
     
     private void Start()
     {
-        _tras  = _scrollRect.transform as RectTransform;
+        _scrollRectTransform  = _scrollRect.transform as RectTransform;
         _updateContentList.Clear();
         _cover.SetActive(false);
         _canvasGroup = _updateBtn.GetComponent<CanvasGroup>();
@@ -65,7 +65,7 @@ public class SutdyHomeLessonTopController : MonoBehaviour
 
         // The scroll-to-updates button is hidden once viewport height plus content offset passes
         // the updates heading's depth, that is, once the heading has scrolled into view.
-        if (_tras.sizeDelta.y + _scrollRect.content.anchoredPosition.y > Mathf.Abs(_upDateTitle.anchoredPosition.y))
+        if (_scrollRectTransform.sizeDelta.y + _scrollRect.content.anchoredPosition.y > Mathf.Abs(_upDateTitle.anchoredPosition.y))
         {
             // A fade restarts from the current alpha only when the direction changes, so reversing
             // mid-fade does not jump.
@@ -144,7 +144,7 @@ public class SutdyHomeLessonTopController : MonoBehaviour
             // Maps the updates heading's depth to a normalized scroll target: 1 is the top, so a
             // heading 600 below the top plus a 60 margin, in content 2000 tall with a 800
             // viewport, gives 1 - 660/1200 = 0.45.
-            _targetVerticalPos = 1f - (Mathf.Abs(_upDateTitle.anchoredPosition.y) + 60f) / (_scrollRect.content.sizeDelta.y - _tras.sizeDelta.y);
+            _targetVerticalPos = 1f - (Mathf.Abs(_upDateTitle.anchoredPosition.y) + 60f) / (_scrollRect.content.sizeDelta.y - _scrollRectTransform.sizeDelta.y);
             _startVerticalPos = _scrollRect.verticalNormalizedPosition;
         });
 
