@@ -179,17 +179,17 @@ public class SutdyHomeLessonTopController : MonoBehaviour
         _updateBtn.gameObject.SetActive(exist);
         if (isContinueTop)
         {
-            var count2 = 0;
+            var lessonIndex = 0;
             // A pending resumed unit takes priority over the last played content; it is cleared
             // before navigating so it is acted on once.
             if (PlayData.Instance.continuationUnitId > 0)
             {
-                count2 = 0;
+                lessonIndex = 0;
                 // Searches each lesson's contents and their variation lists. When nothing matches,
                 // the loop ends with the index equal to the list count.
-                for (count2 = 0; count2 < response.lists.Count; count2++)
+                for (lessonIndex = 0; lessonIndex < response.lists.Count; lessonIndex++)
                 {
-                    var list = response.lists[count2];
+                    var list = response.lists[lessonIndex];
                     if(list.contens.Any(x=>x.contentID == PlayData.Instance.continuationUnitId))
                         break;
                     if (list.contens.Where(x => x.variationContentLists != null).Any(x=>x.variationContentLists.Any(y=>y.contentID == PlayData.Instance.continuationUnitId)))
@@ -197,15 +197,15 @@ public class SutdyHomeLessonTopController : MonoBehaviour
                 }
 
                 PlayData.Instance.continuationUnitId = 0;
-                if (count2 < response.lists.Count)
-                    gotoListAction?.Invoke(response.lists[count2].title,"", response.lists[count2].contens,response.lists[count2].medalHistoryList, true);
+                if (lessonIndex < response.lists.Count)
+                    gotoListAction?.Invoke(response.lists[lessonIndex].title,"", response.lists[lessonIndex].contens,response.lists[lessonIndex].medalHistoryList, true);
                 return;
             }
             
-            count2 = 0;
-            for (count2 = 0; count2 < response.lists.Count; count2++)
+            lessonIndex = 0;
+            for (lessonIndex = 0; lessonIndex < response.lists.Count; lessonIndex++)
             {
-                var list = response.lists[count2];
+                var list = response.lists[lessonIndex];
                 // Matching here also requires the content case, since the same id can appear under
                 // different cases.
                 if(list.contens.Any(x=>x.contentID ==PlayData.Instance.PlayGameInfo.smallItem.id && x.contentCase == (int)PlayData.Instance.PlayGameInfo.isOrgCase))
@@ -214,7 +214,7 @@ public class SutdyHomeLessonTopController : MonoBehaviour
                     break;
             }
 
-            gotoListAction?.Invoke(response.lists[count2].title,"", response.lists[count2].contens,response.lists[count2].medalHistoryList, true);
+            gotoListAction?.Invoke(response.lists[lessonIndex].title,"", response.lists[lessonIndex].contens,response.lists[lessonIndex].medalHistoryList, true);
         }
     }
 }
