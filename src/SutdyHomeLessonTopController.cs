@@ -184,7 +184,6 @@ public class SutdyHomeLessonTopController : MonoBehaviour
             // before navigating so it is acted on once.
             if (PlayData.Instance.continuationUnitId > 0)
             {
-                lessonIndex = 0;
                 // Searches each lesson's contents and their variation lists. When nothing matches,
                 // the loop ends with the index equal to the list count.
                 for (lessonIndex = 0; lessonIndex < response.lists.Count; lessonIndex++)
@@ -202,7 +201,6 @@ public class SutdyHomeLessonTopController : MonoBehaviour
                 return;
             }
             
-            lessonIndex = 0;
             for (lessonIndex = 0; lessonIndex < response.lists.Count; lessonIndex++)
             {
                 var list = response.lists[lessonIndex];
