@@ -77,11 +77,11 @@ public class CharToggleManager : MonoBehaviour
 		// Fires for both turning on and off; only the turn-on event loads a model.
 		if (value)
 		{
-			var value2 = gameObject.GetComponent<ToggleGroup>().ActiveToggles().FirstOrDefault();
+			var activeToggle = gameObject.GetComponent<ToggleGroup>().ActiveToggles().FirstOrDefault();
 			var motionText = GameObject.Find("uGuiCanvas/GameObject/FaceText").GetComponent<Text>().text + GameObject.Find("uGuiCanvas/GameObject/MotionText").GetComponent<Text>().text;
-			Debug.Log(value2.transform.Find("Label").GetComponent<Text>().text);
+			Debug.Log(activeToggle.transform.Find("Label").GetComponent<Text>().text);
 			// Only these six labels load a model; any other label does nothing.
-			switch (value2.transform.Find("Label").GetComponent<Text>().text)
+			switch (activeToggle.transform.Find("Label").GetComponent<Text>().text)
 			{
 				case "Alicia":
 					ModelManager.LoadLive2DModel(ModelManager.CharacterName.Alicia.ToString(), motionText, true);
