@@ -27,8 +27,8 @@ public class StudyHomeMyPageCharacterView : StudyHomeMyPageViewBase {
     private void CreateCharacterData(string name ,int id) {
         // Character IDs are 1-based and index _charaSprites at id - 1.
         var info = Instantiate(_baseContent, _scrollRect.content);
-        info.SetInfo(name,_charaSprites[id-1], id, id == PlayData.Instance.MyCharacterId, (int b, StudyHomeMyPageCharacterContent selectContent) => {
-            _selectId = b;
+        info.SetInfo(name,_charaSprites[id-1], id, id == PlayData.Instance.MyCharacterId, (int selectedId, StudyHomeMyPageCharacterContent selectContent) => {
+            _selectId = selectedId;
             foreach (var content in _contentList.Where(x => x != selectContent)) {
                 content.ChangeNoSelect();
             }
