@@ -76,9 +76,9 @@ public class TimerScript : MonoBehaviour
         float rate = 1- (_counter / SetTime);
         // Holds the gauge fully hidden once time is up.
         rate = _counter <= 0 ? 1 : rate;
-        var f = MaskCommponent.padding;
-        f.z = _maskWidth * rate;
-        MaskCommponent.padding = f;
+        var padding = MaskCommponent.padding;
+        padding.z = _maskWidth * rate;
+        MaskCommponent.padding = padding;
 
         // Runs every frame, even while stopped or paused, so the textures follow the current
         // counter.
