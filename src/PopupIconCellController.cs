@@ -52,10 +52,10 @@ public class PopupIconCellController : PrefabObjectBase
         // A count of 0 or 1 hides every view in the stack layout, so no number is shown.
         if(m_iconInfo.num <=1)
         {
-            AbsoluteLayout m_absolute = m_stack.View as AbsoluteLayout;
-            for( int i = 0; i < m_absolute.viewCount; i++)
+            AbsoluteLayout stackLayout = m_stack.View as AbsoluteLayout;
+            for( int i = 0; i < stackLayout.viewCount; i++)
             { 
-                m_absolute[i].StartAnimGoStop("non");
+                stackLayout[i].StartAnimGoStop("non");
             }
             
         }
