@@ -49,10 +49,10 @@ public class SceneDemo : MonoBehaviour {
     {
         // レイアウトファイルを全て読み込む前に
         // プレファブを生成し、コンポーネントを取得しておく
-        int panelIndex = mPrefabMainPanel.Count;
-        mRunTime = new LayoutUGUIRuntime[panelIndex];
+        int panelCount = mPrefabMainPanel.Count;
+        mRunTime = new LayoutUGUIRuntime[panelCount];
 
-        for (int i = 0; i < panelIndex; i++)
+        for (int i = 0; i < panelCount; i++)
         {
             GameObject instans = Instantiate(mPrefabMainPanel[i]);
             mRunTime[i] = instans.GetComponent<LayoutUGUIRuntime>();
