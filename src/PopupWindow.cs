@@ -138,12 +138,12 @@ public class PopupWindow : MonoBehaviour
                 // ID contains both words is only treated as a title.
                 if (view.ID.Contains("title"))
                 {
-                    var btn = view as AbsoluteLayout;
-                    for (int j = 0; j < btn.viewCount; j++)
+                    var title = view as AbsoluteLayout;
+                    for (int j = 0; j < title.viewCount; j++)
                     {
-                        ViewBase btnImg = btn[j];
-                        if (btnImg is ImageView)
-                            btnImg.StartAnimGoStop(this.mAnimData[type].titleAnim);
+                        ViewBase titleImg = title[j];
+                        if (titleImg is ImageView)
+                            titleImg.StartAnimGoStop(this.mAnimData[type].titleAnim);
                     }
                 }
                 else if (view.ID.Contains("button"))
@@ -151,9 +151,9 @@ public class PopupWindow : MonoBehaviour
                     var btn = view as AbsoluteLayout;
                     for (int j = 0; j < btn.viewCount; j++)
                     {
-                        ViewBase tetleObj = btn[j];
-                        if (tetleObj is AbsoluteLayout)
-                            tetleObj.StartAnimGoStop(this.mAnimData[type].buttonAnim);
+                        ViewBase btnObj = btn[j];
+                        if (btnObj is AbsoluteLayout)
+                            btnObj.StartAnimGoStop(this.mAnimData[type].buttonAnim);
                     }
                 }
             }
