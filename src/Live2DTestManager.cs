@@ -227,13 +227,13 @@ public class Live2DTestManager : MonoBehaviour
         if (renderObj != null)
         {
             // キャラクター表示位置設定
-            var pos = renderObj.transform;
-            pos.SetParent(m_parentTran, false);
-            pos.localPosition = new Vector3(100f, -60f, 0);
-            pos.localScale = new Vector3(0.9f, 0.9f, 1f);
+            var renderTransform = renderObj.transform;
+            renderTransform.SetParent(m_parentTran, false);
+            renderTransform.localPosition = new Vector3(100f, -60f, 0);
+            renderTransform.localScale = new Vector3(0.9f, 0.9f, 1f);
             // Index 0 puts the model first among its siblings, so the buttons and texts draw over
             // it.
-            pos.SetSiblingIndex(0);
+            renderTransform.SetSiblingIndex(0);
         }
         else
         {
