@@ -72,8 +72,8 @@ public class TestSayItSelect : MonoBehaviour
                 // The six characters after the six-character "sayit_" prefix are taken as the pack
                 // id. int.Parse throws if they are not all digits, and Substring throws if the
                 // name is too short.
-                string book = pass.Name.Substring(6, 6);        // 必要な部分の文字列を抜き出し
-                m_packList.Add(int.Parse(book));                // List<int>にListIDを格納する
+                string listId = pass.Name.Substring(6, 6);      // 必要な部分の文字列を抜き出し
+                m_packList.Add(int.Parse(listId));              // List<int>にListIDを格納する
             }
         }
 
