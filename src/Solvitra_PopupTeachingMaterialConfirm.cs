@@ -15,10 +15,10 @@ public class Solvitra_PopupTeachingMaterialConfirm : Solvitra_PopupController
     {
         // Widens the frame when the subtitle's preferred width is larger than its rect, i.e. when
         // it would not fit on one line.
-        var perf = LayoutUtility.GetPreferredWidth(m_subTitleText.rectTransform);
+        var preferredWidth = LayoutUtility.GetPreferredWidth(m_subTitleText.rectTransform);
         var wid = m_subTitleText.rectTransform.rect.width;
         
-        if (perf > wid)
+        if (preferredWidth > wid)
         {
             // The top edge rises by 25 and the bottom drops by 25, matching the 50 added to the
             // middle height. The values are set absolutely, but the middle height is added, so
