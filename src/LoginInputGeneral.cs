@@ -165,10 +165,9 @@ public class LoginInputGeneral : MonoBehaviour
             }
 
             // 追加された文字が半角英数字かどうかを正規表現でチェック
-            string str = addedChar.ToString();
             // Each pattern is tested against a single character, so a match means it is exactly an
             // ASCII digit or letter.
-            if (!Regex.IsMatch(str, "[0-9]") && !Regex.IsMatch(str, "[a-z]") && !Regex.IsMatch(str, "[A-Z]"))
+            if (!Regex.IsMatch(inputStr, "[0-9]") && !Regex.IsMatch(inputStr, "[a-z]") && !Regex.IsMatch(inputStr, "[A-Z]"))
             {
                 Debug.LogWarning("削除");
                 return '\0'; // 無効な文字の場合は '\0' を返して入力を無効にする
