@@ -628,9 +628,9 @@ public class SutdyHomeMyPageController : MonoBehaviour
                 }
 
 
-                StartCoroutine(IEnmu());
+                StartCoroutine(SendUserDataChanges());
 
-                IEnumerator IEnmu()
+                IEnumerator SendUserDataChanges()
                 {
                     bool isApiUserNameSuccess = false;
                     bool isApiStudentCodeSuccess = false;
