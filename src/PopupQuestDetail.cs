@@ -317,8 +317,6 @@ public class PopupQuestDetail : PopupBase
         }
 
         
-        LayoutUGUIButton button;
-
         // This one layout switches the whole body. "02" is the no-tab layout, "03" is the
         // mini-game layout with a level number, and "00"/"01" are the tabbed layouts.
         AbsoluteLayout con = m_displayType.View as AbsoluteLayout;
