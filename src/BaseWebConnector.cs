@@ -394,7 +394,7 @@ public class BaseWebConnector
             int i = m_Header.FindIndex(o => o.Key == key);
             if (i != -1)
             {
-                m_Header[i] = new KeyValuePair<string, string>(key, value); ;
+                m_Header[i] = new KeyValuePair<string, string>(key, value);
             }
             else
             {
