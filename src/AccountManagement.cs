@@ -580,16 +580,16 @@ public class AccountManagement : MonoBehaviour
                 SceneChanger.LoadScene(SceneChanger.Scene.Title, TransType.Base);
                 yield break;
             }
-            int SceneNum = isQR ? (int)SceneChanger.Scene.BarcodeLoginReader : (int)SceneChanger.Scene.InputLogin;
+            Scene scene = isQR ? SceneChanger.Scene.BarcodeLoginReader : SceneChanger.Scene.InputLogin;
 
             //遷移
-            if (SceneNum == (int)SceneChanger.Scene.InputLogin && m_isGusetFlag)
+            if (scene == SceneChanger.Scene.InputLogin && m_isGusetFlag)
             {
                 // isCreateGeneral makes InputLogin show the general-user form.
                 PlayData.Instance.isCreateGeneral = true;
             }
 
-            SceneChanger.LoadScene((Scene)SceneNum, TransType.Loading);
+            SceneChanger.LoadScene(scene, TransType.Loading);
         }
     }
 
