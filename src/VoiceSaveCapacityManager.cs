@@ -71,7 +71,7 @@ public class VoiceSaveCapacityManager : MonoBehaviour
         float v = 1024;
         // Rounds down to whole KB: a 2,560-byte file counts as 2 KB and anything under 1,024 bytes
         // as 0.
-        int fileInfoLength = (int)(Math.Floor((double)(fileInfo.Length / v)));
+        int fileInfoLength = (int)(Math.Floor(fileInfo.Length / v));
         var totalSize = cacheSize + fileInfoLength;
 
         PlayerPrefs.SetInt(env + "_AzureTTSCacheSize", totalSize);
@@ -128,7 +128,7 @@ public class VoiceSaveCapacityManager : MonoBehaviour
             float readLenth;
             float v = 1024;
             // Drains the stream to measure it; the stream is consumed afterwards.
-            while ((readLenth = (float)audioDataStream.ReadData(buffer)) > 0)
+            while ((readLenth = audioDataStream.ReadData(buffer)) > 0)
             {
                 readVoiceSize = readVoiceSize + (readLenth / v);
             }
