@@ -59,6 +59,6 @@ public class PortalModalStart : MonoBehaviour
         }   
         // The popup is made a child of uGuiCanvas/Main with its local layout kept; Find returns
         // null if that object is missing, and then the next access to transform throws.
-        var clone = Instantiate(portalPrefab, GameObject.Find("uGuiCanvas/Main").transform, false);
+        Instantiate(portalPrefab, GameObject.Find("uGuiCanvas/Main").transform, false);
     }
 }
