@@ -90,16 +90,16 @@ public class LoginInput : MonoBehaviour
             _isPush = true;
 
             var popup = PopupManager.GetSolvitra_PW_FrogetPopUp(null);
-            var SolvitraErrorPopup = popup.GetComponent<Solvitra_PopupController>();
-            SolvitraErrorPopup.DataRepair(null, null, null,
+            var forgotPopup = popup.GetComponent<Solvitra_PopupController>();
+            forgotPopup.DataRepair(null, null, null,
               () =>
               {
-                  SolvitraErrorPopup.Release();
+                  forgotPopup.Release();
                   _isPush = false;
               },
               () =>
               {
-                  SolvitraErrorPopup.Release();
+                  forgotPopup.Release();
                   _isPush = false;
               },
               null, null
