@@ -345,11 +345,11 @@ public class JuliusDebugWindow : MonoBehaviour
         // ==============================
         var compList = result.GetCompareList();
         string compareStr = "";
-        foreach (string list in compList)
+        foreach (string compare in compList)
         {
             // Entries are joined with no separator, so any spacing must come from the entries
             // themselves.
-            compareStr += list;
+            compareStr += compare;
         }
         Compare = compareStr;
     }
