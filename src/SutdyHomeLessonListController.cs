@@ -469,13 +469,13 @@ public class SutdyHomeLessonListController : MonoBehaviour
         if (!contentLists.Any(x => !string.IsNullOrEmpty(x.bandContents)))
             yield break;
 
-        var titles = contentLists.FirstOrDefault(x => !string.IsNullOrEmpty(x.bandContents));
+        var bandContent = contentLists.FirstOrDefault(x => !string.IsNullOrEmpty(x.bandContents));
 
         var createObj = Instantiate(_targetTitle, _scrollRect.content);
         // The title goes just before the group created last, which already advanced _siblingIndex.
         createObj.transform.SetSiblingIndex(_siblingIndex - 1);
         createObj.gameObject.SetActive(true);
-        createObj.GetComponentInChildren<Text>().text = titles.bandContents;
+        createObj.GetComponentInChildren<Text>().text = bandContent.bandContents;
         _bandColliderList.Add(createObj.GetComponent<BoxCollider2D>());
 
         // Index 1 sits right after the top heading, so the static heading hides to avoid showing
