@@ -46,8 +46,8 @@ namespace Project.Common
         public float GetPronunciation()
         {
             float value = 0;
-            // More than 10 warnings gives 0. Otherwise each warning takes 0.05 off the mean, with
-            // no floor, so the result can go negative. Average throws if nothing was set.
+            // More than 10 warnings gives 0. Otherwise each warning takes 0.05 off the mean, and
+            // the result is clamped at 0, as for fluency. Average throws if nothing was set.
             if (isWarning > 10)
             {
                 value = 0;
@@ -56,6 +56,10 @@ namespace Project.Common
             {
                 value = isPronunciations.Average();
                 value -= isWarning * 0.05f;
+                if (value < 0)
+                {
+                    value = 0;
+                }
             }
 
             return value * 100;
