@@ -672,7 +672,7 @@ namespace Project.OrganizationRegist
 				//待ち
 				yield return new WaitForSeconds( 0.1f );
 			} else {
-				// Tries each frame size found until one decodes; each attempt waits only 0.3 s.
+				// Tries each frame size found until one decodes; each attempt waits for its decode to end.
 				for(int i = 0; i < jpgH.Count; i++){
 					Texture2D texture;
 					texture = new Texture2D(jpgW[i], jpgH[i]);
@@ -697,18 +697,22 @@ namespace Project.OrganizationRegist
 								}
 								catch {
 									text = "";
+									readComplete = true;
 								}
 							};
 							//非同期処理の場合
+							readComplete = false;
 							System.Threading.Tasks.Task.Run(action);
-							yield return new WaitForSeconds (0.3f);
+							while (!readComplete) {
+								yield return null;
+							}
 							if (!string.IsNullOrEmpty (text)) {
 								break;
 							}
 						}
 					}
 				}
-				// Marks the read as finished when no size was decoded, so the wait below does not
+				// Marks the read as finished when no size was tried, so the wait below does not
 				// hang.
 				if (string.IsNullOrEmpty (text) && !readComplete) {
 					readComplete = true;
