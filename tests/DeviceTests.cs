@@ -53,7 +53,8 @@ public class DeviceTests : IDisposable
     [Fact]
     public void AnOrganizationCodeIsCheckedWithTheServerAndABlankPictureIsScannedAgain()
     {
-        using var server = new LocalServer(r => (200, "[0,1,\"North School\",3,\"Class A\",4,1]")).Map("api.learning-service.example");
+        using var server = new LocalServer(r => (200, r.Path == "/api/organization/confirm2" ? "[0,\"North School\",\"Class A\"]"
+            : "[0,1,\"North School\",3,\"Class A\",4,1]")).Map("api.learning-service.example");
         Camera("valtavo/ORG1/AFF1/T0002");
         var reader = Reader();
         QRReaderController.ReadResult read = null;
@@ -63,6 +64,17 @@ public class DeviceTests : IDisposable
         var req = server.Requests.Single();
         Assert.Equal(("/api/organization/check_qrcode", "[\"T0002\",\"ACCOUNT_TYPE_EXCLUSIVE\"]"), (req.Path, req.Body));
         Assert.Equal(("ORG1", "North School", "AFF1", "Class A", "T0002", false), (read.organizationCode, read.organizationName, read.affiliationCode, read.affiliationName, read.loginId, read.isNewQR));
+
+        // A new-format code is checked, then confirmed: one event, flagged new.
+        Camera("valtavo/new/ORG1/AFF1/T0002");
+        var reads = new List<QRReaderController.ReadResult>();
+        reader = Reader();
+        reader.readSuccess.AddListener(reads.Add);
+        Assert.True(SpeechTests.Paced(() => reads.Any(r => r.isNewQR), 300));
+        SpeechTests.Paced(() => false, 30);
+        Assert.Equal(new[] { "/api/organization/check_qrcode", "/api/organization/confirm2" }, server.Requests.Skip(1).Select(r => r.Path));
+        Assert.Equal(new[] { ("ORG1", "North School", "AFF1", "Class A", "T0002", true) },
+            reads.Select(r => (r.organizationCode, r.organizationName, r.affiliationCode, r.affiliationName, r.loginId, r.isNewQR)));
 
         // Nothing to read: no event, and the reader keeps scanning.
         Camera(null);

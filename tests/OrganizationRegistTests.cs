@@ -55,7 +55,7 @@ public class OrganizationRegistTests : FreshDevice
     [Fact]
     public void TheCameraCodeIsCheckedAndTheConfirmationShowsTheSchoolAndClass()
     {
-        using var server = new LocalServer(r => (200, "[0,1,\"North School\",3,\"Class A\",4,1]")).Map(ApiHost);
+        using var server = new LocalServer(r => (200, r.Path == "/api/organization/confirm2" ? "[0,\"\",\"\"]" : "[0,1,\"North School\",3,\"Class A\",4,1]")).Map(ApiHost);
         CodeCheckController check = null;
         string log = TestHost.Log(() =>
         {
@@ -71,6 +71,8 @@ public class OrganizationRegistTests : FreshDevice
             Assert.True(Until(() => Settled("OrganizationRegistConf") && (check = Object.FindObjectOfType<CodeCheckController>()) != null));
             TestHost.Frames(2);
             Assert.Equal(("ログイン完了", "開始"), (Text(check, "txt_title (TextView)"), Text(check, "bt_ok/txt_ok (TextView)")));
+            Assert.Equal(new[] { "/api/organization/check_qrcode", "/api/organization/confirm2" }, server.Requests.Select(r => r.Path));
+            Assert.True(PlayData.Instance.isQRReaderControllerReadResult.isNewQR);
 
             DeviceTests.Camera("valtavo/ORG1/AFF1/T0002");
             Player.Start("OrganizationRegist");

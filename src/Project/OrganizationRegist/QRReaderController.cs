@@ -236,7 +236,7 @@ namespace Project.OrganizationRegist
 		/// <summary>
 		/// 二次元コードの組織が有効かチェックする
 		/// </summary>
-		private IEnumerator CheckQR(string organizationCode, string affiliationCode, string loginId)
+		private IEnumerator CheckQR(string organizationCode, string affiliationCode, string loginId, bool isNewQR = false)
 		{
 			// Only a code with a login id and neither organization nor affiliation is sent as
 			// shared. Any other combination is sent as exclusive; the affiliation read from the
@@ -261,7 +261,8 @@ namespace Project.OrganizationRegist
 					PlayData.Instance.SolvitraQRReaderAffiliationName  = response.affiliationName;
 					// Sets the flag that OrganizationRegistListStart uses to choose its screen.
 					PlayData.Instance.IsSolvitraFlag = response.isSchoolFlag;
-					if (_isQR) {
+					// A new-format code reports its read from SendOrganizationConfirm2 alone.
+					if (_isQR && !isNewQR) {
 						var ret = new ReadResult();
 						ret.organizationCode = organizationCode;
 						ret.organizationName = response.organizationName;
@@ -292,7 +293,7 @@ namespace Project.OrganizationRegist
 		}
 
 		private IEnumerator OrganizationConfirm2(string organizationCode, string affiliationCode, string loginId) {
-			yield return CheckQR(organizationCode, affiliationCode, loginId);
+			yield return CheckQR(organizationCode, affiliationCode, loginId, true);
 			if (!_isQR) {
 				yield break;
 			}
