@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 using Project.Common;
 using StubHost;
 using UnityEngine;
@@ -44,6 +45,29 @@ public class SolvitraPopupTests : FreshDevice
 
         TestHost.Log(() => { Close(popup, "ok"); TestHost.Until(() => SceneManager.GetActiveScene().name == "Boot", 300); });
         Assert.Equal("Boot", SceneManager.GetActiveScene().name);   // OK starts over
+    }
+
+    [Fact]
+    public void ANewVersionsStoreButtonOpensTheStoreAndTheSignInGoesOn()
+    {
+        // The asset list, and a login whose reply flags a newer app version (its fourth item).
+        using var server = new LocalServer(r => r.Path.Split('?')[0] == "/AssetBundle//219/List/Windows/lspack_0"
+            ? (200, NetworkTests.Bundle(("list.json", "{\"termVersion\":1,\"termVersionServer\":1,\"lists\":[]}")))
+            : (200, Encoding.UTF8.GetBytes(r.Path != "/api/account/login" ? "[0]"
+                : "[0,7,\"S7\",1,\"Ann\",0,\"North School\",3,4,1,0,0,1,[],\"U7\",\"D7\",0,\"\",\"\",[],0,0,0,0,0,0]"))).Map("api.learning-service.example");
+        GameObject popup = null;
+        string log = TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.UserCode = data.SaveAccountID = "U7"; data.SaveAccountPW = "pass1234"; data.LoginStatus = true; data.IsLoginID_PW = true;
+            Click(Title().Find("organizationLogin").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => (popup = Popup("solvitra_okcancel_blue_small")) != null, 300));
+            Assert.Equal(("アップデート", "ストアへ"), (Text(popup.transform, "title"), Text(popup.transform, "ok/name")));
+            Close(popup, "ok");
+            Assert.True(TestHost.Until(() => SceneManager.GetActiveScene().name == "PlayUseOrganizationNo", 300));
+        });
+        Assert.Contains("[Log] Application.OpenURL: ms-windows-store://downloadsandupdates", log);   // the Windows build's store
+        Assert.DoesNotContain("[Exception]", log[..log.IndexOf("[Player] scene 'PlayUseOrganizationNo' requested")]);
     }
 
     [Fact]

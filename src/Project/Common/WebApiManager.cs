@@ -135,6 +135,8 @@ namespace Project.Common
         private const string GOOGLE_PLAY_SUBSCRIPTION_DEEPLINK = "https://play.google.com/store/account/subscriptions";
         private const string ITUNES_SUBSCRIPTION_DEEPLINK = "itms-apps://apps.apple.com/account/subscriptions";
         private const string MICROSOFT_SUBSCRIPTION_DEEPLINK = "https://account.microsoft.com/services/";
+        // アプリ更新のストアリンク(Microsoft Store のダウンロードと更新)
+        private const string MICROSOFT_STORE_UPDATE_LINK = "ms-windows-store://downloadsandupdates";
 
         // FAQリンク
         private const string HOMEPAGE_FAQ_LINK = "https://app-site.example/faq/";
@@ -801,6 +803,7 @@ namespace Project.Common
                     {
                         retButton = true;
                         isStore = true;
+                        PopupManager.ReleasePopupSolvitra_OkcancelBlueSmall();
                     }, () => 
                     { 
                         retButton = true;
@@ -810,6 +813,10 @@ namespace Project.Common
                     while (!retButton)
                     {
                         yield return null;
+                    }
+                    if (isStore)
+                    {
+                        Application.OpenURL(MICROSOFT_STORE_UPDATE_LINK);
                     }
                 }
             }
