@@ -104,6 +104,13 @@ public class MiniGameTests : IDisposable
                 && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
             Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
         }
+        // the menu, opened during the game, hides the cards and the question; a tap beside it closes it and the game goes on
+        Assert.True(SpeechTests.Paced(() => game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
+        game.MenuButton_OnClick();   // the menu button's handler
+        Assert.True(TestHost.Until(() => game.transform.Find("blackFilter") != null));
+        Assert.False(game.GetQuestionText().enabled);
+        TestHost.Frames(10);
+        Click(game.transform.Find("blackFilter").GetComponent<Button>());
         Tap("りんご", "apple");
         Tap("バナナ", "apple");
         // the last two run out

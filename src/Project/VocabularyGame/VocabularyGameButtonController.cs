@@ -1680,6 +1680,7 @@ namespace Project.VocabularyGame
 
                 //メニュー開けた状態にもどす
                 context.isMenuOpen = !context.isMenuOpen;
+                context.StartCoroutine(MenuButton());
             }
 
             public override void StateOut()
@@ -1727,6 +1728,7 @@ namespace Project.VocabularyGame
                 if (!context.m_isClick)
                 {
                     context.isMenuOpen = !context.isMenuOpen;
+                    context.StartCoroutine(MenuButton());
                 }
             }
         }
