@@ -380,6 +380,42 @@ public class MiniGameTests : IDisposable
         Assert.Equal(("1", "3"), (Text(result, "_answerText"), Text(result, "_answerTotalText")));
     }
 
+    /// <summary>The grammar game of an organization's Solvitra lesson that names no mini-game type plays by the general rules (a time
+    /// limit for the whole game): a miss keeps the question, and its block can be changed for the next try.</summary>
+    [Fact]
+    public void GrammarGameOfAnOrganizationsSolvitraLessonLetsAMissBeTriedAgain()
+    {
+        TestHost.Start();
+        Player.Start("SentenceGame");
+        Bundle("org_9_712", ("level", "1"), ("minigame_sentence_level1", Sentence("彼は走る") + "\n" + Sentence("彼女は走る")));
+        Bundle("commontext_project", ("ChearToNumber", ""), ("FontValue_org_0", ""), RunOrRuns);
+        var play = Selected(712, true, PlayData.MiniGameType.Non, WebApiManager.OrganizationLessonListResponse.ContentCase.SENTENCESCRAMBLE);
+        play.IsSolvitraFlag = true;
+        (play.MiniGameStart.limitTime, play.MiniGameStart.penaltySec) = (60, 5);
+        using var server = new LocalServer(Replies(2, 1)).Map(ApiHost);
+        Project.SentenceGame.GrammarButtonController game = null;
+        Assert.True(TestHost.Until(() => Stands<Project.SentenceGame.SentenceGameStart>(s =>
+            { SceneParts(); GameObject.Find("uGuiCanvas").AddComponent<SentenceDataManager>(); Set(s, "grammarPrefab", View("Prefabs/SentenceGame/grammarPrefab")); })
+            && (game = Object.FindObjectOfType<Project.SentenceGame.GrammarButtonController>()) != null));
+        var answer = game.transform.Find("answerButton").GetComponent<ToolSystem.Gfx.LayoutUGUIButton>();
+        bool Main() => game.State == Project.SentenceGame.GrammarButtonController.SentenceGameStateBase.GameState.Main;
+        Project.SentenceGame.GrammarWordPlaceRect block = null;
+        string Shown() => block.GetSelectObject().GetComponentInChildren<Project.SentenceGame.GrammarWordPlace>().answerBlock.word;
+        Assert.True(TestHost.Until(() => Main() && (block = game.GetComponentsInChildren<Project.SentenceGame.GrammarWordPlaceRect>().FirstOrDefault(b => !b.isDummy)) != null, 600));
+        TestHost.Frames(2);   // the block is laid out
+        Assert.Equal("run", Shown());
+        string question = game.GetQuestionText().text;
+        Click(answer);
+        Assert.True(TestHost.Until(() => !Main()));
+        Assert.True(TestHost.Until(Main, 600));
+        // the same question: its block shows its next choice, "runs", which is right, and the other question comes
+        Assert.Equal(question, game.GetQuestionText().text);
+        NextChoice(block);
+        Assert.True(TestHost.Until(() => Shown() == "runs"));
+        Click(answer);
+        Assert.True(TestHost.Until(() => game.GetQuestionText().text is "彼は走る" or "彼女は走る" && game.GetQuestionText().text != question, 600));
+    }
+
     /// <summary>The WriteWordsGame scene's objects (its start component is the controller): the shipped screen's parts under the
     /// scene's root, each field of the controller pointing at the part of its name; the root's layout runtime, texture pack and voice.</summary>
     static void WriteWordsScene(Project.WriteWordsGame.WriteWordButtonController game)

@@ -190,7 +190,8 @@ namespace Project.SentenceGame
         public string advice = "";
         /// <summary>
         /// Set once Update has locked the plates for the current Answer state.
-        /// CoStateIn4SyntaxBuild clears it so the lock runs again on the next answer.
+        /// CoStateIn4SyntaxBuild clears it so the lock runs again on the next answer; CoStateIn
+        /// sets it, as a miss there goes back to Main with the plates still movable.
         /// </summary>
         bool isAnswer = false;
 
@@ -2515,6 +2516,8 @@ namespace Project.SentenceGame
             IEnumerator CoStateIn()
             {
                 context.m_clearFilter.SetActive(true);
+                // Keeps Update from locking every plate: only the right ones are locked below.
+                context.isAnswer = true;
 
                 // A higher y is higher on screen, so this is top-to-bottom order. It is matched
                 // index for index against the answer blocks without punctuation.
