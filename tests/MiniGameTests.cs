@@ -194,6 +194,31 @@ public class MiniGameTests : IDisposable
         Assert.DoesNotContain("[Exception]", log);
     }
 
+    sealed class NewDevice : FreshDevice { }
+
+    /// <summary>From a new user's Home, a phonics level's OK starts the game with the server's start values: the magnification in
+    /// hundredths (150: 1.5 times the score), the seconds a miss costs and the time limit.</summary>
+    [Fact]
+    public void PhonicsStartedFromHomeTakesTheServersMagnificationInHundredths()
+    {
+        using var device = new NewDevice();
+        using var server = new LocalServer(r => r.Path switch
+        {
+            "/api/home/shop" => (200, HomeTests.Shop()),
+            "/api/minigame/level_list" => (200, "[0,[[61,1,\"Level 1\",0,0,[0,0,0,0,0],0]]]"),
+            "/api/minigame/start" => (200, "[0,150,5,60]"),
+            _ => (404, ""),
+        }).Map(ApiHost);
+        HomeTests.StartHome();
+        var miniGame = HomePagesTests.Open<Project.Home.MiniGameSelectController>(HomeStudyTests.Study().m_miniGameButton.GetComponent<ToolSystem.Gfx.LayoutUGUIButton>());
+        var level = HomePagesTests.Open<Project.Home.SelectListController>(miniGame.m_phonicsButton).GetComponentInChildren<Project.Home.SmallSelectController>();
+        Click(level.GetComponentInChildren<ToolSystem.Gfx.LayoutUGUIButton>());
+        Scenes.Tap(HomeTests.Shown<PopupQuestDetail>().m_okButton);
+        Assert.True(TestHost.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "PhonicsGame", 600));
+        var start = PlayData.Instance.MiniGameStart;
+        Assert.Equal((1.5f, 5, 60), (start.levelMagnification, start.penaltySec, start.limitTime));
+    }
+
     /// <summary>Drags the ball into the pipe as a user does: the mouse held over the ball, moved, released over the pipe.</summary>
     static void Drop(Project.PhonicsGame.AlphabetBallInfo ball, Project.PhonicsGame.AlphabetPipeInfo pipe)
     {

@@ -249,9 +249,9 @@ namespace Project.Common {
 
 					int i = 1;
 					int magni = (int)result.responseData[i++];
-					// This is integer division, so the fraction is dropped. For example, 250
-					// divided by a divisor of 100 gives 2, not 2.5.
-					response.minigameStart.levelMagnification = magni / API_TIME_OUT;
+					// The server sends the magnification in hundredths, as the lightning games'
+					// level does: 150 gives 1.5.
+					response.minigameStart.levelMagnification = magni / 100f;
 					// The three start values are read in order: magnification, penalty seconds,
 					// then limit time.
 					response.minigameStart.penaltySec = (int)result.responseData[i++];
