@@ -490,7 +490,7 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                     isMultipleGroups = true;
                 }
 
-                // While more than one affiliation came back, this loop shows an organisation list
+                // While any affiliation came back, this loop shows an organisation list
                 // and then an affiliation list, each time waiting on a flag that a button callback
                 // clears. It ends only when Send2Aff clears isMultipleGroups, so leaving the loop
                 // needs an affiliation choice.
@@ -656,8 +656,8 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                         }
                     }
         
-                    // 取得した所属が複数ある
-                    if ( dictAff.Count > 1 )
+                    // 取得した所属が1つ以上ある
+                    if ( dictAff.Count > 0 )
                     {
                         // 申請キャンセルボタンの動作設定
                         if ( m_cancelButton != null )

@@ -308,6 +308,9 @@ public class ScenarioTests : FreshDevice
     // The reply to a sign-in with the login ID alone: as above, with a subgroup after the class, no class list and no units yet.
     const string Login2Units = "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,\"\",0,[],\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0,"
         + "[[\"English 1\",7,1,0,[],0,0]],0,[],0]";
+    /// <summary>A reply to a sign-in with the login ID alone: as above, with the class list and the materials given.</summary>
+    static string Login2(string classes, string materials) => "[0,42,\"s-1\",0,\"Hanako\",0,\"Sakura School\",3,\"Class 1\",5,\"\",0,"
+        + classes + ",\"U-7\",\"d-1\",7,0,0,\"k\",0,0,0," + materials + ",0,[],0]";
 
     [Fact]
     public void TheTeachingMaterialListOpensAClassesUnitsAndDownloadsTheChosenOne()
@@ -316,10 +319,11 @@ public class ScenarioTests : FreshDevice
         (play.OrganizationCode, play.affilationCode, play.LoginId) = ("ORG", "AFF", "L1");
         play.isTitleSelectedPlayMode = PlayData.TttleSelectedPlayMode.OrganizationMode;
         play.IsSolvitraFlag = true;
+        string login2 = Login2Units;
         using var server = new LocalServer(r => (200, r.Path switch
         {
             "/api/organization/login_add_unitlist" => LoginUnits,
-            "/api/organization/login2_add_unitlist" => Login2Units,
+            "/api/organization/login2_add_unitlist" => login2,
             "/api/setting/load" => "[0,0,0,0,0,1,0,0,0]",   // the app's settings: automatic recognition, no Whisper
             _ => "[0]",
         })).Map(ApiHost);
@@ -351,6 +355,12 @@ public class ScenarioTests : FreshDevice
             Click(empty.Find("button").GetComponent<Button>());
             TestHost.Frames(10);
             Assert.False(empty.Find("button/up").gameObject.activeSelf);
+            // Its reply may list the school's one class: that class's row, with its material's units.
+            login2 = Login2("[[\"Sakura School\",3,\"Class 1\",5,\"\",0,7,0]]", "[[\"English 1\",7,1,0,[[31,\"Unit 1\",null]],0,0]]");
+            var one = Open();
+            Assert.Equal(("Class 1", "Unit 1"), (Text(one, "button/name"), Text(one.GetComponentInChildren<Solvitra_TeachingMaterialUnitContentController>(), "text")));
+            Click(one.Find("button").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => one.Find("button/up").gameObject.activeSelf, 30));
             (play.OrganizationCode, play.affilationCode) = ("ORG", "AFF");
             var material = Open();
             Assert.Equal("Class 1", Text(material, "button/name"));
