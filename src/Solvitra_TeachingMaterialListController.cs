@@ -553,14 +553,13 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
 
                         SetContinueButton();
 
-                        int cc = 0;
-
-                        // cc and bb count only the buttons built so far. kvp.Key is the original
-                        // index into isAffiliations.
+                        // kvp.Key is the original index into isAffiliations. Each button shows the
+                        // material whose ID matches that entry's, as in the single-login list.
                         foreach( KeyValuePair<int, int> kvp in dictOrg )
                         {
-                            if ( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key].teachingMaterialsId
-                                != PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials[cc].teachingMaterialID )
+                            var teachingMaterial = PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials.FirstOrDefault(
+                                x => x.teachingMaterialID == PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key].teachingMaterialsId );
+                            if ( teachingMaterial == null )
                             {
                                 Debug.Log( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key].affiliationName + " がない" );
                                 continue;
@@ -571,7 +570,7 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                             var comp = obj.GetComponent<Solvitra_TeachingMaterialContentController>();
 
                             comp.SetTeachingMaterialName2( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key], true );
-                            comp.SetUnitData( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials[kvp.Key] );
+                            comp.SetUnitData( teachingMaterial );
                             comp.SetData2( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key], () =>
                             {
                                 PlayData.Instance.teachingMaterialName = comp.TeachingMaterialName;
@@ -582,7 +581,6 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                                     m_contentSizeFitter.SetLayoutVertical();
                                 } );
                                 }, true );
-                            cc++;
                         }
                         // OKでポップアップを出さずにボタン一覧の表示
                         isOrgSel = true;

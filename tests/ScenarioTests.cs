@@ -328,7 +328,7 @@ public class ScenarioTests : FreshDevice
             _ => "[0]",
         })).Map(ApiHost);
         Transform list = null;
-        Transform Open()
+        Transform Open(int rows = 1)
         {
             StubHost.Player.Start("MaterialList");
             Assert.True(TestHost.Until(() => Stands<Solvitra_TeachingMaterialListController>(s =>
@@ -343,7 +343,7 @@ public class ScenarioTests : FreshDevice
                 Set(s, "m_listVerticalLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
                 Set(s, "m_scrollContentLayoutGroup", list.GetComponent<VerticalLayoutGroup>());
                 Set(s, "m_contentSizeFitter", list.GetComponent<ContentSizeFitter>());
-            }) && list.childCount == 1 && !FadeManager.IsFade(), 300));
+            }) && list.childCount == rows && !FadeManager.IsFade(), 300));
             return list.GetChild(0);
         }
         string log = TestHost.Log(() =>
@@ -361,6 +361,12 @@ public class ScenarioTests : FreshDevice
             Assert.Equal(("Class 1", "Unit 1"), (Text(one, "button/name"), Text(one.GetComponentInChildren<Solvitra_TeachingMaterialUnitContentController>(), "text")));
             Click(one.Find("button").GetComponent<Button>());
             Assert.True(TestHost.Until(() => one.Find("button/up").gameObject.activeSelf, 30));
+            // A member of two schools sees the schools, each with the material of its first class, whatever the materials' order.
+            login2 = Login2("[[\"Sakura School\",3,\"Class 1\",5,\"\",0,7,0],[\"Sakura School\",3,\"Class 2\",6,\"\",0,8,0],[\"Kaede School\",4,\"Class 3\",9,\"\",0,8,0]]",
+                "[[\"English 2\",8,1,0,[[41,\"Unit A\",null]],0,0],[\"English 1\",7,1,0,[[31,\"Unit 1\",null]],0,0]]");
+            Open(2);
+            (string, string) Row(Transform row) => (Text(row, "button/name"), Text(row.GetComponentInChildren<Solvitra_TeachingMaterialUnitContentController>(), "text"));
+            Assert.Equal(new[] { ("Sakura School", "Unit 1"), ("Kaede School", "Unit A") }, list.Cast<Transform>().Select(Row));
             (play.OrganizationCode, play.affilationCode) = ("ORG", "AFF");
             var material = Open();
             Assert.Equal("Class 1", Text(material, "button/name"));
