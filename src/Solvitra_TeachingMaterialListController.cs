@@ -686,11 +686,11 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
 
                         SetContinueButton();
 
-                        int bb = 0;
                         foreach ( KeyValuePair<int, int> kvp in dictAff )
                         {
-                            if ( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key].teachingMaterialsId 
-                                != PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials[bb].teachingMaterialID )
+                            var teachingMaterial = PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials.FirstOrDefault(
+                                x => x.teachingMaterialID == PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key].teachingMaterialsId );
+                            if ( teachingMaterial == null )
                             {
                                 Debug.Log( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key].affiliationName + " がない" );
                                 continue;
@@ -701,7 +701,7 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                             var comp2 = obj2.GetComponent<Solvitra_TeachingMaterialContentController>();
 
                             comp2.SetTeachingMaterialName2( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key], false );
-                            comp2.SetUnitData( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.teachingMaterials[kvp.Key] );
+                            comp2.SetUnitData( teachingMaterial );
                             comp2.SetData2( PlayData.Instance.isOrganizationLoginAddUnitListResponse2.isAffiliations[kvp.Key], () =>
                             {
                                 PlayData.Instance.teachingMaterialName = comp2.TeachingMaterialName;
@@ -713,7 +713,6 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
                                     m_contentSizeFitter.SetLayoutVertical();
                                 } );
                             }, false );
-                            bb++;
                         }
 
                         // OKでポップアップを出さずにボタン一覧の表示

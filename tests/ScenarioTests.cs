@@ -367,6 +367,15 @@ public class ScenarioTests : FreshDevice
             Open(2);
             (string, string) Row(Transform row) => (Text(row, "button/name"), Text(row.GetComponentInChildren<Solvitra_TeachingMaterialUnitContentController>(), "text"));
             Assert.Equal(new[] { ("Sakura School", "Unit 1"), ("Kaede School", "Unit A") }, list.Cast<Transform>().Select(Row));
+            // The chosen school lists its classes, each with its own material.
+            Click(list.GetChild(0).Find("button").GetComponent<Button>());
+            Transform[] classes = null;
+            Assert.True(TestHost.Until(() => (classes = list.Cast<Transform>().Where(row => Text(row, "button/name").StartsWith("Class")).ToArray()).Length == 2, 30));
+            Assert.Equal(new[] { ("Class 1", "Unit 1"), ("Class 2", "Unit A") }, classes.Select(Row));
+            TestHost.Frames(1);
+            Click(classes[1].Find("button").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => classes[1].Find("button/up").gameObject.activeSelf, 30));
+            Assert.Equal((6, 8), (play.isAffiliationID, play.isTeachingMaterialsID));
             (play.OrganizationCode, play.affilationCode) = ("ORG", "AFF");
             var material = Open();
             Assert.Equal("Class 1", Text(material, "button/name"));
