@@ -203,11 +203,12 @@ public class TeachingMaterialListController : MonoBehaviour
                 {
                     pop.IsNGStudentCode = false;
                     pop.IsNGNickName = false;
+                    isApiStudentCodeSuccess = false;
                     if (studentCodeUpdateFlg)
                     {
                         // The code call runs to completion before the name call starts. Only error
-                        // code "-10000" sets the NG flag; any other error leaves the flag false,
-                        // so the popup can still close as if it had succeeded.
+                        // code "-10000" sets the NG flag; any other error sets neither flag, so the
+                        // popup stays open without a mark.
                         yield return StartCoroutine(AccountAddCode(studentCode, () => { pop.IsNGStudentCode = true; }, () => { isApiStudentCodeSuccess = true; }));
                     }
                     if (nickNameUpdateFlg)
@@ -215,9 +216,10 @@ public class TeachingMaterialListController : MonoBehaviour
                         yield return StartCoroutine(AccountAddName(nickName, () => { pop.IsNGNickName = true; }, () => { isApiNickNameSuccess = true; }));
                     }
 
-                    // Both NG flags are cleared at the start of each attempt, so only failures
-                    // from this submission keep the popup open.
-                    if (!(pop.IsNGStudentCode || pop.IsNGNickName))
+                    // Both NG flags and the success flag are cleared at the start of each
+                    // attempt, so only this submission's results decide: a failure, or a sent
+                    // code that did not succeed, keeps the popup open.
+                    if (!(pop.IsNGStudentCode || pop.IsNGNickName) && (!studentCodeUpdateFlg || isApiStudentCodeSuccess))
                     {
                         bool isWait = false;
                         yield return pop.CloseAnim();

@@ -233,11 +233,14 @@ public class OrganizationRegistTests : FreshDevice
         Assert.Equal(12, play.CurrentAffiliationID);
     }
 
-    /// <summary>A school's login that asks for the student code: the list asks for it, sends it, and its completion popup's OK releases both.</summary>
+    /// <summary>A school's login that asks for the student code: the list asks for it, sends it (a call that fails keeps it open, with no
+    /// completion), and its completion popup's OK releases both.</summary>
     [Fact]
     public void ASchoolsListAsksForTheStudentCodeSendsItAndClosesItsCompletionPopup()
     {
-        using var server = new LocalServer(r => (200, r.Path == "/api/material/list" ? "[0,[]]" : "[0]")).Map(ApiHost);
+        int codes = 0;
+        using var server = new LocalServer(r => r.Path == "/api/account/change_addcode" && codes++ == 0 ? (500, "")
+            : (200, r.Path == "/api/material/list" ? "[0,[]]" : "[0]")).Map(ApiHost);
         var play = PlayData.Instance;
         play.IsSolvitraFlag = play.IsForcedInput = true;
         play.IsLoginAccountType = PlayData.LoginAccountType.DedicatedTerminal.ToString();
@@ -250,6 +253,9 @@ public class OrganizationRegistTests : FreshDevice
             Assert.True(Until(() => (input = Object.FindObjectOfType<Solvitra_StudentCodeChangeController>()) != null));
             input.transform.Find("studentCode/input").GetComponent<InputField>().text = "S123";
             Tap<Solvitra_StudentCodeChangeController>("m_okButton");
+            Assert.False(Until(() => Popup("solvitra_group_login_comp_popup") != null, 60));
+            Assert.True(input != null && server.Requests.Count(r => r.Path == "/api/account/change_addcode") == 1);
+            Tap<Solvitra_StudentCodeChangeController>("m_okButton");
             GameObject done = null;
             Assert.True(Until(() => (done = Popup("solvitra_group_login_comp_popup")) != null));
             Assert.True(done.transform.Find("regist_comp_pop/codeGroup").gameObject.activeSelf);
@@ -257,7 +263,7 @@ public class OrganizationRegistTests : FreshDevice
             Assert.True(Until(() => done == null && input == null));
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Equal("[\"S123\"]", Assert.Single(server.Requests, r => r.Path == "/api/account/change_addcode").Body);
+        Assert.Equal(new[] { "[\"S123\"]", "[\"S123\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_addcode").Select(r => r.Body));
         Assert.False(play.IsForcedInput);
     }
 
