@@ -204,6 +204,7 @@ public class TeachingMaterialListController : MonoBehaviour
                     pop.IsNGStudentCode = false;
                     pop.IsNGNickName = false;
                     isApiStudentCodeSuccess = false;
+                    isApiNickNameSuccess = false;
                     if (studentCodeUpdateFlg)
                     {
                         // The code call runs to completion before the name call starts. Only error
@@ -216,10 +217,10 @@ public class TeachingMaterialListController : MonoBehaviour
                         yield return StartCoroutine(AccountAddName(nickName, () => { pop.IsNGNickName = true; }, () => { isApiNickNameSuccess = true; }));
                     }
 
-                    // Both NG flags and the success flag are cleared at the start of each
+                    // Both NG flags and both success flags are cleared at the start of each
                     // attempt, so only this submission's results decide: a failure, or a sent
-                    // code that did not succeed, keeps the popup open.
-                    if (!(pop.IsNGStudentCode || pop.IsNGNickName) && (!studentCodeUpdateFlg || isApiStudentCodeSuccess))
+                    // value that did not succeed, keeps the popup open.
+                    if (!(pop.IsNGStudentCode || pop.IsNGNickName) && (!studentCodeUpdateFlg || isApiStudentCodeSuccess) && (!nickNameUpdateFlg || isApiNickNameSuccess))
                     {
                         bool isWait = false;
                         yield return pop.CloseAnim();

@@ -233,13 +233,14 @@ public class OrganizationRegistTests : FreshDevice
         Assert.Equal(12, play.CurrentAffiliationID);
     }
 
-    /// <summary>A school's login that asks for the student code: the list asks for it, sends it (a call that fails keeps it open, with no
-    /// completion), and its completion popup's OK releases both.</summary>
+    /// <summary>A school's login that asks for the student code: the list asks for it, sends it and a nickname (a call that fails keeps it
+    /// open, with no completion), and its completion popup's OK releases both.</summary>
     [Fact]
     public void ASchoolsListAsksForTheStudentCodeSendsItAndClosesItsCompletionPopup()
     {
-        int codes = 0;
+        int codes = 0, names = 0;
         using var server = new LocalServer(r => r.Path == "/api/account/change_addcode" && codes++ == 0 ? (500, "")
+            : r.Path == "/api/account/change_addname" && names++ == 0 ? (500, "")
             : (200, r.Path == "/api/material/list" ? "[0,[]]" : "[0]")).Map(ApiHost);
         var play = PlayData.Instance;
         play.IsSolvitraFlag = play.IsForcedInput = true;
@@ -255,6 +256,10 @@ public class OrganizationRegistTests : FreshDevice
             Tap<Solvitra_StudentCodeChangeController>("m_okButton");
             Assert.False(Until(() => Popup("solvitra_group_login_comp_popup") != null, 60));
             Assert.True(input != null && server.Requests.Count(r => r.Path == "/api/account/change_addcode") == 1);
+            input.transform.Find("nickName/input").GetComponent<InputField>().text = "Hana";
+            Tap<Solvitra_StudentCodeChangeController>("m_okButton");
+            Assert.False(Until(() => Popup("solvitra_group_login_comp_popup") != null, 60));
+            Assert.True(input != null && server.Requests.Count(r => r.Path == "/api/account/change_addname") == 1);
             Tap<Solvitra_StudentCodeChangeController>("m_okButton");
             GameObject done = null;
             Assert.True(Until(() => (done = Popup("solvitra_group_login_comp_popup")) != null));
@@ -263,7 +268,8 @@ public class OrganizationRegistTests : FreshDevice
             Assert.True(Until(() => done == null && input == null));
         });
         Assert.DoesNotContain("[Exception]", log);
-        Assert.Equal(new[] { "[\"S123\"]", "[\"S123\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_addcode").Select(r => r.Body));
+        Assert.Equal(new[] { "[\"S123\"]", "[\"S123\"]", "[\"S123\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_addcode").Select(r => r.Body));
+        Assert.Equal(new[] { "[\"Hana\"]", "[\"Hana\"]" }, server.Requests.Where(r => r.Path == "/api/account/change_addname").Select(r => r.Body));
         Assert.False(play.IsForcedInput);
     }
 
