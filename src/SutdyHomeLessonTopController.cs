@@ -212,7 +212,8 @@ public class SutdyHomeLessonTopController : MonoBehaviour
                     break;
             }
 
-            gotoListAction?.Invoke(response.lists[lessonIndex].title,"", response.lists[lessonIndex].contens,response.lists[lessonIndex].medalHistoryList, true);
+            if (lessonIndex < response.lists.Count)
+                gotoListAction?.Invoke(response.lists[lessonIndex].title,"", response.lists[lessonIndex].contens,response.lists[lessonIndex].medalHistoryList, true);
         }
     }
 }

@@ -362,6 +362,33 @@ public class TitleTests : FreshDevice
         Assert.True(PlayData.Instance.isVoiceRecognitionSwitchingEnabled);
     }
 
+    [Fact]
+    public void APortalsCancelGoesBackToTheStudyHomesTopWhenItsUnitNoLongerListsTheLesson()
+    {
+        // Lesson 5 of the portal; the unit that the study home loads lists lesson 1's content 201 alone.
+        var content = new WebApiManager.OrganizationLessonListResponse.ContentList { contentCase = (int)WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING,
+            contentID = 5, lpt = 1, title = "Lesson 5" };
+        replies["/api/material/lesson_list"] = "[0,[\"Unit 3\"],0,[[1,11,\"Greetings\",1,1,[[101,201,0,1,\"Hello\",0]],[]]]]";
+        replies["/api/material/user_info"] = "[0,\"Hanako\",\"S01\",\"hana\",\"Sakura School\",0,0,3,5,\"Every day\",1]";
+        GameObject home = null;
+        string log = TestHost.Log(() =>
+        {
+            var data = PlayData.Instance;
+            data.isOrganization = true; data.IsSolvitraFlag = true; data.isTeachingMaterialsID = 2;
+            data.accountLoginResponseData = new WebApiManager.AccountLoginResponse { userCode = "U-7" };
+            data.isOrganizationLessonLists = new() { contens = new() { content } };
+            data.SetPlayGameInfoSolvitra(content);
+            Tap(Start("PortalModal"), "cancel");
+            Assert.True(Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
+                && (home = GameObject.Find("uGuiCanvas/Main/root_solvitra_home_layout_root(Clone)")) != null
+                && home.GetComponentInChildren<StudyHomeLessonTopContent>() != null && !FadeManager.IsFade(), 300));
+            Frames(60);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.True(home.transform.Find("lesson/top").gameObject.activeSelf);
+        Assert.False(home.transform.Find("lesson/list").gameObject.activeSelf);
+    }
+
     [Theory]
     [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.PRACTICE, "Alicia")]
     [InlineData(WebApiManager.OrganizationLessonListResponse.ContentCase.AITALK, "John")]
