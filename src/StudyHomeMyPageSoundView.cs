@@ -65,12 +65,12 @@ public class StudyHomeMyPageSoundView : StudyHomeMyPageViewBase
 
         _cacheSlider.onValueChanged.RemoveAllListeners();
         _cacheSlider.onValueChanged.AddListener(OnValueCache);
+        // The limit is raised to 50 before the value is set, so a stored size up to 50 is not
+        // clamped by the slider's own max.
+        _cacheSlider.maxValue = 50;
         // Assigning value here can raise onValueChanged and write back into PlayData, which is why
         // the listener is already attached.
         _cacheSlider.value = Project.Common.PlayData.Instance.VoiceMaxCacheSizeMB;
-        // The limit is set after the value, so a stored size above the slider's current max may be
-        // clamped before the max is raised to 50.
-        _cacheSlider.maxValue = 50;
         _cacheText.text = Project.Common.PlayData.Instance.VoiceMaxCacheSizeMB.ToString();
 
         _bgmSlider.onValueChanged.RemoveAllListeners();

@@ -388,4 +388,38 @@ public class HomePagesTests : FreshDevice
             server.Requests.Single(r => r.Path == "/api/organization/start").Body));
         Assert.DoesNotContain("[Exception]", log);
     }
+
+    [Fact]
+    public void AStudentsSoundPageShowsTheSavedCacheSizeAndKeepsIt()
+    {
+        // A school's student: StudyHome lists the unit's lessons and its my page opens the sound page, whose cache size is the saved 50 MB.
+        var play = PlayData.Instance;
+        play.accountLoginResponseData = new WebApiManager.AccountLoginResponse { userCode = "U-7" };
+        (play.UserCode, play.isOrganization, play.IsSolvitraFlag) = ("U-7", true, true);
+        using var server = new LocalServer(r => (200, r.Path switch
+        {
+            "/api/material/lesson_list" => "[0,[\"Unit 3\"],0,[[1,11,\"Greetings\",1,1,[[101,201,0,1,\"Hello\",0]],[]]]]",
+            "/api/material/user_info" => "[0,\"Hanako\",\"S01\",\"hana\",\"Sakura School\",0,0,3,5,\"Every day\",1]",
+            _ => "[0,[]]",
+        })).Map(ApiHost);
+        Transform page = null;
+        string log = TestHost.Log(() =>
+        {
+            Player.Start("StudyHome");
+            GameObject home = null;
+            Assert.True(TestHost.Until(() => Stands<Project.StudyHome.StudyHomeManager>(s => s.gameObject.AddComponent<InitializeUI>())
+                && (home = GameObject.Find("uGuiCanvas/Main/root_solvitra_home_layout_root(Clone)")) != null
+                && home.GetComponentInChildren<StudyHomeLessonTopContent>() != null && !FadeManager.IsFade(), 300));
+            Click(home.transform.Find("tabs/myPage").GetComponent<Button>());
+            Assert.True(TestHost.Until(() => home.transform.Find("myPage").gameObject.activeSelf && !FadeManager.IsFade(), 300));
+            TestHost.Frames(2);
+            Click(home.transform.Find("myPage/top/scroll/content/sound").GetComponent<Button>());
+            page = home.transform.Find("myPage/sound");
+            Assert.True(TestHost.Until(() => page.gameObject.activeSelf && !FadeManager.IsFade(), 300));
+            TestHost.Frames(2);
+        });
+        Assert.DoesNotContain("[Exception]", log);
+        Assert.Equal((50f, "50"), (page.Find("cache/slider").GetComponent<Slider>().value, Text(page, "cache/value")));
+        Assert.Equal(50, PlayData.Instance.VoiceMaxCacheSizeMB);
+    }
 }
