@@ -10,13 +10,14 @@ public class RecommendationContent : MonoBehaviour {
     [SerializeField] private Button _btn = default;
 
     /// <summary>
-    /// Adds a listener on every call, so reusing this content stacks click handlers; a null click
-    /// is ignored.
+    /// Replaces the click listener on every call, so reusing this content keeps one click handler;
+    /// a null click is ignored.
     /// </summary>
     public void SetInfo(Sprite iconImg, string title, string subTitle, Action click) {
         _icon.sprite = iconImg;
         _title.text = title;
         _subTitle.text = subTitle;
+        _btn.onClick.RemoveAllListeners();
         _btn.onClick.AddListener(() => {
             click?.Invoke();
         });
