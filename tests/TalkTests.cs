@@ -153,6 +153,8 @@ public class TalkTests : IDisposable
                 Assert.True(SpeechTests.Paced(() => mic.IsValidTouch && !PlayData.Instance.isVoiceRecognitionSwitchingEnabled));
             });
             Assert.DoesNotContain("[Exception]", log);
+            // Only the attempt the switch cut is failed; the next one waits for its own end, not the cut one's.
+            Assert.Equal(2, log.Split("Recording Failed").Length);
         }
     }
 

@@ -1353,6 +1353,9 @@ namespace Project.Common
 				Debug.Log("Status: " + isStatus + " → " + "Start" + " に変更");
 				isStatus = Status.Start;
 				isStop = false;
+				// Cleared here, before the worker starts, so a caller waiting for this recognition's
+				// RecEnd does not read the previous one's.
+				instance.GetResult().Initialize(); // インスタンス初期化
 				Action ac = () =>
 				{
 					StartAsync();
@@ -1378,7 +1381,6 @@ namespace Project.Common
 		private void StartAsync()
 		{
 			JuliusInterface.ChangeInputScalingFactor(inputScalse);
-			instance.GetResult().Initialize(); // インスタンス初期化
 			var ret = JuliusInterface.StartRecog();
 			if (ret != 0)
 			{

@@ -399,9 +399,8 @@ namespace Project.Common
             float volume = CheckVolume();
             Debug.Log("ボリューム:" + volume);
 
-            // These indexers throw KeyNotFoundException if either event was not recorded since
-            // Initialize, unlike GetEventTime, which falls back to MinValue.
-            TimeSpan speech = isEventTimes[EventTime.SpeechStart].Subtract(isEventTimes[EventTime.SpeechReady]);
+            // An event not recorded since Initialize (a stop before the speech began) reads as MinValue.
+            TimeSpan speech = GetEventTime(EventTime.SpeechStart).Subtract(GetEventTime(EventTime.SpeechReady));
             Debug.Log("スピーチ開始時間の差分: " + speech);
             float speechTiming = CheckSpeechTiming(speech);
             Debug.Log("スピーチタイミング: " + speechTiming);
@@ -643,8 +642,7 @@ namespace Project.Common
             Debug.Log("--- 流暢判定開始 ---");
 
             Debug.Log("再生時間:" + inAnswerSampleVoiceSpeed);
-            // Throws if SpeechStop or SpeechStart was not recorded since Initialize.
-            var speech = isEventTimes[EventTime.SpeechStop].Subtract(isEventTimes[EventTime.SpeechStart]);
+            var speech = GetEventTime(EventTime.SpeechStop).Subtract(GetEventTime(EventTime.SpeechStart));
             Debug.Log("発話開始時間と停止時間の差分:" + speech);
             double speechMillSec = speech.TotalMilliseconds;
 
@@ -667,7 +665,7 @@ namespace Project.Common
             float voiceSpeed = CheckSpeechSpeed(inAnswerSampleVoiceSpeed, speechToVoiceSpeed);
             Debug.Log("発話速度:" + voiceSpeed);
 
-            TimeSpan speechStart = isEventTimes[EventTime.SpeechStart].Subtract(isEventTimes[EventTime.SpeechReady]);
+            TimeSpan speechStart = GetEventTime(EventTime.SpeechStart).Subtract(GetEventTime(EventTime.SpeechReady));
             Debug.Log("発話準備時間と発話開始時間の差分:" + speechStart);
             float speechTiming = CheckSpeechTiming(speechStart);
             Debug.Log("発話タイミング:" + speechTiming);
