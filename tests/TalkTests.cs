@@ -317,6 +317,12 @@ public class TalkTests : IDisposable
     [Fact]
     public void SayItQuizRunsOutOfTimeOnAnAnswerItCannotTake()
     {
+        // Each quiz is left once its last listen has ended, so the engine is released then and not at the next quiz's end.
+        void Leave()
+        {
+            SpeechTests.Paced(() => JuliusManager.GetStatus() is not (JuliusManager.Status.Start or JuliusManager.Status.Recognition or JuliusManager.Status.ToEnd));
+            JuliusManager.Instance.Clear();
+        }
         Settings.JuliusHeard = "banana";
         try
         {
@@ -326,7 +332,7 @@ public class TalkTests : IDisposable
             // the quiz's 10 s limit, counted from the question
             Assert.InRange(Time.time - touched, 10f, 12f);
         }
-        finally { JuliusManager.Instance.Clear(); }
+        finally { Leave(); }
         var record = PlayData.Instance.GameResult.orgPlayRecord2[0];
         Assert.Equal((0, 0, DefineText.ANSWER_TEXT_TIMEUP), (PlayData.Instance.GameResult.answerList[0][0], record.correctIncorrectFlag, record.answerText));
         Assert.Equal("apple", PlayData.Instance.GameResult.orgPlayError[0].answerEn);
@@ -339,8 +345,8 @@ public class TalkTests : IDisposable
         {
             var screen = SayIt(703, PlayData.SayItMode.Quiz, PlayData.SayItType.GiveExamples, "apple|orange", "grape|melon");
             var results = PlayData.Instance.GameResult.answerList;
-            // the engine took the sentence it heard; its next listen hears the next one
-            bool Heard() => SpeechTests.Paced(() => JuliusManager.GetStatus() is JuliusManager.Status.Recognition or JuliusManager.Status.ToEnd);
+            // the engine took the sentence it heard (a listen stopped before the speech began takes none); its next listen hears the next one
+            bool Heard() => SpeechTests.Paced(() => JuliusManager.GetStatus() == JuliusManager.Status.Recognition);
             Assert.True(SpeechTests.Paced(() => Text(screen, "answer") == "apple") && Heard());
             Settings.JuliusHeard = null;
             Assert.True(SpeechTests.Paced(() => results.Count == 1, 2400));
@@ -350,7 +356,7 @@ public class TalkTests : IDisposable
             Assert.True(SpeechTests.Paced(() => results.Count == 2, 2400));
             Assert.Equal((0, 1, "grape\nmelon"), (results[0][0], results[1][0], Text(screen, "answer")));
         }
-        finally { JuliusManager.Instance.Clear(); }
+        finally { Leave(); }
 
         // A TOEIC quiz whose choice is not marked right ("OK"): the first question runs out of time and the second comes.
         Settings.JuliusHeard = null;
@@ -359,6 +365,6 @@ public class TalkTests : IDisposable
             SayIt(704, PlayData.SayItMode.Quiz, PlayData.SayItType.TOEICQuiz, "apple", "grape");
             Assert.True(SpeechTests.Paced(() => PlayData.Instance.GameResult.answerList.Count == 2, 2400));
         }
-        finally { JuliusManager.Instance.Clear(); }
+        finally { Leave(); }
     }
 }
