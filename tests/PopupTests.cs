@@ -59,7 +59,22 @@ public class PopupTests
             Assert.Equal("third", Scenes.Text(solvitra.transform, "body"));
             Click(solvitra.transform.Find("ok").GetComponent<Button>());
             Assert.True(TestHost.Until(() => solvitra == null, 120));
+
+            error = Assert.Single(Object.FindObjectsOfType<PopupS_Controller>());
+            Tap(error.m_buttonOK);
+            Assert.True(TestHost.Until(() => error == null && !PopupManager.IsExistErrorPopUp(), 30));
+
+            // A plain error that comes once the Solvitra mode has ended, while its error popup still stands, shows in the small error popup;
+            // OK without an action releases both.
+            PopupManager.ShowErrorPopup("fourth");
             PlayData.Instance.IsSolvitraFlag = false;
+            PopupManager.ShowErrorPopup("fifth");
+            TestHost.Frames(2);
+            solvitra = Popup("solvitra_error_small_popup");
+            error = Assert.Single(Object.FindObjectsOfType<PopupS_Controller>());
+            Assert.Equal("fifth", Text(error.m_attention2Text));
+            Tap(error.m_buttonOK);
+            Assert.True(TestHost.Until(() => error == null && solvitra == null && !PopupManager.IsExistErrorPopUp(), 120));
         });
         Assert.Equal("cancel retry seen", answers);
         Assert.DoesNotContain("[Exception]", log);

@@ -14,7 +14,8 @@ namespace Project.Common
         /// Holds the one error popup shared by GetErrorPopup, GetErrorDownloadPopup,
         /// GetPopupErrorSmall and GetPopupErrorLarge. Whichever of them runs first while it is null
         /// decides which prefab fills it, and the others then return that same object until a
-        /// release sets it back to null.
+        /// release sets it back to null; only GetErrorPopup and GetErrorDownloadPopup put a new
+        /// popup in place of a Solvitra error popup held there.
         /// </summary>
         private static GameObject m_errorPopupObj;
 
@@ -272,8 +273,9 @@ namespace Project.Common
         public static GameObject GetErrorPopup(Transform parentTran = null)
         {
             // When an error popup already exists, it is reused, and parentTran is ignored. A
-            // second error only replaces what the existing popup shows.
-            if (m_errorPopupObj == null)
+            // second error only replaces what the existing popup shows. A Solvitra error popup
+            // held here has no PopupS_Controller, so a new small popup takes its place.
+            if (m_errorPopupObj == null || m_errorPopupObj.GetComponent<PopupS_Controller>() == null)
             {
                 // The popup is created from the small generic prefab, so ReleasePopupS also
                 // removes it from the scene, but ReleasePopupS leaves this field set.
@@ -289,8 +291,9 @@ namespace Project.Common
         public static GameObject GetErrorDownloadPopup(Transform parentTran = null)
         {
             // This shares its field with GetErrorPopup. If a small error popup already exists,
-            // that object is returned instead of the download prefab.
-            if (m_errorPopupObj == null)
+            // that object is returned instead of the download prefab; a Solvitra error popup is
+            // replaced, as in GetErrorPopup.
+            if (m_errorPopupObj == null || m_errorPopupObj.GetComponent<PopupS_Controller>() == null)
             {
                 m_errorPopupObj = GetDownloadPopupSmall(parentTran);
             }
@@ -329,8 +332,8 @@ namespace Project.Common
 
             PopupS_Controller.TitleType titleType = PopupS_Controller.TitleType.Error;
             PopupS_Controller.InfoLevel infoType = PopupS_Controller.InfoLevel.Error;
-            // The shared error popup is reused. If it was first made by GetErrorDownloadPopup or
-            // an Solvitra getter, the object returned here is that one.
+            // The shared error popup is reused. If it was first made by GetErrorDownloadPopup,
+            // the object returned here is that one; one made by a Solvitra getter is not.
             GameObject popupObj = GetErrorPopup(parentTran);
             // The OK fallback is ReleasePopup, which clears all popups and resets the shared error
             // field.
