@@ -325,6 +325,7 @@ public class PopupM_Controller : PopupBase
         m_closeAction = closeAction;
 
         SetPopupButton(ButtonType.Close, message);
+        m_allText.GetComponent<Text>().text = message;
     }
 
     public void YesNoPopup(
@@ -477,6 +478,7 @@ public class PopupM_Controller : PopupBase
         m_gachaAction = gachaAction;
 
         SetPopupButton(ButtonType.Gacha, message);
+        m_allText.GetComponent<Text>().text = message;
     }
 
     public void ShowLevelUpPopup(int beforeLevel, int afterLevel, List<Reward> rewardList, UnityEngine.Events.UnityAction okAction)
