@@ -50,6 +50,16 @@ public class PopupTests
             Tap(retry.m_buttonOK);
             Assert.True(TestHost.Until(() => retry == null, 30));
 
+            // The gacha and close popups show the message they are given; Close runs its action.
+            var middle = PopupManager.GetPopupMiddle().GetComponent<PopupM_Controller>();
+            middle.GachaPopup(PopupM_Controller.TitleType.Hint, null, null, null, "Gacha?");
+            Assert.Equal("Gacha?", Text(middle.m_allText));
+            middle.ClosePopup(PopupM_Controller.TitleType.Notice, PopupManager.ReleasePopupM, "Closed?");
+            TestHost.Frames(2);
+            Assert.Equal("Closed?", Text(middle.m_allText));
+            Tap(middle.m_buttonCloce);
+            Assert.True(TestHost.Until(() => middle == null, 30));
+
             // In the Solvitra mode an error that comes while the API's error popup stands shows in the Solvitra error popup.
             PlayData.Instance.IsSolvitraFlag = true;
             ApiPopupController.Instance.ShowOkPopup("offline", null, true);
