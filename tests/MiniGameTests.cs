@@ -124,6 +124,29 @@ public class MiniGameTests : IDisposable
         Assert.Contains("音声データあり: q_4_w_0", TestHost.Log(() => { Click(rows[2].transform.Find("ansSpeakers/speaker")); TestHost.Frames(2); }));
     }
 
+    [Fact]
+    public void VocabularyGameOfAnOrganizationsSolvitraLessonSendsEveryMissAsTappedForItHasNoMissLimit()
+    {
+        TestHost.Start();
+        Player.Start("LightningGame");
+        CommonBundle();
+        LightningPack(902, true, true, ("りんご", 1), ("バナナ", 2), ("ぶどう", 2), ("もも", 1));   // asked りんご, バナナ, もも, ぶどう
+        Selected(902, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
+        using var server = new LocalServer(Replies(4, 0)).Map(ApiHost);
+        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
+            && Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>() != null));
+        var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
+        // four wrong cards in a row: the game goes on to its end, and the fourth is sent as tapped, not as a game over
+        foreach (var (question, card) in new[] { ("りんご", "banana"), ("バナナ", "apple"), ("もも", "banana"), ("ぶどう", "apple") })
+        {
+            Assert.True(SpeechTests.Paced(() => game.GetQuestionText().text == question && !game.isAudioSource.isPlaying
+                && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
+            Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
+        }
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 600));
+        Assert.Equal(new[] { "banana", "apple", "banana", "apple" }, PlayData.Instance.GameResult.orgPlayRecord.Select(r => r.answerText));
+    }
+
     /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start";
     /// the level, pattern and pack as Home's mini-game list leaves them.</summary>
     internal static (LocalServer server, Project.LightningGame.LightningGameButtonController game) LightningGame(int id, bool organization)

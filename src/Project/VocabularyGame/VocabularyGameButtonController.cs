@@ -953,7 +953,6 @@ namespace Project.VocabularyGame
             if (PlayData.Instance.isOrganization)
             {
 
-                int ORGMissCount = 0;
                 for (int i = 0; i < PlayData.Instance.GameResult.orgPlayError.Count; i++)
                 {
                     var orgGame = new OrgGame();
@@ -972,16 +971,10 @@ namespace Project.VocabularyGame
                     {
                         orgGame.Count = 0;
 
-                        //max3回の間違いでゲームオーバー
-                        if (ORGMissCount >= 3)
-                        {
-                            AnswerEn = "ゲームオーバー（未回答）";
-                        }
-                        else if (time >= (limitTime * 1000))
+                        if (time >= (limitTime * 1000))
                         {
                             AnswerEn = DefineText.ANSWER_TEXT_TIMEUP;
                         }
-                        ORGMissCount += 1;
                     }
                     PlayData.Instance.AddORGameInfo(orgGame);
                     PlayData.Instance.AddORGameInfo2(PlayData.Instance.GameResult.orgPlayError[i].isNo, orgGame.Count, orgGame.timeUp, PlayData.Instance.GameResult.orgPlayError[i].isString, PlayData.Instance.GameResult.orgPlayError[i].answerEn,AnswerEn);
