@@ -599,6 +599,11 @@ public class Solvitra_TeachingMaterialListController : MonoBehaviour
 
                     // OKでポップアップを出さずにボタン一覧の表示
                     while ( isOrgSel ) { yield return null; }
+                    // The organisation buttons give way to the chosen organisation's affiliations.
+                    foreach ( Transform child in m_scrollContent.transform )
+                    {
+                        GameObject.Destroy( child.gameObject );
+                    }
 
                     // 団体が1つ時、教材情報を表示する為のデータを取得する
                     isLoginWait = false;

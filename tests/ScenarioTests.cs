@@ -373,6 +373,7 @@ public class ScenarioTests : FreshDevice
             Assert.True(TestHost.Until(() => (classes = list.Cast<Transform>().Where(row => Text(row, "button/name").StartsWith("Class")).ToArray()).Length == 2, 30));
             Assert.Equal(new[] { ("Class 1", "Unit 1"), ("Class 2", "Unit A") }, classes.Select(Row));
             TestHost.Frames(1);
+            Assert.Equal(classes, list.Cast<Transform>());   // the schools' rows give way to the classes
             Click(classes[1].Find("button").GetComponent<Button>());
             Assert.True(TestHost.Until(() => classes[1].Find("button/up").gameObject.activeSelf, 30));
             Assert.Equal((6, 8), (play.isAffiliationID, play.isTeachingMaterialsID));
