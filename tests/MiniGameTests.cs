@@ -88,22 +88,8 @@ public class MiniGameTests : IDisposable
     [Fact]
     public void VocabularyGameOfAnOrganizationsSolvitraLessonJudgesTwoAnswersAndShowsItsResult()
     {
-        TestHost.Start();
-        Player.Start("LightningGame");
-        CommonBundle();
-        LightningPack(901, true, true, ("りんご", 1), ("バナナ", 2), ("ぶどう", 2), ("もも", 1));   // asked りんご, バナナ, もも, ぶどう
-        Selected(901, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
-        using var server = new LocalServer(Replies(4, 1)).Map(ApiHost);
-        Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
-            && Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>() != null));
-        var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
-        void Tap(string question, string card)
-        {
-            // the cards take a tap once the question is read out (speech may be made on a worker thread)
-            Assert.True(SpeechTests.Paced(() => game.GetQuestionText().text == question && !game.isAudioSource.isPlaying
-                && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
-            Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
-        }
+        var (server, game) = VocabularyGame(901, 1);
+        using var _ = server;
         // the menu, opened during the game, hides the cards and the question; a tap beside it closes it and the game goes on
         Assert.True(SpeechTests.Paced(() => game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
         game.MenuButton_OnClick();   // the menu button's handler
@@ -111,8 +97,8 @@ public class MiniGameTests : IDisposable
         Assert.False(game.GetQuestionText().enabled);
         TestHost.Frames(10);
         Click(game.transform.Find("blackFilter").GetComponent<Button>());
-        Tap("りんご", "apple");
-        Tap("バナナ", "apple");
+        Tap(game, "りんご", "apple");
+        Tap(game, "バナナ", "apple");
         // the last two run out
         Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 600));
         Assert.Equal(new[] { true, false, false, false }, PlayData.Instance.GameResult.orgPlayError.ConvertAll(r => r.crrect));
@@ -127,24 +113,36 @@ public class MiniGameTests : IDisposable
     [Fact]
     public void VocabularyGameOfAnOrganizationsSolvitraLessonSendsEveryMissAsTappedForItHasNoMissLimit()
     {
+        var (server, game) = VocabularyGame(902, 0);
+        using var _ = server;
+        // four wrong cards in a row: the game goes on to its end, and the fourth is sent as tapped, not as a game over
+        foreach (var (question, card) in new[] { ("りんご", "banana"), ("バナナ", "apple"), ("もも", "banana"), ("ぶどう", "apple") })
+            Tap(game, question, card);
+        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 600));
+        Assert.Equal(new[] { "banana", "apple", "banana", "apple" }, PlayData.Instance.GameResult.orgPlayRecord.Select(r => r.answerText));
+    }
+
+    /// <summary>The vocabulary game of an organization's lesson on the lightning scene, its four questions asked りんご, バナナ, もも, ぶどう;
+    /// the server counts the given number of them right.</summary>
+    static (LocalServer server, Project.VocabularyGame.VocabularyGameButtonController game) VocabularyGame(int id, int right)
+    {
         TestHost.Start();
         Player.Start("LightningGame");
         CommonBundle();
-        LightningPack(902, true, true, ("りんご", 1), ("バナナ", 2), ("ぶどう", 2), ("もも", 1));   // asked りんご, バナナ, もも, ぶどう
-        Selected(902, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
-        using var server = new LocalServer(Replies(4, 0)).Map(ApiHost);
+        LightningPack(id, true, true, ("りんご", 1), ("バナナ", 2), ("ぶどう", 2), ("もも", 1));
+        Selected(id, true, PlayData.MiniGameType.Lightning, WebApiManager.OrganizationLessonListResponse.ContentCase.LIGHTNING).IsSolvitraFlag = true;
+        var server = new LocalServer(Replies(4, right)).Map(ApiHost);
         Assert.True(TestHost.Until(() => Stands<Project.LightningGame.LightningGameStart>(s => { SceneParts(); Set(s, "miniGamePrefabB", View("Prefabs/LightningGame/miniGamePrefabB")); })
             && Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>() != null));
-        var game = Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>();
-        // four wrong cards in a row: the game goes on to its end, and the fourth is sent as tapped, not as a game over
-        foreach (var (question, card) in new[] { ("りんご", "banana"), ("バナナ", "apple"), ("もも", "banana"), ("ぶどう", "apple") })
-        {
-            Assert.True(SpeechTests.Paced(() => game.GetQuestionText().text == question && !game.isAudioSource.isPlaying
-                && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
-            Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
-        }
-        Assert.True(TestHost.Until(() => server.Requests.Exists(r => r.Path == "/api/organization/gameend2"), 600));
-        Assert.Equal(new[] { "banana", "apple", "banana", "apple" }, PlayData.Instance.GameResult.orgPlayRecord.Select(r => r.answerText));
+        return (server, Object.FindObjectOfType<Project.VocabularyGame.VocabularyGameButtonController>());
+    }
+
+    /// <summary>Taps the card once the question is read out (speech may be made on a worker thread).</summary>
+    static void Tap(Project.VocabularyGame.VocabularyGameButtonController game, string question, string card)
+    {
+        Assert.True(SpeechTests.Paced(() => game.GetQuestionText().text == question && !game.isAudioSource.isPlaying
+            && game.State == Project.VocabularyGame.VocabularyGameButtonController.VocabularyGameStateBase.GameState.Main, 900, 2));
+        Click(game.isCarutas.Find(c => c.QuestionText.text == card).ButtonCmp);
     }
 
     /// <summary>A lightning game of four questions (3 s each, two cards) started on its scene, general or an organization's, past "touch to start";
